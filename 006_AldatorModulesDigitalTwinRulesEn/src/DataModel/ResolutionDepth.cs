@@ -1,0 +1,8 @@
+namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
+{
+    public enum ResolutionDepth
+    {
+        ToProperty,
+        ToValue
+    }
+}

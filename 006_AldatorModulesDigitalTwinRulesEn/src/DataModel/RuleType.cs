@@ -1,0 +1,9 @@
+namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
+{
+    public enum RuleType
+    {
+        MessageRule,
+        TimerRule,
+        SimulationRule,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Aldator.Modules.DigitalTwin.RulesEngine.Common
+{
+    public enum RulesEngineHostEnvironment
+    {
+        NamedCacheInvocationGrid,
+        AldatorClientInvocationGrid,
+        DevEnvironment
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Management.Automation;
+using Sydavan.ClientMgt;
+
+namespace Sydavan.Powershell.Management
+{
+    [Cmdlet(VerbsDiagnostic.Test, "RemoteStoreConnection")]
+
+    public class TestRemoteStoreReplicationCommand : Cmdlet
+    {       
+        private ErrorRecord _record;
+		
+		#region Cmdlet Parameters
+        [Parameter(Mandatory = true, Position = 0, HelpMessage = "Store Name.",ValueFromPipeline = true, ValueFromPipelineByPropertyName = true)]
+        public string StoreName { get; set; }
+        #endregion
+		
+		internal ErrorRecord GetLastError()
+        {
+            return _record;
+        }
+		
+		protected override void ProcessRecord()
+        {
+            if (!this.TestRemoteStoreReplication())
+                WriteError(_record);
+        }
+        
+        internal bool TestRemoteStoreReplication()
+        {
+               try
+                {
+			   IRemoteStoreCollection rsc = new SydavanRoot().RemoteStores;
+			
+   			   if(rsc != null) 
+			   {
+           		   foreach(IRemoteStore rs in rsc)
+           		   {
+           		       if(rs.Name.Equals(StoreName))
+					   {
+						   rs.Test();
+						   return true;
+					   }
+           		   }
+				   _record = new ErrorRecord(new Exception("Remote store not found."),"",ErrorCategory.InvalidArgument,StoreName);  
+			  }
+			 } catch (CantCompleteCommandException){
+				 _record = new ErrorRecord(new CantCompleteCommandException("Could not reach remote store. Test did not complete successfully."), "", ErrorCategory.InvalidOperation, StoreName);
+                return false;
+              } catch (Exception ex)
+              {
+                 _record = new ErrorRecord(ex, "", ErrorCategory.InvalidOperation, StoreName);
+                  return false;
+              }
+            return false;
+        }
+    }
+}

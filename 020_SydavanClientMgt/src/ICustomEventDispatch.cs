@@ -1,0 +1,11 @@
+using System;
+
+namespace Sydavan.ClientMgt
+{
+
+  public interface ICustomEventDispatch
+  {
+    object Invoke(Delegate method, object[] args);
+    bool InvokeRequired { get; }
+  }
+}

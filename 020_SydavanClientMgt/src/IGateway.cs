@@ -1,0 +1,11 @@
+using System;
+using System.Net;
+
+namespace Sydavan.ClientMgt
+{
+  public interface IGateway : IComparable
+  {
+    IPAddress IPAddress { get; }
+    int Port { get; }
+  }
+}

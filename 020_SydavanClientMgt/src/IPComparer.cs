@@ -1,0 +1,29 @@
+using System;
+using System.Collections;
+
+using Sydavan.ClientMgt.PInvoke;
+
+namespace Sydavan.ClientMgt {
+    #region IP address compare
+    /// <summary>
+    /// compares two ip addresses
+    /// </summary>
+    class IPComparer : IComparer {
+        #region IComparer implementation
+
+        public int Compare(object x, object y) {
+            System.Net.IPAddress xip = x as System.Net.IPAddress;
+            System.Net.IPAddress yip = y as System.Net.IPAddress;
+
+            if (xip == null) {
+                throw new ArgumentException("null Ip address passed in");
+            }
+
+            return xip.Address.CompareTo(yip.Address);
+        }
+
+        #endregion
+    }
+
+    #endregion
+}

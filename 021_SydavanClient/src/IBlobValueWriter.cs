@@ -1,0 +1,11 @@
+using System.Runtime.CompilerServices;
+
+namespace Sydavan.Client
+{
+    public interface IBlobValueWriter
+    {
+        int ValueLength { get; }
+
+        void CopyTo(BlobValue blobValue);
+    }
+}

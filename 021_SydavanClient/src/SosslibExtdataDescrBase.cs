@@ -1,0 +1,127 @@
+using System;
+using System.Security;
+
+namespace Sydavan.Client {
+  #region SosslibExtdataDescrBase
+  public unsafe class SosslibExtdataDescrBase : IDisposeTracker, IDisposable {
+    /// <summary>
+    /// This is called by the public Dispose() and the Dispose(bool) methods, 
+    /// regardless of the value passed to Dispose(bool). 
+    /// Use this to call Dispose() on any owned, managed objects, but not objects that were passed in.
+    /// </summary>
+    void DisposeManagedResources() {
+      DisposeUnmanagedResources();
+    }
+    /// <summary>
+    /// This is called only by the public Dispose() method.
+    /// Use this to noisily clean up resources, and to call Dispose() on any disposable things that were passed IN.
+    /// </summary>
+    void DisposeUnmanagedResources() {   // * * * * * NOTE * * * * * //
+      // "this" may be partially constructed at this point (see the constructors below)
+      if (_ownsNativeStruct) {
+        if (_nativeStruct != null) {
+          Sydavan.Client.Module1.delete((void*)_nativeStruct, 44);
+          GC.RemoveMemoryPressure(_allocatedSize);
+          _allocatedSize = 0;
+        }
+      }
+      _nativeStruct = null;
+    }
+
+    #region Internal fields, properties and methods
+    uint _allocatedSize;
+    bool _ownsNativeStruct;
+    SOSSLIB_EXTDATA_DESCR* _nativeStruct;
+    IDisposeTracker _host;
+
+    internal static implicit operator SOSSLIB_EXTDATA_DESCR*(SosslibExtdataDescrBase p) {
+      if (object.Equals(p, null)) {
+        return null;
+      }
+      return p._nativeStruct;
+    }
+
+
+    protected SOSSLIB_EXTDATA_DESCR* NativeStruct {
+      get {
+        if (_nativeStruct == null)
+          throw new ObjectDisposedException(typeof(SosslibExtdataDescr).Name);
+        var host = _host;
+        if (host != null && host.IsDisposed)
+          throw new ObjectDisposedException(typeof(SosslibExtdataDescr).Name, "Host struct has been disposed");
+        return _nativeStruct;
+      }
+    }
+
+    /// <summary>
+    /// Tells us whether this instance "owns" _nativeStruct (and therefore should delete it)
+    /// </summary>
+    protected bool OwnsNativeStruct {
+      get { return _ownsNativeStruct; }
+    }
+    #endregion
+
+    #region Native handle management (SosslibStruct)
+
+    /// <summary>
+    /// Returns true if the handle is invalid
+    /// </summary>
+    protected bool IsDisposed {
+      get {
+        return (_nativeStruct == null);
+      }
+    }
+
+    bool IDisposeTracker.IsDisposed {
+      get {
+        return IsDisposed;
+      }
+    }
+
+    /// <summary>
+    /// Returns the size of the native struct
+    /// </summary>
+    protected static int GetNativeStructSize() {
+      return 44;
+    }
+
+
+
+    /// <summary>
+    /// Constructor is used when ownsNativeStruct is false/
+    /// </summary>
+    internal SosslibExtdataDescrBase(IDisposeTracker host, SOSSLIB_EXTDATA_DESCR* existingValue) {
+      this._nativeStruct = existingValue;
+      this._ownsNativeStruct = false;
+      _allocatedSize = 0;
+      _host = host;
+    }
+    #endregion
+
+    #region Finalizer
+    ~SosslibExtdataDescrBase() {
+      Dispose(false);
+    }
+    #endregion
+
+    #region IDisposable
+    protected virtual void Dispose(bool disposing) {
+      if (disposing) {
+        DisposeUnmanagedResources();
+      } else {
+        DisposeUnmanagedResources();
+      }
+    }
+
+    /// <summary>
+    /// Clean up any resources being used. Calls Dispose(true) allowing the abstract
+    /// instance to free up as much memory as possible.
+    /// </summary>
+    public void Dispose() {
+      Dispose(true);
+      GC.SuppressFinalize(this);
+    }
+    #endregion
+  }
+  #endregion
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace Aldator.Console.UserControls
+{
+    enum SortType 
+    {
+        StringSort,
+        IntSort,
+        DecimalSort,
+        TimespanSort,
+        IPAddressSort
+    }
+}

@@ -1,0 +1,72 @@
+/*
+ * Builds and runs the generic host for the worker. It sets up Serilog from configuration, requires
+ * a grid connection string, opens the connection and creates a metrics manager. It registers both
+ * as singletons along with the hosted invocation-grid service and its startup class, then blocks
+ * in Run until shutdown.
+ */
+using Microsoft.Extensions.Configuration;
+using Aldator.Client;
+using Aldator.InvocationGrid.Hosting;
+using Aldator.Modules.Common;
+using Aldator.Modules.Hosting;
+using Serilog;
+using Serilog.Extensions.Hosting;
+
+namespace Aldator.MessageRecording.Player
+{
+    internal class Program
+    {
+        static void Main(string[] args)
+        {
+            var builder = Microsoft.Extensions.Hosting.Host.CreateApplicationBuilder(args);
+
+            builder.Services.AddSerilog((services, loggerConfiguration) => loggerConfiguration
+                .ReadFrom.Configuration(builder.Configuration)
+                .ReadFrom.Services(services)
+                .Enrich.FromLogContext());
+                
+            builder.Services.AddSingleton<IConfiguration>(builder.Configuration);
+			// A missing, empty or whitespace-only value stops startup before any connection
+			// attempt. The exception is thrown outside the try block below, so it is not logged as
+			// fatal.
+			var aldatorConnString = builder.Configuration.GetValue<string>("AldatorConnString");
+
+			if (string.IsNullOrWhiteSpace(aldatorConnString))
+				throw new ArgumentNullException("AldatorConnString", "The connection string for the AldaTor service is not set.");
+
+			var conn = GridConnection.Connect(aldatorConnString);
+			var metricsManager = new MetricsManager(conn);
+
+			//The AldaTor IG initialization
+			if (args.Length > 0 && args[0].ToLower() == "--debug")
+				DebugHelper.StartIG("__MessageRecordingPlayer_IG", null, 45846, "bootstrapGateways=localhost;ignoreKeyAppId=true");
+			
+			// Exceptions from registering services, building or running the host are logged as
+			// fatal and then swallowed, so Main returns normally.
+			try
+			{
+				Log.Information("Starting IG worker.");
+
+				// Add services to the container.
+                builder.Services.AddHttpClient();
+	            // The connection and metrics manager created above are registered as ready-made
+	            // instances, so every consumer receives those same objects.
+	            builder.Services.AddSingleton<GridConnection>(conn);
+                builder.Services.AddSingleton<MetricsManager>(metricsManager);
+                builder.Services.AddHostedService<InvocationGridService>()
+                    .AddSingleton<IInvocationGridStartup, Startup>()
+                    .AddSingleton<ModulePackage>();
+
+                // To handle extended shutdown governed by the opt.ShutdownTimeout parameter
+                builder.Services.Configure<HostOptions>(opts => opts.ShutdownTimeout = TimeSpan.FromSeconds(30));
+
+                var host = builder.Build();
+                host.Run();
+			}
+			catch (Exception ex)
+			{
+				Log.Fatal(ex, "IG worker process terminated unexpectedly");
+			}
+		}
+    }
+}

@@ -1,0 +1,9 @@
+namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
+{
+    enum AzureIotConnectorSendResult
+    {
+        Handled,
+        NotHandled,
+        Enqueued
+    }
+}

@@ -1,0 +1,4 @@
+namespace Aldator.Modules.PowerBIExporter.IgHost
+{
+    internal record PowerBIExporterStartupParams(string Name, string WorkspaceId, string ClientId, string TenantId, string ClientSecret);
+}

@@ -1,0 +1,10 @@
+namespace Aldator.MessageRecording.Client;
+
+public enum MessageProcessorStatus
+{
+    Success,
+    FileDoesNotExist,
+    SuccessWithTimestampMsgOverrun,
+    InterruptedDueToNullMessage,
+    Exception
+}

@@ -1,0 +1,26 @@
+using PrivaVex.BusinessLogic.Helpers;
+using PrivaVex.BusinessLogic.Queries.Logic;
+using PrivaVex.Dto;
+
+namespace PrivaVex.BusinessLogic.Queries.Logic.Disk.Bytes
+{
+    [Query("diskreadbytes")]
+    internal class DiskReadBytesQuery : DevicesKiloSpeedMetricQueryBase
+    {
+        public DiskReadBytesQuery(ConnectionProperties connectionProperties) : base(connectionProperties)
+        {
+        }
+
+        protected override string GetDeviceName(Metric metric)
+        {
+            return metric.Labels["device_name"];
+        }
+
+        protected override double GetDeltaValue(Metric metric)
+        {
+            return metric.Value.Int64Value;
+        }
+
+        protected override string MetricsName => "compute.googleapis.com/instance/disk/read_bytes_count";
+    }
+}

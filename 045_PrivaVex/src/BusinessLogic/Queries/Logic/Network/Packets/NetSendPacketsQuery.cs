@@ -1,0 +1,21 @@
+using PrivaVex.BusinessLogic.Helpers;
+using PrivaVex.BusinessLogic.Queries.Logic;
+using PrivaVex.Dto;
+
+namespace PrivaVex.BusinessLogic.Queries.Logic.Network.Packets
+{
+    [Query("netsendpackets")]
+    internal class NetSendPacketsQuery : ScalarSpeedMetricsQueryBase
+    {
+        public NetSendPacketsQuery(ConnectionProperties connectionProperties) : base(connectionProperties)
+        {
+        }
+
+        protected override string MetricsName => "compute.googleapis.com/instance/network/sent_packets_count";
+
+        protected override double GetDeltaValue(Metric metric)
+        {
+            return metric.Value.Int64Value;
+        }
+    }
+}

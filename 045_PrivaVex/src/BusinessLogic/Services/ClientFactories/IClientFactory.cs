@@ -1,0 +1,7 @@
+namespace PrivaVex.BusinessLogic.Services.ClientFactories
+{
+    internal interface IClientFactory<TClient>
+    {
+        TClient GetClient(ConnectionProperties connectionProperties);
+    }
+}

@@ -1,0 +1,15 @@
+using Google.Cloud.Compute.V1;
+
+namespace PrivaVex.BusinessLogic.Services.ClientFactories
+{
+    internal class MachineTypesClientBuilderFactory : IBuilderFactory<MachineTypesClientBuilder>
+    {
+        public MachineTypesClientBuilder CreateBuilder(ConnectionProperties connectionProperties)
+        {
+            return new MachineTypesClientBuilder
+            {
+                CredentialsPath = connectionProperties.KeyFilePath
+            };
+        }
+    }
+}

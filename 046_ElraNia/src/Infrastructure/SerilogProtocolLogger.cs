@@ -1,0 +1,51 @@
+using System;
+using System.Text;
+using MailKit;
+using Serilog;
+
+namespace ElraNia.Infrastructure;
+
+public class SerilogProtocolLogger : IProtocolLogger {
+    private readonly string _messageId;
+    private bool _inAuthentication;
+
+    public SerilogProtocolLogger(string messageId)
+    {
+        _messageId = messageId;
+    }
+
+    public void Dispose()
+    {
+        // Nothing to dispose
+    }
+
+    public void LogConnect(Uri uri) 
+    {
+        Log.Debug("[Message {messageId}] Connected to {Uri}", _messageId, uri);
+    }
+
+    public void LogClient(byte[] buffer, int offset, int count) 
+    {
+        var serverResponse = Encoding.UTF8.GetString(buffer, offset, count).Trim();
+        if (serverResponse.StartsWith("AUTH ", StringComparison.OrdinalIgnoreCase))
+        {
+            _inAuthentication = true;
+            var parts = serverResponse.Split(' ');
+            if (parts.Length > 2)
+                serverResponse = parts[0] + " " + parts[1] + " ********";
+        }
+        else if (_inAuthentication)
+        {
+            serverResponse = "********";
+        }
+        Log.Debug("[Message {messageId}] C: {serverResponse}", _messageId, serverResponse);
+    }
+
+    public void LogServer(byte[] buffer, int offset, int count) 
+    {
+        var serverResponse = Encoding.UTF8.GetString(buffer, offset, count).Trim();
+        if (_inAuthentication && !serverResponse.StartsWith("334", StringComparison.Ordinal))
+            _inAuthentication = false;
+        Log.Debug("[Message {messageId}] S: {serverResponse}", _messageId, serverResponse);
+    }
+}

@@ -1,0 +1,12 @@
+namespace ElraNia.Logic.SettingsWrappers
+{
+    public class SettingsWrapperBase
+    {
+        protected IWsSmtp _smtp;
+
+        public SettingsWrapperBase(IWsSmtp smtp)
+        {
+           _smtp = smtp;
+        }
+    }
+}
