@@ -9,6 +9,8 @@ public class SerilogProtocolLogger : IProtocolLogger {
     private readonly string _messageId;
     private bool _inAuthentication;
 
+    public IAuthenticationSecretDetector AuthenticationSecretDetector { get; set; }
+
     public SerilogProtocolLogger(string messageId)
     {
         _messageId = messageId;

@@ -183,7 +183,6 @@ namespace ElraNia.Logic
                 _cts.Cancel();
             }
             queue?.CompleteAdding();
-            queue?.Dispose();
             _workerTask?.Wait();
             _workerTask?.Dispose();
             _cts?.Dispose();
