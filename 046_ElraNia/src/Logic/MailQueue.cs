@@ -183,7 +183,7 @@ namespace ElraNia.Logic
                 _cts.Cancel();
             }
             queue?.CompleteAdding();
-            _workerTask?.Wait();
+            _workerTask?.ContinueWith(_ => { }).Wait();
             _workerTask?.Dispose();
             _cts?.Dispose();
             Log.Debug("Queue disposed");

@@ -1,0 +1,24 @@
+#!/usr/bin/env bash
+# Builds everything in Aldator.slnx and runs every test: net10 test projects with `dotnet test`,
+# net48 test projects (IsTestProject=false) under Mono with xunit's console runner.
+set -uo pipefail
+cd "$(dirname "$0")"
+dotnet build Aldator.slnx -nologo -v minimal 2>&1 | grep -vE "warning|^\s*$" || true
+[ "${PIPESTATUS[0]}" -eq 0 ] || { echo "build failed"; exit 1; }
+passed=0; failed=0; status=0
+log=$(mktemp)
+dotnet test Aldator.slnx --no-build -nologo 2>&1 | tee "$log"
+[ "${PIPESTATUS[0]}" -eq 0 ] || status=1
+while read -r f p; do failed=$((failed + f)); passed=$((passed + p)); done < <(
+  sed -nE 's/.*Failed: *([0-9]+), Passed: *([0-9]+),.*/\1 \2/p' "$log")
+runner=$(ls ~/.nuget/packages/xunit.runner.console/*/tools/net472/xunit.console.exe | tail -1)
+for dll in tests/*/bin/Debug/net48/*.Tests.dll; do
+  [ -e "$dll" ] || continue
+  timeout 600 xvfb-run -a mono "$runner" "$dll" -noappdomain 2>&1 | tee "$log"
+  [ "${PIPESTATUS[0]}" -eq 0 ] || status=1
+  while read -r t e f; do failed=$((failed + f + e)); passed=$((passed + t - f - e)); done < <(
+    sed -nE 's/.*Total: *([0-9]+), Errors: *([0-9]+), Failed: *([0-9]+),.*/\1 \2 \3/p' "$log")
+done
+rm -f "$log"
+echo "tests: $passed passed, $failed failed"
+[ "$failed" -eq 0 ] && [ "$status" -eq 0 ]
