@@ -4,7 +4,7 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Aldator.Connectors.Common.MessageRecording;
 using Aldator.Modules.Common.PersistenceProviderDefinitions;
-using Aldator.Modules.Common.Toolbox;
+using static Aldator.Modules.Common.Toolbox;
 using Aldator.Sql.PersistenceProviders.Data;
 using System;
 using System.Collections.Generic;
@@ -430,7 +430,7 @@ ORDER BY e.Timestamp;";
             StartTime = row.StartTime,
             StopTime = row.StopTime,
             Name = row.Name ?? string.Empty,
-            Status = MessageRecordingStatus.IsReadOnly
+            Status = MessageRecordingStatus.Stopped
         };
 
     private static MessageRecordingEntry MapToMessageRecordingEntry(DBMessageRecordingEntry row) =>

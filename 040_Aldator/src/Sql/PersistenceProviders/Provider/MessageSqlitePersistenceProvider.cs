@@ -13,7 +13,7 @@ using MdtMessageRecordingStatus = Aldator.Connectors.Common.MessageRecording.Mes
 using Aldator.Connectors.Common.MessageRecording;
 using Aldator.Modules.Abstractions;
 using Aldator.Modules.Common.PersistenceProviderDefinitions;
-using Aldator.Modules.Common.Toolbox;
+using static Aldator.Modules.Common.Toolbox;
 
 namespace Aldator.Sql.PersistenceProviders.Provider
 {
@@ -30,6 +30,8 @@ namespace Aldator.Sql.PersistenceProviders.Provider
 
         /// <inheritdoc />
         bool IMessagePersistenceProvider.IsActive => _isEnabledAndInitialized;
+
+        static MessageSqlitePersistenceProvider() => SqlMapper.AddTypeHandler(new SqliteDateTimeOffsetHandler());
 
         public MessageSqlitePersistenceProvider(
             SqlitePersistenceProviderDefinition providerDef,
