@@ -52,7 +52,7 @@ namespace Aldator.Modules.AlertProviders
             PagerDutyPayload payload = new PagerDutyPayload(nested, "trigger", _providerDef.IntegrationKey);
             string jsonPayload = CamelCaseJsonSerialization.Serialize(payload);
 
-            string url = _pagerDutyBaseURL;
+            string url = string.IsNullOrEmpty(_providerDef.Url) ? _pagerDutyBaseURL : _providerDef.Url;
             if (string.IsNullOrEmpty(url))
             {
                 _logger.LogError($"The PagerDuty alert provider definition doesn't have a correct URL.");
