@@ -1,0 +1,100 @@
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using Aldator.Modules.Common;
+using Aldator.Modules.Common.PersistenceProviderDefinitions;
+using Aldator.Modules.Persistence.DynamoDb;
+using Microsoft.Extensions.Logging.Abstractions;
+using Xunit;
+
+namespace Aldator.Modules.Persistence.DynamoDb.Tests;
+
+/// <summary>
+/// Starts moto_server on a free loopback port and points the AWS SDK at it with its
+/// AWS_ENDPOINT_URL setting, so no run reaches AWS.
+/// </summary>
+public sealed class MotoServer : IDisposable
+{
+    private readonly Process _process;
+
+    public MotoServer()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        _process = Process.Start(new ProcessStartInfo("moto_server", $"-H 127.0.0.1 -p {port}")
+        {
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+            UseShellExecute = false,
+        })!;
+        _process.OutputDataReceived += (_, _) => { };
+        _process.ErrorDataReceived += (_, _) => { };
+        _process.BeginOutputReadLine();
+        _process.BeginErrorReadLine();
+        var endpoint = $"http://127.0.0.1:{port}";
+        Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL", endpoint);
+        using var http = new HttpClient();
+        for (int i = 0; ; i++)
+        {
+            try
+            {
+                http.GetAsync(endpoint + "/moto-api/").Result.EnsureSuccessStatusCode();
+                break;
+            }
+            catch when (i < 150)
+            {
+                Thread.Sleep(200);
+            }
+        }
+    }
+
+    public void Dispose()
+    {
+        try { _process.Kill(); } catch (InvalidOperationException) { }
+        _process.Dispose();
+    }
+}
+
+public class DynamoDbPersistenceTests : IClassFixture<MotoServer>
+{
+    public class Pump
+    {
+        public string Name { get; set; } = string.Empty;
+        public double Pressure { get; set; }
+    }
+
+    private static DynamoDbPersistenceProvider<Pump> NewProvider(string module, string table) =>
+        new(module,
+            new DynamoDbPersistenceProviderDefinition { AccessKeyId = "test", SecretAccessKey = "test", AwsRegion = "us-east-1", TableName = table },
+            CamelCaseJsonSerialization.Deserialize<Pump>, CamelCaseJsonSerialization.Serialize, NullLogger.Instance);
+
+    [Fact]
+    public async Task ModuleState_IsCreatedSavedLoadedUpdatedAndDeleted()
+    {
+        using var pumps = NewProvider("Pumps", "AldatorState");
+        using var valves = NewProvider("Valves", "AldatorState");
+        await pumps.InitializeAsync();
+        await valves.InitializeAsync();
+
+        Assert.Null(await pumps.LoadAsync("p1"));
+        await pumps.SaveAsync("p1", new Pump { Name = "north", Pressure = 1.5 });
+        await pumps.SaveAsync("p1", new Pump { Name = "north", Pressure = 2.5 });
+        await valves.SaveAsync("p1", new Pump { Name = "valve" });
+
+        Assert.Equal(2.5, (await pumps.LoadAsync("p1")).Pressure);
+        Assert.Equal("valve", (await valves.LoadAsync("p1")).Name);
+
+        await pumps.DeleteAsync("p1");
+        Assert.Null(await pumps.LoadAsync("p1"));
+        Assert.NotNull(await valves.LoadAsync("p1"));
+    }
+
+    [Fact]
+    public async Task Operations_BeforeInitialize_Throw()
+    {
+        using var pumps = NewProvider("Pumps", "AldatorState");
+        await Assert.ThrowsAsync<Exception>(() => pumps.LoadAsync("p1"));
+    }
+}
