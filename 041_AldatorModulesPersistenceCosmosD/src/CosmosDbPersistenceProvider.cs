@@ -25,7 +25,6 @@ namespace Aldator.Modules.Persistence.CosmosDb;
 /// <param name="logger">The SYDAVAN internal logger.</param>
 public class CosmosDbPersistenceProvider<TSydavanObject>(string moduleName, CosmosDbPersistenceProviderDefinition providerDef, Func<Stream, TSydavanObject> deserializer, Action<TSydavanObject, Stream> serializer, ILogger logger)
     : PersistenceProvider<TSydavanObject>(moduleName), IDisposable
-    where TSydavanObject : ISydavanStatefulObject
 {
     private record CosmosDbDigitalTwinRecord(string id, string moduleName, string jsonContent);
 

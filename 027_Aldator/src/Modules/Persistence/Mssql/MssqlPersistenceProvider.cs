@@ -10,7 +10,7 @@ using Aldator.Modules.Common.PersistenceProviderDefinitions;
 
 namespace Aldator.Modules.Persistence.Mssql;
 
-public class MssqlPersistenceProvider<TSydavanObject> : PersistenceProvider<TSydavanObject> where TSydavanObject : class
+public class MssqlPersistenceProvider<TSydavanObject> : PersistenceProvider<TSydavanObject>
 {
     private readonly MssqlPersistenceProviderDefinition _providerDef;
     private readonly Func<Stream, TSydavanObject> _deserializer;
