@@ -16,6 +16,11 @@ namespace Sydavan
             ///   Remove the object from the cache.
             /// </summary>
             Remove = 1,
+
+            /// <summary>
+            ///   Keep the object in the cache and start its timeout again.
+            /// </summary>
+            Renew = 2,
         }
 
         /// <summary>
