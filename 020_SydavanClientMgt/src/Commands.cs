@@ -12,6 +12,7 @@ namespace Sydavan.ClientMgt
     HOST_CREATE_ONLY,
     HOST_DISCONNECT,
     HOST_CREATE_KEYPAIR,
-    HOST_FREE_MEM
+    HOST_FREE_MEM,
+    Populate
   }
 }

@@ -45,7 +45,7 @@ namespace Sydavan.ClientMgt
 		{
 			int rc = mgt_cli.Climgt_get_storinfo(store_info);
 
-			AsyncResult.Exception = WorkItem.TranslateStatus(0, rc);
+			AsyncResult.Exception = TranslateStatus(0, rc);
 			AsyncResult.Result = this;
 		}
 

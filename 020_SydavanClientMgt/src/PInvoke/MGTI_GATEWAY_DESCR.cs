@@ -5,7 +5,7 @@ namespace Sydavan.ClientMgt.PInvoke
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    public class MGTI_GATEWAY_DESCR : IDisposable
+    public partial class MGTI_GATEWAY_DESCR : IDisposable
     {
         [StructLayout(LayoutKind.Sequential, Size = 16)]
         public struct __Internal

@@ -6,7 +6,7 @@ namespace Sydavan.ClientMgt.PInvoke
     using System.Runtime.InteropServices;
     using System.Security;
 
-    public unsafe class MGTI_HMP_STATUS : IDisposable
+    public unsafe partial class MGTI_HMP_STATUS : IDisposable
     {
         [StructLayout(LayoutKind.Sequential, Size = 16)]
         public struct __Internal

@@ -5,7 +5,7 @@ namespace Sydavan.ClientMgt.PInvoke
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    public class MGTI_HOST_INFO : IDisposable
+    public partial class MGTI_HOST_INFO : IDisposable
     {
         [StructLayout(LayoutKind.Sequential, Size = 2344)]
         public unsafe struct __Internal

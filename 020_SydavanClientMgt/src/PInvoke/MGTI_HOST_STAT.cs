@@ -5,7 +5,7 @@ namespace Sydavan.ClientMgt.PInvoke
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    public class MGTI_HOST_STAT : IDisposable
+    public partial class MGTI_HOST_STAT : IDisposable
     {
         [StructLayout(LayoutKind.Sequential, Size = 12)]
         public struct __Internal

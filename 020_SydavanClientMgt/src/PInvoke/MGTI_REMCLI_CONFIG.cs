@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace Sydavan.ClientMgt.PInvoke
 {
-    public unsafe class MGTI_REMCLI_CONFIG : IDisposable
+    public unsafe partial class MGTI_REMCLI_CONFIG : IDisposable
     {
         [StructLayout(LayoutKind.Sequential, Size = 8)]
         public struct __Internal

@@ -7,7 +7,7 @@ using System.Collections.Concurrent;
 namespace Sydavan.ClientMgt.PInvoke
 {
     // Managed wrapper
-    public unsafe class MGTI_REM_STORE_STATS : IDisposable
+    public unsafe partial class MGTI_REM_STORE_STATS : IDisposable
     {
         [StructLayout(LayoutKind.Sequential, Size = 100)]
         public unsafe struct __Internal

@@ -774,7 +774,7 @@ namespace Sydavan.ClientMgt.PInvoke
         private MGTI_DATE.__Internal __instance;
     }
 
-    public unsafe class MGTI_STOR_INFO : IDisposable
+    public unsafe partial class MGTI_STOR_INFO : IDisposable
     {
         public IntPtr __Instance { get; protected set; }
 

@@ -216,7 +216,7 @@ namespace Sydavan.ClientMgt.PInvoke
         }
     }
 
-    public unsafe class CLIMGT_BR_STATS : IDisposable
+    public unsafe partial class CLIMGT_BR_STATS : IDisposable
     {
         [StructLayout(LayoutKind.Sequential, Size = 384)]
         public struct __Internal
@@ -348,7 +348,7 @@ namespace Sydavan.ClientMgt.PInvoke
         }
     }
 
-    public unsafe class CLIMGT_BR_POLL_RESULTS : IDisposable
+    public unsafe partial class CLIMGT_BR_POLL_RESULTS : IDisposable
     {
         [StructLayout(LayoutKind.Sequential, Size = 784)]
         public struct __Internal
@@ -452,7 +452,7 @@ namespace Sydavan.ClientMgt.PInvoke
         }
     }
 
-    public unsafe class CLIMGT_APPNAME_DESCR : IDisposable
+    public unsafe partial class CLIMGT_APPNAME_DESCR : IDisposable
     {
         [StructLayout(LayoutKind.Sequential, Size = 292)]
         public struct __Internal
@@ -550,7 +550,7 @@ namespace Sydavan.ClientMgt.PInvoke
         }
     }
 
-    public unsafe class CLIMGT_APPNAME_DESCR_EXT : IDisposable
+    public unsafe partial class CLIMGT_APPNAME_DESCR_EXT : IDisposable
     {
         [StructLayout(LayoutKind.Sequential, Size = 328)]
         public struct __Internal
