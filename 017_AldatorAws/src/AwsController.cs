@@ -35,6 +35,12 @@ namespace Aldator.Aws
         private readonly string secretKey;
         private readonly RegionEndpoint regionEndpoint;
 
+        static AwsController()
+        {
+            // The served AWSSDK 4 leaves request and response lists null unless asked; this code expects v3's lists.
+            AWSConfigs.InitializeCollections = true;
+        }
+
         public AwsController(string accessKey, string secretKey, RegionEndpoint region)
         {
             this.accessKey = accessKey;
