@@ -31,8 +31,8 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common
         public void SetRulesEngineModelDefinition()
         {
             var ecap = RulesEngineEnvironmentStatics.HostEnvironment;
-            if (ecap != RulesEngineHostEnvironment.DMEReadWriteWithLocalSyncCache &&
-                ecap != RulesEngineHostEnvironment.DMEReadWriteLocalMemoryOnly)
+            if (ecap != RulesEngineHostEnvironment.AldatorClientInvocationGrid &&
+                ecap != RulesEngineHostEnvironment.NamedCacheInvocationGrid)
             {
                 return;
             }
@@ -49,7 +49,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common
                         .Build();
 
                 var modelDefinitionCacheEntry = modelDefintionCache.Read(RulesEngineEnvironmentStatics.ModelName);
-                if (modelDefinitionCacheEntry.Result == ServerResult.Success)
+                if (modelDefinitionCacheEntry.Result == ServerResult.Retrieved)
                 {
                     RulesEngineEnvironmentStatics.RulesEngineModelDefinition = modelDefinitionCacheEntry.Value;
                 }

@@ -207,7 +207,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Client
                 Dictionary<List<ModelRule>, RuleType> ruleCollections = new Dictionary<List<ModelRule>, RuleType>();
                 if (modelToValidate.MessageRules != null && modelToValidate.MessageRules.Count > 0)
                 {
-                    ruleCollections.Add(modelToValidate.MessageRules, RuleType.Incoming);
+                    ruleCollections.Add(modelToValidate.MessageRules, RuleType.MessageRule);
                 }
                 if (modelToValidate.SimulationRules != null && modelToValidate.SimulationRules.Count > 0)
                 {

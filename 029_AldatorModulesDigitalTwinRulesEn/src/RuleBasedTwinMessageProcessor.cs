@@ -31,7 +31,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
         {
             switch (RulesEngineEnvironmentStatics.HostEnvironment)
             {
-                case RulesEngineHostEnvironment.ProcessingPool:
+                case RulesEngineHostEnvironment.AldatorClientInvocationGrid:
                 {
                     // Open the grid connection
                     var gridConnection = Aldator.Client.GridConnection.Connect(RulesEngineEnvironmentStatics.ConnectionStringToCache);
@@ -43,7 +43,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
 
                     // Read the model from the model cache.
                     var result = modelCache.Read(RulesEngineEnvironmentStatics.ModelName);
-                    if (result.Result == Aldator.Client.ServerResult.OK)
+                    if (result.Result == Aldator.Client.ServerResult.Retrieved)
                     {
                         // Save the rules engine model definition locally
                         RulesEngineEnvironmentStatics.RulesEngineModelDefinition = result.Value;
@@ -55,7 +55,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
 
                     break;
                 }
-                case RulesEngineHostEnvironment.FunctionsPool:
+                case RulesEngineHostEnvironment.NamedCacheInvocationGrid:
                 {
                     // Open the grid connection
                     var gridConnection = Aldator.Client.GridConnection.Connect(RulesEngineEnvironmentStatics.ConnectionStringToCache);
@@ -67,7 +67,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
 
                     // Read the model from the model cache.
                     var result = modelCache.Read(RulesEngineEnvironmentStatics.ModelName);
-                    if (result.Result == Aldator.Client.ServerResult.OK)
+                    if (result.Result == Aldator.Client.ServerResult.Retrieved)
                     {
                         // Save the rules engine model definition locally
                         RulesEngineEnvironmentStatics.RulesEngineModelDefinition = (RuleBasedModelDefinition)DefaultModuleSerialization.Deserialize<RuleBasedModelDefinition>(result.Value as string);
@@ -75,7 +75,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
 
                     break;
                 }
-                case RulesEngineHostEnvironment.SnapshotTester:
+                case RulesEngineHostEnvironment.DevEnvironment:
                 {
                     // The model definition should be provided separately via the constructor with an argument.
                     break;
@@ -94,7 +94,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                                                                          RuleBasedDigitalTwinModel digitalTwin, byte[] messageBytes)
         {
             var receptionTime = context.GetCurrentTime();
-            var result = ProcessingResult.DoUpdate;
+            var result = ProcessingResult.Success;
 
             await InitProcessorIfNecessaryAsync(digitalTwin, context);
 
@@ -133,13 +133,13 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                     {
                         await ExecuteRuleAsync(rule, digitalTwin, context, parsedMessage);
                     }
+
+                    await ProcessDataPointsAsync(context, digitalTwin, parsedMessage);
                 }
                 else
                 {
                     numInvalidMessages++;
                 }
-
-                await ProcessDataPointsAsync(context, digitalTwin, parsedMessage);
             }
 
             return result;
@@ -172,7 +172,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                                 await AddAnomalyEventToCollectionAsync(context, digitalTwin, anomalyDetectionDefinition.SpikeEventListName);
                             }
                         }
-                        else if (anomaly.Type == AnomalyType.TrendChange)
+                        else if (anomaly.Type == AnomalyType.ChangePoint)
                         {
                             await SendAnomalyAlertAsync(context, digitalTwin, anomaly, anomalyDetectionDefinition.TrendSeverity);
 
@@ -220,7 +220,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                     Title = $"In instance '{digitalTwin.Id}' of the '{digitalTwin.Model}' model: possible spike detected for property '{anomaly.PropertyName}'"
                 };
             }
-            else if (anomaly.Type == AnomalyType.TrendChange)
+            else if (anomaly.Type == AnomalyType.ChangePoint)
             {
                 alert = new AlertMessage()
                 {
@@ -267,32 +267,32 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                     SimpleOperand = new DslOperand()
                     {
                         LiteralValue = eventListName,
-                        Type = DslSupportedType.String
+                        Type = DslSupportedType.StringLiteral
                     },
-                    ResolutionType = ResolutionType.LocalResolution,
-                    ExpressionType = ExpressionType.SimpleOperand
+                    ResolutionType = ResolutionType.String,
+                    ExpressionType = ExpressionType.Literal
                 };
 
                 var timestampParam = new Expression()
                 {
-                    ResolutionType = ResolutionType.LocalResolution,
+                    ResolutionType = ResolutionType.String,
                     SimpleOperand = new DslOperand()
                     {
                         LiteralValue = context.GetCurrentTime().ToString(),
-                        Type = DslSupportedType.String
+                        Type = DslSupportedType.StringLiteral
                     },
-                    ExpressionType = ExpressionType.SimpleOperand
+                    ExpressionType = ExpressionType.Literal
                 };
 
                 var functionExpression = new Expression()
                 {
                     ExpressionType = ExpressionType.Function,
-                    ResolutionType = ResolutionType.RemoteFunctionCall,
+                    ResolutionType = ResolutionType.Boolean,
                     Function = function,
                     FunctionParameters = new List<Expression>() { eventListParam, timestampParam }
                 };
 
-                var result = await functionExpression.ResolveExpressionAsync(ResolutionDepth.None,
+                var result = await functionExpression.ResolveExpressionAsync(ResolutionDepth.ToValue,
                     new ContextDescriptor() { DigitalTwinInstance = digitalTwin, ProcessingContext = context });
 
                 if (!result.ResolutionCompletedSuccessfully)
@@ -341,7 +341,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                             case ModelPropertyType.String:
                                 property.Value.Value = message.Properties[property.Key].Value;
                                 break;
-                            case ModelPropertyType.Double:
+                            case ModelPropertyType.Number:
                                 {
                                     if (!double.TryParse(propValue, out _))
                                     {
@@ -349,7 +349,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                                     }
                                     break;
                                 }
-                            case ModelPropertyType.Bool:
+                            case ModelPropertyType.Boolean:
                                 {
                                     if (!bool.TryParse(propValue, out _))
                                     {
@@ -357,7 +357,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                                     }
                                     break;
                                 }
-                            case ModelPropertyType.DateTime:
+                            case ModelPropertyType.DateTimeString:
                                 {
                                     if (!DateTimeOffset.TryParse(propValue, out _))
                                     {
@@ -492,7 +492,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                 var timerDefinition = digitalTwin.ModelDefinition.TimerDefinitions.FirstOrDefault(t => t.Name == timerName);
                 if (timerDefinition != null)
                 {
-                    _timerTracker.Rules = timerDefinition.Rules.Select(r => ParserStatics.Parse(r, digitalTwin.ModelDefinition, RuleType.TimerRule)).ToList();
+                    _timerTracker.Rules = timerDefinition.Rules.Select(r => ParserStatics.Parse(r, digitalTwin.ModelDefinition, RuleType.Timer)).ToList();
                 }
 
                 _timerTracker.CurrentIndex = 0;

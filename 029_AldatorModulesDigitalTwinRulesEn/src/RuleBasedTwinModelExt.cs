@@ -129,7 +129,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                                 var anomalyDetail = new AnomalyDetails()
                                 {
                                     PropertyName = dc.Name,
-                                    Type = AnomalyType.Anomaly,
+                                    Type = AnomalyType.DataCollection,
                                     Timestamp = currentTime,
                                     Value = 0, // N/A for data collection anomaly
                                     Details = $"For data collection {dc.Name}, possible anomaly detected on {currentTime.ToString("G")}: {messageDetail}"
@@ -163,7 +163,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                 {
                     foreach (var property in numericProperties)
                     {
-                        if (property.Value.Type == ModelPropertyType.Double && model.PropertyAnomalyDetectionDefinitions.ContainsKey(property.Key))
+                        if (property.Value.Type == ModelPropertyType.Number && model.PropertyAnomalyDetectionDefinitions.ContainsKey(property.Key))
                         {
                             var propertyDefinition = model.PropertyAnomalyDetectionDefinitions[property.Key];
                             var numValue = Convert.ToSingle(property.Value.Value);
@@ -188,7 +188,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
             var messagePropertyDefinitions = model.ModelDefinition?.MessagePropertiesDefinition?.Incoming;
             if (messagePropertyDefinitions != null && messagePropertyDefinitions.Count() > 0)
             {
-                var numericProperty = messagePropertyDefinitions.Where(p => p.Type == ModelPropertyType.Double);
+                var numericProperty = messagePropertyDefinitions.Where(p => p.Type == ModelPropertyType.Number);
                 foreach (var p in numericProperty)
                 {
                     // We expect the full message property path including "Incoming." to do the lookup.
@@ -231,7 +231,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
             if (anomaly.Type == AnomalyType.ChangePoint)
             {
                 model.CurrentChangePoints.Add(anomaly);
-            } else if (anomaly.Type == AnomalyType.Anomaly)
+            } else if (anomaly.Type == AnomalyType.DataCollection)
             {
                 var propName = anomaly.PropertyName;
                 if (model.DataCollectionAnomalyDetectionDefinitions.ContainsKey(propName))

@@ -36,7 +36,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                     foreach (var r in definition.SimulationRules)
                     {
                         var rule = ParserStatics.Parse(r, definition, RuleType.Simulation);
-                        var result = await RuleExecution.ExecuteRuleAsync(rule, instance, context);
+                        var result = await RuleExecution.ExecuteRuleAsync(rule, instance, context, null);
 
                         // Simulation mode is not interested in providing immediate asynchronous update outcomes in the messages, 
                         // focused more on output for forensics after a simulation runs purely in memory. Immediate outcome actions can be simulated in a test script  
@@ -48,7 +48,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                             return ProcessingResult.NoUpdate;                            
                         }
                     }                   
-                    return ProcessingResult.DoUpdate;
+                    return ProcessingResult.Success;
                 }
             }
             return ProcessingResult.NoUpdate;
@@ -80,7 +80,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
 
             if (rule != null)
             {
-                details = await RuleExecution.ExecuteRuleAsync(rule, digitalTwin, context);
+                details = await RuleExecution.ExecuteRuleAsync(rule, digitalTwin, context, null);
 
                 _ruleTracker.CurrentIndex++;
             }            

@@ -40,7 +40,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                 Resolution expressionResolution;
                 try
                 {
-                    expressionResolution = await rule.Condition.ResolveExpressionAsync(ResolutionDepth.ResolveDirectReferencesOnly, new ContextDescriptor()
+                    expressionResolution = await rule.Condition.ResolveExpressionAsync(ResolutionDepth.ToValue, new ContextDescriptor()
                     {
                         DigitalTwinInstance = digitalTwin,
                         ProcessingContext = context,
@@ -83,14 +83,14 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
             {
                 foreach (var action in rule.Actions)
                 {
-                    if (action.Action != DslAction.NoAction)
+                    if (action.Action != DslAction.None)
                     {
                         RuleExecutionResult res;
                         try
                         {
-                            if (action.ExpressionType == ExpressionType.ResolutionExpression)
+                            if (action.ExpressionType == ExpressionType.Function)
                             {
-                                var resolution = await action.ResolveExpressionAsync(ResolutionDepth.ResolveDirectReferencesOnly,
+                                var resolution = await action.ResolveExpressionAsync(ResolutionDepth.ToValue,
                                     new ContextDescriptor()
                                     {
                                         DigitalTwinInstance = digitalTwin,
@@ -129,13 +129,13 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                             return status;
                         }
                     }
-                    else if ((action.ExpressionType == ExpressionType.OperatorExpression && action.OperatorType == OperatorType.Assignment) ||
-                        (action.ExpressionType == ExpressionType.ResolutionExpression && action.ResolutionType == ResolutionType.Literal))
+                    else if ((action.ExpressionType == ExpressionType.Action && action.OperatorType == OperatorType.Assignment) ||
+                        action.ExpressionType == ExpressionType.Function)
                     {
                         Resolution resolution;
                         try
                         {
-                            resolution = await action.ResolveExpressionAsync(ResolutionDepth.ResolveDirectReferencesOnly, new ContextDescriptor()
+                            resolution = await action.ResolveExpressionAsync(ResolutionDepth.ToValue, new ContextDescriptor()
                             {
                                 DigitalTwinInstance = digitalTwin,
                                 ProcessingContext = context,
@@ -174,7 +174,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
 
             switch (action)
             {
-                case DslAction.NoAction:
+                case DslAction.None:
                     result.Status = RuleExecutionStatus.ActionFailed;
                     result.Messages.Add($"The type of action was not defined.");
                     return result;

@@ -22,6 +22,12 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
 
         public int Size { get; set; }
 
+        public bool IsAutomated { get; set; }
+        public string MachineLearningAlgorithmReferenceName { get; set; }
+        public string Severity { get; set; }
+        public string EventListName { get; set; }
+        public int IntervalInSeconds { get; set; }
+
         public List<MachineLearningAnomalyDetectionPropertyInfo> MachineLearningAnomalyDetectionPropertyInfos { get; set; } = new List<MachineLearningAnomalyDetectionPropertyInfo>();
     }
 }

@@ -2,7 +2,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
 {
     public enum DslAction
     {
-        Undefined,
+        None,
         SendToSource,
         SendToTwin,
         LogMessage,

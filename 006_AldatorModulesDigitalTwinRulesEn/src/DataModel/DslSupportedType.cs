@@ -9,6 +9,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
         NumberLiteral,
         BooleanLiteral,
         DateProperty,
-        NotDefined
+        NotDefined,
+        NullLiteral
     }
 }

@@ -12,12 +12,12 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
         public Expression()
         {
             ExpressionType = ExpressionType.Undefined;
-            OperatorType = OperatorType.Undefined;
+            OperatorType = OperatorType.None;
             LogicalOperator = DslLogicalOperator.Undefined;
             ComparisonOperator = DslComparisonOperator.Undefined;
             ArithmeticOperator = DslArithmeticOperator.Undefined;
             AssignmentOperator = DslComparisonOperator.Undefined;
-            Action = DslAction.Undefined;
+            Action = DslAction.None;
             NegativeModifier = false;
             FunctionParameters = new List<Expression>();
         }
@@ -691,17 +691,17 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
         {
             switch (OperatorType)
             {
-                case OperatorType.ArithmeticOperator:
+                case OperatorType.Arithmetic:
                     return IsOperationCompatibleWithTypes(ArithmeticOperator, LeftExpression.ResolutionType, RightExpression.ResolutionType);
 
-                case OperatorType.LogicalOperator:
+                case OperatorType.Logical:
                     return (LeftExpression.ResolutionType == ResolutionType.Boolean
                         && RightExpression.ResolutionType == ResolutionType.Boolean);
 
-                case OperatorType.ComparisonOperator:
+                case OperatorType.Comparison:
                     return IsComparisonCompatibleWithTypes(LeftExpression, RightExpression);
 
-                case OperatorType.AssignmentOperator:
+                case OperatorType.Assignment:
                     return IsAssignmentCompatibleWithTypes(LeftExpression, RightExpression);
 
                 default:

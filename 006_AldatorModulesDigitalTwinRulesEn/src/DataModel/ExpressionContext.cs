@@ -2,8 +2,8 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
 {
     public enum ExpressionContext
     {
-        Condition,
-        Action,
+        ConditionExpression,
+        ActionOrComparison,
         Undefined
     }
 }

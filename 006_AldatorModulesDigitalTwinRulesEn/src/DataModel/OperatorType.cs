@@ -2,10 +2,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
 {
     public enum OperatorType
     {
-        ArithmeticOperator,
-        LogicalOperator,
-        ComparisonOperator,
-        AssignmentOperator,
-        Undefined
+        Arithmetic,
+        Logical,
+        Comparison,
+        Assignment,
+        None
     }
 }

@@ -2,7 +2,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
 {
     public enum ResolutionDepth
     {
-        ToProperty,
+        ToExpression,
         ToValue
     }
 }

@@ -3,7 +3,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
     public enum RuleType
     {
         MessageRule,
-        TimerRule,
-        SimulationRule,
+        Timer,
+        Simulation,
     }
 }

@@ -3,45 +3,46 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
     public enum TokenType
     {
         /* Reserved words */
-        SequenceTerminator,
+        None,
 
         If,
         Then,
         Do,
-        Equals,
-        NotEquals,
-        GreaterThan,
-        LowerThan,
-        GreaterOrEqualTo,
-        LowerOrEqualTo,
-        Addition,
-        Subtraction,
-        Multiplication,
+        Equal,
+        Different,
+        Greater,
+        Less,
+        GreaterOrEqual,
+        LessOrEqual,
+        Add,
+        Minus,
+        Multiply,
         Division,
         And,
         Or,
-        PropertyNameOrAction,
+        ModelPropertyIdentifier,
 
         /* Expression Literals*/
-        MessageProperty,
+        MessagePropertyIdentifier,
 
-        StringValue,
-        BooleanValueTrue,
-        BooleanValueFalse,
-        NumberValue,
-        IntegerValue,
+        StringLiteral,
+        BoolLiteral,
+        NullLiteral,
+        NumberLiteral,
+        DateTimeLiteral,
 
-        LeftParenthesis,
+        OpenParenthesis,
 
-        RightParenthesis,
+        ClosedParenthesis,
 
         Invalid,
 
-        CommentSection,
+        Comment,
 
         /* Functions */
-        Comma,
+        ParameterSeparator,
         Function,
-        FunctionParameterClosingParenthesis
+        ClosingFunction,
+        PossibleFunction
     }
 }

@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Aldator.Modules.DigitalTwin.Abstractions;
 using Aldator.Modules.DigitalTwin.RulesEngine.Common;
 using Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel;
-using Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Attributes;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -22,9 +21,9 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <returns></returns>
         [Name("LOG_MESSAGE")]
         [ReturnType(ResolutionType.Boolean)]
-        [Parameter("severity", ResolutionType.Numeric, "The severity of the log message.")]
+        [Parameter("severity", ResolutionType.Number, "The severity of the log message.")]
         [Parameter("message", ResolutionType.String, "The message text to log.")]
-        [Category(FunctionCategory.Action)]
+        [Category(FunctionCategory.Messages)]
         [Async]
         [RequiresInstanceDetails]
         [Example("LOG_MESSAGE(2, \"The temperature is getting too hot\")", "A message is logged to the system with severity 'Warning'")]
@@ -50,7 +49,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
                 throw new Exception("Invalid parameters provided to function. Expected a context descriptor.");
             }
 
-            LogSeverity severity = LogSeverity.Informational;
+            LogSeverity severity = LogSeverity.Information;
             string logSeverity = parameters[1]?.ToString() ?? String.Empty;
             if (int.TryParse(logSeverity, out var value))
             {
@@ -78,10 +77,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <returns></returns>
         [Name("LOG_MESSAGE_WITH_DATA")]
         [ReturnType(ResolutionType.Boolean)]
-        [Parameter("severity", ResolutionType.Numeric, "The severity of the log message.")]
+        [Parameter("severity", ResolutionType.Number, "The severity of the log message.")]
         [Parameter("message", ResolutionType.String, "The message text to log.")]
         [Parameter("dataCollection", ResolutionType.String, "The name of the data collection to send.")]
-        [Category(FunctionCategory.Action)]
+        [Category(FunctionCategory.Messages)]
         [RequiresInstanceDetails]
         [Async]
         [Example("LOG_MESSAGE_WITH_DATA(3, \"The temperature is getting too hot\", \"TempCollection\")", "A message is logged to the system with severity Error, and includes all properties defined in \"TempCollection\"")]
@@ -115,7 +114,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
             string message = parameters[2] as string;
             string dataCollectionName = parameters[3] as string;
 
-            LogSeverity severity = LogSeverity.Informational;
+            LogSeverity severity = LogSeverity.Information;
             if (int.TryParse(logSeverity, out var value))
             {
                 severity = (LogSeverity)value;
@@ -163,7 +162,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         [Name("SEND_TO_DATASOURCE")]
         [ReturnType(ResolutionType.Boolean)]
         [Parameter("dataCollection", ResolutionType.String, "The name of the data collection to send.")]
-        [Category(FunctionCategory.Action)]
+        [Category(FunctionCategory.Messages)]
         [RequiresInstanceDetails]
         [Async]
         [Description("Send a message to the data source associated with the digital twin instance.")]
@@ -247,7 +246,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         [Parameter("modelName", ResolutionType.String, "The name of the model you want to send a message to.")]
         [Parameter("instanceId", ResolutionType.String, "The instance Id of the specific instance you want to send a message to.")]
         [Parameter("dataCollection", ResolutionType.String, "The name of the data collection to send.")]
-        [Category(FunctionCategory.Action)]
+        [Category(FunctionCategory.Messages)]
         [RequiresInstanceDetails]
         [Async]
         [Description("Send a message to another digital twin instance.")]

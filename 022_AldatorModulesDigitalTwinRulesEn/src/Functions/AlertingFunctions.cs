@@ -1,6 +1,5 @@
 using Aldator.Modules.DigitalTwin.Abstractions;
 using Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel;
-using Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Attributes;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -26,7 +25,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         [Parameter("severity", ResolutionType.String, "The severity of the alert.")]
         [Parameter("title", ResolutionType.String, "The title of the alert.")]
         [Parameter("message", ResolutionType.String, "The description of the alert.")]
-        [Category(FunctionCategory.Alerting)]
+        [Category(FunctionCategory.Alerts)]
         [RequiresInstanceDetails]
         [Async]
         [Description("Send an alert to a 3rd party alerting/monitoring system (e.g. Splunk On-Call, PagerDuty, etc.).")]
@@ -83,7 +82,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         [Parameter("title", ResolutionType.String, "The title of the alert.")]
         [Parameter("message", ResolutionType.String, "The description of the alert.")]
         [Parameter("dataCollection", ResolutionType.String, "The name of the data collection to send along with the alert.")]
-        [Category(FunctionCategory.Alerting)]
+        [Category(FunctionCategory.Alerts)]
         [Async]
         [RequiresInstanceDetails]
         [Description("Send an alert to a 3rd party alerting/monitoring system (e.g. Splunk On-Call, PagerDuty, etc.). " +

@@ -20,7 +20,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         [Parameter("dataCollectionName", ResolutionType.String, "Name of data collection containing data to store in the shared data.")]
         [Parameter("isAnomaly", ResolutionType.Boolean, "TRUE if the current values constitute an anomaly. FALSE otherwise.")]
         [RequiresInstanceDetails]
-        [Category(FunctionCategory.AnomalyDetection)]
+        [Category(FunctionCategory.Miscellaneous)]
         [Async]
         [Example("REPORT_ANOMALY_DATA(\"MyCollection\", true)", "Captures that the content of MyCollection constitutes an anomaly.")]
         public static async Task<Object> ReportAnomalyData(params object[] parameters)
@@ -96,7 +96,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         [Description("Get an anomaly prediction for a given data collection using the associated machine learning algorithm (if configured).")]
         [Parameter("dataCollectionName", ResolutionType.String, "Name of data collection containing data to store in the shared data.")]
         [RequiresInstanceDetails]
-        [Category(FunctionCategory.AnomalyDetection)]
+        [Category(FunctionCategory.Miscellaneous)]
         [Example("GET_ANOMALY_PREDICTION(\"MyCollection\")", "Get a prediction from the associated ML algorithm on whether the current values of MyCollection constitute an anomaly.")]
         public static Object DetectAnomaly(params object[] parameters)
         {

@@ -269,16 +269,16 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
 
                 foreach (FunctionCategory category in new FunctionCategory[]
                          {
-                             FunctionCategory.Action,
-                             FunctionCategory.Alerting,
+                             FunctionCategory.Messages,
+                             FunctionCategory.Alerts,
                              FunctionCategory.Math,
-                             FunctionCategory.String,
-                             FunctionCategory.Trigonometry,
-                             FunctionCategory.Collection,
-                             FunctionCategory.Persistence,
-                             FunctionCategory.Timer,
+                             FunctionCategory.Strings,
+                             FunctionCategory.Events,
+                             FunctionCategory.AzureDigitalTwin,
+                             FunctionCategory.SharedData,
+                             FunctionCategory.Timers,
                              FunctionCategory.Simulation,
-                             FunctionCategory.Misc
+                             FunctionCategory.Miscellaneous
                          })
                 {
                     string catName = category.ToString() + " functions";
@@ -328,7 +328,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
                 var requiresInstanceDetails = false;
                 var name = string.Empty;
                 var examples = new List<Tuple<string, string>>();
-                ResolutionType returnType = ResolutionType.Unresolved;
+                ResolutionType returnType = ResolutionType.Undefined;
                 List<FunctionParameter> parameters = new List<FunctionParameter>();
                 string desc = string.Empty;
                 List<string> tags = new List<string>();

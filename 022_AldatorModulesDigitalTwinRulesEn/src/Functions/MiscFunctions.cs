@@ -23,8 +23,8 @@ public class MiscFunctions
     /// Get the current time.
     /// </summary>
     [Name("GET_CURRENT_TIME")]
-    [ReturnType(ResolutionType.DateTime)]
-    [Category(FunctionCategory.InstanceProps)]
+    [ReturnType(ResolutionType.DateTimeString)]
+    [Category(FunctionCategory.Miscellaneous)]
     [RequiresInstanceDetails]
     [Description("Get a string representation of the current time (UTC). If used in simulation mode, returns the current simulation time.")]
     [Remarks("If used in simulation mode, this function returns the current simulation time.")]
@@ -50,8 +50,8 @@ public class MiscFunctions
     /// </summary>
     [Name("GET_UNIX_TIME_IN_MILLISEC")]
     [ReturnType(ResolutionType.Number)]
-    [Parameter("date", ResolutionType.DateTime, "The date to convert to UNIX.")]
-    [Category(FunctionCategory.InstanceProps)]
+    [Parameter("date", ResolutionType.DateTimeString, "The date to convert to UNIX.")]
+    [Category(FunctionCategory.Miscellaneous)]
     [Description("Converts the provided date into UNIX time in milliseconds.")]
     public static object ConvertToUnixMilliseconds(params object[] parameters)
     {
@@ -85,18 +85,18 @@ public class MiscFunctions
     /// for the value of that property. This is only effective during the execution of the rule that calls this function.
     /// </summary>
     [Name("OVERRIDE_BOOL")]
-    [ReturnType(ResolutionType.Void)]
+    [ReturnType(ResolutionType.Action)]
     [Parameter("dataCollection", ResolutionType.String, "The name of the data collection for which to override a property.")]
     [Parameter("propertyName", ResolutionType.String, "The name of the property to override.")]
     [Parameter("temporaryValue", ResolutionType.Boolean, "The temporary value to use as an override in the data collection.")]
-    [Category(FunctionCategory.InstanceProps)]
+    [Category(FunctionCategory.Miscellaneous)]
     [RequiresInstanceDetails]
     [Description("Override the value of an instance property. The override only lasts for the duration of the execution of the current rule.")]
     public static object OverrideBool(params object[] parameters)
     {
-        // Boolean overrides are stored as ModelPropertyType.Bool; everything else is shared
+        // Boolean overrides are stored as ModelPropertyType.Boolean; everything else is shared
         // through OverrideValue.
-        return OverrideValue(ModelPropertyType.Bool, parameters);
+        return OverrideValue(ModelPropertyType.Boolean, parameters);
     }
 
     /// <summary>
@@ -104,18 +104,18 @@ public class MiscFunctions
     /// for the value of that property. This is only effective during the execution of the rule that calls this function.
     /// </summary>
     [Name("OVERRIDE_NUMBER")]
-    [ReturnType(ResolutionType.Void)]
+    [ReturnType(ResolutionType.Action)]
     [Parameter("dataCollection", ResolutionType.String, "The name of the data collection for which to override a property.")]
     [Parameter("propertyName", ResolutionType.String, "The name of the property to override.")]
     [Parameter("temporaryValue", ResolutionType.Number, "The temporary value to use as an override in the data collection.")]
-    [Category(FunctionCategory.InstanceProps)]
+    [Category(FunctionCategory.Miscellaneous)]
     [RequiresInstanceDetails]
     [Description("Override the value of an instance property. The override only lasts for the duration of the execution of the current rule.")]
     public static object OverrideNumber(params object[] parameters)
     {
-        // Rule numbers are stored as ModelPropertyType.Double, the same numeric type the math
+        // Rule numbers are stored as ModelPropertyType.Number, the same numeric type the math
         // built-ins return.
-        return OverrideValue(ModelPropertyType.Double, parameters);
+        return OverrideValue(ModelPropertyType.Number, parameters);
     }
 
     /// <summary>
@@ -123,11 +123,11 @@ public class MiscFunctions
     /// for the value of that property. This is only effective during the execution of the rule that calls this function.
     /// </summary>
     [Name("OVERRIDE_STRING")]
-    [ReturnType(ResolutionType.Void)]
+    [ReturnType(ResolutionType.Action)]
     [Parameter("dataCollection", ResolutionType.String, "The name of the data collection for which to override a property.")]
     [Parameter("propertyName", ResolutionType.String, "The name of the property to override.")]
     [Parameter("temporaryValue", ResolutionType.String, "The temporary value to use as an override in the data collection.")]
-    [Category(FunctionCategory.InstanceProps)]
+    [Category(FunctionCategory.Miscellaneous)]
     [RequiresInstanceDetails]
     [Description("Override the value of an instance property. The override only lasts for the duration of the execution of the current rule.")]
     public static object OverrideString(params object[] parameters)
@@ -140,16 +140,16 @@ public class MiscFunctions
     /// for the value of that property. This is only effective during the execution of the rule that calls this function.
     /// </summary>
     [Name("OVERRIDE_DATE")]
-    [ReturnType(ResolutionType.Void)]
+    [ReturnType(ResolutionType.Action)]
     [Parameter("dataCollection", ResolutionType.String, "The name of the data collection for which to override a property.")]
     [Parameter("propertyName", ResolutionType.String, "The name of the property to override.")]
-    [Parameter("temporaryValue", ResolutionType.DateTime, "The temporary value to use as an override in the data collection.")]
-    [Category(FunctionCategory.InstanceProps)]
+    [Parameter("temporaryValue", ResolutionType.DateTimeString, "The temporary value to use as an override in the data collection.")]
+    [Category(FunctionCategory.Miscellaneous)]
     [RequiresInstanceDetails]
     [Description("Override the value of an instance property. The override only lasts for the duration of the execution of the current rule.")]
     public static object OverrideDate(params object[] parameters)
     {
-        return OverrideValue(ModelPropertyType.DateTime, parameters);
+        return OverrideValue(ModelPropertyType.DateTimeString, parameters);
     }
 
     private static object OverrideValue(ModelPropertyType type, params object[] parameters)

@@ -11,8 +11,8 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         private const int _numberOfDTVariables = 1;
 
         [Name("GET_ADT_NUMBER_PROPERTY")]
-        [Category(FunctionCategory.ExternalStoreInformation)]
-        [ReturnType(ResolutionType.Decimal)]
+        [Category(FunctionCategory.AzureDigitalTwin)]
+        [ReturnType(ResolutionType.Number)]
         [Description("Retrieve the value of a given property (by name) for a given instance of a model other than the current model. This function is intended for properties outside of this current model.")]
         [Parameter("modelId", ResolutionType.String, "The full ID of the model")]
         [Parameter("instanceId", ResolutionType.String, "The ID of the instance you are retrieving a property for")]
@@ -35,7 +35,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         }
 
         [Name("GET_ADT_BOOL_PROPERTY")]
-        [Category(FunctionCategory.ExternalStoreInformation)]
+        [Category(FunctionCategory.AzureDigitalTwin)]
         [ReturnType(ResolutionType.Boolean)]
         [Description("Retrieve the value of a given property (by name) for a given instance of a model other than the current model. This function is intended for properties outside of this current model.")]
         [Parameter("modelId", ResolutionType.String, "The full ID of the model")]
@@ -59,7 +59,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         }
 
         [Name("GET_ADT_STRING_PROPERTY")]
-        [Category(FunctionCategory.ExternalStoreInformation)]
+        [Category(FunctionCategory.AzureDigitalTwin)]
         [ReturnType(ResolutionType.String)]
         [Description("Retrieve the value of a given property (by name) for a given instance of a model other than the current model. This function is intended for properties outside of this current model.")]
         [Parameter("modelId", ResolutionType.String, "The full ID of the model")]
@@ -83,8 +83,8 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         }
 
         [Name("GET_ADT_DATE_PROPERTY")]
-        [Category(FunctionCategory.ExternalStoreInformation)]
-        [ReturnType(ResolutionType.Date)]
+        [Category(FunctionCategory.AzureDigitalTwin)]
+        [ReturnType(ResolutionType.DateTimeString)]
         [Description("Retrieve the value of a given property (by name) for a given instance of a model other than the current one. This function is intended for properties outside of this current model.")]
         [Parameter("modelId", ResolutionType.String, "The full ID of the model")]
         [Parameter("instanceId", ResolutionType.String, "The ID of the instance you are retrieving a property for")]
@@ -115,13 +115,13 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         }
 
         [Name("UPDATE_ADT_NUMBER_PROPERTY")]
-        [Category(FunctionCategory.ExternalStoreInformation)]
-        [ReturnType(ResolutionType.NoReturnValue)]
+        [Category(FunctionCategory.AzureDigitalTwin)]
+        [ReturnType(ResolutionType.Action)]
         [Description("Retrieve the value of a given property (by name) for a given instance of a given model. This function is intended for updates of properties outside of this current model.")]
         [Parameter("modelId", ResolutionType.String, "The full ID of the model")]
         [Parameter("instanceId", ResolutionType.String, "The ID of the instance you are updating a property for")]
         [Parameter("propertyName", ResolutionType.String, "The fully qualified name of the property (see remarks)")]
-        [Parameter("newValue", ResolutionType.Decimal, "The new value to assign to the property")]
+        [Parameter("newValue", ResolutionType.Number, "The new value to assign to the property")]
         [RequiresInstanceDetails]
         [Async]
         [Example("UPDATE_ADT_NUMBER_PROPERTY( \"dtmi:mycompany:mymodel;1\", \"instance3\", \"/namespace/Property1\", 12)", "No return value")]
@@ -140,8 +140,8 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         }
 
         [Name("UPDATE_ADT_BOOL_PROPERTY")]
-        [Category(FunctionCategory.ExternalStoreInformation)]
-        [ReturnType(ResolutionType.NoReturnValue)]
+        [Category(FunctionCategory.AzureDigitalTwin)]
+        [ReturnType(ResolutionType.Action)]
         [Description("Retrieve the value of a given property (by name) for a given instance of a given model. This function is intended for updates of properties outside of this current model.")]
         [Parameter("modelId", ResolutionType.String, "The full ID of the model")]
         [Parameter("instanceId", ResolutionType.String, "The ID of the instance you are updating a property for")]
@@ -165,8 +165,8 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         }
 
         [Name("UPDATE_ADT_STRING_PROPERTY")]
-        [Category(FunctionCategory.ExternalStoreInformation)]
-        [ReturnType(ResolutionType.NoReturnValue)]
+        [Category(FunctionCategory.AzureDigitalTwin)]
+        [ReturnType(ResolutionType.Action)]
         [Description("Retrieve the value of a given property (by name) for a given instance of a given model.  This function is intended for updates of properties outside of this current model. If you intend on updating a property of your current model, use UPDATE_STRING_RTDT_PROPERTY instead.")]
         [Parameter("modelId", ResolutionType.String, "The full ID of the model")]
         [Parameter("instanceId", ResolutionType.String, "The ID of the instance you are updating a property for")]
@@ -190,13 +190,13 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         }
 
         [Name("UPDATE_ADT_DATE_PROPERTY")]
-        [Category(FunctionCategory.ExternalStoreInformation)]
-        [ReturnType(ResolutionType.NoReturnValue)]
+        [Category(FunctionCategory.AzureDigitalTwin)]
+        [ReturnType(ResolutionType.Action)]
         [Description("Retrieve the value of a given property (by name) for a given instance of a given model. This function is intended for updates of properties outside of this current model.")]
         [Parameter("modelId", ResolutionType.String, "The full ID of the model")]
         [Parameter("instanceId", ResolutionType.String, "The ID of the instance you are updating a property for")]
         [Parameter("propertyName", ResolutionType.String, "The fully qualified name of the property (see remarks)")]
-        [Parameter("newValue", ResolutionType.Date, "The new value to assign to the property")]
+        [Parameter("newValue", ResolutionType.DateTimeString, "The new value to assign to the property")]
         [RequiresInstanceDetails]
         [Async]
         [Example("UPDATE_ADT_DATE_PROPERTY( \"dtmi:mycompany:mymodel;1\", \"instance3\", \"/namespace/Property1\", \"2021-03-04\")", "No return value")]
@@ -215,7 +215,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         }
 
         [Name("IS_ADT_CONFIGURED")]
-        [Category(FunctionCategory.ExternalStoreInformation)]
+        [Category(FunctionCategory.AzureDigitalTwin)]
         [ReturnType(ResolutionType.Boolean)]
         [Description("Determines whether an Azure Digital Twin provider is configured.")]
         [RequiresInstanceDetails]

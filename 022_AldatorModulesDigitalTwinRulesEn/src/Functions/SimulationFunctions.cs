@@ -32,7 +32,7 @@ public class SimulationFunctions
      /// gives 5000. With no controller it gives 0.
      /// </summary>
      [Name("GET_TIME_INCREMENT")]
-     [ReturnType(ResolutionType.Integer)]
+     [ReturnType(ResolutionType.Number)]
      [Description("Return the time increment in milliseconds for the simulation.")]
      [Category(FunctionCategory.Simulation)]
      [Tag(FunctionTags.DisableOutsideOfSimulation)]
@@ -76,10 +76,10 @@ public class SimulationFunctions
      /// received the delay.
      /// </summary>
      [Name("DELAY")]
-     [ReturnType(ResolutionType.CommandSuccess)]
+     [ReturnType(ResolutionType.Action)]
      [Description("Delays the wake-up for the current instance for the specified number of milliseconds. Note that the delay is rounded to the nearest time increment.")]
      [Category(FunctionCategory.Simulation)]
-     [Parameter("Duration", ResolutionType.Integer, "duration of the delay")]
+     [Parameter("Duration", ResolutionType.Number, "duration of the delay")]
      [RequiresInstanceDetails]
      [Tag(FunctionTags.DisableOutsideOfSimulation)]
      [Example("DELAY(2000)", "Delays the wake-up for the current instance for 2000 milliseconds.")]
@@ -127,7 +127,7 @@ public class SimulationFunctions
      /// returns false.
      /// </summary>
      [Name("DELAY_INDEFINITELY")]
-     [ReturnType(ResolutionType.CommandSuccess)]
+     [ReturnType(ResolutionType.Action)]
      [Description("Marks this instance as done with simulation tasks.")]
      [Category(FunctionCategory.Simulation)]
      [RequiresInstanceDetails]
@@ -164,7 +164,7 @@ public class SimulationFunctions
      /// returns false.
      /// </summary>
      [Name("RUN_THIS_INSTANCE")]
-     [ReturnType(ResolutionType.CommandSuccess)]
+     [ReturnType(ResolutionType.Action)]
      [Description("A simulated instance can go to \"sleep\" during simulation by calling DELAY_INDEFINITELY. The RUN_THIS_INSTANCE function will allow the instance to wake up so it participates to the current simulation step.")]
      [Category(FunctionCategory.Simulation)]
      [RequiresInstanceDetails]
@@ -202,7 +202,7 @@ public class SimulationFunctions
      /// collection name, non-empty collection. The first failure throws and nothing is sent.
      /// </summary>
      [Name("EMIT_TELEMETRY")]
-     [ReturnType(ResolutionType.CommandSuccess)]
+     [ReturnType(ResolutionType.Action)]
      [Description("Sends a telemetry message to the corresponding real-time instance of a digital twin. The message contains all properties defined in the data collection, encoded in JSON format as required by real-time digital twins.")]
      [Category(FunctionCategory.Simulation)]
      [Parameter("modelName", ResolutionType.String, "The name of model to send the message to.")]
@@ -306,7 +306,7 @@ public class SimulationFunctions
      /// async method, a bad argument surfaces as a faulted task rather than a synchronous throw.
      /// </summary>
      [Name("CREATE_INSTANCE")]
-     [ReturnType(ResolutionType.CommandSuccess)]
+     [ReturnType(ResolutionType.Action)]
      [Description("Create a new digital twin instance. The values contained in the provided data collection will be used to initialize the new instance.")]
      [Category(FunctionCategory.Simulation)]
      [Parameter("modelName", ResolutionType.String, "Name of the model to create an instance for.")]
@@ -434,7 +434,7 @@ public class SimulationFunctions
      /// in the controller propagates as an exception.
      /// </summary>
      [Name("DELETE_INSTANCE")]
-     [ReturnType(ResolutionType.CommandSuccess)]
+     [ReturnType(ResolutionType.Action)]
      [Description("Delete an existing digital twin instance.")]
      [Category(FunctionCategory.Simulation)]
      [Parameter("modelName", ResolutionType.String, "Name of the model to delete an instance from.")]
@@ -486,7 +486,7 @@ public class SimulationFunctions
      /// controller itself determines which instance is the calling one.
      /// </summary>
      [Name("DELETE_THIS_INSTANCE")]
-     [ReturnType(ResolutionType.CommandSuccess)]
+     [ReturnType(ResolutionType.Action)]
      [Description("Delete the digital twin instance.")]
      [Category(FunctionCategory.Simulation)]
      [RequiresInstanceDetails]

@@ -16,12 +16,12 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <returns>A boolean indicating the result of the operation.</returns>
         /// <exception cref="ArgumentException"></exception>
         [Name("CONTAINS")]
-        [ReturnType(ResolutionType.BOOLEAN)]
+        [ReturnType(ResolutionType.Boolean)]
         [Description("Returns true if the first string contains the second string.")]
-        [Parameter("text", ResolutionType.STRING, "The string that may contain the string to seek.")]
-        [Parameter("match", ResolutionType.STRING, "The string to seek.")]
-        [Parameter("ignoreCase", ResolutionType.BOOLEAN, "True if search ignores the case.")]
-        [Category(FunctionCategory.String)]
+        [Parameter("text", ResolutionType.String, "The string that may contain the string to seek.")]
+        [Parameter("match", ResolutionType.String, "The string to seek.")]
+        [Parameter("ignoreCase", ResolutionType.Boolean, "True if search ignores the case.")]
+        [Category(FunctionCategory.Strings)]
         [Example("CONTAINS(\"HELLO Everyone\", \"he\", false)", "false")]
         [Example("CONTAINS(\"HELLO Everyone\", \"hE\", true)", "true")]
         [Example("CONTAINS(\"HELLO Everyone\", \"HE\", false)", "true")]
@@ -62,10 +62,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <returns>A number indicating the length.</returns>
         /// <exception cref="ArgumentException"></exception>
         [Name("LEN")]
-        [ReturnType(ResolutionType.NUMBER)]
+        [ReturnType(ResolutionType.Number)]
         [Description("Returns the number of characters in the provided string.")]
-        [Parameter("text", ResolutionType.STRING, "The string to get the length of.")]
-        [Category(FunctionCategory.String)]
+        [Parameter("text", ResolutionType.String, "The string to get the length of.")]
+        [Category(FunctionCategory.Strings)]
         [Example("LEN(\"This is great\")", "13")]
         [Example("LEN(\"This is great!!\")", "15")]
         public static object StrLength(params object[] parameters)
@@ -91,10 +91,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <returns>A string in upper case.</returns>
         /// <exception cref="ArgumentException"></exception>
         [Name("UPPER")]
-        [ReturnType(ResolutionType.STRING)]
+        [ReturnType(ResolutionType.String)]
         [Description("Returns the provided string converted to uppercase.")]
-        [Parameter("text", ResolutionType.STRING, "The string to convert to uppercase.")]
-        [Category(FunctionCategory.String)]
+        [Parameter("text", ResolutionType.String, "The string to convert to uppercase.")]
+        [Category(FunctionCategory.Strings)]
         [Example("UPPER(\"Hello\")", "HELLO")]
         [Example("UPPER(\"GREAT JOB!\")", "GREAT JOB!")]
         [Example("UPPER(\"Great job!!!\")", "GREAT JOB!!!")]
@@ -121,10 +121,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <returns>A string in lower case.</returns>
         /// <exception cref="ArgumentException"></exception>
         [Name("LOWER")]
-        [ReturnType(ResolutionType.STRING)]
+        [ReturnType(ResolutionType.String)]
         [Description("Returns the provided string converted to lowercase.")]
-        [Parameter("text", ResolutionType.STRING, "The string to convert to lowercase.")]
-        [Category(FunctionCategory.String)]
+        [Parameter("text", ResolutionType.String, "The string to convert to lowercase.")]
+        [Category(FunctionCategory.Strings)]
         [Example("LOWER(\"Hello!\")", "hello!")]
         [Example("LOWER(\"this is great\")", "this is great")]
         [Example("LOWER(\"HelLO EVERyone\")", "hello everyone")]
@@ -151,11 +151,11 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <returns>A string resulting from the operation.</returns>
         /// <exception cref="ArgumentException"></exception>
         [Name("SUBSTRING_AFTER")]
-        [ReturnType(ResolutionType.STRING)]
+        [ReturnType(ResolutionType.String)]
         [Description("Returns the substring of the provided string after the match of the string to match (see Remarks).")]
-        [Parameter("source", ResolutionType.STRING, "The string to get a substring of.")]
-        [Parameter("match", ResolutionType.STRING, "The string to match.")]
-        [Category(FunctionCategory.String)]
+        [Parameter("source", ResolutionType.String, "The string to get a substring of.")]
+        [Parameter("match", ResolutionType.String, "The string to match.")]
+        [Category(FunctionCategory.Strings)]
         [Example("SUBSTRING_AFTER(\"Hello everyone\", \"ever\")", "yone")]
         [Example("SUBSTRING_AFTER(\"Hello everyone\", \"sam\")", "Hello everyone")]
         [Remarks("If there's no match in the source, the function returns the original string.")]
@@ -195,11 +195,11 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <returns>A string resulting from the operation.</returns>
         /// <exception cref="ArgumentException"></exception>
         [Name("SUBSTRING_BEFORE")]
-        [ReturnType(ResolutionType.STRING)]
+        [ReturnType(ResolutionType.String)]
         [Description("Returns the substring of the provided string before the match of the string to match (see Remarks).")]
-        [Parameter("source", ResolutionType.STRING, "The string to get a substring of.")]
-        [Parameter("match", ResolutionType.STRING, "The string to match.")]
-        [Category(FunctionCategory.String)]
+        [Parameter("source", ResolutionType.String, "The string to get a substring of.")]
+        [Parameter("match", ResolutionType.String, "The string to match.")]
+        [Category(FunctionCategory.Strings)]
         [Example("SUBSTRING_BEFORE(\"Hello everyone\", \"ever\")", "Hello")]
         [Example("SUBSTRING_BEFORE(\"Hello everyone\", \"joe\")", "Hello everyone")]
         [Remarks("If there's no match in the source, the function returns the original string.")]
@@ -239,12 +239,12 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <returns>A string resulting from the operation.</returns>
         /// <exception cref="ArgumentException"></exception>
         [Name("REPLACE")]
-        [ReturnType(ResolutionType.STRING)]
+        [ReturnType(ResolutionType.String)]
         [Description("Returns a new string in which all occurrences of the provided pattern in the provided string are replaced with the provided replacement.")]
-        [Parameter("source", ResolutionType.STRING, "The string to search.")]
-        [Parameter("match", ResolutionType.STRING, "The string to replace.")]
-        [Parameter("replacement", ResolutionType.STRING, "The string to replace with.")]
-        [Category(FunctionCategory.String)]
+        [Parameter("source", ResolutionType.String, "The string to search.")]
+        [Parameter("match", ResolutionType.String, "The string to replace.")]
+        [Parameter("replacement", ResolutionType.String, "The string to replace with.")]
+        [Category(FunctionCategory.Strings)]
         [Example("REPLACE(\"Hello Thomas\", \"Thomas\", \"Emilie\")", "Hello Emilie")]
         public static object Replace(params object[] parameters)
         {
@@ -282,12 +282,12 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <returns>A boolean indicating the operation result.</returns>
         /// <exception cref="ArgumentException"></exception>
         [Name("STARTS_WITH")]
-        [ReturnType(ResolutionType.BOOLEAN)]
+        [ReturnType(ResolutionType.Boolean)]
         [Description("Returns true if the first string starts with all the characters of the second string.")]
-        [Parameter("source", ResolutionType.STRING, "The string to search.")]
-        [Parameter("match", ResolutionType.STRING, "The string to match.")]
-        [Parameter("ignoreCase", ResolutionType.BOOLEAN, "Pass true if the case doesn't matter, false otherwise.")]
-        [Category(FunctionCategory.String)]
+        [Parameter("source", ResolutionType.String, "The string to search.")]
+        [Parameter("match", ResolutionType.String, "The string to match.")]
+        [Parameter("ignoreCase", ResolutionType.Boolean, "Pass true if the case doesn't matter, false otherwise.")]
+        [Category(FunctionCategory.Strings)]
         [Example("STARTS_WITH(\"Hello\", \"he\", true)", "true")]
         [Example("STARTS_WITH(\"Hello\", \"he\", false)", "false")]
         [Remarks("STARTS_WITH(\"Hello\", \"he\", true) returns true because the different case is ignored, but STARTS_WITH(\"Hello\", \"he\", false) returns false.")]
@@ -327,12 +327,12 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <returns>A boolean indicating the operation result.</returns>
         /// <exception cref="ArgumentException"></exception>
         [Name("ENDS_WITH")]
-        [ReturnType(ResolutionType.BOOLEAN)]
+        [ReturnType(ResolutionType.Boolean)]
         [Description("Returns true if the first string ends with all the characters of the second string.")]
-        [Parameter("source", ResolutionType.STRING, "The string to search.")]
-        [Parameter("match", ResolutionType.STRING, "The string to match.")]
-        [Parameter("ignoreCase", ResolutionType.BOOLEAN, "Pass true if the case doesn't matter, false otherwise.")]
-        [Category(FunctionCategory.String)]
+        [Parameter("source", ResolutionType.String, "The string to search.")]
+        [Parameter("match", ResolutionType.String, "The string to match.")]
+        [Parameter("ignoreCase", ResolutionType.Boolean, "Pass true if the case doesn't matter, false otherwise.")]
+        [Category(FunctionCategory.Strings)]
         [Example("ENDS_WITH(\"Hello\", \"lo\", true)", "true")]
         [Example("ENDS_WITH(\"Hello\", \"LO\", true)", "true")]
         [Example("ENDS_WITH(\"Hello\", \"great\", true)", "false")]
@@ -373,11 +373,11 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <returns>A boolean indicating whether the string matches the pattern.</returns>
         /// <exception cref="ArgumentException"></exception>
         [Name("MATCHES")]
-        [ReturnType(ResolutionType.BOOLEAN)]
+        [ReturnType(ResolutionType.Boolean)]
         [Description("Returns true if the string matches the provided regex pattern.")]
-        [Parameter("source", ResolutionType.STRING, "The string to search.")]
-        [Parameter("pattern", ResolutionType.STRING, "The regex pattern to match.")]
-        [Category(FunctionCategory.String)]
+        [Parameter("source", ResolutionType.String, "The string to search.")]
+        [Parameter("pattern", ResolutionType.String, "The regex pattern to match.")]
+        [Category(FunctionCategory.Strings)]
         [Example("MATCHES(\"Version 1.2\", \"\\d.\\d\")", "true")]
         [Example("MATCHES(\"Version 2\", \"\\d.\\d\")", "false")]
         public static object Matches(params object[] parameters)

@@ -20,11 +20,12 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <exception cref="ArgumentException"></exception>
         /// <exception cref="Exception"></exception>
         [Name("START_TIMER")]
-        [ReturnType(ResolutionType.SYNCANYWAIT)]
-        [Parameter("timerName", ResolutionType.STRING, "The name of the timer to start.")]
-        [Category(FunctionCategory.Timer)]
-        [Action(DslAction.ScheduleTimer)]
+        [ReturnType(ResolutionType.Action)]
+        [Parameter("timerName", ResolutionType.String, "The name of the timer to start.")]
+        [Category(FunctionCategory.Timers)]
+        [Action(DslAction.StartTimer)]
         [RequiresInstanceDetails]
+        [Async]
         [Example("START_TIMER(\"MyTimer\")", "If a timer named 'MyTimer' exists, it starts its execution now (and every interval if recurring).")]
         [Description("Starts a timer defined in the model. If the timer is defined to be recurring at a given interval, the rules defined in the timer will execute at every interval. If it is set as a One-Time timer, it will be executed once after the provided interval.")]
         [Remarks("If a timer is already started when START_TIMER is called, nothing happens.")]
@@ -65,10 +66,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <exception cref="ArgumentException"></exception>
         /// <exception cref="Exception"></exception>
         [Name("STOP_TIMER")]
-        [ReturnType(ResolutionType.SYNCANYWAIT)]
-        [Parameter("timerName", ResolutionType.STRING, "The name of the timer to stop.")]
-        [Category(FunctionCategory.Timer)]
-        [Action(DslAction.UnscheduleTimer)]
+        [ReturnType(ResolutionType.Action)]
+        [Parameter("timerName", ResolutionType.String, "The name of the timer to stop.")]
+        [Category(FunctionCategory.Timers)]
+        [Action(DslAction.StopTimer)]
         [RequiresInstanceDetails]
         [Example("STOP_TIMER(\"MyTimer\")", "If a timer named 'MyTimer' exists, it stops its execution now. If the timer had not been started, nothing happens.")]
         [Description("Stops a timer defined in the model. It will be stopped immediately.")]

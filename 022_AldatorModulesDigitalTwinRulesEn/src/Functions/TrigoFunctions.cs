@@ -14,10 +14,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <param name="parameters">P1: an angle</param>
         /// <exception cref="ArgumentException"></exception>
         [Name("COS")]
-        [ReturnType(ResolutionType.NUMBER)]
+        [ReturnType(ResolutionType.Number)]
         [Description("Returns the cosine of the provided angle.")]
-        [Parameter("angle", ResolutionType.NUMBER, "An angle, measured in radians.")]
-        [Category(FunctionCategory.Trigonometric)]
+        [Parameter("angle", ResolutionType.Number, "An angle, measured in radians.")]
+        [Category(FunctionCategory.Math)]
         [Example("COS(1)", "0.54030230586813977")]
         public static Object Cos(params object[] parameters)
         {
@@ -35,10 +35,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <param name="parameters">P1: an angle</param>
         /// <exception cref="ArgumentException"></exception>
         [Name("SIN")]
-        [ReturnType(ResolutionType.NUMBER)]
+        [ReturnType(ResolutionType.Number)]
         [Description("Returns the sine of the provided angle.")]
-        [Parameter("angle", ResolutionType.NUMBER, "An angle, measured in radians.")]
-        [Category(FunctionCategory.Trigonometric)]
+        [Parameter("angle", ResolutionType.Number, "An angle, measured in radians.")]
+        [Category(FunctionCategory.Math)]
         [Example("SIN(1)", "0.8414709848078965")]
         public static Object Sin(params object[] parameters)
         {
@@ -55,10 +55,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         /// <param name="parameters">P1: an angle</param>
         /// <exception cref="ArgumentException"></exception>
         [Name("TAN")]
-        [ReturnType(ResolutionType.NUMBER)]
+        [ReturnType(ResolutionType.Number)]
         [Description("Returns the tangent of the provided angle.")]
-        [Parameter("angle", ResolutionType.NUMBER, "An angle, measured in radians.")]
-        [Category(FunctionCategory.Trigonometric)]
+        [Parameter("angle", ResolutionType.Number, "An angle, measured in radians.")]
+        [Category(FunctionCategory.Math)]
         [Example("TAN(1)", "1.5574077246549023")]
         public static Object Tan(params object[] parameters)
         {

@@ -58,7 +58,7 @@ public abstract class ParserBase
     {
         if (token == null)
         {
-            return DslAction.NotAssigned;
+            return DslAction.None;
         }
 
         switch (token!.Value.ToLower())
@@ -74,7 +74,7 @@ public abstract class ParserBase
             case "stoptimer":
                 return DslAction.StopTimer;
             default:
-                return DslAction.NotAssigned;
+                return DslAction.None;
         }
     }
 
@@ -108,7 +108,7 @@ public abstract class ParserBase
             }
 
             var (propertyType, _) = GetTypeOfMessageProperty(token);
-            if (propertyType != DslSupportedType.NotSupported)
+            if (propertyType != DslSupportedType.NotDefined)
             {
                 operand.PropertyName = token.Value;
                 operand.Type = propertyType;
@@ -136,8 +136,8 @@ public abstract class ParserBase
 
     internal (DslSupportedType propertyType, ModelPropertyType originalType) GetTypeOfMessageProperty(DslToken token)
     {
-        DslSupportedType propertyType = DslSupportedType.NotSupported;
-        ModelPropertyType originalType = ModelPropertyType.NotSupported;
+        DslSupportedType propertyType = DslSupportedType.NotDefined;
+        ModelPropertyType originalType = ModelPropertyType.NotDefined;
         var parts = token.Value.Split('.');
         if (parts.Length != 2)
         {
@@ -169,13 +169,13 @@ public abstract class ParserBase
         switch (modelPropertyType)
         {
             case ModelPropertyType.Number:
-                return DslSupportedType.Double;
-            case ModelPropertyType.Bool:
-                return DslSupportedType.Bool;
+                return DslSupportedType.NumberProperty;
+            case ModelPropertyType.Boolean:
+                return DslSupportedType.BooleanProperty;
             case ModelPropertyType.String:
-                return DslSupportedType.String;
-            case ModelPropertyType.Timestamp:
-                return DslSupportedType.DateTime;
+                return DslSupportedType.StringProperty;
+            case ModelPropertyType.DateTimeString:
+                return DslSupportedType.DateProperty;
             default:
                 throw new ParsingException("Unsupported property type")
                 { Position = position, RuleName = CurrentRuleName, TokenValue = modelPropertyType.ToString() };
@@ -187,10 +187,12 @@ public abstract class ParserBase
         switch (token.TokenType)
         {
             case TokenType.NumberLiteral:
-            case TokenType.DateTimeLiteral:
                 return DslSupportedType.NumberLiteral;
+            case TokenType.StringLiteral:
+            case TokenType.DateTimeLiteral:
+                return DslSupportedType.StringLiteral;
             case TokenType.BoolLiteral:
-                return DslSupportedType.BoolLiteral;
+                return DslSupportedType.BooleanLiteral;
             case TokenType.NullLiteral:
                 return DslSupportedType.NullLiteral;
             default:

@@ -58,7 +58,7 @@ public class ParserStatics
         ParsedRule? parsedRule = null;
         switch (ruleType)
         {
-            case RuleType.ComputeRule:
+            case RuleType.MessageRule:
                 {
                     parsedRule = parser.Parse(rule.Name!, tokens);
                     break;

@@ -1,5 +1,4 @@
 using Newtonsoft.Json.Linq;
-using Newtonsoft.Json.Schema;
 using Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel;
 using Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions;
 using System;
@@ -62,7 +61,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Parser
 
         public override ParsedRule Parse(string ruleName, List<DslToken> tokens)
         {
-            return ParseRule(ruleName, tokens, RuleType.Default);
+            return ParseRule(ruleName, tokens, RuleType.MessageRule);
         }
 
         private ParsedRule ParseRule(string ruleName, List<DslToken> tokens, RuleType ruleType)
@@ -188,7 +187,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Parser
                     };
                     action = BuildActionExpression(ExpressionContext.ActionOrComparison, groupedParsingBlock.GetRange(index, groupedParsingBlock.Count - index), ref action, ruleType);
 
-                    if (action.ExpressionType != ExpressionType.Action && (action.ExpressionType == ExpressionType.Function && action.ResolutionType != ResolutionType.Action))
+                    if (action.ExpressionType != ExpressionType.Action && action.ExpressionType != ExpressionType.Function)
                     {
                         throw new ParsingException($"At position {parsingBlocks[0].Position}: the expression is not a valid action");
                     }
@@ -222,7 +221,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Parser
                 if(parsingBlocks[0].Expression != null)
                 {
                     if((parsingBlocks[0].Expression.ExpressionType == ExpressionType.Action) ||
-                       (parsingBlocks[0].Expression.ExpressionType == ExpressionType.Function && parsingBlocks[0].Expression.ResolutionType == ResolutionType.Action))
+                       (parsingBlocks[0].Expression.ExpressionType == ExpressionType.Function))
                     {
                         newAction = parsingBlocks[0].Expression;
                         newAction.NegativeModifier = parsingBlocks[0].NegativeModifier;
@@ -267,7 +266,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Parser
             {
                 newAction.ResolutionType = ResolutionType.Action;
                 newAction.ExpressionType = ExpressionType.Action;
-                newAction.AssignmentOperator = DslComparisonOperator.Assignment;
+                newAction.AssignmentOperator = DslComparisonOperator.Assigns;
                 newAction.LeftExpression = BuildSimpleExpression(context, parsingBlocks.GetRange(0, indexOfOperator), ruleType);
                 newAction.OperatorType = OperatorType.Assignment;
                 newAction.RightExpression = BuildSimpleExpression(context, parsingBlocks.GetRange(indexOfOperator + 1, parsingBlocks.Count - indexOfOperator - 1), ruleType);
@@ -671,7 +670,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Parser
             expression.ResolutionType = expression.LeftExpression.ResolutionType;
 
             var arithmeticOp = ParseArithmeticOperator(blocksParam[1]);
-            if (arithmeticOp == DslArithmeticOperator.Minus)
+            if (arithmeticOp == DslArithmeticOperator.Subtract)
             {
                 //If we have an expression a - b, it is identical to a + (-1) * b, hence we marked the right side as negative.
                 arithmeticOp = DslArithmeticOperator.Add;
@@ -710,7 +709,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Parser
 
         private Expression BuildLogicalExpression(ExpressionContext context, List<ParsingBlock> blocks, ref Expression expression, int indexOfOperator, RuleType ruleType)
         {
-            expression.ExpressionType = ExpressionType.Logic;
+            expression.ExpressionType = ExpressionType.Logical;
             expression.ResolutionType = ResolutionType.Boolean;
 
             expression.LeftExpression = BuildSimpleExpression(context, blocks.GetRange(0, indexOfOperator), ruleType);
@@ -757,17 +756,17 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Parser
             switch (parsingBlock.DslToken.TokenType)
             {
                 case TokenType.Different:
-                    return DslComparisonOperator.NotEqual;
+                    return DslComparisonOperator.NotEquals;
                 case TokenType.Greater:
-                    return DslComparisonOperator.Greater;
+                    return DslComparisonOperator.GreaterThan;
                 case TokenType.GreaterOrEqual:
-                    return DslComparisonOperator.GreaterOrEqual;
+                    return DslComparisonOperator.GreaterOrEqualTo;
                 case TokenType.Less:
-                    return DslComparisonOperator.Less;
+                    return DslComparisonOperator.LowerThan;
                 case TokenType.LessOrEqual:
-                    return DslComparisonOperator.LessOrEqual;
+                    return DslComparisonOperator.LowerOrEqualTo;
                 case TokenType.Equal:
-                    return DslComparisonOperator.Equal;
+                    return DslComparisonOperator.Equals;
                 default:
                     throw new ParsingException($"We expected a comparison operator (=, !=, >, <, >=, <=) at position {parsingBlock?.Position}");
             }
@@ -785,11 +784,11 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Parser
                 case TokenType.Add:
                     return DslArithmeticOperator.Add;
                 case TokenType.Minus:
-                    return DslArithmeticOperator.Minus;
+                    return DslArithmeticOperator.Subtract;
                 case TokenType.Multiply:
                     return DslArithmeticOperator.Multiply;
                 case TokenType.Division:
-                    return DslArithmeticOperator.Division;
+                    return DslArithmeticOperator.Divide;
                 default:
                     throw new ParsingException($"We expected an arithmetic operator (+, -, *, /) at position {parsingBlock?.Position}");
             }
@@ -799,17 +798,18 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Parser
         {
             switch (type)
             {
-                case DslSupportedType.Number:
-                case DslSupportedType.Null:
+                case DslSupportedType.NumberProperty:
+                case DslSupportedType.NumberLiteral:
+                case DslSupportedType.NullLiteral:
                     return ResolutionType.Number;
-                case DslSupportedType.String:
-                case DslSupportedType.Date:
+                case DslSupportedType.StringProperty:
+                case DslSupportedType.StringLiteral:
                     return ResolutionType.String;
-                case DslSupportedType.Boolean:
-                case DslSupportedType.BigString:
+                case DslSupportedType.DateProperty:
+                    return ResolutionType.DateTimeString;
+                case DslSupportedType.BooleanProperty:
+                case DslSupportedType.BooleanLiteral:
                     return ResolutionType.Boolean;
-                case DslSupportedType.Void:
-                    return ResolutionType.Void;
                 default:
                     throw new Exception($"The provided type ({type}) cannot be converted into a Resolutiontype");
             }

@@ -1,0 +1,84 @@
+using System.Text;
+using Aldator.Modules.DigitalTwin.RulesEngine.Common;
+using Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel;
+using Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace Aldator.Modules.DigitalTwin.RulesEngine.Tests;
+
+public class RuleExecutionTests
+{
+    private static (RuleBasedDigitalTwinModel Twin, RuleBasedTwinMessageProcessor Processor) CreateTwin(string id)
+    {
+        var definition = JsonConvert.DeserializeObject<RuleBasedModelDefinition>(ThermostatModel.Json)!;
+        var twin = new RuleBasedDigitalTwinModel { ModelDefinition = definition };
+        twin.Init(id, definition.ModelName);
+        return (twin, new RuleBasedTwinMessageProcessor(definition));
+    }
+
+    private static byte[] Message(string temp) =>
+        Encoding.UTF8.GetBytes("{\"Properties\":{\"Temp\":{\"Type\":\"Number\",\"Value\":\"" + temp + "\"}}}");
+
+    [Fact]
+    public async Task MessageRulesUpdatePropertiesSendAlertsStartTimersAndShareData()
+    {
+        var (twin, processor) = CreateTwin("t1");
+        var context = new TestProcessingContext();
+
+        await processor.ProcessMessageAsync(context, twin, Message("25"));
+        Assert.Equal(25, double.Parse(twin.InstanceProperties["Temperature"].Value));
+        Assert.Empty(context.Alerts);
+        Assert.Empty(context.Timers);
+
+        await processor.ProcessMessageAsync(context, twin, Message("31.5"));
+        Assert.Equal("True", twin.InstanceProperties["Alarm"].Value);
+        var alert = Assert.Single(context.Alerts);
+        Assert.Equal(("critical", "Too hot", "Above 30"), (alert.Severity, alert.Title, alert.Message));
+
+        // The timer the rule started runs its own rules.
+        var timer = context.Timers["Cooldown"];
+        await timer("Cooldown", twin, context);
+        await timer("Cooldown", twin, context);
+        Assert.Equal(2, double.Parse(twin.InstanceProperties["Ticks"].Value));
+
+        // The data collection was stored in the model's shared data under the twin's id.
+        var shared = await context.SharedModelData.GetAsync("t1");
+        var payload = JsonConvert.DeserializeObject<SharedDataPayload>(Encoding.UTF8.GetString(shared.Value))!;
+        Assert.Equal(31.5, double.Parse(payload.Properties.Properties["Temperature"].Value));
+    }
+
+    [Fact]
+    public async Task MessageWithUnparsableValueIsLoggedAndChangesNothing()
+    {
+        var (twin, processor) = CreateTwin("t1");
+        var context = new TestProcessingContext();
+
+        await processor.ProcessMessageAsync(context, twin, Message("warm"));
+
+        Assert.Equal(20, double.Parse(twin.InstanceProperties["Temperature"].Value));
+        Assert.Contains(context.Logs, l => l.Message.Contains("Could not parse the value for Temp"));
+    }
+
+    [Fact]
+    public async Task SpikeInAPropertyIsReportedAsAnAnomalyAlert()
+    {
+        var (twin, processor) = CreateTwin("t1");
+        var context = new TestProcessingContext();
+
+        for (var i = 0; i < 24; i++)
+        {
+            context.Now = context.Now.AddSeconds(1);
+            await processor.ProcessMessageAsync(context, twin, Message((20 + (i % 3) * 0.5).ToString(System.Globalization.CultureInfo.InvariantCulture)));
+        }
+
+        Assert.DoesNotContain(context.Alerts, a => a.Title.Contains("spike"));
+
+        context.Now = context.Now.AddSeconds(1);
+        await processor.ProcessMessageAsync(context, twin, Message("28"));
+
+        var spike = Assert.Single(context.Alerts, a => a.Title.Contains("spike"));
+        Assert.Equal("warning", spike.Severity);
+        Assert.Contains("'Temperature'", spike.Message);
+    }
+}
