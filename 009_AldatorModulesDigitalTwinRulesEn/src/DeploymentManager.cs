@@ -126,7 +126,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Client
 
                     // Find the ML algorithm ONNX file
                     string algorithmFileName = string.Empty;
-                    if (algoInfo.AlgorithmType == BinaryClassificationAlgorithm.OnnxRuntime)
+                    if (algoInfo.AlgorithmType == BinaryClassificationAlgorithm.TensorFlowModel)
                     {
                         algorithmFileName = algoStoreKey + ".onnx";
                     }

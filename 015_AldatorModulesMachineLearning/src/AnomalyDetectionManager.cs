@@ -159,7 +159,7 @@ namespace Aldator.Modules.MachineLearning
                 // Get the metadata for the algorithm.
                 CacheResponse<string, Modules.Common.MachineLearningTrainedAlgorithmInfo>? algoInfoResult =
                         algoInfoCache?.Read(key);
-                if (algoInfoResult == null || algoInfoResult.Result != ServerResult.OK)
+                if (algoInfoResult == null || algoInfoResult.Result != ServerResult.Retrieved)
                 {
                     string errMsg = $"Unable to retrieve metadata information about the algorithm {algoReferenceName} for model {modelName}. ({algoInfoResult?.Result})";
                     _logger?.LogError(errMsg);
@@ -169,7 +169,7 @@ namespace Aldator.Modules.MachineLearning
                 AlgorithmInfo = info;
 
                 CacheResponse<string, byte[]>? algoContentResult = GetAlgoContentCache(_connection)?.Read(key);
-                if (algoContentResult == null || algoContentResult.Result != ServerResult.OK)
+                if (algoContentResult == null || algoContentResult.Result != ServerResult.Retrieved)
                 {
                     string errMsg = $"Unable to retrieve current version of the algorithm {algoReferenceName} for model {modelName}. ({algoContentResult?.Result})";
                     _logger?.LogError(errMsg);
@@ -265,7 +265,7 @@ namespace Aldator.Modules.MachineLearning
             }
             CacheResponse<string, MachineLearningAlgorithmRetrainingSettings> settingsResult =
                         await retrainingSettingsCache.ReadAsync(key);
-            if (settingsResult.Result != ServerResult.OK)
+            if (settingsResult.Result != ServerResult.Retrieved)
             {
                 _logger?.LogError($"Skipping report of new training data - The retraining settings for {key} could not be found.");
                 return;
@@ -274,7 +274,7 @@ namespace Aldator.Modules.MachineLearning
 
             // If the algorithm retraining settings are not setup to enable retraining data gathering,
             // then don't gather the data.
-            if (settings.AutoRetrainingLevel != RetrainingLevel.All &&
+            if (settings.AutoRetrainingLevel != RetrainingLevel.Immediate &&
                 settings.AutoRetrainingLevel != RetrainingLevel.GatherDataOnly)
             {
                 _logger?.LogWarning($"Skipping report of new training data - The retraining settings for {key} are not set to enable data gathering.");
@@ -383,14 +383,14 @@ namespace Aldator.Modules.MachineLearning
                 cache = new CacheBuilder<string, byte[]>(Constants.MachineLearningAlgorithmsNamespace, _connection).Build();
             }
             CacheResponse<string, byte[]> algoResult = await cache.ReadAsync(key);
-            if (algoResult.Result != ServerResult.OK)
+            if (algoResult.Result != ServerResult.Retrieved)
             {
                 string errMsg = $"Unable to retrieve current version of the algorithm {_algoReferenceName} for model {_dtModelName}. ({algoResult.Result})";
                 _logger?.LogError(errMsg);
                 throw new Exception(errMsg);
             }
             CacheResponse<string, MachineLearningTrainedAlgorithmInfo> algoInfoResult = await GetAlgoInfoCache(_connection).ReadAsync(key);
-            if (algoInfoResult.Result != ServerResult.OK)
+            if (algoInfoResult.Result != ServerResult.Retrieved)
             {
                 string errMsg = $"Unable to retrieve metadata for current version of the algorithm {_algoReferenceName} for model {_dtModelName}. ({algoInfoResult.Result})";
                 _logger?.LogError(errMsg);
@@ -523,7 +523,7 @@ namespace Aldator.Modules.MachineLearning
             GridConnection conn = await GridConnection.ConnectAsync(aldatorConnectionString);
             CacheResponse<string, MachineLearningTrainedAlgorithmInfo> algoInfoResult =
                    await GetAlgoInfoCache(conn).AddOrUpdateAsync(key, algoInfo);
-            if (algoInfoResult.Result != ServerResult.Created && algoInfoResult.Result != ServerResult.Updated)
+            if (algoInfoResult.Result != ServerResult.Added && algoInfoResult.Result != ServerResult.Updated)
             {
                 string errMsg = $"Could not add metadata for algorithm {algoInfo.ReferenceName} and model {dtModelName}.";
                 logger?.LogError(errMsg);
@@ -532,7 +532,7 @@ namespace Aldator.Modules.MachineLearning
 
             CacheResponse<string, MachineLearningAlgorithmRetrainingSettings> retrainingSettingsResult =
                    await GetAlgoRetrainingSettingsCache(conn).AddOrUpdateAsync(key, retrainingSettings);
-            if (retrainingSettingsResult.Result != ServerResult.Created && retrainingSettingsResult.Result != ServerResult.Updated)
+            if (retrainingSettingsResult.Result != ServerResult.Added && retrainingSettingsResult.Result != ServerResult.Updated)
             {
                 await RemoveAllMlDataAndSettingsForModelAsync(dtModelName, aldatorConnectionString);
                 string errMsg = $"Could not add retraining settings for algorithm {algoInfo.ReferenceName} and model {dtModelName}.";
@@ -542,7 +542,7 @@ namespace Aldator.Modules.MachineLearning
 
             CacheResponse<string, byte[]> algoContentResult =
                    await GetAlgoContentCache(conn).AddOrUpdateAsync(key, algorithmFileContent);
-            if (algoContentResult.Result != ServerResult.Created && algoContentResult.Result != ServerResult.Updated)
+            if (algoContentResult.Result != ServerResult.Added && algoContentResult.Result != ServerResult.Updated)
             {
                 await RemoveAllMlDataAndSettingsForModelAsync(dtModelName, aldatorConnectionString);
                 string errMsg = $"Could not add file content for algorithm {algoInfo.ReferenceName} and model {dtModelName}.";
@@ -623,23 +623,23 @@ namespace Aldator.Modules.MachineLearning
                             logger.LogInformation("Adding the Machine Learning trained algorithm '" + storeKey + "' to the cache.");
 
                         CacheResponse<string, byte[]> algoResult =  algorithmCache.AddOrUpdate(storeKey, ms.ToArray());
-                        if (algoResult.Result == ServerResult.KeyAlreadyExists)
+                        if (algoResult.Result == ServerResult.AlreadyExistsError)
                         {
                             throw new Exception("The '" + storeKey + "' machine learning algorithm file already exists in the AldaTor service.");
                         }
                         else
-                        if (algoResult.Result != ServerResult.Created && algoResult.Result != ServerResult.Updated)
+                        if (algoResult.Result != ServerResult.Added && algoResult.Result != ServerResult.Updated)
                         {
                             throw new Exception($"Unexpected error adding machine learning algorithm file '{storeKey}' for {algoInfo.DigitalTwinModelName} to the AldaTor cache: {algoResult.Result}");
                         }
 
                         CacheResponse<string, MachineLearningTrainedAlgorithmInfo> algoInfoResult = infoCache.AddOrUpdate(storeKey, algoInfo);
-                        if (algoInfoResult.Result == ServerResult.KeyAlreadyExists)
+                        if (algoInfoResult.Result == ServerResult.AlreadyExistsError)
                         {
                             throw new Exception("The '" + storeKey + "' machine learning metadata already exists in the AldaTor service.");
                         }
                         else
-                        if (algoInfoResult.Result != ServerResult.Created && algoInfoResult.Result != ServerResult.Updated)
+                        if (algoInfoResult.Result != ServerResult.Added && algoInfoResult.Result != ServerResult.Updated)
                         {
                             throw new Exception($"Unexpected error adding machine learning metadata '{storeKey}' for {algoInfo.DigitalTwinModelName} to the AldaTor cache: {algoInfoResult.Result}");
                         }
@@ -647,7 +647,7 @@ namespace Aldator.Modules.MachineLearning
                         if (logger != null) logger.LogInformation("Update the time of last update for the model and algorithm type.");
                         CacheResponse<string, MachineLearningAlgorithmRetrainingSettings> retrainingSettingsResults =
                                 retrainingSettingsCache.Read(storeKey);
-                        if (retrainingSettingsResults.Result != ServerResult.OK)
+                        if (retrainingSettingsResults.Result != ServerResult.Retrieved)
                         {
                             throw new Exception("The '" + storeKey + "' machine learning retraining settings could not be found in the AldaTor service.");
                         }

@@ -44,13 +44,13 @@ namespace Aldator.Modules.MachineLearning
                 case BinaryClassificationAlgorithm.FastTree:
                     return mlContext.BinaryClassification.Trainers.FastTree();
                 // Binary classification using logistic regression.
-                case BinaryClassificationAlgorithm.LBFGSLogisticRegression:
+                case BinaryClassificationAlgorithm.LbfgsLogisticRegression:
                     return mlContext.BinaryClassification.Trainers.LbfgsLogisticRegression();
                 // The LightGBM binary trainer.
                 case BinaryClassificationAlgorithm.LightGBM:
                     return mlContext.BinaryClassification.Trainers.LightGbm();
                 // PegasosSvm trainer.
-                case BinaryClassificationAlgorithm.PegasosSVM:
+                case BinaryClassificationAlgorithm.LinearSupportVectorMachine:
                     return mlContext.BinaryClassification.Trainers.LinearSvm();
                 // Logistic regression trained with stochastic dual coordinate ascent.
                 case BinaryClassificationAlgorithm.SdcaLogisticRegression:
@@ -60,7 +60,7 @@ namespace Aldator.Modules.MachineLearning
                 case BinaryClassificationAlgorithm.SgdCalibrated:
                     return mlContext.BinaryClassification.Trainers.SgdCalibrated();
                 // This is a stochastic gradient descent (SGD) binary classification model trainer for dense features.
-                case BinaryClassificationAlgorithm.SymbolicSGDLogisticRegression:
+                case BinaryClassificationAlgorithm.SymbolicSgdLogisticRegression:
                     return mlContext.BinaryClassification.Trainers.SymbolicSgdLogisticRegression();
                 // This is a binary classifier that uses a field-aware factorization machine.
                 case BinaryClassificationAlgorithm.FieldAwareFactorizationMachine:

@@ -44,7 +44,7 @@ namespace Aldator.Modules.MachineLearning
                 throw new ArgumentException("The number of properties must be greater than 0.");
             }
             PredictionModelType = PredictionModelType.TensorFlow;
-            AlgorithmType = BinaryClassificationAlgorithm.TensorFlow;
+            AlgorithmType = BinaryClassificationAlgorithm.TensorFlowModel;
             _mlContext = new MLContext();
             var tempFileName = $"{Guid.NewGuid()}.onnx";
             using (var fs = new FileStream(tempFileName, FileMode.Create, FileAccess.ReadWrite))
