@@ -1,28 +1,38 @@
+using Aldator.Client.KeyEncoding;
+
 namespace Aldator.Modules.Common;
 
-/// <summary>
-/// Names of the grid caches and invocation grids the modules share.
-/// </summary>
+/// <summary>Names of the grid namespaces and keys that the modules, the connectors and the tools share.</summary>
 public static class Constants
 {
-    /// <summary>Rule-based model definitions, by model name.</summary>
-    public const string RulesEngineModelDefinitionsNamespace = "__aldator_rules_engine_model_definitions";
-
-    /// <summary>Per model, the CSV column types ("double", "boolean", "string", ...) for loading twins from a CSV file.</summary>
+    public const string LogMessagesNamespace = "__aldator_log_messages";
+    public const string ProviderDirectoryNamespace = "__aldator_provider_directory";
+    public const string PersistenceProviderDirectoryKey = "PersistenceProviders";
+    public const string AlertProviderDirectoryKey = "AlertProviders";
+    public const string PersistenceProviderDefinitionsNamespace = "__aldator_persistence_provider_definitions";
+    public const string AlertProviderDefinitionsNamespace = "__aldator_alert_provider_definitions";
+    public const string ModuleConfigsNamespace = "__aldator_module_configs";
+    public const string SydavanObjectPropertyInfoNamespace = "__aldator_object_property_info";
     public const string CsvPropertyInfoNamespace = "__aldator_csv_property_info";
-
-    /// <summary>Trained algorithms' metadata, by store key ("{model}__{algorithm}").</summary>
+    public const string ModuleAiMetadataNamespace = "__aldator_module_ai_metadata";
+    public const string RulesEngineModelDefinitionsNamespace = "__aldator_rules_engine_model_definitions";
+    public const string StatsMetadataNamespace = "__aldator_stats_metadata";
+    public const string MetricsNamespace = "__aldator_metrics";
     public const string MachineLearningAlgorithmMetadataNamespace = "__aldator_ml_algorithm_metadata";
-
-    /// <summary>Trained algorithms' retraining settings, by store key.</summary>
-    public const string MachineLearningRetrainingSettingsNamespace = "__aldator_ml_retraining_settings";
-
-    /// <summary>Trained algorithms' content (ML.NET zip or ONNX file), by store key.</summary>
     public const string MachineLearningAlgorithmsNamespace = "__aldator_ml_algorithms";
-
-    /// <summary>Data points reported for retraining, by store key.</summary>
+    public const string MachineLearningRetrainingSettingsNamespace = "__aldator_ml_retraining_settings";
     public const string MachineLearningRetrainingDataNamespace = "__aldator_ml_retraining_data";
+    public const string MachineLearningRetrainingSyncObjectNamespace = "__aldator_ml_retraining_sync";
 
-    /// <summary>The name of the invocation grid that runs a module (or a rule-based model).</summary>
-    public static string CreateModuleIGName(string moduleName) => $"__aldator_{moduleName}_IG";
+    /// <summary>How many timers one twin instance may run at once.</summary>
+    public const int MAX_NUMBER_OF_TIMERS = 5;
+
+    /// <summary>The namespace of the message recording player's twins, whose messages are replays.</summary>
+    public static readonly uint MessagePlayerAppId = CacheNameExtensions.ToAppId("MessageRecordingPlayer");
+
+    /// <summary>The name of the invocation grid that hosts a twin model or module.</summary>
+    public static string CreateModuleIGName(string moduleName)
+    {
+        return "__aldator_module_IG_" + moduleName;
+    }
 }
