@@ -3,10 +3,11 @@
 # net48 test projects (IsTestProject=false) under Mono with xunit's console runner.
 set -uo pipefail
 cd "$(dirname "$0")"
-dotnet build Aldator.slnx -nologo -v minimal 2>&1 | grep -vE "warning|^\s*$" || true
-[ "${PIPESTATUS[0]}" -eq 0 ] || { echo "build failed"; exit 1; }
-passed=0; failed=0; status=0
 log=$(mktemp)
+if ! dotnet build Aldator.slnx -nologo -v minimal > "$log" 2>&1; then
+  grep -E "error" "$log" | sort -u; echo "build failed"; exit 1
+fi
+passed=0; failed=0; status=0
 dotnet test Aldator.slnx --no-build -nologo 2>&1 | tee "$log"
 [ "${PIPESTATUS[0]}" -eq 0 ] || status=1
 while read -r f p; do failed=$((failed + f)); passed=$((passed + p)); done < <(
