@@ -11,7 +11,7 @@ namespace Sydavan.Client
     public class DataAccessor : IDisposable
     {
         private readonly StateServerKey _key;
-        private long _lockId;
+        private string _lockToken;
 
         public DataAccessor(StateServerKey key, bool lockWhenReading)
         {
@@ -38,13 +38,13 @@ namespace Sydavan.Client
         }
 
         public StateServerKey Key { get { return _key; } }
-        public bool IsLocked { get { return _lockId != 0; } }
+        public bool IsLocked { get { return _lockToken != null; } }
         public bool LockWhenReading { get; set; }
         /// <summary>Whether deserialized objects may be kept by the client (reads always go to the store here).</summary>
         public bool AllowCaching { get; set; }
 
         private string AppArg { get { return _key.AppId.ToString(); } }
-        private string LockArg { get { return _lockId.ToString(); } }
+        private string LockArg { get { return _lockToken ?? "-"; } }
 
         #region Serialization
         protected virtual void Serialize(Stream stream, object obj)
@@ -122,7 +122,7 @@ namespace Sydavan.Client
                 ((int)info.PreemptionPriority).ToString(), Wire.B64(_key.GetKeyStringIfKnown()), deps,
                 IndexCollection.EncodeTags(p.PropertyCollection), Wire.B64(bytes));
             p.ObjectVersion = int.Parse(r[1]);
-            _lockId = long.Parse(r[3]);
+            _lockToken = r[3] == "-" ? null : r[3];
             return r[2] == "1" ? PutResult.Added : PutResult.Updated;
         }
 
@@ -131,7 +131,7 @@ namespace Sydavan.Client
             if (metadata == null) throw new ArgumentNullException("metadata");
             Call("SYD.SETMETA", AppArg, _key.Wire64, LockArg, ((long)metadata.TimeoutTimeSpan.TotalSeconds).ToString(),
                 metadata.TimeoutType == TimeoutType.AbsoluteTimeout ? "1" : "0", ((int)metadata.PreemptionPriority).ToString(), unlock ? "1" : "0");
-            if (unlock) _lockId = 0;
+            if (unlock) _lockToken = null;
         }
 
         public void ResetObjectTimeout(TimeSpan timeout)
@@ -142,7 +142,7 @@ namespace Sydavan.Client
         public void Delete()
         {
             Call("SYD.DEL", AppArg, _key.Wire64, LockArg, "-", "0");
-            _lockId = 0;
+            _lockToken = null;
         }
 
         public DeleteResult Delete(DeleteOptions options)
@@ -154,7 +154,7 @@ namespace Sydavan.Client
         {
             string flags = ((options & DeleteOptions.NoLock) != 0 ? "f" : "") + ((options & DeleteOptions.ReadCompareVersionRequired) != 0 ? "v" : "");
             string[] r = Wire.Call("SYD.DEL", AppArg, _key.Wire64, LockArg, flags.Length == 0 ? "-" : flags, version.ToString());
-            if (r[0] == "OK") { _lockId = 0; return DeleteResult.ObjectDeleted; }
+            if (r[0] == "OK") { _lockToken = null; return DeleteResult.ObjectDeleted; }
             var status = Wire.Status(r);
             if (status == StateServerResult.ObjectNotFound) return DeleteResult.ObjectNotFound;
             throw StateServerException.For(status, Wire.Message(r));
@@ -165,7 +165,7 @@ namespace Sydavan.Client
         /// <summary>Takes the object's lock, or renews it when this accessor holds it.</summary>
         public StateServerResult AcquireOrUpdateLock(bool updateOnly)
         {
-            if (updateOnly && _lockId == 0) return StateServerResult.ObjectLocked;
+            if (updateOnly && _lockToken == null) return StateServerResult.ObjectLocked;
             string[] r = Wire.Call("SYD.LOCK", AppArg, _key.Wire64, LockArg);
             if (r[0] != "OK")
             {
@@ -173,15 +173,15 @@ namespace Sydavan.Client
                 if (status == StateServerResult.ObjectLocked || status == StateServerResult.ObjectNotFound) return status;
                 throw StateServerException.For(status, Wire.Message(r));
             }
-            _lockId = long.Parse(r[1]);
+            _lockToken = r[1];
             return StateServerResult.Success;
         }
 
         public void ReleaseLock()
         {
-            long id = _lockId;
-            _lockId = 0;
-            Call("SYD.UNLOCK", AppArg, _key.Wire64, id.ToString());
+            string token = LockArg;
+            _lockToken = null;
+            Call("SYD.UNLOCK", AppArg, _key.Wire64, token);
         }
         #endregion
 
@@ -223,7 +223,7 @@ namespace Sydavan.Client
                 return result;
             }
             result.ObjectVersion = int.Parse(r[1]);
-            if (lockIt) _lockId = long.Parse(r[2]);
+            if (lockIt) _lockToken = r[2];
             result.Bytes = Wire.Bytes(r[3]);
             return result;
         }

@@ -71,6 +71,12 @@ namespace Sydavan.Client
 
         private static void Run()
         {
+            try { Listen(); }
+            catch (Exception) { } // the connection closed
+        }
+
+        private static void Listen()
+        {
             string line;
             while ((line = s_conn.ReadLine()) != null)
             {
@@ -81,7 +87,9 @@ namespace Sydavan.Client
                 try
                 {
                     uint appId = uint.Parse(f[3]);
-                    disposition = DataAccessor.RaiseExpired(appId, new StateServerKey(appId, Wire.Bytes(f[5]), null), StateServerEventCode.ObjectTimeout);
+                    var key = new StateServerKey(appId, Wire.Bytes(f[5]), null);
+                    key.GetKeyString(); // while the object is still there
+                    disposition = DataAccessor.RaiseExpired(appId, key, StateServerEventCode.ObjectTimeout);
                 }
                 catch (Exception)
                 {
