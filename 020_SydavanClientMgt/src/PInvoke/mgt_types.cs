@@ -22,8 +22,8 @@ namespace Sydavan.ClientMgt.PInvoke
     public enum CLIMGT_BR_STATUS
     {
         OK = 0,
-        ERROR,
-        CANCELLED
+        CANCELLED,
+        ERROR
     }
 
     public enum CLIMGT_APP_ID_TYPE
