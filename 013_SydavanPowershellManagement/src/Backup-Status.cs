@@ -30,14 +30,14 @@ namespace Sydavan.Powershell.Management
             {
                 localStore.Hosts.Refresh();
                 BackupRestore backRest = localStore.BackRest;
-                if (backRest.Status == BackRestStatus.Idle
-                    || backRest.Status == BackRestStatus.Failed)
+                backRest.Refresh();
+                if (backRest.Status == BackRestStatus.Inactive)
                 {
                     // Error not in progress.
 					_error = new ErrorRecord (new Exception ("Backup not in progress."), "BackupNotInProgress", ErrorCategory.InvalidOperation, backRest);
                     return null;
                 }
-                else if (backRest.Status == BackRestStatus.InProgress)
+                else if (backRest.Status == BackRestStatus.Backup || backRest.Status == BackRestStatus.Restore)
                 {
                     return new BackupStatus(backRest);
                 }

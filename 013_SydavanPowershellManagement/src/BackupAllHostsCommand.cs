@@ -115,15 +115,15 @@ namespace Sydavan.Powershell.Management
 				// Cache Name.
 				BackRestAppIdType cache;
 				if (String.IsNullOrEmpty (CacheName) == true) {
-					cache = BackRestAppIdType.EntireInstance;
+					cache = BackRestAppIdType.All;
 				}
 				else if (CacheName.CompareTo("All") == 0)
 				{
-					cache = BackRestAppIdType.AllNamedCaches;
+					cache = BackRestAppIdType.Default;
 				}
 				else
 				{
-					cache = BackRestAppIdType.SpecifiedCache;
+					cache = BackRestAppIdType.UseAppName;
 				}
 
 				// MaxSize, convert megabytes into bytes.

@@ -140,6 +140,7 @@ namespace Sydavan.Powershell.Management
                      {
                         if (host.Address.Equals(HostAddress))
                         {
+                           host.Refresh();
                            // return the target host's statistics
                            return new HostStatistics(new List<IPAddress>(1) { host.Address }, host.ObjectCount, host.ObjectMemoryKBytes, host.CreatesPerSecond, host.ReadsPerSecond, host.UpdatesPerSecond, host.DeletesPerSecond);
                         }

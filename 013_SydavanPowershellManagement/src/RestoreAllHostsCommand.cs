@@ -120,15 +120,15 @@ namespace Sydavan.Powershell.Management
                BackRestAppIdType appType;
                if (string.IsNullOrEmpty(CacheName))
                {
-                  appType = BackRestAppIdType.AllCaches;
+                  appType = BackRestAppIdType.All;
                }
                else if (CacheName.CompareTo("All") == 0)
                {
-                  appType = BackRestAppIdType.WildCardCacheName;
+                  appType = BackRestAppIdType.Default;
                }
                else
                {
-                  appType = BackRestAppIdType.SpecificCacheName;
+                  appType = BackRestAppIdType.UseAppName;
                }
                m_store.BackRest.Restore(RestorePath, BackupID, appType, CacheName, OverwriteObjects.HasValue ? (bool)OverwriteObjects : false);
                return true;

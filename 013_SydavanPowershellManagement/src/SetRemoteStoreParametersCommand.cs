@@ -48,6 +48,8 @@ namespace Sydavan.Powershell.Management
 			   {
            		foreach(IRemoteStore rs in rsc)
            		{
+           		    if(!string.IsNullOrEmpty(StoreName) && rs.Name.CompareTo(StoreName) != 0)
+           		        continue;
            		    if(!string.IsNullOrEmpty(StoreName) && rs.Name.CompareTo(StoreName) == 0 && Populate == true)
            		    {
            		        rs.Gateways.Populate();

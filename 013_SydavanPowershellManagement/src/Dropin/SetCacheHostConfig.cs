@@ -2,7 +2,7 @@ using System.Management.Automation;
 using System.Management.Automation.Runspaces;
 using Sydavan.Powershell.Management.Dropin;
 using System.Net;
-using NativeRemoteClientParams = Sydavan.ClientMgt.RemoteClientParameters;
+using NativeRemoteClientParams = Sydavan.Powershell.Management.RemoteClientParameters;
 
 namespace Sydavan.Powershell.Management.Dropin
 {
@@ -56,6 +56,8 @@ namespace Sydavan.Powershell.Management.Dropin
 
   protected override void ProcessRecord() {
    SetHostParameterCommand command = new SetHostParameterCommand();
+   command.CommandRuntime = CommandRuntime;
+   command.HostAddress = HostAddress;
    command.NetInterface = NetInterface;
    command.SubnetMask = SubnetMask;
    command.UseMulticast = UseMulticast;

@@ -67,7 +67,7 @@ namespace StateServer.Commands
         const int CantAccess = -2, CantComplete = -4;              // StateServerErrors
         const uint TestAppId = 0x10000000;                         // MGTI_APPID_TEST
 
-        /// <summary>How long the stand-in takes to back up or restore one object, so that a running
+        /// <summary>How long the stand-in takes to back up or restore ten objects, so that a running
         /// backup or restore can be seen and stopped.</summary>
         public static TimeSpan ObjectTime = TimeSpan.FromMilliseconds(1);
 
@@ -305,9 +305,9 @@ namespace StateServer.Commands
             if (dir.Length == 0) dir = "backup";
             if (!Directory.Exists(dir)) return Fail(CantComplete, 73);                   // ERR_BR_BAD_ARG_DIR_PATH
             var op = new BackRest { IsBackup = isBackup, Owner = int.Parse(a[0]), Dir = dir, FileId = fileId };
-            if (appIdType == 2) op.AppId = Fnv(appName);
             lock (g.Sync)
             {
+                if (appIdType == 2) op.AppId = g.Namespaces.Values.FirstOrDefault(n => n.Name == appName)?.AppId ?? 0;
                 if (g.Mgt.Current != null) return Fail(CantComplete, 65);                // ERR_BR_IN_PROGRESS
                 g.Mgt.Current = op;
             }
@@ -361,8 +361,7 @@ namespace StateServer.Commands
                         throw new IOException("The backup is larger than its maximum size.");
                     }
                     await writer.WriteLineAsync(line);
-                    op.ObjsOk++;
-                    await Task.Delay(ObjectTime);
+                    if (++op.ObjsOk % 10 == 0) await Task.Delay(ObjectTime);
                 }
             }
             op.FilesOk = 1;
@@ -395,7 +394,7 @@ namespace StateServer.Commands
                     g.Pulse();
                     op.ObjsOk++;
                 }
-                await Task.Delay(ObjectTime);
+                if (op.ObjsOk % 10 == 0) await Task.Delay(ObjectTime);
             }
             op.FilesOk = 1;
         }
@@ -434,13 +433,5 @@ namespace StateServer.Commands
         }
 
         #endregion
-
-        /// <summary>The app id of a cache name (PROTOCOL.md: FNV-1a of its UTF-8 bytes).</summary>
-        static uint Fnv(string name)
-        {
-            uint h = 2166136261;
-            foreach (byte b in Encoding.UTF8.GetBytes(name)) h = (h ^ b) * 16777619;
-            return h;
-        }
     }
 }

@@ -17,6 +17,7 @@
 #define ERR_BAD_ARGS -5
 #define ERR_CANT_COMPLETE -4
 #define ERR_LICENSE -12
+#define ERR_NOT_FOUND -13
 #define ERR_NONEXIST -20
 #define SUB_BR_NOT_IN_PROGRESS 66
 #define THIS_HOST 2130706433u /* 127.0.0.1 */
@@ -541,8 +542,12 @@ static int geoserver(void) { return simple("LICENCE GeoServer"); }
 
 int Climgt_get_client_info(void *p) { (void)p; return geoserver(); }
 int Climgt_get_client_stats(void *p) { (void)p; return geoserver(); }
-int Climgt_get_remstore_info(const char *name, void *p) { (void)name; (void)p; return geoserver(); }
-int Climgt_get_remstore_info_ex(const char *name, void *p, void *s) { (void)name; (void)p; (void)s; return geoserver(); }
+/* The remote client configuration (020: MGTI_DEF_REM_CLIENT_NAME) is kept only on a remote client; this
+   machine is a host of the store, so it has none. */
+static int remote_client_config(const char *name) { return name != NULL && strcmp(name, "__SYDAVAN_remote_client_access") == 0; }
+
+int Climgt_get_remstore_info(const char *name, void *p) { (void)p; return remote_client_config(name) ? ERR_NOT_FOUND : geoserver(); }
+int Climgt_get_remstore_info_ex(const char *name, void *p, void *s) { (void)p; (void)s; return remote_client_config(name) ? ERR_NOT_FOUND : geoserver(); }
 int Climgt_set_remstore_info(const char *name, void *p, uint8_t remove) { (void)name; (void)p; (void)remove; return geoserver(); }
 int Climgt_set_remstore_info_ex(const char *name, void *p, void *s, uint8_t remove) { (void)name; (void)p; (void)s; (void)remove; return geoserver(); }
 int Climgt_get_remstore_stats(const char *name, void *p) { (void)name; (void)p; return geoserver(); }
