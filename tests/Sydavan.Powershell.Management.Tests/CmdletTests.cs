@@ -137,11 +137,13 @@ public sealed class CmdletTests : IDisposable
     public void DropinCacheCommandsWorkThroughTheHostCommands()
     {
         _s.Fill("orders", 1001, 5);
+        _s.Fill("__WSAF_R_NC:sales_R:east", 1003, 2);
         string output = _s.Run(@"
             Run { Get-CacheHost | ForEach-Object { 'cachehost=' + $_.HostAddress + ' ' + $_.Status } }
             Run { 'config port=' + (Get-CacheHostConfig -HostAddress 127.0.0.1).ServerPort }
             Run { 'cache stats=' + (Get-CacheStatistics).ObjectCount }
-            Run { Get-Cache | ForEach-Object { 'cache=' + $_.CacheName } }
+            Run { Get-Cache | ForEach-Object { 'cache=' + $_.CacheName + ' ' + ($_.HostToRegionMapping['127.0.0.1'] -join ',') } }
+            Run { Get-CacheRegion | ForEach-Object { 'region=' + $_.HostAddress + ' ' + $_.CacheName + ' ' + $_.Region } }
             Run { Set-CacheHostConfig -HostAddress 127.0.0.1 -ServerPort 7300 }
             Run { Stop-CacheCluster; 'stopped: ' + (Get-CacheHost).Status }
             Run { Set-CacheHostConfig -HostAddress 127.0.0.1 -ServerPort 7300; 'config port=' + (Get-CacheHostConfig -HostAddress 127.0.0.1).ServerPort }
@@ -149,8 +151,10 @@ public sealed class CmdletTests : IDisposable
             Run { Stop-CacheHost -HostAddress 127.0.0.1; Start-CacheCluster; Restart-CacheCluster; 'cluster: ' + (Get-CacheHost).Status }");
         Assert.Contains("cachehost=127.0.0.1 Active", output);
         Assert.Contains("config port=721", output);
-        Assert.Contains("cache stats=5", output);
-        Assert.Contains("cache=orders", output);
+        Assert.Contains("cache stats=7", output);
+        Assert.Contains("cache=orders Default_Region_orders", output);
+        Assert.Contains("cache=sales Default_Region_sales,east", output);
+        Assert.Contains("region=127.0.0.1 sales east", output);
         Assert.Contains("ERROR: Cannot change network interface, subnet mask, multicast usage, multicast IP address, or ports unless host is inactive.", output);
         Assert.Contains("stopped: Inactive", output);
         Assert.Contains("config port=7300", output);
