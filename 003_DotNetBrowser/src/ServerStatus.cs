@@ -46,7 +46,7 @@ namespace DotNetBrowser
 				{
 					if (host.IsLocal)
 					{
-						if (host.Status == HostStatus.Online)
+						if (host.Status == HostStatus.Active)
 						{
 							foundOnlineHost = true;
 						}
@@ -69,7 +69,7 @@ namespace DotNetBrowser
 				_isLocalClient = false;
 				foreach (IHost host in hostList)
 				{
-					if (host.Status == HostStatus.Online)
+					if (host.Status == HostStatus.Active)
 					{
 						foundOnlineHost = true;
 						break;
@@ -171,7 +171,7 @@ namespace DotNetBrowser
 					{
 						if (host.IsLocal)
 						{
-							if (host.Status == HostStatus.Online)
+							if (host.Status == HostStatus.Active)
 							{
 								foundOnlineHost = true;
 							}
@@ -190,7 +190,7 @@ namespace DotNetBrowser
 				{
 					foreach (IHost host in _hostList)
 					{
-						if (host.Status == HostStatus.Online)
+						if (host.Status == HostStatus.Active)
 						{
 							foundOnlineHost = true;
 							break;

@@ -1,7 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Sydavan.Client.ApplicationNamespace;
-using Sydavan.Client.DispatchPolicyLib;
 using System.Windows.Forms;
 
 namespace DotNetBrowser

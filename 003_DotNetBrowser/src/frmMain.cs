@@ -9,8 +9,6 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
 using Sydavan.Client;
-using Sydavan.Client.DispatchPolicyLib;
-using Sydavan.Client.ApplicationNamespace;
 
 namespace DotNetBrowser
 {

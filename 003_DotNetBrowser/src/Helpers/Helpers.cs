@@ -1,0 +1,4 @@
+// SydavanInfoViewer imports this namespace; nothing of it is called.
+namespace DotNetBrowser.Helpers
+{
+}
