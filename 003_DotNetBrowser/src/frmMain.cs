@@ -211,8 +211,11 @@ namespace DotNetBrowser
          this.appList.RefreshList();
 
          // WinXP : Enable tree view Vista-style with expand/collapse lines
-         SetWindowTheme(appList.lvApps.Handle, "Explorer", null);
-         SetWindowTheme(objectList.lvObjects.Handle, "Explorer", null);
+         if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+         {
+            SetWindowTheme(appList.lvApps.Handle, "Explorer", null);
+            SetWindowTheme(objectList.lvObjects.Handle, "Explorer", null);
+         }
       }
 
       private void exitToolStripMenuItem_Click(object sender, System.EventArgs e)

@@ -377,6 +377,12 @@ namespace DotNetBrowser.UserControls
 
         private void retrieveMetadataWorker_DoWorkMulti(object sender, DoWorkEventArgs e)
         {
+            ObjectListExportParams exportParams = e.Argument as ObjectListExportParams;
+            if (exportParams != null)
+            {
+                ExportList(exportParams, e);
+                return;
+            }
             ObjectListSortParams sortParams = (ObjectListSortParams)e.Argument;
             _metadataRetrievalException = null;
 
@@ -424,6 +430,44 @@ namespace DotNetBrowser.UserControls
             {
                 e.Cancel = true;
             }
+        }
+
+        /// <summary>
+        /// Writes one line per object (its name, then the metadata columns of the list) to the export file.
+        /// </summary>
+        private void ExportList(ObjectListExportParams exportParams, DoWorkEventArgs e)
+        {
+            using (var writer = new System.IO.StreamWriter(exportParams.FileName))
+            {
+                writer.WriteLine(string.Join(",", lvObjects.Columns.Cast<ColumnHeader>().Select(c => CsvField(c.Text))));
+                for (int i = 0; i < _keyList.Count; i++)
+                {
+                    if (_retrieveMetadataWorker.CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
+                    StateServerKey key = _keyList[i].StateServerKey;
+                    ReadMetadataResult result = DataAccessor.CreateDataAccessor(key.ToManagementKey(), false).ReadMetadata(ReadOptions.ReturnMetadata);
+                    if (result.Status == StateServerResult.NotFound)
+                    {
+                        continue;
+                    }
+                    ObjectItem item = new ObjectItem();
+                    item.Text = key.ToDisplayString() ?? SortableSydavanKey.BytesToHexString(key.ToByteArray());
+                    item.UpdateSubItems(result.Metadata);
+                    writer.WriteLine(string.Join(",", item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => CsvField(s.Text))));
+                    if ((i + 1) % 100 == 0)
+                    {
+                        _retrieveMetadataWorker.ReportProgress((int)((i + 1) * 100L / _keyList.Count));
+                    }
+                }
+            }
+        }
+
+        private static string CsvField(string text)
+        {
+            return "\"" + text.Replace("\"", "\"\"") + "\"";
         }
 
         private void RetrieveMetadataWorkItem(object sortableSydavanKeyObj)
@@ -1035,7 +1079,6 @@ namespace DotNetBrowser.UserControls
             this.exportToFileToolStripMenuItem.Name = "exportToFileToolStripMenuItem";
             this.exportToFileToolStripMenuItem.Size = new Size(179, 22);
             this.exportToFileToolStripMenuItem.Text = "&Export List to File...";
-            this.exportToFileToolStripMenuItem.Visible = false;
             this.exportToFileToolStripMenuItem.Click += new EventHandler(this.exportToFileToolStripMenuItem_Click);
             // 
             // objectImageList
@@ -1102,7 +1145,6 @@ namespace DotNetBrowser.UserControls
             this.toolExport.Name = "toolExport";
             this.toolExport.Size = new Size(23, 22);
             this.toolExport.Text = "Export List to File...";
-            this.toolExport.Visible = false;
             this.toolExport.Click += new EventHandler(this.exportToFileToolStripMenuItem_Click);
             // 
             // createTime
