@@ -85,7 +85,7 @@ namespace Sydavan.Client
             if (_keyString == null && _key != null)
             {
                 string[] r = Wire.Call("SYD.KEYNAME", _appId.ToString(), Wire64);
-                if (r.Length > 1 && r[1].Length > 0) _keyString = Wire.Text(r[1]);
+                if (r.Length > 1 && r[0] == "OK" && r[1] != "-") _keyString = Wire.Text(r[1]);
             }
             return _keyString;
         }
