@@ -101,7 +101,17 @@ namespace Sydavan.Client.QuerySupport
             var root = new RootReplacer();
             root.Visit(rest);
             MethodInfo load = typeof(NamedCache).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Instance).MakeGenericMethod(root.ElementType);
-            IQueryable objects = Queryable.AsQueryable((IEnumerable)load.Invoke(_cache, new object[] { filter }));
+            IEnumerable loaded;
+            try
+            {
+                loaded = (IEnumerable)load.Invoke(_cache, new object[] { filter });
+            }
+            catch (TargetInvocationException e)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                throw;
+            }
+            IQueryable objects = Queryable.AsQueryable(loaded);
             root.Replacement = Expression.Constant(objects);
             Expression local = root.Visit(rest);
             if (typeof(IQueryable).IsAssignableFrom(local.Type)) return objects.Provider.CreateQuery(local);
