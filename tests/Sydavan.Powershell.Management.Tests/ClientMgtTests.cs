@@ -1,0 +1,21 @@
+namespace Sydavan.Powershell.Management.Tests;
+
+/// <summary>020's own object model (what the console uses beside the cmdlets), run in pwsh against the stand-in.</summary>
+public sealed class ClientMgtTests : IDisposable
+{
+    readonly PwshSession _s = new();
+
+    public void Dispose() => _s.Dispose();
+
+    [Fact]
+    public void TheLocalStoreHasItsHeatMapAndNoStoreAccessWithoutTheGeoServerLicence()
+    {
+        string output = _s.Run(@"
+            Run { $r = New-Object Sydavan.ClientMgt.SydavanRoot; $r.LocalStore.HeatMap.Refresh(); 'idle parts on this host=' + @($r.LocalStore.HeatMap | Where-Object { $_.HostIP.ToString() -eq '127.0.0.1' -and $_.Status -eq 'Idle' }).Count }
+            Run { $r = New-Object Sydavan.ClientMgt.SydavanRoot; $r.LocalStore.RemoteClients.Refresh(); 'remote clients=' + $r.LocalStore.RemoteClients.Count }
+            Run { $r = New-Object Sydavan.ClientMgt.SydavanRoot; 'store access=' + ($null -eq $r.StoreAccessConfigurations) + ' client config=' + ($null -eq $r.RemoteClientConfig) }");
+        Assert.Contains("idle parts on this host=1024", output);
+        Assert.Contains("remote clients=0", output);
+        Assert.Contains("store access=True client config=True", output);
+    }
+}
