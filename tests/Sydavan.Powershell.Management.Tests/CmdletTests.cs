@@ -29,9 +29,13 @@ public sealed class CmdletTests : IDisposable
             Run { Set-HostParameters -HostAddress 127.0.0.1 -ServerPort 7210 }
             Run { Remove-Host -HostAddress 127.0.0.1 -Wait $true }
             Run { Set-HostParameters -HostAddress 127.0.0.1 -ServerPort 7210 -AutoJoin $true }
-            Run { $p = Get-HostParameters -HostAddress 127.0.0.1; 'port=' + $p.ServerPort + ' autojoin=' + $p.AutoJoin }");
+            Run { $p = Get-HostParameters -HostAddress 127.0.0.1; 'port=' + $p.ServerPort + ' autojoin=' + $p.AutoJoin }
+            Run { Set-HostParameters -HostAddress 127.0.0.1 -LicenseKey ABCD-1234 }
+            Run { 'key=' + (Get-HostParameters -HostAddress 127.0.0.1).LicenseKey + '.' }");
         Assert.Contains("ERROR: Cannot change network interface, subnet mask, multicast usage, multicast IP address, or ports unless host is inactive.", output);
         Assert.Contains("port=7210 autojoin=True", output);
+        Assert.Contains("ERROR: The license key is not valid.", output);
+        Assert.Contains("key=.", output);
     }
 
     [Fact]

@@ -150,19 +150,27 @@ namespace StateServer.Commands
             }
         }
 
-        /// <summary>MGT_SETHOST hostId name=value... → OK | NotFound: stores the host's parameters.</summary>
+        /// <summary>MGT_SETHOST hostId name=value... → OK | NotFound | Fail: stores the host's parameters.
+        /// A new licence key goes to the licence server, which refuses it.</summary>
         [Command("MGT_SETHOST")]
         static string SetHost(Session s, string[] a)
         {
             if (!IsThisHost(a[0])) return "NotFound";
+            var values = new Dictionary<string, string>();
+            foreach (var pair in a.Skip(1))
+            {
+                int eq = pair.IndexOf('=');
+                string value = pair.Substring(eq + 1);
+                bool list = value.Contains(',');                                         // licensekey, peer_ip: all zeros is none
+                if (eq > 0) values[pair.Substring(0, eq)] = list && value.Trim('0', ',').Length == 0 ? "-" : value;
+            }
             lock (s.Grid.Sync)
             {
-                foreach (var pair in a.Skip(1))
-                {
-                    int eq = pair.IndexOf('=');
-                    if (eq > 0 && s.Grid.Mgt.Params.ContainsKey(pair.Substring(0, eq)))
-                        s.Grid.Mgt.Params[pair.Substring(0, eq)] = pair.Substring(eq + 1);
-                }
+                var p = s.Grid.Mgt.Params;
+                if (values.TryGetValue("licensekey", out var key) && key != p["licensekey"])
+                    return Fail(-3, 6);                                                   // BAD_VALUE, VAL_BAD_LIC_KEY
+                foreach (var v in values)
+                    if (p.ContainsKey(v.Key)) p[v.Key] = v.Value;
             }
             return "OK";
         }
