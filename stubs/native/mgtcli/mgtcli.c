@@ -462,7 +462,7 @@ int Climgt_flush_read_data(void) { return STAT_GOOD; }
 static void put_text(char *out, const char *s)
 {
     char tmp[1024];
-    size_t n = s ? strnlen(s, 700) : 0;
+    size_t n = s ? strnlen(s, 300) : 0; /* app name, directory and file id are shorter (020 checks them) */
     sprintf(out + strlen(out), " %s", wire_b64((const unsigned char *)(s ? s : ""), n, tmp));
 }
 
