@@ -1,4 +1,5 @@
 using Aldator.Client;
+using GridDeployment = Aldator.Client.GridDeployment;
 using Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel;
 using Aldator.Modules.DigitalTwin.RulesEngine.ModelParser;
 using Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Parser;
