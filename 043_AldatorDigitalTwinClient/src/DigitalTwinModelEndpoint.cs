@@ -162,7 +162,7 @@ namespace Aldator.DigitalTwin.Client
             }
 
             // An existing instance is reported as Updated rather than as an error.
-            if (response == SmiResponseStatus.Exists)
+            if (response == SmiResponseStatus.ObjectAlreadyExists)
             {
                 // The instance already existed.
                 return CreateResult.Updated;
@@ -203,7 +203,7 @@ namespace Aldator.DigitalTwin.Client
             }
 
             // A missing instance is a normal result here, not an exception.
-            if (response == SmiResponseStatus.NotFound)
+            if (response == SmiResponseStatus.ObjectNotFound)
             {
                 // Digital Twin instance was not found.
                 return DeleteResult.NotFound;
@@ -327,7 +327,7 @@ namespace Aldator.DigitalTwin.Client
                     {
                         // The model threw while handling the call, and the error text comes back
                         // in the payload rather than in ErrorData.
-                        case SmiResponseStatus.UnhandledException:
+                        case SmiResponseStatus.AppLogicError:
                             {
                                 var errorDataBytes = parsed.Payload;
                                 if (errorDataBytes == null || errorDataBytes.Length == 0)
@@ -338,12 +338,12 @@ namespace Aldator.DigitalTwin.Client
                                 throw new AldatorModuleException($"The Digital Twin model '{modelName}' and object ID '{objectId}' threw an unhandled exception:{Environment.NewLine}{Encoding.UTF8.GetString(errorDataBytes)}");
                             }
 
-                        case SmiResponseStatus.InvalidOperation:
+                        case SmiResponseStatus.UnknownOperation:
                             throw new InvalidOperationException($"The specified operation ID was not defined in the DT model '{modelName}' and object ID '{objectId}'.");
 
                         // This status is reported as a failure during Init/InitAsync of the model
                         // instance.
-                        case SmiResponseStatus.StoreTransactionFailed:
+                        case SmiResponseStatus.MessageProcessingError:
                             throw new AldatorModuleException($"The DT model '{modelName}' and object ID '{objectId}' threw an unhandled exception during Init/InitAsync.");
                     }
 
@@ -384,7 +384,7 @@ namespace Aldator.DigitalTwin.Client
             // InvalidOperationException.
             await _cache.ClearAsync();
 
-            return new AldatorClientCacheResult(null, CacheOperationStatus.All, null);
+            return new AldatorClientCacheResult(null, CacheOperationStatus.CacheCleared, null);
         }
 
         /// <summary>
@@ -398,12 +398,12 @@ namespace Aldator.DigitalTwin.Client
             switch (response.Result)
             {
                 case ServerResult.Retrieved:
-                    return new AldatorClientCacheResult(key, CacheOperationStatus.Hit, response.Value);
+                    return new AldatorClientCacheResult(key, CacheOperationStatus.ObjectRetrieved, response.Value);
 
                 // A missing key is a Miss rather than an exception, but reading Value on that
                 // result throws KeyNotFoundException, so callers check Status first.
-                case ServerResult.NoSuchObject:
-                    return new AldatorClientCacheResult(key, CacheOperationStatus.Miss, null);
+                case ServerResult.NotFound:
+                    return new AldatorClientCacheResult(key, CacheOperationStatus.NotFound, null);
 
                 default:
                     throw new Exception($"Unexpected server result {response.Result} returned from service during Get operation.");
@@ -425,7 +425,7 @@ namespace Aldator.DigitalTwin.Client
             {
                 case ServerResult.Added:
                 case ServerResult.Updated:
-                    return new AldatorClientCacheResult(key, CacheOperationStatus.Put, null);
+                    return new AldatorClientCacheResult(key, CacheOperationStatus.ObjectPut, null);
 
                 default:
                     throw new Exception($"Unexpected server result {response.Result} returned from service during Put operation.");
@@ -445,8 +445,8 @@ namespace Aldator.DigitalTwin.Client
                 // Removing a missing key counts as success, because Removed and NoSuchObject both
                 // give Remove. Repeated removes of the same key therefore do not throw.
                 case ServerResult.Removed:
-                case ServerResult.NoSuchObject:
-                    return new AldatorClientCacheResult(key, CacheOperationStatus.Remove, null);
+                case ServerResult.NotFound:
+                    return new AldatorClientCacheResult(key, CacheOperationStatus.ObjectRemoved, null);
 
                 default:
                     throw new Exception($"Unexpected server result {response.Result} returned from service during Remove operation.");
@@ -496,10 +496,10 @@ namespace Aldator.DigitalTwin.Client
             {
                 switch (Status)
                 {
-                    case CacheOperationStatus.Hit:
+                    case CacheOperationStatus.ObjectRetrieved:
                         return _value;
 
-                    case CacheOperationStatus.Miss:
+                    case CacheOperationStatus.NotFound:
                         throw new KeyNotFoundException("The object was not found.");
                 }
 
