@@ -9,9 +9,9 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Tests;
 
 public class RuleExecutionTests
 {
-    private static (RuleBasedDigitalTwinModel Twin, RuleBasedTwinMessageProcessor Processor) CreateTwin(string id)
+    private static (RuleBasedDigitalTwinModel Twin, RuleBasedTwinMessageProcessor Processor) CreateTwin(string id, string json = ThermostatModel.Json)
     {
-        var definition = JsonConvert.DeserializeObject<RuleBasedModelDefinition>(ThermostatModel.Json)!;
+        var definition = JsonConvert.DeserializeObject<RuleBasedModelDefinition>(json)!;
         var twin = new RuleBasedDigitalTwinModel { ModelDefinition = definition };
         twin.Init(id, definition.ModelName);
         return (twin, new RuleBasedTwinMessageProcessor(definition));
@@ -80,5 +80,37 @@ public class RuleExecutionTests
         var spike = Assert.Single(context.Alerts, a => a.Title.Contains("spike"));
         Assert.Equal("warning", spike.Severity);
         Assert.Contains("'Temperature'", spike.Message);
+    }
+
+    [Fact]
+    public async Task DataCollectionFlaggedByTheTrainedAlgorithmRaisesAnAlertAndAnEvent()
+    {
+        var json = ThermostatModel.Json.Replace("\"PropertyAnomalyDetectionDefinitions\": [", """
+            "EventListDefinitions": [ { "Name": "Anomalies", "DataCollectionName": "Readings", "RetentionPolicy": { "MaxCount": 10, "ExpirationInDays": 1 } } ],
+            "DataCollectionAnomalyDetectionDefinitions": [
+              { "DataCollectionName": "Readings", "IsAutomated": true, "MachineLearningAlgorithmReferenceName": "HeatDetector", "Severity": "error", "EventListName": "Anomalies" }
+            ],
+            "PropertyAnomalyDetectionDefinitions": [
+            """);
+        var (twin, processor) = CreateTwin("t1", json);
+        var context = new TestProcessingContext();
+        context.Providers["HeatDetector"] = new ThresholdDetector(50);
+
+        await processor.ProcessMessageAsync(context, twin, Message("45"));
+        Assert.DoesNotContain(context.Alerts, a => a.Title.StartsWith("Anomaly detected"));
+
+        await processor.ProcessMessageAsync(context, twin, Message("60"));
+        var alert = Assert.Single(context.Alerts, a => a.Title.StartsWith("Anomaly detected"));
+        Assert.Equal("error", alert.Severity);
+        var recorded = Assert.Single(twin.EventLists["Anomalies"]);
+        Assert.Equal(60, double.Parse(recorded.Properties["Temperature"].Value));
+    }
+
+    /// <summary>A trained algorithm as the host hands it in: an anomaly above a threshold.</summary>
+    private sealed class ThresholdDetector(float threshold) : Aldator.Modules.DigitalTwin.Abstractions.IAnomalyDetectionProvider
+    {
+        public bool DetectAnomaly(Dictionary<string, float> data) => data.Values.Any(v => v > threshold);
+
+        public Task ReportAnomalyDataAsync(Dictionary<string, float> data, bool isAnomaly) => Task.CompletedTask;
     }
 }
