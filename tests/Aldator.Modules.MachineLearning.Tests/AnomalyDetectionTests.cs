@@ -46,7 +46,10 @@ public class AnomalyDetectionTests
             var result = results[nameof(BinaryClassificationAlgorithm.SymbolicSgdLogisticRegression)];
             Assert.True(result.Metrics.Accuracy > 0.9, $"accuracy {result.Metrics.Accuracy}");
 
-            // Saved as the grid stores it, then loaded by the anomaly detection provider the twins use.
+            // Stored in the grid as a rule model's deployment stores it, then loaded from there by the
+            // anomaly detection provider the twins use.
+            using var server = StateServer.Server.Start(0);
+            var connectionString = $"bootstrapGateways=127.0.0.1:{server.Port}";
             var saved = result.PredictionModel.GetAlgorithmAsMemoryStream(result.PredictionModel.Transformer).ToArray();
             var info = new MachineLearningTrainedAlgorithmInfo
             {
@@ -55,7 +58,9 @@ public class AnomalyDetectionTests
                 AlgorithmType = BinaryClassificationAlgorithm.SymbolicSgdLogisticRegression,
                 ColumnMappings = Mappings,
             };
-            var detector = new AnomalyDetectionManager(info, saved, null!, null);
+            var settings = new MachineLearningAlgorithmRetrainingSettings { DigitalTwinModelName = "Thermostat", AlgorithmReferenceName = "HeatDetector" };
+            await AnomalyDetectionManager.AddRuleBasedAlgorithmAndMetadataToStore("Thermostat", connectionString, info, settings, saved, null);
+            var detector = new AnomalyDetectionManager("Thermostat", "HeatDetector", connectionString, null);
 
             Assert.True(detector.DetectAnomaly(new Dictionary<string, float> { ["Temperature"] = 8.5f, ["Pressure"] = 1 }));
             Assert.False(detector.DetectAnomaly(new Dictionary<string, float> { ["Temperature"] = 2, ["Pressure"] = 1 }));
