@@ -83,6 +83,39 @@ public class RuleExecutionTests
     }
 
     [Fact]
+    public async Task RisingValuesAfterAFlatPeriodAreReportedAsATrendChange()
+    {
+        var json = ThermostatModel.Json.Replace(
+            "{ \"PropertyName\": \"Temperature\", \"SpikeDetectionEnabled\": true, \"SpikeSeverity\": \"warning\", \"Size\": 20 }",
+            "{ \"PropertyName\": \"Temperature\", \"TrendDetectionEnabled\": true, \"TrendSeverity\": \"info\", \"TrendDetectionThreshold\": 10, \"TrendDetectionTimeFrameInSeconds\": 60, \"Size\": 50 }");
+        var (twin, processor) = CreateTwin("t1", json);
+        var context = new TestProcessingContext();
+
+        async Task SendAsync(double temperature)
+        {
+            context.Now = context.Now.AddSeconds(1);
+            await processor.ProcessMessageAsync(context, twin, Message(temperature.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+        }
+
+        for (var i = 0; i < 120; i++)
+        {
+            await SendAsync(20);
+        }
+
+        Assert.DoesNotContain(context.Alerts, a => a.Message.Contains("change in trend"));
+
+        for (var i = 1; i <= 60; i++)
+        {
+            await SendAsync(20 + i * 0.1);
+        }
+
+        var trends = context.Alerts.Where(a => a.Message.Contains("change in trend")).ToList();
+        Assert.NotEmpty(trends);
+        Assert.All(trends, t => Assert.Equal("info", t.Severity));
+        Assert.All(trends, t => Assert.Contains("going Up", t.Message));
+    }
+
+    [Fact]
     public async Task DataCollectionFlaggedByTheTrainedAlgorithmRaisesAnAlertAndAnEvent()
     {
         var json = ThermostatModel.Json.Replace("\"PropertyAnomalyDetectionDefinitions\": [", """
