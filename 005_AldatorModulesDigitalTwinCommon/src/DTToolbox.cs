@@ -17,8 +17,8 @@ namespace Aldator.Modules.DigitalTwin.Common
 {
     public enum DigitalTwinModelType
     {
-        Standard = 0,
-        RuleBased
+        RTDT = 0,
+        RuleBasedDT
     }
 
     public static class DTToolbox

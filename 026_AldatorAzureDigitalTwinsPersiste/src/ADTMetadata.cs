@@ -16,7 +16,9 @@ public enum ModelDefinitionSource
     /// <summary>The DTDL was loaded from a compressed ZIP archive.</summary>
     ModelZip,
     /// <summary>The DTDL was supplied via a command-line parameter.</summary>
-    CommandLineParameter
+    CommandLineParameter,
+    /// <summary>The DTDL was named in a file of command-line parameters.</summary>
+    CommandLineParamsFile
 }
 
 /// <summary>

@@ -9,7 +9,7 @@ using Aldator.Modules.Common;
 using Aldator.Modules.Common.PersistenceProviderDefinitions;
 using Aldator.Modules.DigitalTwin.Abstractions;
 using Aldator.Modules.DigitalTwin.Common;
-using AldaTor.Modules.DigitalTwin.RulesEngine.Common;
+using Aldator.Modules.DigitalTwin.RulesEngine.Common;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;

@@ -633,16 +633,16 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                 // dropped.
                 switch (prop.Type)
                 {
-                    case ModelPropertyType.Double:
+                    case ModelPropertyType.Number:
                         propType = typeof(double);
                         break;
-                    case ModelPropertyType.Bool:
+                    case ModelPropertyType.Boolean:
                         propType = typeof(bool);
                         break;
                     case ModelPropertyType.String:
                         propType = typeof(string);
                         break;
-                    case ModelPropertyType.DateTimeOffset:
+                    case ModelPropertyType.DateTimeString:
                         propType = typeof(DateTime);
                         break;
                 }
@@ -688,16 +688,16 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
 
                 switch (msgInProp.Type)
                 {
-                    case ModelPropertyType.Double:
+                    case ModelPropertyType.Number:
                         propType = typeof(double);
                         break;
-                    case ModelPropertyType.Bool:
+                    case ModelPropertyType.Boolean:
                         propType = typeof(bool);
                         break;
                     case ModelPropertyType.String:
                         propType = typeof(string);
                         break;
-                    case ModelPropertyType.DateTimeOffset:
+                    case ModelPropertyType.DateTimeString:
                         propType = typeof(DateTime);
                         break;
                 }
@@ -979,7 +979,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
         /// <param name="inlineScheme">If true,the model's complex properties schema (e.g. custom .Net types or enums) are produced inline, 
         /// as the part of the property declaration. If false, property types declarations are placed into the separate element of the 
         /// model json file, and only the $id of the corresponding json schema is provided with the property type declaration.</param>
-        public static (Schema, object, string) BuildTypeSchema(List<ComplexCommonSchema> schemas, string complexSchemaBaseName,
+        public static (Schema cSchema, object cSchemaValue, string itemSchemaName) BuildTypeSchema(List<ComplexCommonSchema> schemas, string complexSchemaBaseName,
             string propertyName, Type propertyType, bool inlineScheme, int version, ref int iteration)
         {
             (Schema cSchema, object cSchemaValue, string itemSchemaName) result = (Schema.Unknown, "unsupported", "unsupported");

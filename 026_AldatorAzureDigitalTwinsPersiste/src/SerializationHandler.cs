@@ -31,7 +31,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
         /// <summary>
         /// AldaTor RTDT component name for azure persistence
         /// </summary>
-        public const string AldaTorRtdtComponentName = "aldator_rtdt";
+        public const string ADT_RTDT_COMPONENT = "aldator_rtdt";
 
         /// <summary>
         /// The PersistenceManager will call this to create an ADT DTO from an RTDT
@@ -48,7 +48,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
             AzureDigitalTwinDTO dto = new AzureDigitalTwinDTO()
             {
                 TwinId = instanceId,
-                ComponentName = AldaTorRtdtComponentName,
+                ComponentName = ADT_RTDT_COMPONENT,
                 ModelId = modelId
             };
 
@@ -689,7 +689,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
             AzureDigitalTwinDTO dto = new AzureDigitalTwinDTO()
             {
                 TwinId = instanceId,
-                ComponentName = AldaTorRtdtComponentName,
+                ComponentName = ADT_RTDT_COMPONENT,
                 ModelId = modelId
             };
 
@@ -705,7 +705,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                     case Modules.DigitalTwin.RulesEngine.Common.DataModel.ModelPropertyType.Boolean:
                         dtoValue = Convert.ToBoolean(prop.Value.Value);
                         break;
-                    case Modules.DigitalTwin.RulesEngine.Common.DataModel.ModelPropertyType.DateTime:
+                    case Modules.DigitalTwin.RulesEngine.Common.DataModel.ModelPropertyType.DateTimeString:
                         // When the value is a string, Convert.ToDateTime parses it with the
                         // current culture's formats.
                         dtoValue = Convert.ToDateTime(prop.Value.Value);
