@@ -147,9 +147,9 @@ namespace Aldator.Azure
             return this.IsInitialized;
         }
 
-        public async Task AuthenticateAsync(bool recreateAzureADAuth, System.Windows.Forms.Control control = null)
+        public async Task AuthenticateAsync(bool interactive, System.Windows.Forms.Control control = null)
         {
-            if (recreateAzureADAuth || _authenticator is null)
+            if (interactive || _authenticator is null)
             {
                 _authenticator = new AzureADAuth(CurrentConnection.ApplicationId,
                                                   CurrentConnection.TenantId,
@@ -166,7 +166,7 @@ namespace Aldator.Azure
                 handle = control.Handle;
             }
 
-            var result = await _authenticator.AcquireTokenAsync(handle, CurrentConnection.UserAccountName);
+            var result = await _authenticator.AcquireTokenAsync(handle, CurrentConnection.UserAccountName, interactive);
             if (result != null)
             {
                 CurrentConnection.TokenType = result.TokenType;
@@ -184,7 +184,7 @@ namespace Aldator.Azure
         {
             if (CurrentConnection.AccessTokenExpiresOn.ToLocalTime() < DateTimeOffset.Now)
             {
-                await AuthenticateAsync(recreateAzureADAuth: false);
+                await AuthenticateAsync(interactive: false);
             }
         }
 
@@ -626,7 +626,7 @@ namespace Aldator.Azure
                                   this.TaskCancelled(asyncOp.UserSuppliedState), asyncOp);
         }
 
-        public bool RetrieveSYDAVANStoresDetails(out string strMessage)
+        public bool RetrieveSYDAVANStoresDetails(ref string strMessage)
         {
             bool bSuccess = false;
             List<AldaTorStoreInfo> runningStoreServers = new List<AldaTorStoreInfo>();
@@ -825,7 +825,8 @@ namespace Aldator.Azure
 
         public async Task<string> UpgradeAldaTorVersionAsync(string storeName)
         {
-            string customPowerShellConfigScriptFileUri = 
+            // Setting ALDATOR_AZURE_UPGRADE_SCRIPT_URL; the published script when unset.
+            string customPowerShellConfigScriptFileUri = Environment.GetEnvironmentVariable("ALDATOR_AZURE_UPGRADE_SCRIPT_URL") ??
                 "https://static.vendor.example/azure_artifacts/ConfigureScaleSetInstance.ps1";
 
             string possibleResult = string.Empty;

@@ -3,7 +3,8 @@ namespace Aldator.Azure;
 public class Constants
 {
     // Artifacts / Scripts
-    public const string ArtifactsPublicUrl = @"https://static.artifacts-host.example/azure_artifacts/";
+    // Setting ALDATOR_AZURE_ARTIFACTS_URL; the published artifacts location when unset.
+    public static readonly string ArtifactsPublicUrl = System.Environment.GetEnvironmentVariable("ALDATOR_AZURE_ARTIFACTS_URL") ?? @"https://static.artifacts-host.example/azure_artifacts/";
     public const string AldaTorCustomScriptFileName = @"ConfigureScaleSetInstance.ps1";
     public const string AldaTorNICName = "SYDAVAN_NIC";
     public const string SydavanInstallerFileName = @"sydavan_setup64.msi";

@@ -7,7 +7,8 @@ namespace Aldator.Azure
 {
     public static class WhatsMyIp
     {
-        private const string _whatsMyIpUrl = "http://203.0.113.10/whatsmyip.php";
+        // Setting ALDATOR_WHATSMYIP_URL; the published address when unset.
+        private static readonly string _whatsMyIpUrl = Environment.GetEnvironmentVariable("ALDATOR_WHATSMYIP_URL") ?? "http://203.0.113.10/whatsmyip.php";
         private static IPAddress _myIp = IPAddress.None;
 
         public static IPAddress Retrieve()
