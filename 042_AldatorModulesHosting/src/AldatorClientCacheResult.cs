@@ -29,8 +29,8 @@ internal class AldatorClientCacheResult : ICacheResult
 			// get and InvalidOperationException after clear, put or remove.
 			return Status switch
 			{
-				CacheOperationStatus.Success => _value,
-				CacheOperationStatus.KeyNotFound => throw new KeyNotFoundException("The object was not found."),
+				CacheOperationStatus.ObjectRetrieved => _value,
+				CacheOperationStatus.NotFound => throw new KeyNotFoundException("The object was not found."),
 				_ => throw new InvalidOperationException("Value is only returned from Get() operations."),
 			};
 		}

@@ -23,7 +23,7 @@ internal class AldatorClientSharedData : ISharedData
 	public async Task<ICacheResult> ClearAsync()
 	{
 		await _cache.ClearAsync();
-		return new AldatorClientCacheResult(null, CacheOperationStatus.ClearSuccess, null);
+		return new AldatorClientCacheResult(null, CacheOperationStatus.CacheCleared, null);
 	}
 
 	public async Task<ICacheResult> GetAsync(string key)
@@ -34,8 +34,8 @@ internal class AldatorClientSharedData : ISharedData
 		// throws.
 		return res.Result switch
 		{
-			ServerResult.Retrieved => new AldatorClientCacheResult(key, CacheOperationStatus.Success, res.Value),
-			ServerResult.NotFound => new AldatorClientCacheResult(key, CacheOperationStatus.KeyNotFound, null),
+			ServerResult.Retrieved => new AldatorClientCacheResult(key, CacheOperationStatus.ObjectRetrieved, res.Value),
+			ServerResult.NotFound => new AldatorClientCacheResult(key, CacheOperationStatus.NotFound, null),
 			_ => throw new Exception($"Unexpected server result {res.Result} returned from service during Get operation.")
 		};
 	}
@@ -48,7 +48,7 @@ internal class AldatorClientSharedData : ISharedData
 		// two apart.
 		return res.Result switch
 		{
-			ServerResult.Added or ServerResult.Updated => new AldatorClientCacheResult(key, CacheOperationStatus.UpdateSuccess, null),
+			ServerResult.Added or ServerResult.Updated => new AldatorClientCacheResult(key, CacheOperationStatus.ObjectPut, null),
 			_ => throw new Exception($"Unexpected server result {res.Result} returned from service during Put operation.")
 		};
 	}
@@ -60,7 +60,7 @@ internal class AldatorClientSharedData : ISharedData
 		// Removing an absent key also counts as success, so repeated removes don't fail.
 		return res.Result switch
 		{
-			ServerResult.Removed or ServerResult.NotFound => new AldatorClientCacheResult(key, CacheOperationStatus.RemoveSuccess, null),
+			ServerResult.Removed or ServerResult.NotFound => new AldatorClientCacheResult(key, CacheOperationStatus.ObjectRemoved, null),
 			_ => throw new Exception($"Unexpected server result {res.Result} returned from service during Remove operation.")
 		};
 	}

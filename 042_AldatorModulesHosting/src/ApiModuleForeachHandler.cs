@@ -99,10 +99,10 @@ namespace Aldator.Modules.Hosting
             var processResult = _parallelApiProcessor.Evaluate(processContext, readResponse.Value, param);
             switch (processResult)
             {
-                case ProcessingResult.SuccessObjectDeleted:
+                case ProcessingResult.DeleteObjectAndAbortProcessing:
                     context.Cache.Remove(key);
                     break;
-                case ProcessingResult.SuccessObjectUpdated:
+                case ProcessingResult.Success:
                     CacheResponse<string, TSydavanObject> updateResponse;
                     
                     if (_lockingMode == ApiProcessorLockingMode.Exclusive)
@@ -123,7 +123,7 @@ namespace Aldator.Modules.Hosting
                             $"Failed to update object with key '{key}' in cache. ServerResult: {updateResponse.Result}");
                     }
                     break;
-                case ProcessingResult.SuccessObjectUnchanged:
+                case ProcessingResult.NoChanges:
                     // With nothing to write, an exclusive lock still has to be released with the
                     // read's token; shared reads hold no lock.
                     if (_lockingMode == ApiProcessorLockingMode.Exclusive)

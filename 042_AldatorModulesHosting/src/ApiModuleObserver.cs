@@ -2,6 +2,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Aldator.Client;
 using Aldator.Modules.Abstractions;
+using ExpirationType = Aldator.Modules.Abstractions.ExpirationType;
 using Aldator.Modules.Common;
 using System.Buffers.Text;
 using System.Reflection;
@@ -47,7 +48,7 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
         _persistenceProviderConfig = PersistenceProviderConfig<TSydavanObject>.Retrieve(
             ModuleName, ModulePackage, Logger, _moduleOptions.Deserializer, _moduleOptions.Serializer, _moduleOptions.IsJsonSerializer);
 
-        if (_persistenceProviderConfig.BackingStorePolicy.HasFlag(BackingStorePolicy.Save) &&
+        if (_persistenceProviderConfig.BackingStorePolicy.HasFlag(BackingStorePolicy.WriteBehind) &&
             _persistenceProviderConfig.WriteBehindInterval > TimeSpan.Zero)
         {
             ServiceEvents.SetStoreObjectHandler(_cache,
@@ -85,7 +86,7 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
                 return new SmiResponsePayload
                 {
                     Payload = null,
-                    ResponseStatus = SmiResponseStatus.UnknownOperationTypeError
+                    ResponseStatus = SmiResponseStatus.UnknownOperation
                 }.ToBytes();
             }
 
@@ -113,8 +114,8 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
 
             switch (cacheResponse.Result)
             {
-                case ServerResult.Succeeded:
-                case ServerResult.Exists:
+                case ServerResult.Retrieved:
+                case ServerResult.Added:
                     break;
                 case ServerResult.NotFound:
                     Logger.LogDebug(
@@ -124,7 +125,7 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
                     return new SmiResponsePayload
                     {
                         Payload = default,
-                        ResponseStatus = SmiResponseStatus.ObjectNotFoundError
+                        ResponseStatus = SmiResponseStatus.ObjectNotFound
                     }.ToBytes();
                 default: // Unexpected result
                     Logger.LogError(
@@ -177,7 +178,7 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
                     case ProcessingResult.NoChanges:
                         await _cache.ReleaseExclusiveLockAsync(smiRequestPayload.StringKey, cacheResponse.LockToken);
                         break;
-                    case ProcessingResult.RemoveObject:
+                    case ProcessingResult.DeleteObjectAndAbortProcessing:
                         await _cache.RemoveLockedAsync(smiRequestPayload.StringKey, cacheResponse.LockToken);
                         break;
                     default:
@@ -191,7 +192,7 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
                     case ProcessingResult.Success:
                         await _cache.UpdateAsync(smiRequestPayload.StringKey, ossObject);
                         break;
-                    case ProcessingResult.RemoveObject:
+                    case ProcessingResult.DeleteObjectAndAbortProcessing:
                         await _cache.RemoveAsync(smiRequestPayload.StringKey);
                         break;
                     case ProcessingResult.NoChanges:
@@ -250,11 +251,11 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
                 throw new NotSupportedException($"Lock mode '{lockingMode}' is not supported.");
         }
 
-        if (cacheResponse.Result == ServerResult.Exists && lockingMode == ApiProcessorLockingMode.Exclusive)
+        if (cacheResponse.Result == ServerResult.Added && lockingMode == ApiProcessorLockingMode.Exclusive)
         {
             // We need to do a new read exclusive to get the lock token.
             cacheResponse = await _cache.ReadExclusiveAsync(objectId);
-            if (cacheResponse.Result != ServerResult.Succeeded)
+            if (cacheResponse.Result != ServerResult.Retrieved)
             {
                 Logger.LogError("Failed to retrieve the newly created object '{ObjectId}' after adding it to the cache.", objectId);
                 return cacheResponse;
@@ -274,7 +275,7 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
     {
         TSydavanObject? ossObject = default;
 
-        if (_persistenceProviderConfig.BackingStorePolicy.HasFlag(BackingStorePolicy.Load))
+        if (_persistenceProviderConfig.BackingStorePolicy.HasFlag(BackingStorePolicy.LoadThrough))
         {
             // We are able to load.
             ossObject = await _persistenceProviderConfig.PersistenceProvider.LoadAsync(objectId);
@@ -307,7 +308,7 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
 
         switch (newObjectPolicy.ExpirationType)
         {
-            case ExpirationType.Idle:
+            case ExpirationType.Sliding:
                 createOptionsBuilder.TimeoutType = TimeoutType.Sliding;
                 break;
             case ExpirationType.Absolute:
@@ -317,7 +318,7 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
                 throw new NotSupportedException($"Unsupported expiration type {newObjectPolicy.ExpirationType}");
         }
 
-        if (_persistenceProviderConfig.BackingStorePolicy.HasFlag(BackingStorePolicy.Save) &&
+        if (_persistenceProviderConfig.BackingStorePolicy.HasFlag(BackingStorePolicy.WriteBehind) &&
             _persistenceProviderConfig.WriteBehindInterval > TimeSpan.Zero)
         {
             createOptionsBuilder.BackingStoreEventInterval = _persistenceProviderConfig.WriteBehindInterval;

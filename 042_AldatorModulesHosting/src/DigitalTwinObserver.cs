@@ -2,7 +2,7 @@ using AsyncKeyedLock;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
-using AldaTor.AzureDigitalTwins.PersistenceProvider;
+using Aldator.AzureDigitalTwins.PersistenceProvider;
 using Aldator.Client;
 using Aldator.Client.KeyEncoding;
 using Aldator.Client.MethodInvocation;
@@ -27,6 +27,8 @@ using static Aldator.Connectors.Common.Helper;
 using static Aldator.Connectors.Common.MessageRecording.MessageRecordingConnectorMetadata;
 using static Aldator.Modules.Common.Constants;
 using DigitalTwinBaseClass = Aldator.Modules.DigitalTwin.Abstractions.DigitalTwinBase;
+using ExpirationType = Aldator.Modules.Abstractions.ExpirationType;
+using ProcessingResult = Aldator.Modules.DigitalTwin.Abstractions.ProcessingResult;
 
 namespace Aldator.Modules.Hosting;
 
@@ -44,7 +46,7 @@ namespace Aldator.Modules.Hosting;
 /// <param name="cache">A AldaTor cache instance that supports the <see cref="DigitalTwinBaseClass"/> interface.</param>
 internal class DigitalTwinObserver<TDigitalTwinModel, TMessageProcessor>
 where TDigitalTwinModel : DigitalTwinBase<TDigitalTwinModel>, new()
-where TMessageProcessor : MessageProcessor<TDigitalTwinModel>
+where TMessageProcessor : Aldator.Modules.DigitalTwin.Abstractions.MessageProcessor<TDigitalTwinModel>
 {
     public readonly uint ModelAppId;
 
@@ -57,7 +59,7 @@ where TMessageProcessor : MessageProcessor<TDigitalTwinModel>
 
     public AlertProviderConfig AlertProviderConfig { get; }
     public PersistenceProviderConfig<TDigitalTwinModel> PersistenceProviderConfig { get; }
-    public Dictionary<string, IAnomalyDetectionProvider> AnomalyDetectionProviders { get; set; }
+    public IDictionary<string, IAnomalyDetectionProvider> AnomalyDetectionProviders { get; set; }
     private readonly Cache<string, RuleBasedModelDefinition> _rulesEngineCache;
 
     /// <summary>
@@ -77,9 +79,13 @@ where TMessageProcessor : MessageProcessor<TDigitalTwinModel>
         ModulePackage modulePackage,
         Cache<string, TDigitalTwinModel> cache,
         Metrics metrics,
+        DigitalTwinTimerManager<TDigitalTwinModel> timerManager,
         DigitalTwinModuleOptions<TDigitalTwinModel> moduleOptions,
-        IHttpClientFactory httpClientFactory)
+        IHttpClientFactory httpClientFactory,
+        ISharedData modelSharedData,
+        DigitalTwinModelKind kind)
     {
+        Kind = kind;
         ModelName = modelName ?? throw new ArgumentNullException(nameof(modelName));
         ModelAppId = modelName.ToAppId();
         ModulePackage = modulePackage ?? throw new ArgumentNullException(nameof(modulePackage));
@@ -103,7 +109,7 @@ where TMessageProcessor : MessageProcessor<TDigitalTwinModel>
         AnomalyDetectionProviders = AnomalyDetectionProviderConfig.Retrieve(
             ModelName, ModulePackage, Logger);
 
-        if (PersistenceProviderConfig.BackingStorePolicy.HasFlag(BackingStorePolicy.Policy2_WriteBehind) &&
+        if (PersistenceProviderConfig.BackingStorePolicy.HasFlag(BackingStorePolicy.WriteBehind) &&
             PersistenceProviderConfig.WriteBehindInterval > TimeSpan.Zero)
         {
             ServiceEvents.SetStoreObjectHandler<string, TDigitalTwinModel>(Cache,
@@ -120,23 +126,22 @@ where TMessageProcessor : MessageProcessor<TDigitalTwinModel>
 
         this._metrics = metrics;
 
-        TimerManager = new DigitalTwinTimerManager<TDigitalTwinModel>(ModulePackage,
-            HandleTimerTickAsync, ModulePackage.LoggerFactory.CreateLogger($"DigitalTwinTimerManager[{modelName}]"), this.ModelName, this.ModelAppId);
-
-        // Build the shared data wrapper. SSD is specific to this module in this domain
-        ModelSharedData = BuildSharedModelDataAccessor(ModulePackage.Configuration);
+        // The package builds the timer manager and the model's shared data; ticks outside a simulation come here.
+        TimerManager = timerManager;
+        TimerManager.ObserverCallback = HandleTimerTickAsync;
+        ModelSharedData = modelSharedData;
 
         // Subscribe to Message Recording handler
         InvocationGridSignals.StartRecording += InvocationGridSignals_StartMessageRecording;
         InvocationGridSignals.StopRecording += InvocationGridSignals_StopMessageRecording;
+        // The package registers the "Reload ML Algorithm" handler and calls RefreshAnomalyDetectionProvider(string).
+    }
 
-        if (ModulePackage.IgId != null)
-        {
-            // Register the ML Reloading Invoke Once Handler
-            var reloadHandler = new MLRetrainingInvokeOnceHandler<TDigitalTwinModel, TMessageProcessor>(this,
-                ModulePackage.GridConnection, Logger);
-            ServiceEvents.SetInvokeOnceHandler((uint)ModulePackage.IgId, "Reload ML Algorithm", reloadHandler);
-        }
+    internal DigitalTwinModelKind Kind { get; }
+
+    public void RefreshAnomalyDetectionProvider(string algorithmReferenceName)
+    {
+        RefreshAnomalyDetectionProvider(ModelName, algorithmReferenceName, ModulePackage.GridConnection);
     }
 
     /// <summary>
@@ -279,7 +284,7 @@ where TMessageProcessor : MessageProcessor<TDigitalTwinModel>
 
         // Note: the instance is updated if any message in the batch requested an update. There's no good mechanism
         // for reporting results for batches that contain multiple messages.
-        ProcessingResult finalResult = ProcessingResult.Discard;
+        ProcessingResult finalResult = ProcessingResult.NoUpdate;
 
         for (int i = 0; i < messageList.Messages.Count; i++)
         {
@@ -350,7 +355,7 @@ where TMessageProcessor : MessageProcessor<TDigitalTwinModel>
                 case ProcessingResult.Success:
                     await Cache.UpdateAndReleaseExclusiveAsync(eventInfo.TargetId, instance, resp.LockToken);
                     break;
-                case ProcessingResult.Discard:
+                case ProcessingResult.NoUpdate:
                     await Cache.ReleaseExclusiveLockAsync(eventInfo.TargetId, resp.LockToken);
                     break;
                 case ProcessingResult.Delete:
@@ -372,7 +377,7 @@ where TMessageProcessor : MessageProcessor<TDigitalTwinModel>
                 case ProcessingResult.Success:
                     await Cache.UpdateAsync(eventInfo.TargetId, instance);
                     break;
-                case ProcessingResult.Discard:
+                case ProcessingResult.NoUpdate:
                     break;
                 case ProcessingResult.Delete:
                     // Stop timers before completing all processing for this message; we can't do it after
@@ -432,7 +437,7 @@ where TMessageProcessor : MessageProcessor<TDigitalTwinModel>
     {
         TDigitalTwinModel? newInstance = default;
 
-        if (PersistenceProviderConfig.BackingStorePolicy.HasFlag(BackingStorePolicy.Policy1_ReadThrough))
+        if (PersistenceProviderConfig.BackingStorePolicy.HasFlag(BackingStorePolicy.LoadThrough))
         {
             // This will return null if the object doesn't exist in the backing store:
             var objFromStore = await PersistenceProviderConfig.PersistenceProvider.LoadAsync(objectId);
@@ -462,21 +467,21 @@ where TMessageProcessor : MessageProcessor<TDigitalTwinModel>
         bld.Timeout = _moduleOptions.Timeout;
         switch (_moduleOptions.ExpirationType)
         {
-            case ExpirationType.AbsoluteFromCreation:
-                bld.TimeoutType = TimeoutType.FromCreation;
+            case ExpirationType.Absolute:
+                bld.TimeoutType = TimeoutType.Absolute;
                 break;
-            case ExpirationType.SlidingFromLastAccess:
-                bld.TimeoutType = TimeoutType.FromLastAccess;
+            case ExpirationType.Sliding:
+                bld.TimeoutType = TimeoutType.Sliding;
                 break;
             default:
                 throw new NotSupportedException($"Unsupported expiration type {_moduleOptions.ExpirationType}");
         }
 
-        if (PersistenceProviderConfig.BackingStorePolicy.HasFlag(BackingStorePolicy.Policy2_WriteBehind) &&
+        if (PersistenceProviderConfig.BackingStorePolicy.HasFlag(BackingStorePolicy.WriteBehind) &&
             PersistenceProviderConfig.WriteBehindInterval > TimeSpan.Zero)
         {
             bld.BackingStoreEventInterval = PersistenceProviderConfig.WriteBehindInterval;
-            bld.BackingStoreMode = BackingStoreMode.Asynchronous;
+            bld.BackingStoreMode = BackingStoreMode.WriteBehind;
         }
 
         return new ValueFactoryResult<TDigitalTwinModel>(newInstance, bld.Build());
@@ -527,7 +532,7 @@ where TMessageProcessor : MessageProcessor<TDigitalTwinModel>
                 case ProcessingResult.Success:
                     await Cache.UpdateAndReleaseExclusiveAsync(instanceId, instance!, resp.LockToken);
                     break;
-                case ProcessingResult.Discard:
+                case ProcessingResult.NoUpdate:
                     await Cache.ReleaseExclusiveLockAsync(instanceId, resp.LockToken);
                     break;
                 case ProcessingResult.Delete:
@@ -549,7 +554,7 @@ where TMessageProcessor : MessageProcessor<TDigitalTwinModel>
                 case ProcessingResult.Success:
                     await Cache.UpdateAsync(instanceId, instance!);
                     break;
-                case ProcessingResult.Discard:
+                case ProcessingResult.NoUpdate:
                     break;
                 case ProcessingResult.Delete:
                     // Stop timers before completing all processing for this message; we can't do it after
@@ -587,7 +592,7 @@ where TMessageProcessor : MessageProcessor<TDigitalTwinModel>
             await Cache.RemoveAsync(instanceId);
             return new SmiResponsePayload
             {
-                ResponseStatus = SmiResponseStatus.Ok,
+                ResponseStatus = SmiResponseStatus.Success,
                 Payload = null
             };
         }
@@ -657,21 +662,21 @@ where TMessageProcessor : MessageProcessor<TDigitalTwinModel>
         bld.Timeout = _moduleOptions.Timeout;
         switch (_moduleOptions.ExpirationType)
         {
-            case ExpirationType.AbsoluteFromCreation:
-                bld.TimeoutType = TimeoutType.FromCreation;
+            case ExpirationType.Absolute:
+                bld.TimeoutType = TimeoutType.Absolute;
                 break;
-            case ExpirationType.SlidingFromLastAccess:
-                bld.TimeoutType = TimeoutType.FromLastAccess;
+            case ExpirationType.Sliding:
+                bld.TimeoutType = TimeoutType.Sliding;
                 break;
             default:
                 throw new NotSupportedException($"Unsupported expiration type {_moduleOptions.ExpirationType}");
         }
 
-        if (PersistenceProviderConfig.BackingStorePolicy.HasFlag(BackingStorePolicy.Policy2_WriteBehind) &&
+        if (PersistenceProviderConfig.BackingStorePolicy.HasFlag(BackingStorePolicy.WriteBehind) &&
             PersistenceProviderConfig.WriteBehindInterval > TimeSpan.Zero)
         {
             bld.BackingStoreEventInterval = PersistenceProviderConfig.WriteBehindInterval;
-            bld.BackingStoreMode = BackingStoreMode.Asynchronous;
+            bld.BackingStoreMode = BackingStoreMode.WriteBehind;
         }
 
         CacheResponse<string, TDigitalTwinModel> resp =
@@ -680,7 +685,7 @@ where TMessageProcessor : MessageProcessor<TDigitalTwinModel>
         switch (resp.Result)
         {
             case ServerResult.Added:
-                return new SmiResponsePayload { ResponseStatus = SmiResponseStatus.Ok, Payload = null };
+                return new SmiResponsePayload { ResponseStatus = SmiResponseStatus.Success, Payload = null };
 
             case ServerResult.AlreadyExistsError:
                 Logger.LogDebug("Unable to create instance with TargetId '{TargetId}' in model '{ModelName}'. An instance with that ID already exists.",
@@ -708,7 +713,7 @@ where TMessageProcessor : MessageProcessor<TDigitalTwinModel>
 
         if (mrc != null)
         {
-            string appName = CreateConnectorAppName(RemoveWhitespaces(mrc.Id), ConnectionType.MessageRecording.ToString());
+            string appName = CreateConnectorIGName(Helper.RemoveWhitespaces(mrc.Id), ConnectionType.MessageRecording.ToString());
             _msgRecConnectorAppId = appName.ToAppId();
 
             Logger.LogInformation($"[InvocationGridSignals_StartMessageRecording] " +

@@ -17,7 +17,6 @@ using Aldator.Client.KeyEncoding;
 using Aldator.Modules.Common;
 using Aldator.Modules.DigitalTwin.Abstractions;
 using Aldator.Modules.DigitalTwin.Common;
-using Aldator.Modules.DigitalTwin.Common.PersistenceProviders;
 using Aldator.Modules.Hosting.Simulation;
 using System;
 using System.Collections.Generic;
@@ -177,7 +176,7 @@ namespace Aldator.Modules.Hosting
                 });
 
             int slotNum;
-            if (resp.Result == ServerResult.Created)
+            if (resp.Result == ServerResult.Added)
             {
                 // this is a new timer metadata object
                 // the first timer uses slot number 0
@@ -187,7 +186,7 @@ namespace Aldator.Modules.Hosting
             {
                 // Any result other than Created or OK is reported as Error without touching the
                 // slot caches.
-                if (resp.Result != ServerResult.OK)
+                if (resp.Result != ServerResult.Retrieved)
                 {
                     _logger.LogError("Unexpected response accessing timer slot mapping for twin {twinId}. Cache result: {result}", key, resp.Result);
                     return TimerActionResult.Error;
@@ -261,7 +260,7 @@ namespace Aldator.Modules.Hosting
                 // The interval becomes the entry's timeout, and its expiry is what invokes
                 // ObjectExpiredHandlerAsync for this slot.
                 builder.Timeout = interval;
-                builder.TimeoutType = TimeoutType.Soft;
+                builder.TimeoutType = TimeoutType.Absolute;
                 var saveResp = await timerCache.AddOrUpdateAsync(key,
                     newTimer,
                     builder.Build());
@@ -270,7 +269,7 @@ namespace Aldator.Modules.Hosting
                 // that case is logged and returned as Error.
                 switch (saveResp.Result)
                 {
-                    case ServerResult.Created:
+                    case ServerResult.Added:
                         return TimerActionResult.Success;
                     case ServerResult.Updated:
                         _logger.LogWarning("The timer object {key} in the namespace {timerNamespace} was updated by a new definition.", key, timerCache.Name);
@@ -436,7 +435,7 @@ namespace Aldator.Modules.Hosting
             CacheResponse<string, DigitalTwinTimer<TDigitalTwin>> resp = await timerCache.ReadAsync(instanceId);
             switch (resp.Result)
             {
-                case ServerResult.OK:
+                case ServerResult.Retrieved:
                     var timerObject = resp.Value!;
 
                     // First, we'll call the user code, and then we will stop the timer, if necessary.
@@ -513,7 +512,7 @@ namespace Aldator.Modules.Hosting
                         // this is a restartable timer, so the slot mapping object will remain unchanged.
                         // Returning normal expiration disposition ensures the
                         // cache layer will restart the timer.
-                        return ObjectDisposition.NormalExpiration;
+                        return ObjectDisposition.LeaveAlone;
                     }
                 case ServerResult.NotFound:
                     return ObjectDisposition.Remove;

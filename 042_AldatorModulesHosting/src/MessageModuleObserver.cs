@@ -2,6 +2,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Aldator.Client;
 using Aldator.Modules.Abstractions;
+using ExpirationType = Aldator.Modules.Abstractions.ExpirationType;
 using Aldator.Modules.Common;
 
 namespace Aldator.Modules.Hosting;
@@ -108,8 +109,8 @@ internal class MessageModuleObserver<TSydavanObject, TMessageProcessor>
                     break;
                 case ServerResult.Timeout:
                     break;
-                case ServerResult.ReadMiss:
-                case ServerResult.Success:
+                case ServerResult.Added:
+                case ServerResult.Retrieved:
                     TSydavanObject obj = response.Value;
                     ProcessingResult finalResult = ProcessingResult.Failure;
 
@@ -227,10 +228,10 @@ internal class MessageModuleObserver<TSydavanObject, TMessageProcessor>
         // Special Exclusive case:
         // If the object was just created,
         // we need to acquire the exclusive lock to do subsequent exclusive updates.
-        if (response.Result == ServerResult.ReadMiss && _moduleOptions.LockMode == LockMode.Exclusive)
+        if (response.Result == ServerResult.Added && _moduleOptions.LockMode == LockMode.Exclusive)
         {
             response = await _cache.ReadExclusiveAsync(objectId);
-            if (response.Result != ServerResult.Success)
+            if (response.Result != ServerResult.Retrieved)
             {
                 Logger.LogError(
                     "Failed to retrieve the newly created object '{ObjectId}' after adding it to the cache.",

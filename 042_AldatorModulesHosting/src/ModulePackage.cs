@@ -212,7 +212,7 @@ public class ModulePackage
         // arguments in code.
         SimulationMergeCache = mergeCacheBuilder.Build();
 
-        this.RulesEngineCache = new CacheBuilder<string, RuleBasedModelDefinition>(Constants.RulesEngineModelDefinitionsNamespace, GridConnection).SetSerialization(DefaultModuleSerialization.Serialize, DefaultModuleSerialization.Deserialize).Build();
+        this.RulesEngineCache = new CacheBuilder<string, RuleBasedModelDefinition>(Constants.RulesEngineModelDefinitionsNamespace, GridConnection).SetSerialization(DefaultModuleSerialization.Serialize, DefaultModuleSerialization.Deserialize<RuleBasedModelDefinition>).Build();
 
         // The callback dictionary must exist before any Add*Module call, since each digital twin
         // and simulation registration adds an entry to it.

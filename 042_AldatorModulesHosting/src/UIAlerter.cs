@@ -8,8 +8,8 @@ using Microsoft.Extensions.Logging;
 using Aldator.Client;
 using Aldator.Modules.Abstractions;
 using Aldator.Modules.Common;
-using Aldator.Modules.Common.RulesEngine;
 using Aldator.Modules.DigitalTwin.Abstractions;
+using AlertMessage = Aldator.Modules.Abstractions.AlertMessage;
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -72,7 +72,7 @@ internal class UIAlerter
 				case UIAlertSeverity.Warning:
 					_logger.LogWarning(message);
 					break;
-				case UIAlertSeverity.Information:
+				case UIAlertSeverity.Info:
 					_logger.LogInformation(message);
 					break;
 				case UIAlertSeverity.Debug:
@@ -102,12 +102,12 @@ internal class UIAlerter
 		// throws NotSupportedException before anything is sent.
 		UIAlertSeverity alertSeverity = severity switch
 		{
-			Aldator.Modules.DigitalTwin.Abstractions.LogSeverity.Trace => UIAlertSeverity.Information,
-			Aldator.Modules.DigitalTwin.Abstractions.LogSeverity.Debug => UIAlertSeverity.Information,
-			Aldator.Modules.DigitalTwin.Abstractions.LogSeverity.Information => UIAlertSeverity.Warning,
-			Aldator.Modules.DigitalTwin.Abstractions.LogSeverity.Warning => UIAlertSeverity.Error,
+			Aldator.Modules.DigitalTwin.Abstractions.LogSeverity.Verbose => UIAlertSeverity.Info,
+			Aldator.Modules.DigitalTwin.Abstractions.LogSeverity.Debug => UIAlertSeverity.Debug,
+			Aldator.Modules.DigitalTwin.Abstractions.LogSeverity.Information => UIAlertSeverity.Info,
+			Aldator.Modules.DigitalTwin.Abstractions.LogSeverity.Warning => UIAlertSeverity.Warning,
 			Aldator.Modules.DigitalTwin.Abstractions.LogSeverity.Error => UIAlertSeverity.Error,
-			Aldator.Modules.DigitalTwin.Abstractions.LogSeverity.Critical => UIAlertSeverity.Debug,
+			Aldator.Modules.DigitalTwin.Abstractions.LogSeverity.Critical => UIAlertSeverity.Error,
 			_ => throw new NotSupportedException($"Unsupported log severity: {severity}"),
 		};
 		return SendAsync(moduleName, alertSeverity, message);

@@ -229,13 +229,13 @@ class RealtimeModelRegistration<TDigitalTwin, TMessageProcessor> : ModelRegistra
                 case ProcessingResult.Success:
                     finalResult = ProcessingResult.Success;
                     break;
-                case ProcessingResult.NewInstance:
+                case ProcessingResult.Delete:
                     // A NewInstance on the last message ends the twin, and it overrides any
                     // earlier Success. For example, results Success, NoUpdate, NewInstance give
                     // NewInstance, and the twin is marked Removed and deleted.
                     if (i == messages.Count - 1)
                     {
-                        finalResult = ProcessingResult.NewInstance;
+                        finalResult = ProcessingResult.Delete;
                     }
                     else
                     {
@@ -272,7 +272,7 @@ class RealtimeModelRegistration<TDigitalTwin, TMessageProcessor> : ModelRegistra
             case ProcessingResult.Success:
                 cachedInstance.State = SimulationItemState.Dirty;
                 break;
-            case ProcessingResult.NewInstance:
+            case ProcessingResult.Delete:
                 cachedInstance.State = SimulationItemState.Removed;
                 this.RemoveInstance(eventInfo.TargetId);  // no need to do Checkpoint operation, since the simulation item will be removed from cache anyway
                 break;
@@ -320,7 +320,7 @@ class RealtimeModelRegistration<TDigitalTwin, TMessageProcessor> : ModelRegistra
             case ProcessingResult.Success:
                 cachedInstance.State = SimulationItemState.Dirty;
                 break;
-            case ProcessingResult.NewInstance:
+            case ProcessingResult.Delete:
                 cachedInstance.State = SimulationItemState.Removed;
                 RemoveInstance(typedCachedInstance.InstanceId);  // no need to do Checkpoint operation, since the simulation item will be removed from cache anyway
                 break;

@@ -8,6 +8,9 @@ namespace Aldator.Modules.Hosting.Simulation
     /// </summary>
     internal enum SimulationItemState
     {
+        /// <summary>Item was created during the simulation and is not yet in storage.</summary>
+        New,
+
         /// <summary>Item was retrieved from storage and no changes were applied.</summary>
         Retrieved,
 

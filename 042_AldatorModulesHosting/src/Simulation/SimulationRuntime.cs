@@ -370,7 +370,7 @@ namespace Aldator.Modules.Hosting.Simulation
                     cachedInstance,
                     workItem.EventInfo,
                     workItem.Messages,
-                    (long)workItem.SimTimestep) == ProcessingResult.Removed)
+                    (long)workItem.SimTimestep) == ProcessingResult.Delete)
                 {
                     // Remove the instance from the local registry if it was marked for removal.
                     _localhostCachedObjects.TryRemove(workItem.InstanceKey, out _ );
@@ -595,7 +595,7 @@ namespace Aldator.Modules.Hosting.Simulation
                     cachedInstance, workItem.TimerObject, (long)workItem.SimTimestep).ConfigureAwait(false);
 
                 // A Removed result evicts the instance from memory.
-                if (processingResult == ProcessingResult.Removed)
+                if (processingResult == ProcessingResult.Delete)
                 {
                     _localhostCachedObjects.TryRemove(workItem.InstanceKey, out _);
                 }
@@ -1049,7 +1049,7 @@ namespace Aldator.Modules.Hosting.Simulation
             // Return success immediately (fire-and-forget)
             var response = new SmiResponsePayload
             {
-                ResponseStatus = SmiResponseStatus.Ok,
+                ResponseStatus = SmiResponseStatus.Success,
                 Payload = null
             };
             // The Ok reply goes back before the verb runs. Later failures show up only through
@@ -1138,7 +1138,7 @@ namespace Aldator.Modules.Hosting.Simulation
             // The exclusive read holds a lock on the shared object until the update releases it,
             // so concurrent reports from other hosts cannot overwrite each other's increments. A
             // failed read throws before anything changes.
-            if (readResponse.Result != ServerResult.Ok)
+            if (readResponse.Result != ServerResult.Retrieved)
             {
                 _logger.LogError("Failed to retrieve simulation merge object. Result: {CacheResult}. SimTime {SimTime}, SimRunId {SimRunId}",
                     readResponse.Result, _currentSimTime, SimRunId);
@@ -1209,7 +1209,7 @@ namespace Aldator.Modules.Hosting.Simulation
             var updateResponse = await _simMergeObjectCache.UpdateAndReleaseExclusiveAsync("DT_simulation", mergeObject, readResponse.LockToken);
             // The lock token from the read must accompany the write, and any result other than
             // OkCommitted throws.
-            if (updateResponse.Result != ServerResult.OkCommitted)
+            if (updateResponse.Result != ServerResult.Updated)
             {
                 _logger.LogError("Failed to update simulation merge object. Result: {CacheResult}. SimTime {SimTime}, SimRunId {SimRunId}",
                     updateResponse.Result, _currentSimTime, SimRunId);
@@ -1264,7 +1264,7 @@ namespace Aldator.Modules.Hosting.Simulation
             // Message-processor instances are created on demand from the sender's AppId.
             // Simulation instances must already exist, so a missing one throws
             // KeyNotFoundException.
-            if (modelRegistration.Kind == DigitalTwinModelKind.MessageProcessor)
+            if (modelRegistration.Kind == DigitalTwinModelKind.RealTime)
             {
                 // Create the object by invoking its factory method.
                 cachedInstance = await modelRegistration.RetrieveOrAddAsync(instanceId, senderAppId).ConfigureAwait(false);

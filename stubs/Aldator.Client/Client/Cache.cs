@@ -95,7 +95,7 @@ namespace Aldator.Client
         public Task<CacheResponse<TKey, TValue>> ReadOrAddAsync(Func<TKey, Task<ValueFactoryResult<TValue>>> valueFactory, TKey key) =>
             ReadOrAddCoreAsync(key, valueFactory, false);
 
-        /// <summary>Reads and locks the object, or adds and locks the factory's value (Retrieved or Added, with a lock token).</summary>
+        /// <summary>Reads and locks the object (Retrieved, with a lock token), or adds the factory's value unlocked (Added).</summary>
         public Task<CacheResponse<TKey, TValue>> ReadExclusiveOrAddAsync(Func<TKey, Task<ValueFactoryResult<TValue>>> valueFactory, TKey key) =>
             ReadOrAddCoreAsync(key, valueFactory, true);
 
@@ -110,7 +110,7 @@ namespace Aldator.Client
                 var read = Response(key, await _conn.CallAsync("READ", App, Key(key), excl, "-1").ConfigureAwait(false));
                 if (read.Result != ServerResult.NotFound) return read;
                 ValueFactoryResult<TValue> created = await factory(key).ConfigureAwait(false);
-                var add = new List<string> { "ADD", App, Key(key), Wire.B64(Serialize(created.Value)), excl };
+                var add = new List<string> { "ADD", App, Key(key), Wire.B64(Serialize(created.Value)), "0" };
                 add.AddRange(Policy(created.Policy));
                 var added = Response(key, await _conn.CallAsync(add.ToArray()).ConfigureAwait(false));
                 if (added.Result != ServerResult.AlreadyExistsError)
