@@ -127,10 +127,10 @@ class SimulationModelRegistration<TDigitalTwin, TSimulationProcessor, TMessagePr
         return result;
     }
 
-    /// <summary>Success marks the instance changed (a new one stays new), Delete removes it.</summary>
+    /// <summary>Success marks the instance changed, Delete removes it.</summary>
     private void Apply(CachedInstance<TDigitalTwin> typed, ProcessingResult result)
     {
-        if (result == ProcessingResult.Success && typed.State != SimulationItemState.New)
+        if (result == ProcessingResult.Success)
         {
             typed.State = SimulationItemState.Dirty;
         }
