@@ -18,4 +18,17 @@ public sealed class ClientMgtTests : IDisposable
         Assert.Contains("remote clients=0", output);
         Assert.Contains("store access=True client config=True", output);
     }
+
+    [Fact]
+    public void AutoRefreshTellsOfAHostThatLeavesTheStore()
+    {
+        string output = _s.Run(@"
+            $store = (New-Object Sydavan.ClientMgt.SydavanRoot).LocalStore
+            $null = Register-ObjectEvent -InputObject $store -EventName StoreStatusChanged -SourceIdentifier changed
+            $store.AutoRefresh = $true
+            Start-Sleep -Milliseconds 300
+            Run { Remove-AllHosts }
+            Run { 'event=' + ($null -ne (Wait-Event -SourceIdentifier changed -Timeout 20)) + ' status=' + $store.Status }");
+        Assert.Contains("event=True status=Inactive", output);
+    }
 }

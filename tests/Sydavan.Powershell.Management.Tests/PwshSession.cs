@@ -51,7 +51,7 @@ public sealed class PwshSession : IDisposable
         p.BeginErrorReadLine();
         p.StandardInput.WriteLine("$PSStyle.OutputRendering = 'PlainText'; $ProgressPreference = 'SilentlyContinue'");
         p.StandardInput.WriteLine($"Import-Module '{module}'");
-        p.StandardInput.WriteLine("function Run([scriptblock]$s) { try { & $s 2>&1 | ForEach-Object { if ($_ -is [System.Management.Automation.ErrorRecord]) { 'ERROR: ' + $_.Exception.Message } else { $_ } } } catch { 'ERROR: ' + $_.Exception.Message } }");
+        p.StandardInput.WriteLine("function Run([scriptblock]$block) { try { & $block 2>&1 | ForEach-Object { if ($_ -is [System.Management.Automation.ErrorRecord]) { 'ERROR: ' + $_.Exception.Message } else { $_ } } } catch { 'ERROR: ' + $_.Exception.Message } }");
         foreach (var line in script.Split('\n')) p.StandardInput.WriteLine(line.Trim());
         p.StandardInput.Close();
         Assert.True(p.WaitForExit(120_000), "pwsh did not finish");
