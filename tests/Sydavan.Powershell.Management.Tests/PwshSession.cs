@@ -43,6 +43,8 @@ public sealed class PwshSession : IDisposable
         psi.RedirectStandardInput = true;
         psi.Environment["SVCCLI_SERVER_PORT"] = Server.Port.ToString();
         psi.Environment["SYDAVAN_SERVER"] = "127.0.0.1:" + Server.Port;
+        psi.Environment["POWERSHELL_TELEMETRY_OPTOUT"] = "1";
+        psi.Environment["POWERSHELL_UPDATECHECK"] = "Off";
         using var p = Process.Start(psi)!;
         var output = new StringBuilder();
         p.OutputDataReceived += (_, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
