@@ -1,4 +1,5 @@
 using Aldator.Client;
+using GridDeployment = Aldator.Client.GridDeployment;
 using Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel;
 using Aldator.Modules.DigitalTwin.RulesEngine.ModelParser;
 using Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Parser;
@@ -126,7 +127,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Client
 
                     // Find the ML algorithm ONNX file
                     string algorithmFileName = string.Empty;
-                    if (algoInfo.AlgorithmType == BinaryClassificationAlgorithm.OnnxRuntime)
+                    if (algoInfo.AlgorithmType == BinaryClassificationAlgorithm.TensorFlowModel)
                     {
                         algorithmFileName = algoStoreKey + ".onnx";
                     }
@@ -207,7 +208,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Client
                 Dictionary<List<ModelRule>, RuleType> ruleCollections = new Dictionary<List<ModelRule>, RuleType>();
                 if (modelToValidate.MessageRules != null && modelToValidate.MessageRules.Count > 0)
                 {
-                    ruleCollections.Add(modelToValidate.MessageRules, RuleType.Incoming);
+                    ruleCollections.Add(modelToValidate.MessageRules, RuleType.MessageRule);
                 }
                 if (modelToValidate.SimulationRules != null && modelToValidate.SimulationRules.Count > 0)
                 {
