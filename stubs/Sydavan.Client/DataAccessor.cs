@@ -76,7 +76,7 @@ namespace Sydavan.Client
         public void Create(CreateInfo info, object obj, bool lockAfterCreate)
         {
             var p = new PutParams { PutOptions = PutOptions.ObjReplaceIfNotExist, CreateInfo = info };
-            Store(p, ToBytes(obj), null, lockAfterCreate ? "l" : "");
+            Store(p, ToBytes(obj), lockAfterCreate ? "l" : "");
         }
 
         /// <summary>Creates or replaces the object.</summary>
@@ -84,12 +84,12 @@ namespace Sydavan.Client
         {
             var p = new PutParams { CreateInfo = info, PropertyCollection = indexes };
             if (info != null && info.IsAbsoluteTimeout) p.PutOptions |= PutOptions.AbsoluteObjectTimeout;
-            return Store(p, ToBytes(obj), null, "");
+            return Store(p, ToBytes(obj), "");
         }
 
         public PutResult Put(PutParams putParams, object obj)
         {
-            return Store(putParams, ToBytes(obj), null, "");
+            return Store(putParams, ToBytes(obj), "");
         }
 
         /// <summary>Replaces a locked object with bytes the caller serialized.</summary>
@@ -99,15 +99,14 @@ namespace Sydavan.Client
             var bytes = new byte[count];
             Array.Copy(buffer, offset, bytes, 0, count);
             var p = new PutParams { PutOptions = unlockAfterUpdate ? PutOptions.ReleaseObjectLock : PutOptions.None };
-            Store(p, bytes, null, "x");
+            Store(p, bytes, "x");
         }
 
-        private PutResult Store(PutParams p, byte[] bytes, object unused, string flags)
+        private PutResult Store(PutParams p, byte[] bytes, string flags)
         {
             CreateInfo info = p.CreateInfo ?? new CreateInfo();
             if ((p.PutOptions & PutOptions.ObjReplaceIfNotExist) != 0) flags += "c";
             if ((p.PutOptions & PutOptions.AbsoluteObjectTimeout) != 0 || info.IsAbsoluteTimeout) flags += "a";
-            if (info.IsAbsoluteTimeoutOnRead) flags += "r";
             if ((p.PutOptions & PutOptions.OldObjectVersionRequired) != 0) flags += "v";
             if ((p.PutOptions & PutOptions.ReleaseObjectLock) != 0) flags += "u";
             string deps = "-";
