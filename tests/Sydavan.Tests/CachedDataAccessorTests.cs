@@ -121,6 +121,21 @@ namespace Sydavan.Tests
         }
 
         [Fact]
+        public void ADependentObjectGoesWhenItsParentChanges()
+        {
+            uint app = CachedDataAccessor.RegisterAppName(NewApp(), false);
+            var parent = new CachedDataAccessor("price-list", app);
+            var child = new CachedDataAccessor("price-page", app);
+            parent.Add("v1", 5, false);
+            child.Add("page", TimeSpan.FromMinutes(5), false, false, CachedObjectPriority.Normal, new object[] { parent.Key }, true, false, false);
+            Assert.True(child.ObjectExists());
+
+            parent.Add("v2", 5, true);
+            Assert.False(child.ObjectExists());
+            Assert.Equal("v2", parent.Retrieve(false));
+        }
+
+        [Fact]
         public void KeysAndAppIdsAreCheckedBeforeTheStoreIsAsked()
         {
             Assert.Throws<ArgumentException>(() => new CachedDataAccessor(new byte[20]));
