@@ -43,6 +43,8 @@ public sealed class PwshSession : IDisposable
         psi.RedirectStandardInput = true;
         psi.Environment["SVCCLI_SERVER_PORT"] = Server.Port.ToString();
         psi.Environment["SYDAVAN_SERVER"] = "127.0.0.1:" + Server.Port;
+        psi.Environment["POWERSHELL_TELEMETRY_OPTOUT"] = "1";
+        psi.Environment["POWERSHELL_UPDATECHECK"] = "Off";
         using var p = Process.Start(psi)!;
         var output = new StringBuilder();
         p.OutputDataReceived += (_, e) => { if (e.Data != null) lock (output) output.AppendLine(e.Data); };
@@ -51,7 +53,7 @@ public sealed class PwshSession : IDisposable
         p.BeginErrorReadLine();
         p.StandardInput.WriteLine("$PSStyle.OutputRendering = 'PlainText'; $ProgressPreference = 'SilentlyContinue'");
         p.StandardInput.WriteLine($"Import-Module '{module}'");
-        p.StandardInput.WriteLine("function Run([scriptblock]$s) { try { & $s 2>&1 | ForEach-Object { if ($_ -is [System.Management.Automation.ErrorRecord]) { 'ERROR: ' + $_.Exception.Message } else { $_ } } } catch { 'ERROR: ' + $_.Exception.Message } }");
+        p.StandardInput.WriteLine("function Run([scriptblock]$block) { try { & $block 2>&1 | ForEach-Object { if ($_ -is [System.Management.Automation.ErrorRecord]) { 'ERROR: ' + $_.Exception.Message } else { $_ } } } catch { 'ERROR: ' + $_.Exception.Message } }");
         foreach (var line in script.Split('\n')) p.StandardInput.WriteLine(line.Trim());
         p.StandardInput.Close();
         Assert.True(p.WaitForExit(120_000), "pwsh did not finish");
