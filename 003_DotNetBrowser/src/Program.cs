@@ -39,7 +39,15 @@ namespace DotNetBrowser
             }
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new frmMain());
+            var mainForm = new frmMain();
+            try
+            {
+                Application.Run(mainForm);
+            }
+            catch (ObjectDisposedException) when (mainForm.IsDisposed)
+            {
+                // Mono disposes a main form that closes in its Load (no service, no licence) before showing it.
+            }
         }
         internal static bool ShowFullErrors{
             get{ return _showFullErrors; }

@@ -226,5 +226,62 @@ namespace DotNetBrowser.Tests
             });
             Assert.Equal(new[] { Properties.Resources.WARN_CONFIRM_DELETE }, asked);
         }
+
+        [Fact]
+        public void ExportsTheObjectListWithItsMetadataToAFile()
+        {
+            string appName = Store(Obj("cart:1", "a"), Obj("cart:2", new string('x', 5000)));
+            string file = Path.Combine(Path.GetTempPath(), appName + ".txt");
+            Ui.Run(() =>
+            {
+                AppItem app;
+                var main = OpenLists(appName, out app);
+                var objectList = Objects(main, app);
+                int counted = 0;
+                objectList.ObjectCountChanged += (s, e) => counted++;
+                Ui.Call(objectList, "exportToFileToolStripMenuItem_Click", null, EventArgs.Empty);
+                Ui.WaitFor(() => counted == 1);
+            }, f =>
+            {
+                var name = Ui.All(f).OfType<ComboBox>().FirstOrDefault(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
+                if (name == null || f.Tag != null) return;
+                f.Tag = file;
+                name.Text = file;
+                Ui.Click(f, "Save");
+            });
+            var lines = File.ReadAllLines(file);
+            File.Delete(file);
+            Assert.Equal(3, lines.Length);
+            Assert.StartsWith("\"Object ID\",\"Size (KB)\",", lines[0]);
+            var cart2 = lines.Single(l => l.StartsWith("\"cart:2\","));
+            Assert.Equal(14, cart2.Split(new[] { "\",\"" }, StringSplitOptions.None).Length);
+            Assert.StartsWith("\"cart:2\",\"4.", cart2);
+        }
+
+        [Fact]
+        public void StartsWithItsSwitchesAndShowsTheLicenceServersAnswer()
+        {
+            var messages = new List<string>();
+            var answered = new HashSet<Form>();
+            var main = typeof(frmMain).Assembly.GetType("DotNetBrowser.Program").GetMethod("Main", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            Action<Form> answer = f =>
+            {
+                string text = Ui.MessageText(f);
+                if (text == null || !answered.Add(f)) return;
+                messages.Add(text);
+                Ui.Click(f, "OK");
+            };
+
+            Ui.Run(() => main.Invoke(null, new object[] { new[] { "/fullerrors", "-MultiThreaded" } }), answer);
+            Assert.Equal(new[] { Properties.Resources.WARN_NOT_LICENSED }, messages);
+            Assert.True(Program.ShowFullErrors);
+            Assert.Equal(ThreadingMode.ForceMulti, Program.ThreadingMode);
+
+            new Config { WindowWidth = 777 }.Save();
+            Assert.Equal(777, Config.Load().WindowWidth);
+            Ui.Run(() => main.Invoke(null, new object[] { new[] { "/reset", "/singlethreaded" } }), answer);
+            Assert.Equal(1024, Config.Load().WindowWidth);
+            Assert.Equal(ThreadingMode.ForceSingle, Program.ThreadingMode);
+        }
     }
 }

@@ -68,7 +68,8 @@ namespace DotNetBrowser.Tests
                 };
                 timer.Start();
                 ready.Set();
-                Application.Run();
+                while (true) Application.Run(); // a program's Main run on this thread ends the loop when it ends
+
             });
             thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);

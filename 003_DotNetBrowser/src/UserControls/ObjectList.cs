@@ -209,9 +209,11 @@ namespace DotNetBrowser.UserControls
                 cachedItem = new ObjectItem();
                 _itemCache.Set(ssk, cachedItem);
                 
-                _lifoThreadPool.PushWorkItem(ssk,
-                   new LifoThreadPoolCallback(this._keyList[e.ItemIndex].RetrieveMetadata),
-                    new RetrieveMetadataWorkItemArgument(cachedItem, e.ItemIndex));
+                // Pushed once the list has taken the item, so that the work item finds the item's ListView.
+                LifoThreadPool<StateServerKey> pool = _lifoThreadPool;
+                LifoThreadPoolCallback callback = new LifoThreadPoolCallback(this._keyList[e.ItemIndex].RetrieveMetadata);
+                RetrieveMetadataWorkItemArgument arg = new RetrieveMetadataWorkItemArgument(cachedItem, e.ItemIndex);
+                lvObjects.BeginInvoke(new MethodInvoker(delegate { pool.PushWorkItem(ssk, callback, arg); }));
                 
                 // ListView is in virtual mode, so it'll automatically re-retrieve this
                 // item once the thread pool has gathered it.
