@@ -130,3 +130,20 @@ public class WireFormatTests
         Assert.Equal(new[] { 1, 2, 4, 8, 16, 32, 64, 100, 100 }, taken);
     }
 }
+
+public class ProviderStaticsTests
+{
+    [Fact]
+    public void ProviderSettings_AreListedWithTheirJsonNamesAndWhetherTheyMustBeGiven()
+    {
+        Assert.Contains("PostgreSQL", Aldator.Modules.Common.PersistenceProviderDefinitions.PersistenceProviderStatics.GetAvailableProviders());
+        Assert.False(Aldator.Modules.Common.AlertProviderDefinitions.AlertProviderStatics.IsAlertProvider("SQLite"));
+
+        var pagerDuty = Aldator.Modules.Common.AlertProviderDefinitions.AlertProviderStatics.GetProviderParameters("pagerduty").ToDictionary(p => p.Name);
+        Assert.True(pagerDuty["integrationKey"].Required);
+        Assert.False(pagerDuty["url"].Required);
+        var sqlite = Aldator.Modules.Common.PersistenceProviderDefinitions.PersistenceProviderStatics.GetProviderParameters("SQLite").ToDictionary(p => p.Name);
+        Assert.Equal(("string", true), (sqlite["connectionString"].Type, sqlite["connectionString"].Required));
+        Assert.Equal(("bool", false), (sqlite["createTableIfMissing"].Type, sqlite["createTableIfMissing"].Required));
+    }
+}
