@@ -184,7 +184,7 @@ public class IGLiveTracker
 
 public static class Helper
 {
-    public static string RemoveWhitespaces(this string value)
+    public static string RemoveWhitespaces(string value)
     {
         return string.Concat(value.Where(c => !char.IsWhiteSpace(c)));
     }

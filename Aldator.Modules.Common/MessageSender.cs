@@ -26,6 +26,13 @@ public class MessageSender
         return PostAsync(GetCache(moduleName), objectId, info, messages, timeout);
     }
 
+    /// <summary>Sends messages that a connector brought in, marked as coming from the connector's namespace.</summary>
+    public Task SendMessagesFromConnectorAsync(string moduleName, string objectId, List<byte[]> messages, uint connectorAppId)
+    {
+        var info = new MessageModuleEventInfo { TargetModuleName = moduleName, TargetId = objectId, SenderAppId = connectorAppId };
+        return PostAsync(GetCache(moduleName), objectId, info, messages, null);
+    }
+
     /// <summary>Hands messages that a twin received to the message-recording connector's namespace.</summary>
     public Task SendToMsgRecordingIGAsync(uint recordingAppId, string modelName, string objectId, List<byte[]> messages, long timestampUnixMs)
     {

@@ -58,6 +58,15 @@ public interface ISimulationController
     void StopSimulation();
 }
 
+/// <summary>
+/// Offered by a processing context during a simulation to the message recording player: hands a
+/// recorded message to a twin as if its original sender had sent it at the current simulation time.
+/// </summary>
+public interface IMessagePlaybackContext
+{
+    void ReplayMessage(string modelName, string twinId, byte[] message, uint senderAppId);
+}
+
 /// <summary>Reads and writes the properties of twins kept in Azure Digital Twins.</summary>
 public interface IAzureDigitalTwinsProvider
 {
