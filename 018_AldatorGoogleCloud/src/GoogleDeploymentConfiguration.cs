@@ -15,6 +15,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using CompressionLevel = System.IO.Compression.CompressionLevel;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -186,9 +187,9 @@ namespace Aldator.GoogleCloud
 
         private static ServiceAccountCredential GetConfigClientCredential(GoogleServiceAccountCredentials serviceAccountCreds)
         {
-            var initializer = new ServiceAccountCredential.Initializer(serviceAccountCreds.ClientEmail)
+            var initializer = new ServiceAccountCredential.Initializer(serviceAccountCreds.ClientEmail, GoogleCloudSettings.TokenServerUrl)
             {
-                Scopes = ConfigClient.DefaultScopes
+                Scopes = ConfigClient.DefaultScopes,
             };
             return new ServiceAccountCredential(initializer.FromPrivateKey(serviceAccountCreds.PrivateKey));
         }
@@ -231,7 +232,7 @@ namespace Aldator.GoogleCloud
                 outStream.Position = 0;
 
                 //Upload zipped terraform scripts to Storage
-                var storageClient = new StorageClientBuilder { Credential = GetConfigClientCredential(serviceAccountCreds) }.Build();
+                var storageClient = new StorageClientBuilder { Credential = GetConfigClientCredential(serviceAccountCreds), BaseUri = GoogleCloudSettings.StorageUrl }.Build();
                 try
                 {
                     storageClient.GetBucket(GoogleCloudStorageTerraformBucket);
@@ -326,7 +327,7 @@ namespace Aldator.GoogleCloud
 
         private const string _googleConfigVersionMappingFile = "VersionMapping.json";
         private static string _configVersion = string.Empty;
-        private static string _googleVersionMappingRoot = "https://static.deployments.example/googleCloud";
+        private static string _googleVersionMappingRoot = GoogleCloudSettings.DeploymentsUrl("https://static.deployments.example/googleCloud");
 
         public string ValidateSecretRetrieval(GoogleServiceAccountCredentials creds)
         {
@@ -334,12 +335,14 @@ namespace Aldator.GoogleCloud
             {
                 Credential = new ServiceAccountCredential(
                     new ServiceAccountCredential.Initializer(
-                        creds.ClientEmail)
+                        creds.ClientEmail, GoogleCloudSettings.TokenServerUrl)
                     {
-                        Scopes = SecretManagerServiceClient.DefaultScopes
+                        Scopes = SecretManagerServiceClient.DefaultScopes,
                     }
                     .FromPrivateKey(
-                        creds.PrivateKey))
+                        creds.PrivateKey)),
+                Endpoint = GoogleCloudSettings.SecretManagerUrl,
+                GrpcAdapter = GoogleCloudSettings.SecretManagerUrl == null ? null : Google.Api.Gax.Grpc.Rest.RestGrpcAdapter.Default,
             };
             SecretManagerServiceClient client = clientBuilder.Build();
 

@@ -374,7 +374,7 @@ namespace Aldator.GoogleCloud
         public bool CheckTerraformBucket()
         {
             ServiceAccountCredential credential;
-            credential = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(ServiceAccountCredentials.ClientEmail)
+            credential = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(ServiceAccountCredentials.ClientEmail, GoogleCloudSettings.TokenServerUrl)
             {
                 Scopes = ConfigClient.DefaultScopes,
             }.FromPrivateKey(ServiceAccountCredentials.PrivateKey));
@@ -382,6 +382,7 @@ namespace Aldator.GoogleCloud
             StorageClient storageClient = new StorageClientBuilder
             {
                 Credential = credential,
+                BaseUri = GoogleCloudSettings.StorageUrl,
             }.Build();
             bool exists = false;
             try
@@ -406,7 +407,7 @@ namespace Aldator.GoogleCloud
         public string CreateTerraformBucket()
         {
             ServiceAccountCredential credential;
-            credential = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(ServiceAccountCredentials.ClientEmail)
+            credential = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(ServiceAccountCredentials.ClientEmail, GoogleCloudSettings.TokenServerUrl)
             {
                 Scopes = ConfigClient.DefaultScopes,
             }.FromPrivateKey(ServiceAccountCredentials.PrivateKey));
@@ -414,6 +415,7 @@ namespace Aldator.GoogleCloud
             StorageClient storageClient = new StorageClientBuilder
             {
                 Credential = credential,
+                BaseUri = GoogleCloudSettings.StorageUrl,
             }.Build();
 
             try
@@ -718,7 +720,7 @@ namespace Aldator.GoogleCloud
         private void InitServices()
         {
             ServiceAccountCredential credential;
-            credential = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(ServiceAccountCredentials.ClientEmail)
+            credential = new ServiceAccountCredential(new ServiceAccountCredential.Initializer(ServiceAccountCredentials.ClientEmail, GoogleCloudSettings.TokenServerUrl)
             {
                 Scopes = InstancesClient.DefaultScopes,
             }.FromPrivateKey(ServiceAccountCredentials.PrivateKey));

@@ -34,17 +34,17 @@ namespace Google.Cloud.Compute.V1
         public static IReadOnlyList<string> DefaultScopes { get; } = new[] { "https://www.googleapis.com/auth/compute", "https://www.googleapis.com/auth/cloud-platform" };
 
         public virtual PagedEnumerable<InstanceList, Instance> List(ListInstancesRequest request) =>
-            new Pages<InstanceList, Instance>(Cloud.Use(request.Project, s => s.Instances.Where(i => Cloud.LastPart(i.Zone) == request.Zone).ToList()));
+            new Pages<InstanceList, Instance>(StandInCloud.Use(request.Project, s => s.Instances.Where(i => StandInCloud.LastPart(i.Zone) == request.Zone).ToList()));
 
         public virtual PagedAsyncEnumerable<InstanceList, Instance> ListAsync(string project, string zone) =>
             new Pages<InstanceList, Instance>(List(new ListInstancesRequest { Project = project, Zone = zone }).ToList());
 
         public virtual PagedAsyncEnumerable<InstanceAggregatedList, KeyValuePair<string, InstancesScopedList>> AggregatedListAsync(AggregatedListInstancesRequest request) =>
-            new Pages<InstanceAggregatedList, KeyValuePair<string, InstancesScopedList>>(Cloud.Use(request.Project, s =>
-                s.Instances.GroupBy(i => "zones/" + Cloud.LastPart(i.Zone))
+            new Pages<InstanceAggregatedList, KeyValuePair<string, InstancesScopedList>>(StandInCloud.Use(request.Project, s =>
+                s.Instances.GroupBy(i => "zones/" + StandInCloud.LastPart(i.Zone))
                  .Select(g => new KeyValuePair<string, InstancesScopedList>(g.Key, new InstancesScopedList { Instances = g.ToList() })).ToList()));
 
-        public virtual Instance Get(GetInstanceRequest request) => Cloud.Use(request.Project, s => Cloud.Find(s, request.Project, request.Zone, request.Instance));
+        public virtual Instance Get(GetInstanceRequest request) => StandInCloud.Use(request.Project, s => StandInCloud.Find(s, request.Project, request.Zone, request.Instance));
 
         public virtual Task<Instance> GetAsync(GetInstanceRequest request) => Task.FromResult(Get(request));
 
@@ -56,9 +56,9 @@ namespace Google.Cloud.Compute.V1
 
         /// <summary>Replaces the instance's metadata; the fingerprint must be the current one.</summary>
         public virtual Operation SetMetadata(SetMetadataInstanceRequest request) =>
-            Cloud.Use(request.Project, s =>
+            StandInCloud.Use(request.Project, s =>
             {
-                var instance = Cloud.Find(s, request.Project, request.Zone, request.Instance);
+                var instance = StandInCloud.Find(s, request.Project, request.Zone, request.Instance);
                 if (request.MetadataResource.Fingerprint != instance.Metadata.Fingerprint)
                 {
                     throw new Grpc.Core.RpcException(new Grpc.Core.Status(Grpc.Core.StatusCode.FailedPrecondition,
@@ -69,9 +69,9 @@ namespace Google.Cloud.Compute.V1
             });
 
         private static Operation SetStatus(string project, string zone, string name, string status, string operation) =>
-            Cloud.Use(project, s =>
+            StandInCloud.Use(project, s =>
             {
-                Cloud.Find(s, project, zone, name).Status = status;
+                StandInCloud.Find(s, project, zone, name).Status = status;
                 return new Operation { Name = "operation-" + Guid.NewGuid().ToString("N"), OperationType = operation, TargetLink = name, Status = "DONE" };
             });
     }
@@ -79,29 +79,29 @@ namespace Google.Cloud.Compute.V1
     public class InstanceGroupManagersClient
     {
         public virtual Task<InstanceGroupManager> GetAsync(GetInstanceGroupManagerRequest request) =>
-            Task.FromResult(Cloud.Use(request.Project, s => Group(s, request.Project, request.Zone, request.InstanceGroupManager)));
+            Task.FromResult(StandInCloud.Use(request.Project, s => Group(s, request.Project, request.Zone, request.InstanceGroupManager)));
 
         public virtual PagedEnumerable<InstanceGroupManagersListManagedInstancesResponse, ManagedInstance> ListManagedInstances(ListManagedInstancesInstanceGroupManagersRequest request) =>
-            new Pages<InstanceGroupManagersListManagedInstancesResponse, ManagedInstance>(Cloud.Use(request.Project, s =>
+            new Pages<InstanceGroupManagersListManagedInstancesResponse, ManagedInstance>(StandInCloud.Use(request.Project, s =>
                 Group(s, request.Project, request.Zone, request.InstanceGroupManager).Instances
                     .Select(name => s.Instances.First(i => i.Name == name))
                     .Select(i => new ManagedInstance { Instance = i.Zone + "/instances/" + i.Name, InstanceStatus = i.Status, CurrentAction = i.Status == "RUNNING" ? "NONE" : "RESTARTING" })
                     .ToList()));
 
         private static InstanceGroupManager Group(ProjectState state, string project, string zone, string name) =>
-            state.Groups.FirstOrDefault(g => g.Name == name && g.Zone == zone) ?? throw Cloud.NotFound($"projects/{project}/zones/{zone}/instanceGroupManagers/{name}");
+            state.Groups.FirstOrDefault(g => g.Name == name && g.Zone == zone) ?? throw StandInCloud.NotFound($"projects/{project}/zones/{zone}/instanceGroupManagers/{name}");
     }
 
     public class NetworksClient
     {
         public virtual PagedEnumerable<NetworkList, Network> List(ListNetworksRequest request) =>
-            new Pages<NetworkList, Network>(Cloud.Use(request.Project, s => s.Networks.ToList()));
+            new Pages<NetworkList, Network>(StandInCloud.Use(request.Project, s => s.Networks.ToList()));
     }
 
     public class RegionsClient
     {
         public virtual PagedEnumerable<RegionList, Region> List(ListRegionsRequest request) =>
-            new Pages<RegionList, Region>(Cloud.Regions.Select(r => new Region
+            new Pages<RegionList, Region>(StandInCloud.Regions.Select(r => new Region
             {
                 Name = r.Name, Description = r.Description, Status = r.Status,
                 Zones = r.Zones.Select(z => z.Replace("/projects/-/", $"/projects/{request.Project}/")).ToList(),
@@ -113,9 +113,9 @@ namespace Google.Cloud.Compute.V1
     public class ZonesClient
     {
         public virtual PagedAsyncEnumerable<ZoneList, Zone> ListAsync(ListZonesRequest request) =>
-            new Pages<ZoneList, Zone>(Cloud.Regions.SelectMany(r => r.Zones.Select(z => new Zone
+            new Pages<ZoneList, Zone>(StandInCloud.Regions.SelectMany(r => r.Zones.Select(z => new Zone
             {
-                Name = Cloud.LastPart(z), Description = Cloud.LastPart(z), Status = r.Status,
+                Name = StandInCloud.LastPart(z), Description = StandInCloud.LastPart(z), Status = r.Status,
                 Region = $"https://www.googleapis.com/compute/v1/projects/{request.Project}/regions/{r.Name}",
             })).ToList());
     }
@@ -123,11 +123,11 @@ namespace Google.Cloud.Compute.V1
     public class MachineTypesClient
     {
         public virtual PagedEnumerable<MachineTypeList, MachineType> List(ListMachineTypesRequest request) =>
-            new Pages<MachineTypeList, MachineType>(Cloud.MachineTypes.ToList());
+            new Pages<MachineTypeList, MachineType>(StandInCloud.MachineTypes.ToList());
 
         public virtual Task<MachineType> GetAsync(GetMachineTypeRequest request, CancellationToken cancellationToken = default) =>
-            Task.FromResult(Cloud.MachineTypes.FirstOrDefault(m => m.Name == request.MachineType)
-                            ?? throw Cloud.NotFound($"projects/{request.Project}/zones/{request.Zone}/machineTypes/{request.MachineType}"));
+            Task.FromResult(StandInCloud.MachineTypes.FirstOrDefault(m => m.Name == request.MachineType)
+                            ?? throw StandInCloud.NotFound($"projects/{request.Project}/zones/{request.Zone}/machineTypes/{request.MachineType}"));
     }
 
     /// <summary>One page holding every item, for both the synchronous and the asynchronous list calls.</summary>

@@ -8,6 +8,8 @@ using System.Linq;
 using Grpc.Core;
 using Newtonsoft.Json;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Google.Cloud.Config.V1")]
+
 namespace Google.Cloud.Compute.V1
 {
     internal class ProjectState
@@ -15,10 +17,12 @@ namespace Google.Cloud.Compute.V1
         public List<Instance> Instances { get; set; } = new List<Instance>();
         public List<InstanceGroupManager> Groups { get; set; } = new List<InstanceGroupManager>();
         public List<Network> Networks { get; set; } = new List<Network> { new Network { Name = "default" } };
+        /// <summary>Infra Manager deployments (kept here by the Config stand-in): name to applied input values.</summary>
+        public Dictionary<string, Dictionary<string, string>> Deployments { get; set; } = new Dictionary<string, Dictionary<string, string>>();
         public ulong NextId { get; set; } = 1000;
     }
 
-    internal static class Cloud
+    internal static class StandInCloud
     {
         public const string StateSetting = "GOOGLE_CLOUD_STANDIN_STATE";
         private static Dictionary<string, ProjectState> projects = new Dictionary<string, ProjectState>();
@@ -43,12 +47,13 @@ namespace Google.Cloud.Compute.V1
         /// <summary>Runs an action on a project's state under the lock, then saves the state.</summary>
         internal static T Use<T>(string project, Func<ProjectState, T> action)
         {
-            lock (typeof(Cloud))
+            lock (typeof(StandInCloud))
             {
                 var file = Environment.GetEnvironmentVariable(StateSetting);
                 if (!string.IsNullOrEmpty(file) && File.Exists(file))
                 {
-                    projects = JsonConvert.DeserializeObject<Dictionary<string, ProjectState>>(File.ReadAllText(file));
+                    projects = JsonConvert.DeserializeObject<Dictionary<string, ProjectState>>(File.ReadAllText(file),
+                        new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
                 }
                 if (!projects.TryGetValue(project ?? "", out var state))
                 {
