@@ -4,10 +4,10 @@ using System.Collections.Concurrent;
 using PrivaVex.BusinessLogic;
 using PrivaVex.BusinessLogic.Models;
 using PrivaVex.BusinessLogic.Queries;
+using PrivaVex.Dto;
 
 namespace PrivaVex.BusinessLogic
 {
-  using PrivaVex.Dto;
 
   internal class GcpWorker:IDisposable
   {

@@ -20,7 +20,7 @@ namespace PrivaVex.BusinessLogic.Queries
             paramQueriesDictionary = Assembly.GetExecutingAssembly().GetTypes()
                 .Where(t => t.GetInterfaces().Any(i => i == typeof(IParamQuery)))
                 .Where(t => !String.IsNullOrWhiteSpace(QueryAttribute.GetName(t)))
-                .ToDictionary(t => QueryAttribute.GetName(t), t => (ConnectionProperties c) => (IParamQuery) Activator.CreateInstance(t, c));
+                .ToDictionary(t => QueryAttribute.GetName(t), t => new Func<ConnectionProperties, IParamQuery>(c => (IParamQuery) Activator.CreateInstance(t, c)));
         }
 
 
