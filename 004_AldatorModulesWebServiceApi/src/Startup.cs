@@ -27,6 +27,7 @@ using Microsoft.OpenApi;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Serilog;
+using Aldator.Client;
 using Aldator.Modules.WebService.Api.Attributes;
 using Aldator.Modules.WebService.Api.Filters;
 using Aldator.Modules.WebService.Api.Services;

@@ -1,7 +1,7 @@
 using System.ComponentModel.DataAnnotations;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using AldaTor.Modules.DigitalTwin.RulesEngine.ModelParser;
+using Aldator.Modules.DigitalTwin.RulesEngine.ModelParser;
 using Aldator.Modules.WebService.Api.Attributes;
 using Aldator.Modules.WebService.Api.Shared.Attributes;
 using Aldator.Modules.WebService.DataLayer.EfCode;

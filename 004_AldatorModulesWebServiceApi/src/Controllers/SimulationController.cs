@@ -40,7 +40,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
         [SwaggerResponse(StatusCodes.Status200OK, Type = typeof(SimulationParameters))]
         [SwaggerOperation("GetSimulationParameters")]
         public virtual async Task<IActionResult> GetSimulationParameters(
-            [FromClaim] [Required] string userId,
+            [FromClaim("emails")] [Required] string userId,
             [FromRoute, Required] string orgExtId,
             [FromRoute, Required] string deploymentExtId)
         {
@@ -67,7 +67,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
         [HttpPost, Route("{orgExtId}/{deploymentExtId}/{commandName}")]
         [SwaggerOperation("ProcessSimulationCommand")]
         public virtual async Task<IActionResult> ProcessSimulationCommand(
-            [FromClaim] [Required] string userId,
+            [FromClaim("emails")] [Required] string userId,
             [FromRoute, Required] string orgExtId,
             [FromRoute, Required] string deploymentExtId,
             [FromRoute, Required] DataLayer.EfClasses.SimulationCommand commandName,

@@ -52,7 +52,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
         [HttpDelete, Route("messages/{orgExtId}/{deploymentExtId}")]
         [SwaggerOperation("DeleteMessages")]
         public virtual async Task<IActionResult> DeleteMessages(
-            [FromClaim] [Required] string userId,
+            [FromClaim("emails")] [Required] string userId,
             [FromRoute] string orgExtId,
             [FromRoute] string deploymentExtId)
         {
@@ -82,7 +82,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
         [SwaggerResponse(StatusCodes.Status200OK, Type = typeof(IEnumerable<AlertMessageDetails>))]
         [SwaggerOperation("GetMessages")]
         public virtual async Task<IActionResult> GetMessages(
-            [FromClaim] [Required] string userId,
+            [FromClaim("emails")] [Required] string userId,
             [FromQuery] long? after,
             [FromRoute] string orgExtId,
             [FromRoute] string deploymentExtId)
@@ -126,7 +126,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
         [SwaggerResponse(StatusCodes.Status200OK, Type = typeof(SystemStatistics))]
         [SwaggerOperation("GetSystemStatistics")]
         public virtual async Task<IActionResult> GetSystemStatistics(
-            [FromClaim] [Required] string userId,
+            [FromClaim("emails")] [Required] string userId,
             [FromRoute] string orgExtId,
             [FromRoute] string deploymentExtId)
         {

@@ -1,0 +1,116 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Security.Cryptography;
+using System.Text;
+using System.Security.Cryptography.X509Certificates;
+using System.Text.Json;
+using Aldator.Modules.WebService.ServiceLayer.Auth;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.AspNetCore.WebUtilities;
+using Xunit;
+
+namespace Aldator.Modules.WebService.Tests;
+
+[Collection("web service")]
+public class AuthTests
+{
+    private readonly WebServiceFixture _ws;
+    public AuthTests(WebServiceFixture ws) { _ws = ws; }
+
+    [Fact]
+    public async Task Password_login_gives_tokens_that_open_the_account_and_a_wrong_password_is_refused()
+    {
+        var (client, tokens) = await _ws.SignIn(WebServiceFixture.Admin, WebServiceFixture.AdminPassword);
+        Assert.Equal("Bearer", tokens.GetProperty("token_type").GetString());
+        Assert.False(string.IsNullOrEmpty(tokens.GetProperty("refresh_token").GetString()));
+        var account = await client.GetFromJsonAsync<JsonElement>("/api/v1/Account");
+        Assert.Equal(WebServiceFixture.Admin, account.GetProperty("name").GetString());
+        Assert.Equal("Approved", account.GetProperty("status").GetString());
+
+        var wrong = await _ws.Client().PostAsJsonAsync("/auth/loginpwd", new { Username = WebServiceFixture.Admin, Password = "not-it" });
+        Assert.Equal(HttpStatusCode.Unauthorized, wrong.StatusCode);
+        Assert.Contains("Invalid username or password.", await wrong.Content.ReadAsStringAsync());
+        var unknown = await _ws.Client().PostAsJsonAsync("/auth/loginpwd", new { Username = "nobody@x.net", Password = "x" });
+        Assert.Equal(HttpStatusCode.BadRequest, unknown.StatusCode);
+
+        var anonymous = await _ws.Client().GetAsync("/api/v1/Account");
+        Assert.Equal(HttpStatusCode.Unauthorized, anonymous.StatusCode);
+    }
+
+    [Fact]
+    public async Task Authorization_code_flow_with_PKCE_then_refresh_revoke_and_logout()
+    {
+        var client = _ws.Client();
+        var verifier = WebEncoders.Base64UrlEncode(RandomNumberGenerator.GetBytes(32));
+        var challenge = WebEncoders.Base64UrlEncode(SHA256.HashData(Encoding.ASCII.GetBytes(verifier)));
+        const string redirect = "https://localhost:7001/";
+        var form = await client.GetAsync("/auth/authorize?client_id=ACService&redirect_uri=" + Uri.EscapeDataString(redirect) +
+            "&response_type=code&scope=openid%20api.read&state=st1&code_challenge=" + challenge + "&code_challenge_method=S256&nonce=n1");
+        Assert.Equal(HttpStatusCode.OK, form.StatusCode);
+        Assert.Contains("action=\"/auth/login\"", await form.Content.ReadAsStringAsync());
+
+        var noPkce = await client.GetAsync("/auth/authorize?client_id=ACService&redirect_uri=" + Uri.EscapeDataString(redirect) + "&response_type=code&scope=openid&state=st0");
+        Assert.Equal(HttpStatusCode.BadRequest, noPkce.StatusCode);
+
+        var login = await client.PostAsync("/auth/login", new FormUrlEncodedContent(new Dictionary<string, string> {
+            ["Username"] = WebServiceFixture.Admin, ["Password"] = WebServiceFixture.AdminPassword, ["State"] = "st1", ["RedirectUri"] = redirect }));
+        Assert.Equal(HttpStatusCode.Redirect, login.StatusCode);
+        var location = login.Headers.Location!.ToString();
+        Assert.StartsWith(redirect + "#code=", location);
+        Assert.EndsWith("&state=st1", location);
+        var code = location.Substring((redirect + "#code=").Length).Split('&')[0];
+
+        Dictionary<string, string> Exchange(string codeVerifier) => new() {
+            ["grant_type"] = "authorization_code", ["client_id"] = "ACService", ["code"] = code,
+            ["redirect_uri"] = redirect, ["code_verifier"] = codeVerifier };
+        var bad = await client.PostAsync("/auth/token", new FormUrlEncodedContent(Exchange(WebEncoders.Base64UrlEncode(RandomNumberGenerator.GetBytes(32)))));
+        Assert.Equal(HttpStatusCode.BadRequest, bad.StatusCode);
+        Assert.Contains("PKCE validation failed.", await bad.Content.ReadAsStringAsync());
+
+        var token = await client.PostAsync("/auth/token", new FormUrlEncodedContent(Exchange(verifier)));
+        Assert.Equal(HttpStatusCode.OK, token.StatusCode);
+        var tokens = await token.Content.ReadFromJsonAsync<JsonElement>();
+        var principal = _ws.Factory.Services.GetRequiredService<IJwtService>()
+            .ValidateIdToken(tokens.GetProperty("id_token").GetString()!);
+        Assert.Equal("n1", principal.FindFirst("nonce")!.Value);
+        var reused = await client.PostAsync("/auth/token", new FormUrlEncodedContent(Exchange(verifier)));
+        Assert.Equal(HttpStatusCode.BadRequest, reused.StatusCode);
+
+        var refresh1 = tokens.GetProperty("refresh_token").GetString()!;
+        var refreshed = await client.PostAsync("/auth/token", new FormUrlEncodedContent(new Dictionary<string, string> {
+            ["grant_type"] = "refresh_token", ["refresh_token"] = refresh1 }));
+        Assert.Equal(HttpStatusCode.OK, refreshed.StatusCode);
+        var refresh2 = (await refreshed.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("refresh_token").GetString()!;
+        Assert.NotEqual(refresh1, refresh2);
+        var again = await client.PostAsync("/auth/token", new FormUrlEncodedContent(new Dictionary<string, string> {
+            ["grant_type"] = "refresh_token", ["refresh_token"] = refresh1 }));
+        Assert.Equal(HttpStatusCode.BadRequest, again.StatusCode);
+
+        var revoke = await client.PostAsync("/auth/revoke", new FormUrlEncodedContent(new Dictionary<string, string> { ["token"] = refresh2 }));
+        Assert.Equal(HttpStatusCode.OK, revoke.StatusCode);
+        var afterRevoke = await client.PostAsync("/auth/token", new FormUrlEncodedContent(new Dictionary<string, string> {
+            ["grant_type"] = "refresh_token", ["refresh_token"] = refresh2 }));
+        Assert.Equal(HttpStatusCode.BadRequest, afterRevoke.StatusCode);
+
+        var logout = await client.GetAsync("/auth/logout?post_logout_redirect_uri=" + Uri.EscapeDataString(redirect));
+        Assert.Equal(HttpStatusCode.Redirect, logout.StatusCode);
+        Assert.Equal(redirect, logout.Headers.Location!.ToString());
+        var formAgain = await client.GetAsync("/auth/authorize?client_id=ACService&redirect_uri=" + Uri.EscapeDataString(redirect) +
+            "&response_type=code&scope=openid&state=st2&code_challenge=" + challenge + "&code_challenge_method=S256&nonce=n2");
+        Assert.Equal(HttpStatusCode.OK, formAgain.StatusCode);   // the session cookie is gone: the form again, no code
+    }
+
+    [Fact]
+    public async Task Discovery_and_JWKS_describe_the_signing_key()
+    {
+        var client = _ws.Client();
+        var discovery = await client.GetFromJsonAsync<JsonElement>("/auth/.well-known/openid-configuration");
+        Assert.Equal("https://localhost/auth", discovery.GetProperty("issuer").GetString());
+        Assert.Equal("https://localhost/auth/.well-known/jwks.json", discovery.GetProperty("jwks_uri").GetString());
+        var jwks = await client.GetFromJsonAsync<JsonElement>("/auth/.well-known/jwks.json");
+        var key = jwks.GetProperty("keys")[0];
+        var rsa = _ws.SigningCertificate.GetRSAPublicKey()!.ExportParameters(false);
+        Assert.Equal(WebEncoders.Base64UrlEncode(rsa.Modulus!), key.GetProperty("n").GetString());
+        Assert.Equal(WebEncoders.Base64UrlEncode(_ws.SigningCertificate.GetCertHash()), key.GetProperty("x5t").GetString());
+    }
+}
