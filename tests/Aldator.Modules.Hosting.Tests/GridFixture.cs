@@ -14,17 +14,24 @@ public sealed class Grid : IDisposable
 {
     public Server Server { get; }
     public GridConnection Connection { get; }
-    public IServiceProvider Services { get; }
 
     public Grid()
     {
         Server = Server.Start(0, Path.Combine(AppContext.BaseDirectory, "no-bootstrapper"));
         Connection = GridConnection.Connect($"bootstrapGateways=127.0.0.1:{Server.Port}");
-        Services = new ServiceCollection().AddHttpClient().BuildServiceProvider();
     }
 
-    public ModulePackage CreatePackage() => new(Connection, Services, Services.GetRequiredService<IHttpClientFactory>(),
-        new ConfigurationBuilder().Build(), NullLoggerFactory.Instance, new MetricsManager(Connection));
+    public ModulePackage CreatePackage() => new PackageFactory(Connection).Create();
+
+    public sealed class PackageFactory(GridConnection connection)
+    {
+        public ModulePackage Create()
+        {
+            var services = new ServiceCollection().AddHttpClient().BuildServiceProvider();
+            return new(connection, services, services.GetRequiredService<IHttpClientFactory>(),
+                new ConfigurationBuilder().Build(), NullLoggerFactory.Instance, new MetricsManager(connection));
+        }
+    }
 
     public Cache<string, T> Cache<T>(string name) => new CacheBuilder<string, T>(name, Connection).Build();
 
