@@ -158,7 +158,7 @@ public class DigitalTwinTests
             {
                 Assert.Equal("1", wire.Call("IG_SIGNAL", igId.ToString(), Wire.B64("RunSimulation"), Wire.B64($"{flags} {time} 1000"))[1]);
                 reports++;
-                Assert.True(await Grid.EventuallyAsync(async () => await ReportsAsync() == reports));
+                Assert.True(await Grid.EventuallyAsync(async () => await ReportsAsync() == reports), $"flags {flags} time {time}: {await ReportsAsync()} reports, {reports} expected");
             }
 
             await SignalAsync(1, 1000);   // start: every instance is due at the start time
@@ -172,8 +172,9 @@ public class DigitalTwinTests
             await SignalAsync(0, 6000);   // asleep
             Assert.Equal(3, (await ReadAsync()).Steps);
 
-            // A message during the run reaches the sleeping instance through the runtime.
-            await SendAsync(sender, "Walkers", "w1", "hello");
+            // A message sent during the run, stamped with the run's time, reaches the sleeping instance; the next step waits for it.
+            await sender.SendToDigitalTwinModelAsync("Walkers", "w1", null, [Encoding.UTF8.GetBytes("hello")], 6000);
+            await SignalAsync(0, 7000);
 
             Assert.Equal("1", wire.Call("IG_SIGNAL", igId.ToString(), Wire.B64("RunSimulation"), Wire.B64("2 0 0"))[1]);   // stop commits
             Assert.True(await Grid.EventuallyAsync(async () => (await ReadAsync()).Heard == 1));
