@@ -54,17 +54,17 @@ namespace Aldator.Modules.MLRetraining.Client
 
             switch (response.Result)
             {
-                case ServerResult.InvokeHandlerError:
+                case ServerResult.UnhandledExceptionInCallback:
                     if (response.ErrorData != null)
                     {
                         errMsg = Encoding.UTF8.GetString(response.ErrorData);
-                        _logger.LogError(errMsg);
+                        logger.LogError(errMsg);
                     }
                     else
                         errMsg = "Unhandled exception during the reloading of ML algorithm invocation.";
                     
                     throw new Exception(errMsg);
-                case ServerResult.Ok:
+                case ServerResult.InvokeCompleted:
                     break;
                 default:
                     throw new NotSupportedException($"Unexpected invoke response: {response.Result}");
