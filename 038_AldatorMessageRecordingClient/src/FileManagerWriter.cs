@@ -172,7 +172,7 @@ namespace Aldator.MessageRecording.Client
         /// </summary>
         private void OnFirstMessageReceived()
         {
-            var msgRecState = ServiceManager.GetMsgRecControlObject(_gridConnection, _sessionRecordingId, readOnly: false);
+            var msgRecState = ServiceManager.GetMsgRecControlObject(_gridConnection, _sessionRecordingId, lockObject: false);
             if (msgRecState != null)
             {
                 this.Status = msgRecState.Status;
@@ -279,7 +279,7 @@ namespace Aldator.MessageRecording.Client
                         {
                             case MessageRecordingStatus.Started:
                                 recordingMetadataObject.StopTime = DateTimeOffset.UtcNow;
-                                recordingMetadataObject.Status = MessageRecordingStatus.Completed;
+                                recordingMetadataObject.Status = MessageRecordingStatus.Complete;
                                 break;
                             case MessageRecordingStatus.StartedUnbounded:
                                 recordingMetadataObject.Status = MessageRecordingStatus.Stopped;

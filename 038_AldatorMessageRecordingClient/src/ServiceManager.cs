@@ -357,7 +357,7 @@ namespace Aldator.MessageRecording.Client
             {
                 // The error bytes are decoded as UTF-8 text, logged and thrown. Without error
                 // bytes, a generic message is thrown and nothing is logged here.
-                case ServerResult.Failed:
+                case ServerResult.UnhandledExceptionInCallback:
 
                     if (resp.ErrorData != null)
                     {
@@ -370,7 +370,7 @@ namespace Aldator.MessageRecording.Client
                     }
                     throw new Exception(strLog);
 
-                case ServerResult.Success:
+                case ServerResult.InvokeCompleted:
 
                     if (resp.ResultObject == null)
                     {
@@ -450,13 +450,13 @@ namespace Aldator.MessageRecording.Client
 
                 switch (resp.Result)
                 {
-                    case ServerResult.Success:
+                    case ServerResult.Retrieved:
                     // AlreadyHeldRead is accepted as a successful read.
-                    case ServerResult.AlreadyHeldRead:
+                    case ServerResult.NotModified:
                         return resp.Value;
 
                     // A missing object falls through to return null instead of throwing.
-                    case ServerResult.DoesNotExist:
+                    case ServerResult.NotFound:
                         break;
 
                     default:
@@ -521,7 +521,7 @@ namespace Aldator.MessageRecording.Client
             // Success, the locked copy is changed and written back.
             switch (resp.Result)
             {
-                case ServerResult.Success:
+                case ServerResult.Retrieved:
                     // Update our connector object
                     var objConnMetadata = resp.Value;
                     // Id is overwritten on every update, so the shared object always carries the
@@ -554,7 +554,7 @@ namespace Aldator.MessageRecording.Client
                     }
                     break;
 
-                case ServerResult.Created:
+                case ServerResult.Added:
                     // No errors
                     break;
 
@@ -610,7 +610,7 @@ namespace Aldator.MessageRecording.Client
             var cache = new CacheBuilder<string, MessageRecordingStateControl>(nameSpace, conn)
                 .SetSerialization(CamelCaseJsonSerialization.Serialize<MessageRecordingStateControl>,
                     CamelCaseJsonSerialization.Deserialize<MessageRecordingStateControl>)
-                 .SetObjectTimeout(TimeSpan.FromSeconds(lifetimeInSeconds), TimeoutType.Auto)
+                 .SetObjectTimeout(TimeSpan.FromSeconds(lifetimeInSeconds), TimeoutType.Absolute)
                 .Build();
 
             // Replaces any existing object whole with controlObj, without taking a lock.
@@ -618,7 +618,7 @@ namespace Aldator.MessageRecording.Client
 
             switch (resp.Result)
             {
-                case ServerResult.AddedToCache:
+                case ServerResult.Added:
                 case ServerResult.Updated:
                     break;
 
@@ -664,15 +664,15 @@ namespace Aldator.MessageRecording.Client
 
                 switch (resp.Result)
                 {
-                    case ServerResult.Success:
+                    case ServerResult.Retrieved:
                     // AlreadyHeldRead counts as success. Any result code not listed here falls to
                     // the throwing default.
-                    case ServerResult.AlreadyHeldRead:
+                    case ServerResult.NotModified:
                         return resp.Value;
 
                     // Absent objects return null; StartMessageRecordingConnector relies on this to
                     // decide whether to create them.
-                    case ServerResult.DoesNotExist:
+                    case ServerResult.NotFound:
                         break;
 
                     default:
@@ -737,10 +737,10 @@ namespace Aldator.MessageRecording.Client
                 
                 switch (resp.Result)
                 {
-                    case ServerResult.Success:
+                    case ServerResult.Retrieved:
                     // AlreadyHeldExclusive is accepted alongside Success, and its value and token
                     // are used the same way.
-                    case ServerResult.AlreadyHeldExclusive:
+                    case ServerResult.NotModified:
                         MessageRecordingStateControl msgRec = resp.Value;
                         if (msgRec != null)
                         {
@@ -777,7 +777,7 @@ namespace Aldator.MessageRecording.Client
 
                     // A missing control object is skipped without error, so a status change for an
                     // unknown key does nothing.
-                    case ServerResult.DoesNotExist:
+                    case ServerResult.NotFound:
                         break;
 
                     default:
@@ -816,15 +816,15 @@ namespace Aldator.MessageRecording.Client
 
                 switch (resp.Result)
                 {
-                    case ServerResult.Success:
-                    case ServerResult.AlreadyHeldExclusive:
+                    case ServerResult.Retrieved:
+                    case ServerResult.NotModified:
                         MessageRecordingStateControl msgRec = resp.Value;
                         if (msgRec != null)
                         {
                             // Any reported error marks the whole recording Failed and records
                             // which player command was running.
                             msgRec.Operation = currentOperation;
-                            msgRec.Status = MessageRecordingStatus.Failed;
+                            msgRec.Status = MessageRecordingStatus.Error;
 
                             // Overall data
                             var hostIP = Toolbox.GetLocalIPAddress();
@@ -884,7 +884,7 @@ namespace Aldator.MessageRecording.Client
                         break;
 
                     // A missing object means nothing is recorded and no error is raised.
-                    case ServerResult.DoesNotExist:
+                    case ServerResult.NotFound:
                         break;
 
                     default:
@@ -1125,7 +1125,7 @@ namespace Aldator.MessageRecording.Client
             var strLog = string.Empty;
             switch (resp.Result)
             {
-                case ServerResult.Failed:
+                case ServerResult.UnhandledExceptionInCallback:
 
                     if (resp.ErrorData != null)
                     {
@@ -1138,7 +1138,7 @@ namespace Aldator.MessageRecording.Client
                     }
                     throw new Exception(strLog);
 
-                case ServerResult.Success:
+                case ServerResult.InvokeCompleted:
 
                     if (resp.ResultObject == null)
                     {
@@ -1199,7 +1199,7 @@ namespace Aldator.MessageRecording.Client
             var strLog = string.Empty;
             switch (resp.Result)
             {
-                case ServerResult.Failed:
+                case ServerResult.UnhandledExceptionInCallback:
 
                     if (resp.ErrorData != null)
                     {
@@ -1212,7 +1212,7 @@ namespace Aldator.MessageRecording.Client
                     }
                     throw new Exception(strLog);
 
-                case ServerResult.Success:
+                case ServerResult.Retrieved:
 
                     if (resp.ResultObject == null)
                     {
@@ -1254,7 +1254,7 @@ namespace Aldator.MessageRecording.Client
             // handle, so its keys match.
             var twinCache = new CacheBuilder<string, TwinSurrogate>("MessageRecordingPlayer", conn)
                     .SetSerialization(DefaultModuleSerialization.Serialize,
-                        DefaultModuleSerialization.Deserialize)
+                        DefaultModuleSerialization.Deserialize<TwinSurrogate>)
                     .SetKeyEncoder(new PartitionObjectStringKeyEncoder())
                     .Build();
 
@@ -1277,7 +1277,7 @@ namespace Aldator.MessageRecording.Client
                 {
                     // Added and updated both count as success, so seeding for a new recording
                     // replaces the RecordingId on all 1024 objects.
-                    case ServerResult.AddedToCache:
+                    case ServerResult.Added:
                     case ServerResult.Updated:
                         break;
 
@@ -1295,7 +1295,7 @@ namespace Aldator.MessageRecording.Client
         {
             var twinCache = new CacheBuilder<string, TwinSurrogate>("MessageRecordingPlayer", conn)
                     .SetSerialization(DefaultModuleSerialization.Serialize,
-                        DefaultModuleSerialization.Deserialize)
+                        DefaultModuleSerialization.Deserialize<TwinSurrogate>)
                     .SetKeyEncoder(new PartitionObjectStringKeyEncoder())
                     .Build();
 
@@ -1308,7 +1308,7 @@ namespace Aldator.MessageRecording.Client
                     case ServerResult.Removed:
                     // Absent keys are accepted, so this can run repeatedly or after a partial seed
                     // without failing.
-                    case ServerResult.DoesNotExist:
+                    case ServerResult.NotFound:
                         break;
 
                     default:
@@ -1328,7 +1328,7 @@ namespace Aldator.MessageRecording.Client
                 .SetSerialization(CamelCaseJsonSerialization.Serialize<IGLiveTracker>,
                     CamelCaseJsonSerialization.Deserialize<IGLiveTracker>)
                  .SetObjectTimeout(TimeSpan.FromSeconds(igLiveTrackerObjectTimeoutSecs),
-                    TimeoutType.Idle)
+                    TimeoutType.Sliding)
                 .Build();
 
             var igObject = new IGLiveTracker()
