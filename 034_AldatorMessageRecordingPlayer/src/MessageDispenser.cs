@@ -117,6 +117,14 @@ namespace Aldator.MessageRecording.Player
       }
 
       /// <summary>
+      /// The blocking form of <see cref="ProcessMessagesAsync"/>, for the persist and stage commands that run the
+      /// partitions in parallel (the older dispenser's ProcessMessages, MessageDispenser.2.cs).
+      /// </summary>
+      public (DateTimeOffset NextRequeueSimTime, MessageProcessorStatus ProcessingStatus) ProcessMessages(ISimulationController simulationController, int partNum,
+         string fileName, long simulationTime, DateTimeOffset simStepTimeBoundary, ProcessingContext<TwinSurrogate> context) =>
+         ProcessMessagesAsync(simulationController, partNum, fileName, simulationTime, simStepTimeBoundary, context).GetAwaiter().GetResult();
+
+      /// <summary>
       /// Extracts messages from chunk. checking that message timestamp is <= simStepTimeBoendary (the given time window here)
       /// </summary>
       /// <param name="chunk"></param>
@@ -129,8 +137,8 @@ namespace Aldator.MessageRecording.Player
          // Stays at the boundary when every remaining message fits into this step.
          nextTimeForRequeue = simStepTimeBoundary;
          status = chunk.ProcessingStatus;
-         // MessageProcessorStatus.EndOfFileIsReached may have come from prev simul. step and needs to be considered for its status variable
-         if (status == MessageProcessorStatus.EndOfFileIsReached || status == MessageProcessorStatus.Exception || status == MessageProcessorStatus.DeserializationFailed)
+         // MessageProcessorStatus.FileDoesNotExist may have come from prev simul. step and needs to be considered for its status variable
+         if (status == MessageProcessorStatus.FileDoesNotExist || status == MessageProcessorStatus.Exception || status == MessageProcessorStatus.InterruptedDueToNullMessage)
          {
             // Final statuses play nothing and report MaxValue, which the caller turns into an
             // indefinite delay.
@@ -156,7 +164,7 @@ namespace Aldator.MessageRecording.Player
                {
                   chunk.LastAccessedMsgIndex = i;
                   nextTimeForRequeue = chunk.Messages[i].Timestamp;
-                  status = MessageProcessorStatus.MessagesAreTooNew;
+                  status = MessageProcessorStatus.SuccessWithTimestampMsgOverrun;
                   break;
                }
             }
@@ -165,7 +173,7 @@ namespace Aldator.MessageRecording.Player
             // BlockingCollectionIsCompleted, in which case that status is kept.
             if (i == chunk.Messages.Count && chunk.ProcessingStatus != MessageProcessorStatus.BlockingCollectionIsCompleted)
             {
-               status = MessageProcessorStatus.AllMessagesInChunkWereRead;
+               status = MessageProcessorStatus.Success;
             }
          }
          return mreList;
@@ -184,7 +192,7 @@ namespace Aldator.MessageRecording.Player
          var finalNextSimTime = DateTimeOffset.MaxValue;
          // Returned as is when no chunk is taken. Otherwise each chunk overwrites it, so the
          // result reflects the last chunk processed.
-         MessageProcessorStatus status = MessageProcessorStatus.AllMessagesInChunkWereRead;
+         MessageProcessorStatus status = MessageProcessorStatus.Success;
          foreach (var chunk in bc.GetConsumingEnumerable(ct)) // blocks until a chunk is available or adding is completed.
          {
             try
@@ -194,7 +202,7 @@ namespace Aldator.MessageRecording.Player
                var msgs = ReadFromChunk(chunk, simStepTimeBoundary, out DateTimeOffset nextTimeForRequeue, out status);
                if (nextTimeForRequeue >= simStepTimeBoundary)
                {
-                  if (status == MessageProcessorStatus.MessagesAreTooNew)
+                  if (status == MessageProcessorStatus.SuccessWithTimestampMsgOverrun)
                   {
                      // messages need to be played in the next simulation step: put chunk back
                      _messageChunksFromPreviousSimulationStep.AddOrUpdate(chunk.PartitionNumber, k => chunk, (k, v) => chunk);
@@ -203,7 +211,7 @@ namespace Aldator.MessageRecording.Player
                      finalNextSimTime = nextTimeForRequeue;
                      _logger.LogDebug("....queueing chunk for partition {0} for the next step.", chunk.PartitionNumber);
                   }
-                  else if (status == MessageProcessorStatus.AllMessagesInChunkWereRead)
+                  else if (status == MessageProcessorStatus.Success)
                   {
                      // remove that chunk
                      _messageChunksFromPreviousSimulationStep.TryRemove(chunk.PartitionNumber, out MessageChunk _);
@@ -221,8 +229,8 @@ namespace Aldator.MessageRecording.Player
                {
                   // Both record commands save the messages instead of replaying them. msgs holds
                   // only the messages at or before the boundary.
-                  case MessagePlayerCommand.RecordReducePlay:
-                  case MessagePlayerCommand.RecordPersist:
+                  case MessagePlayerCommand.PersistMultipleRecordings:
+                  case MessagePlayerCommand.PersistMessages:
                      if (MessagePersistenceProvider == null || !MessagePersistenceProvider.IsActive)
                      {
                         // Goes on to the next chunk without saving or replaying this chunk's
@@ -356,19 +364,19 @@ namespace Aldator.MessageRecording.Player
                {
                   // A full chunk goes on to the empty check. If it holds messages, it is added and
                   // the loop reads on.
-                  case MessageProcessorStatus.AllMessagesInChunkWereRead:
+                  case MessageProcessorStatus.Success:
                      break;
 
-                  case MessageProcessorStatus.EndOfFileIsReached:
+                  case MessageProcessorStatus.FileDoesNotExist:
                   // These statuses end reading for this step after handing the chunk over. The
                   // return still runs the finally, which completes the collection.
-                  case MessageProcessorStatus.MessagesAreTooNew:
+                  case MessageProcessorStatus.SuccessWithTimestampMsgOverrun:
                   case MessageProcessorStatus.BlockingCollectionIsCompleted:
                      // the last chunk to be added in this simulation step
                      bc.Add(chunk, ct);
                      return;
 
-                  case MessageProcessorStatus.DeserializationFailed:
+                  case MessageProcessorStatus.InterruptedDueToNullMessage:
                      // Not caught here, so it leaves through the finally and fails the reading
                      // task, which makes ProcessMessagesAsync throw.
                      throw new InvalidOperationException("The message deserialization failed while reading messages from the " + fileName +

@@ -32,7 +32,7 @@ namespace Aldator.MessageRecording.Player
             context.LogMessageAsync(LogSeverity.Warning, $"Unknown message type {msg?.MessageType} for the message player's twin {digitalTwin.Id}");
          }
 
-         return Task.FromResult(ProcessingResult.DoUpdate);
+         return Task.FromResult(ProcessingResult.Success);
       }
    }
 }

@@ -54,7 +54,7 @@ namespace Aldator.MessageRecording.Player
       public static void StartCommandInit(MessagePlayerCommand cmd, string recordingId)
       {
          // Other commands leave the current dispenser unchanged.
-         if (cmd == MessagePlayerCommand.RecordPlay)
+         if (cmd == MessagePlayerCommand.StartMessagePlayback)
          {
             // A missing base folder is logged and leaves any previous dispenser in place.
             if (!System.IO.Directory.Exists(_pathToBaseRecordingFolder))
@@ -103,7 +103,7 @@ namespace Aldator.MessageRecording.Player
       /// <returns>operation result</returns>
       public async override Task<ProcessingResult> ProcessModelAsync(ProcessingContext<TwinSurrogate> context, TwinSurrogate twin, DateTimeOffset currentTime)
       {
-         var result = ProcessingResult.DoUpdate;
+         var result = ProcessingResult.Success;
 
          try
          {
@@ -139,7 +139,7 @@ namespace Aldator.MessageRecording.Player
                         twin.MessageFileName, simulationTime, 
                         simStepTimeBoundary, context);
                      // After the end of the file, later steps skip playback for this twin.
-                     if (messagePlayingResult.ProcessingStatus == MessageProcessorStatus.EndOfFileIsReached)
+                     if (messagePlayingResult.ProcessingStatus == MessageProcessorStatus.FileDoesNotExist)
                      {
                         twin.HasCorrespondingMsgDataSource = false;
                         _logger.LogTrace($"The digital twin Id {twin.Id} has no corresponding data source file to play messages: the recording session {twin.RecordingId} does not have the file {twin.MessageFileName}.");

@@ -435,7 +435,7 @@ internal class OperationHandler : IDisposable
                             fileManagerReader = FileManagerReader.CreateInstance(this._gridConnection, recId, pathToCurrentRecordingFolder, this._messageChunkSize, this._logger);
                             messageDispenser = new MessageDispenser(fileManagerReader, this._gridConnection, command, this._logger);
 
-                            var stateObject = ServiceManager.GetMsgRecControlObject(conn: this._gridConnection, key: recId, isLocalRead: false);
+                            var stateObject = ServiceManager.GetMsgRecControlObject(conn: this._gridConnection, key: recId, lockObject: false);
                             if (stateObject != null)
                             {
                                 if (string.IsNullOrEmpty(stateObject.Name))
@@ -564,7 +564,7 @@ internal class OperationHandler : IDisposable
 
                 if (recMetadataObj != null)
                 {
-                    MessageRecordingStateControl msgRecControlObject = ServiceManager.GetMsgRecControlObject(this._gridConnection, this._recordingId, isLocalRead: false);
+                    MessageRecordingStateControl msgRecControlObject = ServiceManager.GetMsgRecControlObject(this._gridConnection, this._recordingId, lockObject: false);
                     if (msgRecControlObject.Id == recMetadataObj.Id)
                     {
                         msgRecControlObject.Status = MessageRecordingStatus.Unstaged;
@@ -680,7 +680,7 @@ internal class OperationHandler : IDisposable
                         }
                         else
                         {
-                            var stateObject = ServiceManager.GetMsgRecControlObject(conn: this._gridConnection, key: recId, isLocalRead: false);
+                            var stateObject = ServiceManager.GetMsgRecControlObject(conn: this._gridConnection, key: recId, lockObject: false);
                             fileManagerWriter = FileManagerWriter.CreateInstance(this._gridConnection, this._pathToBaseRecordingFolder, recId, 4096, true, this._logger);
 
                             MessageRecordingMetadata recMetadataObj = await messagePersistenceProvider.GetMessageRecordingMetadataAsync(recId);
@@ -1099,7 +1099,7 @@ internal class OperationHandler : IDisposable
 
         // Get the persistence provider definitions directory
         var result = await this._ppDictionaryCache.ReadAsync(Constants.PersistenceProviderDirectoryKey);
-        if (result.Result == ServerResult.Ok)
+        if (result.Result == ServerResult.Retrieved)
         {
             this._logger.LogDebug("Retrieved the list of active persistence providers");
             providerDirectoryList = result.Value;
@@ -1118,7 +1118,7 @@ internal class OperationHandler : IDisposable
             {
                 case "SQLite":
                     var getResultForSqlitePersistenceProviderDefinition = await this._persistenceProviderDefinitionCache.ReadAsync(persistenceProviderName);
-                    if (getResultForSqlitePersistenceProviderDefinition.Result != ServerResult.Ok)
+                    if (getResultForSqlitePersistenceProviderDefinition.Result != ServerResult.Retrieved)
                     {
                         this._logger.LogError("Failed to read the persistence provider definition '{providerName}' from the AldaTor service. Result: {result}", persistenceProviderName, getResultForSqlitePersistenceProviderDefinition.Result);
                         throw new ApplicationException("Failed to read the persistence provider definition '" + persistenceProviderName + " from the AldaTor service.");
@@ -1136,7 +1136,7 @@ internal class OperationHandler : IDisposable
                     break;
                 case "SQL Server":
                     var getResultForMssqlPersistenceProviderDefinition = await this._persistenceProviderDefinitionCache.ReadAsync(persistenceProviderName);
-                    if (getResultForMssqlPersistenceProviderDefinition.Result != ServerResult.Ok)
+                    if (getResultForMssqlPersistenceProviderDefinition.Result != ServerResult.Retrieved)
                     {
                         this._logger.LogError("Failed to read the persistence provider definition '{providerName}' from the AldaTor service. Result: {result}", persistenceProviderName, getResultForMssqlPersistenceProviderDefinition.Result);
                         throw new ApplicationException("Failed to read the persistence provider definition '" + persistenceProviderName + " from the AldaTor service.");
@@ -1202,7 +1202,7 @@ internal class OperationHandler : IDisposable
             msgRecControlObject.StatusMessage = lockingObjectStatus_Completed;
 
             // does message recording object exist in the cache? owning host must acquire the exclusive lock
-            if (response.Result == ServerResult.Ok)
+            if (response.Result == ServerResult.Retrieved)
             {                
                 await localLockCache.UpdateAndReleaseExclusiveAsync(key: this._msgRecLockingObjKey, value: msgRecControlObject, lockToken: response.LockToken);
             }
@@ -1221,7 +1221,7 @@ internal class OperationHandler : IDisposable
             {
                 // partition 0 may not have had a chance to create a msg rec control object in local cache yet so execute Exclusive Read, since lockCache is local
                 var response = await localLockCache.ReadExclusiveAsync(this._msgRecLockingObjKey);
-                if (response.Result == ServerResult.Ok)
+                if (response.Result == ServerResult.Retrieved)
                 {
                     // msg rec controll object currently exists in cache and has been exclusively acquired by the current host
                     var msgRecControlObject = response.Value;
@@ -1351,8 +1351,8 @@ internal class OperationHandler : IDisposable
             var readResponse = this._cache.ReadExclusive(key);
             switch (readResponse.Result)
             {
-                case ServerResult.Ok:
-                case ServerResult.Retry:
+                case ServerResult.Retrieved:
+                case ServerResult.NotModified:
                     var resultObj = readResponse.Value;
                     if (resultObj is MessageRecordingStateControl msgRecControlObject)
                     {

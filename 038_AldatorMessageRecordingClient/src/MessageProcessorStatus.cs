@@ -6,5 +6,7 @@ public enum MessageProcessorStatus
     FileDoesNotExist,
     SuccessWithTimestampMsgOverrun,
     InterruptedDueToNullMessage,
-    Exception
+    Exception,
+    /// <summary>The reader handed over its last chunk for the step (set by a reader that ends early; the file reader never sets it).</summary>
+    BlockingCollectionIsCompleted
 }

@@ -52,7 +52,7 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
             this._serviceConfiguration = serviceConfiguration;
 
             _msgRecCache = new CacheBuilder<string, MessageRecordingStateControl>("__aldator_msg_recordings", conn)
-                .SetSerialization(CamelCaseJsonSerialization.Serialize, CamelCaseJsonSerialization.Deserialize)
+                .SetSerialization(CamelCaseJsonSerialization.Serialize, CamelCaseJsonSerialization.Deserialize<MessageRecordingStateControl>)
                 .Build();
         }
 
@@ -90,15 +90,15 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
                         _logger.LogInformation("The Message Playback simulation is stopped.");
                         break;
 
-                    case MessagePlayerCommand.PauseMessagePlayback:
+                    case MessagePlayerCommand.Pause:
                         _logger.LogInformation("The Message Playback simulation is paused.");
                         break;
 
-                    case MessagePlayerCommand.ResumeMessagePlayback:
+                    case MessagePlayerCommand.Resume:
                         _logger.LogInformation("The Message Playback simulation is resumed.");
                         break;
 
-                    case MessagePlayerCommand.PersistMessagesInRecording:
+                    case MessagePlayerCommand.PersistMessages:
 
                         // Each command gets its own handler, initialized from the same parameter.
                         // Parameter is converted with ToString, so a null Parameter throws and is
@@ -110,7 +110,7 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
 
                         break;
 
-                    case MessagePlayerCommand.StageMessagesInRecording:
+                    case MessagePlayerCommand.StageMessages:
 
                         var operationHandler2 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
                         operationHandler2.Initialize(msgPlayerParameter, _conn);
@@ -119,7 +119,7 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
 
                         break;
 
-                    case MessagePlayerCommand.DeleteAllMessageRecordingArtifacts:
+                    case MessagePlayerCommand.GetRecordingContent:
 
                         var operationHandler3 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
                         operationHandler3.Initialize(msgPlayerParameter, _conn);
@@ -130,7 +130,7 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
 
                         break;
 
-                    case MessagePlayerCommand.DeleteSpecifiedMsgRecordingArtifacts:
+                    case MessagePlayerCommand.DeleteMultipleRecordings:
 
                         var operationHandler4 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
                         operationHandler4.Initialize(msgPlayerParameter, _conn);
@@ -139,7 +139,7 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
 
                         break;
 
-                    case MessagePlayerCommand.StageAllMessageRecordings:
+                    case MessagePlayerCommand.StageMultipleRecordings:
 
                         var operationHandler5 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
                         operationHandler5.Initialize(msgPlayerParameter, _conn);
@@ -150,7 +150,7 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
 
                         break;
 
-                    case MessagePlayerCommand.PersistAllMessageRecordings:
+                    case MessagePlayerCommand.PersistMultipleRecordings:
 
                         var operationHandler6 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
                         operationHandler6.Initialize(msgPlayerParameter, _conn);

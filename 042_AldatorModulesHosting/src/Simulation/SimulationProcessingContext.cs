@@ -8,7 +8,7 @@ using Aldator.Modules.DigitalTwin.Abstractions;
 
 namespace Aldator.Modules.Hosting.Simulation;
 
-internal class SimulationProcessingContext<TDigitalTwin> : ProcessingContext<TDigitalTwin>
+internal class SimulationProcessingContext<TDigitalTwin> : ProcessingContext<TDigitalTwin>, IMessagePlaybackContext
     where TDigitalTwin : DigitalTwinBase<TDigitalTwin>, new()
 {
     private readonly CachedInstance<TDigitalTwin> _cachedInstance;
@@ -58,10 +58,16 @@ internal class SimulationProcessingContext<TDigitalTwin> : ProcessingContext<TDi
 
     private Task SendAsync(uint targetAppId, string objectId, byte[] message)
     {
-        _modulePackage.SimRuntime?.SendToDigitalTwinModel(targetAppId, objectId, null!, new List<byte[]> { message }, _simTimestep,
-            _cachedInstance.ModelRegistration.AppId);
+        ReplayMessage(targetAppId, objectId, message, _cachedInstance.ModelRegistration.AppId);
         return Task.CompletedTask;
     }
+
+    /// <summary>The message player hands a recorded message to its twin as sent now by its original sender.</summary>
+    public void ReplayMessage(string modelName, string twinId, byte[] message, uint senderAppId) =>
+        ReplayMessage(modelName.ToAppId(), twinId, message, senderAppId);
+
+    private void ReplayMessage(uint targetAppId, string objectId, byte[] message, uint senderAppId) =>
+        _modulePackage.SimRuntime?.SendToDigitalTwinModel(targetAppId, objectId, null!, new List<byte[]> { message }, _simTimestep, senderAppId);
 
     /// <summary>A simulated twin's alerts go to the model's status section, not to the alert providers.</summary>
     public override Task SendAlertAsync(AlertMessage alert) =>
