@@ -74,13 +74,13 @@ namespace Aldator.Modules.MLRetraining
                                 var algoReferenceName = algoSettings.AlgorithmReferenceName;
                                 var timeOfLastUpdateOfAlgo = algoSettings.TimeOfLastUpdate;
 
-                                if (algoSettings.AlgorithmType == BinaryClassificationAlgorithm.TensorFlow)
+                                if (algoSettings.AlgorithmType == BinaryClassificationAlgorithm.TensorFlowModel)
                                 {
                                     _logger.LogInformation("Skipping - Tensorflow algorithms are not supported for auto-retraining.");
                                     continue;
                                 }
 
-                                if (algoSettings.AutoRetrainingLevel != RetrainingLevel.Retrain)
+                                if (algoSettings.AutoRetrainingLevel != RetrainingLevel.Immediate)
                                 {
                                     _logger.LogInformation("Skipping - This algorithm is not set for auto-retraining.");
                                     continue;
@@ -170,7 +170,7 @@ namespace Aldator.Modules.MLRetraining
                 _logger.LogCritical(ex.Message);
             }
 
-            return ObjectDisposition.Save;
+            return ObjectDisposition.LeaveAlone;
         }
 
         private async Task EnsureOBEventHandlerIsRegistered(GridConnection conn)
