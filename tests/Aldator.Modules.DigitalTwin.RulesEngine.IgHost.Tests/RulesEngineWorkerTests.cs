@@ -1,0 +1,51 @@
+using System.IO.Compression;
+using System.Text;
+using System.Text.Json;
+using Aldator.Client;
+using Aldator.Modules.Common;
+using Aldator.Modules.DigitalTwin.RulesEngine.Client;
+using Aldator.Modules.DigitalTwin.RulesEngine.Common;
+using Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel;
+using Aldator.Modules.DigitalTwin.RulesEngine.Tests;
+using Aldator.Modules.Hosting;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using Xunit;
+
+namespace Aldator.Modules.DigitalTwin.RulesEngine.IgHost.Tests;
+
+public class RulesEngineWorkerTests
+{
+    [Fact]
+    public async Task TheWorkerRunsTheDeployedRuleModelOnMessagesSentToItsTwins()
+    {
+        using var server = StateServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "no-bootstrapper"));
+        var conn = GridConnection.Connect($"bootstrapGateways=127.0.0.1:{server.Port}");
+
+        using var zip = new MemoryStream();
+        using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+        using (var writer = new StreamWriter(archive.CreateEntry("ModelDefinition-Thermostat.json").Open()))
+        {
+            writer.Write(ThermostatModel.Json);
+        }
+        await DeploymentManager.AddRulesBasedModelToCacheAsync(zip.ToArray(), "Thermostat", conn, NullLogger.Instance);
+
+        // The worker's own start: its services, then the startup with the parameters 009 deploys it with.
+        var services = new ServiceCollection().AddHttpClient().AddSingleton(conn).AddSingleton(new MetricsManager(conn))
+            .AddSingleton<IConfiguration>(new ConfigurationBuilder().Build()).AddLogging().AddSingleton<ModulePackage>().BuildServiceProvider();
+        new Startup(services.GetRequiredService<ModulePackage>()).Configure(conn, NullLogger.Instance,
+            JsonSerializer.SerializeToUtf8Bytes(new RulesEngineStartupParams("Thermostat")), Constants.CreateModuleIGName("Thermostat"));
+
+        var sender = new MessageSender(conn);
+        byte[] Message(string temp) => Encoding.UTF8.GetBytes("{\"Properties\":{\"Temp\":{\"Type\":\"Number\",\"Value\":\"" + temp + "\"}}}");
+        await sender.SendToDigitalTwinModelAsync("Thermostat", "t1", null, [Message("25")], 0);
+        await sender.SendToDigitalTwinModelAsync("Thermostat", "t1", null, [Message("31.5")], 0);
+
+        var twins = new CacheBuilder<string, RuleBasedDigitalTwinModel>("Thermostat", conn)
+            .SetSerialization(RuleBasedModuleSerialization.Serialize, RuleBasedModuleSerialization.Deserialize<RuleBasedDigitalTwinModel>).Build();
+        var twin = (await twins.ReadAsync("t1")).Value;
+        Assert.Equal(31.5, double.Parse(twin.InstanceProperties["Temperature"].Value, System.Globalization.CultureInfo.InvariantCulture));
+        Assert.Equal("True", twin.InstanceProperties["Alarm"].Value);
+    }
+}
