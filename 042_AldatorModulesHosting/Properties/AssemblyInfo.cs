@@ -1,3 +1,4 @@
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Aldator.Modules.Hosting.Tests")]
+[assembly: InternalsVisibleTo("Aldator.MessageRecording.Player.Tests")]
