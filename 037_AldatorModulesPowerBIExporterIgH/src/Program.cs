@@ -38,6 +38,10 @@ class Program
             throw new ArgumentNullException("AldatorConnString", "The connection string for the AldaTor service is not set.");
         }
 
+        // The sign-in and Power BI addresses are settings, defaulting to the services' own.
+        Constants.AuthorityCommonUri = builder.Configuration.GetValue("PowerBIAuthorityUri", Constants.AuthorityCommonUri)!;
+        Constants.PowerBIApiUri = builder.Configuration.GetValue("PowerBIApiUri", Constants.PowerBIApiUri)!;
+
         var gridConnection = GridConnection.Connect(aldaTorConnString);
         var metricsManager = new MetricsManager(gridConnection);
 
