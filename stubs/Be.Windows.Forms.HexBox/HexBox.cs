@@ -49,6 +49,9 @@ namespace Be.Windows.Forms
         public bool ReadOnly { get; set; }
         public bool UseFixedBytesPerLine { get; set; }
         public Color SelectionBackColor { get; set; }
+        public Color ShadowSelectionColor { get; set; }
+        public HexBoxAppearance Appearance => _appearance ?? (_appearance = new HexBoxAppearance(this));
+        private HexBoxAppearance _appearance;
 
         public bool ColumnInfoVisible { get { return _columnInfoVisible; } set { _columnInfoVisible = value; Render(); } }
         public bool LineInfoVisible { get { return _lineInfoVisible; } set { _lineInfoVisible = value; Render(); } }
@@ -110,5 +113,20 @@ namespace Be.Windows.Forms
             }
             _text.Text = sb.ToString();
         }
+    }
+
+    /// <summary>The appearance the console's variant of the control sets: its font.</summary>
+    public class HexBoxAppearance
+    {
+        private readonly HexBox _owner;
+        public HexBoxAppearance(HexBox owner) { _owner = owner; }
+        public Font Font { get { return _owner.Font; } set { _owner.Font = value; } }
+        public HexBoxAppearanceOptions Options { get; } = new HexBoxAppearanceOptions();
+    }
+
+    public class HexBoxAppearanceOptions
+    {
+        public bool UseBackColor { get; set; }
+        public bool UseFont { get; set; }
     }
 }

@@ -49,8 +49,8 @@ namespace DevExpress.XtraTreeList
 
     public class TreeListOptionsBehavior { public bool Editable { get; set; } = true; }
     public class TreeListOptionsCustomization { public bool AllowFilter { get; set; } = true; }
-    public class TreeListOptionsMenu { public bool EnableColumnMenu { get; set; } = true; }
-    public class TreeListOptionsSelection { public bool EnableAppearanceFocusedCell { get; set; } = true; }
+    public class TreeListOptionsMenu { public bool EnableColumnMenu { get; set; } = true; public bool ShowExpandCollapseItems { get; set; } = true; }
+    public class TreeListOptionsSelection { public bool EnableAppearanceFocusedCell { get; set; } = true; public bool MultiSelect { get; set; } }
     public class TreeListOptionsView { public bool ShowIndicator { get; set; } = true; }
 
     public class TreeListColumnCollection : Collection<TreeListColumn>
@@ -203,6 +203,7 @@ namespace DevExpress.XtraTreeList.Columns
     public class TreeListOptionsColumn
     {
         public bool AllowMove { get; set; } = true;
+        public bool AllowEdit { get; set; } = true;
         public bool AllowSort { get; set; } = true;
     }
 

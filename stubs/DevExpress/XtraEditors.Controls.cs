@@ -1,0 +1,290 @@
+// Stand-in for the DevExpress editor controls (not served) that the console and the browser controls use:
+// the members they call, on plain Windows Forms controls.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using DevExpress.Utils;
+using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.Repository;
+
+namespace DevExpress.XtraEditors
+{
+    public class XtraUserControl : UserControl { }
+
+    public class XtraForm : Form
+    {
+        public dynamic IconOptions { get; } = new OptionsBag();
+        public dynamic LookAndFeel { get; } = new OptionsBag();
+        public dynamic Appearance { get; } = new OptionsBag();
+    }
+
+    public class XtraScrollableControl : Panel, System.ComponentModel.ISupportInitialize
+    {
+        void System.ComponentModel.ISupportInitialize.BeginInit() { }
+        void System.ComponentModel.ISupportInitialize.EndInit() { }
+        public XtraScrollableControl() { AutoScroll = true; }
+    }
+
+    public class PanelControl : Panel, System.ComponentModel.ISupportInitialize
+    {
+        void System.ComponentModel.ISupportInitialize.BeginInit() { }
+        void System.ComponentModel.ISupportInitialize.EndInit() { }
+        public event PaintEventHandler PaintEx { add { Paint += value; } remove { Paint -= value; } }
+        public new BorderStyles BorderStyle { get; set; }
+    }
+
+    public class SplitContainerControl : SplitContainer
+    {
+        public SplitterPanel Panel1Ex => Panel1;
+        public int SplitterPosition { get { return SplitterDistance; } set { if (value > 0) SplitterDistance = value; } }
+    }
+
+    public class LabelControl : Label, System.ComponentModel.ISupportInitialize
+    {
+        void System.ComponentModel.ISupportInitialize.BeginInit() { }
+        void System.ComponentModel.ISupportInitialize.EndInit() { }
+        public dynamic Appearance { get; } = new OptionsBag();
+        public dynamic AppearanceDisabled { get; } = new OptionsBag();
+        public LabelAutoSizeMode AutoSizeMode { get; set; }
+        public new BorderStyles BorderStyle { get; set; }
+        public object StyleController { get; set; }
+    }
+
+    public enum LabelAutoSizeMode { Default, None, Horizontal, Vertical }
+
+    public class HyperlinkLabelControl : LinkLabel, System.ComponentModel.ISupportInitialize
+    {
+        void System.ComponentModel.ISupportInitialize.BeginInit() { }
+        void System.ComponentModel.ISupportInitialize.EndInit() { }
+        public object StyleController { get; set; }
+        public event HyperlinkClickEventHandler HyperlinkClick;
+
+        protected override void OnLinkClicked(LinkLabelLinkClickedEventArgs e)
+        {
+            base.OnLinkClicked(e);
+            HyperlinkClick?.Invoke(this, new HyperlinkClickEventArgs { Text = Text, Link = e.Link?.LinkData as string });
+        }
+    }
+
+    public class SimpleButton : Button, System.ComponentModel.ISupportInitialize
+    {
+        void System.ComponentModel.ISupportInitialize.BeginInit() { }
+        void System.ComponentModel.ISupportInitialize.EndInit() { }
+        public object StyleController { get; set; }
+        public dynamic ImageOptions { get; } = new OptionsBag();
+        public dynamic Appearance { get; } = new OptionsBag();
+    }
+
+    /// <summary>Base of the text editors: Properties, EditValue and the tooltip.</summary>
+    public class TextEdit : TextBox, System.ComponentModel.ISupportInitialize
+    {
+        void System.ComponentModel.ISupportInitialize.BeginInit() { }
+        void System.ComponentModel.ISupportInitialize.EndInit() { }
+        public TextEdit() { Properties = new RepositoryItemTextEdit(this); }
+        public RepositoryItemTextEdit Properties { get; }
+        public object StyleController { get; set; }
+        public SuperToolTip SuperTip { get; set; }
+        public virtual object EditValue { get { return Text; } set { Text = value?.ToString() ?? ""; } }
+        public event EventHandler EditValueChanged { add { TextChanged += value; } remove { TextChanged -= value; } }
+    }
+
+    public class MemoEdit : TextEdit
+    {
+        public MemoEdit() { Multiline = true; ScrollBars = ScrollBars.Both; }
+    }
+
+    public class ComboBoxEdit : ComboBox, System.ComponentModel.ISupportInitialize
+    {
+        void System.ComponentModel.ISupportInitialize.BeginInit() { }
+        void System.ComponentModel.ISupportInitialize.EndInit() { }
+        public ComboBoxEdit() { Properties = new RepositoryItemComboBox(this); }
+        public RepositoryItemComboBox Properties { get; }
+        public object StyleController { get; set; }
+        public SuperToolTip SuperTip { get; set; }
+        public bool IsPopupOpen => DroppedDown;
+        public object EditValue { get { return SelectedItem ?? (object)Text; } set { SelectedItem = value; if (SelectedItem == null) Text = value?.ToString() ?? ""; } }
+        public event CloseUpEventHandler CloseUp;
+        public event EventHandler Popup { add { DropDown += value; } remove { DropDown -= value; } }
+        public event InvalidValueExceptionEventHandler InvalidValue;
+
+        protected override void OnDropDownClosed(EventArgs e)
+        {
+            base.OnDropDownClosed(e);
+            CloseUp?.Invoke(this, new CloseUpEventArgs(SelectedItem));
+        }
+
+        internal void RaiseInvalidValue() { InvalidValue?.Invoke(this, new InvalidValueExceptionEventArgs()); }
+    }
+
+    public class CheckEdit : CheckBox, System.ComponentModel.ISupportInitialize
+    {
+        void System.ComponentModel.ISupportInitialize.BeginInit() { }
+        void System.ComponentModel.ISupportInitialize.EndInit() { }
+        public CheckEdit() { Properties = new RepositoryItemCheckEdit(this); }
+        public RepositoryItemCheckEdit Properties { get; }
+        public object StyleController { get; set; }
+        public object EditValue { get { return Checked; } set { Checked = value is bool b && b; } }
+    }
+
+    public class ListBoxControl : ListBox, System.ComponentModel.ISupportInitialize
+    {
+        void System.ComponentModel.ISupportInitialize.BeginInit() { }
+        void System.ComponentModel.ISupportInitialize.EndInit() { }
+        public object StyleController { get; set; }
+        public new ListBoxSortOrder SortOrder { get { return Sorted ? ListBoxSortOrder.Ascending : ListBoxSortOrder.None; } set { Sorted = value != ListBoxSortOrder.None; } }
+    }
+
+    public enum ListBoxSortOrder { None, Ascending, Descending }
+
+    /// <summary>A modal message box built on a plain form (so a test can find and answer it in OpenForms).</summary>
+    public static class XtraMessageBox
+    {
+        public static bool SmartTextWrap { get; set; }
+        public static bool AllowHtmlText { get; set; }
+
+        public static DialogResult Show(string text) { return Show(null, text, "", MessageBoxButtons.OK, MessageBoxIcon.None); }
+        public static DialogResult Show(string text, string caption) { return Show(null, text, caption, MessageBoxButtons.OK, MessageBoxIcon.None); }
+        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons) { return Show(null, text, caption, buttons, MessageBoxIcon.None); }
+        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon) { return Show(null, text, caption, buttons, icon); }
+        public static DialogResult Show(string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton def) { return Show(null, text, caption, buttons, icon); }
+        public static DialogResult Show(IWin32Window owner, string text) { return Show(owner, text, "", MessageBoxButtons.OK, MessageBoxIcon.None); }
+        public static DialogResult Show(IWin32Window owner, string text, string caption) { return Show(owner, text, caption, MessageBoxButtons.OK, MessageBoxIcon.None); }
+        public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons) { return Show(owner, text, caption, buttons, MessageBoxIcon.None); }
+        public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton def) { return Show(owner, text, caption, buttons, icon); }
+
+        public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
+        {
+            using (var f = new XtraMessageBoxForm(text, caption, buttons))
+                return owner == null ? f.ShowDialog() : f.ShowDialog(owner);
+        }
+    }
+
+    public class XtraMessageBoxForm : Form
+    {
+        public string MessageText { get; }
+
+        public XtraMessageBoxForm(string text, string caption, MessageBoxButtons buttons)
+        {
+            MessageText = text;
+            Text = caption;
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            StartPosition = FormStartPosition.CenterParent;
+            MinimizeBox = MaximizeBox = ShowInTaskbar = false;
+            AutoSize = true;
+            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, Padding = new Padding(12) };
+            panel.Controls.Add(new Label { Text = text, AutoSize = true, MaximumSize = new Size(480, 0) });
+            var row = new FlowLayoutPanel { AutoSize = true, FlowDirection = FlowDirection.RightToLeft, Anchor = AnchorStyles.Right };
+            DialogResult[] results;
+            switch (buttons)
+            {
+                case MessageBoxButtons.OKCancel: results = new[] { DialogResult.OK, DialogResult.Cancel }; break;
+                case MessageBoxButtons.YesNo: results = new[] { DialogResult.Yes, DialogResult.No }; break;
+                case MessageBoxButtons.YesNoCancel: results = new[] { DialogResult.Yes, DialogResult.No, DialogResult.Cancel }; break;
+                case MessageBoxButtons.RetryCancel: results = new[] { DialogResult.Retry, DialogResult.Cancel }; break;
+                case MessageBoxButtons.AbortRetryIgnore: results = new[] { DialogResult.Abort, DialogResult.Retry, DialogResult.Ignore }; break;
+                default: results = new[] { DialogResult.OK }; break;
+            }
+            for (int i = results.Length - 1; i >= 0; i--)
+            {
+                var b = new Button { Text = results[i].ToString(), DialogResult = results[i] };
+                row.Controls.Add(b);
+                if (i == 0) AcceptButton = b;
+            }
+            panel.Controls.Add(row);
+            Controls.Add(panel);
+        }
+    }
+}
+
+namespace DevExpress.XtraEditors.Repository
+{
+    /// <summary>Editor properties: the options the Designer sets are kept in a bag; the ones the code reads act on the editor.</summary>
+    public class RepositoryItemTextEdit : OptionsBagItem
+    {
+        private readonly TextBox _owner;
+        public RepositoryItemTextEdit(TextBox owner) { _owner = owner; }
+        public bool ReadOnly { get { return _owner.ReadOnly; } set { _owner.ReadOnly = value; } }
+        public BorderStyles BorderStyle { get; set; }
+        public dynamic Mask { get; } = new OptionsBag();
+        public dynamic MaskSettings { get; } = new OptionsBag();
+        public dynamic AppearanceReadOnly { get; } = new OptionsBag();
+        public int MaxLength { get { return _owner.MaxLength; } set { _owner.MaxLength = value > 0 ? value : 32767; } }
+        public char PasswordChar { get { return _owner.PasswordChar; } set { _owner.PasswordChar = value; } }
+        public bool UseSystemPasswordChar { get { return _owner.UseSystemPasswordChar; } set { _owner.UseSystemPasswordChar = value; } }
+        public string NullValuePrompt { get; set; }
+        public bool NullValuePromptShowForEmptyValue { get; set; }
+        public bool WordWrap { get { return _owner.WordWrap; } set { _owner.WordWrap = value; } }
+        public ScrollBars ScrollBars { get { return _owner.ScrollBars; } set { _owner.ScrollBars = value; } }
+    }
+
+    public class RepositoryItemComboBox : OptionsBagItem
+    {
+        private readonly ComboBoxEdit _owner;
+        public RepositoryItemComboBox(ComboBoxEdit owner) { _owner = owner; Buttons = new EditorButtonCollection(() => { }); }
+        public ComboBox.ObjectCollection Items => _owner.Items;
+        public EditorButtonCollection Buttons { get; }
+        public TextEditStyles TextEditStyle
+        {
+            get { return _owner.DropDownStyle == ComboBoxStyle.DropDownList ? TextEditStyles.DisableTextEditor : TextEditStyles.Standard; }
+            set { _owner.DropDownStyle = value == TextEditStyles.Standard ? ComboBoxStyle.DropDown : ComboBoxStyle.DropDownList; }
+        }
+        public bool Sorted { get { return _owner.Sorted; } set { _owner.Sorted = value; } }
+        public bool ReadOnly { get; set; }
+        public string NullValuePrompt { get; set; }
+        public EditValueChangedFiringMode EditValueChangedFiringMode { get; set; }
+        public dynamic Mask { get; } = new OptionsBag();
+        public dynamic MaskSettings { get; } = new OptionsBag();
+    }
+
+    public class RepositoryItemCheckEdit : OptionsBagItem
+    {
+        private readonly CheckEdit _owner;
+        public RepositoryItemCheckEdit(CheckEdit owner) { _owner = owner; }
+        public string Caption { get { return _owner.Text; } set { _owner.Text = value; } }
+        public dynamic CheckBoxOptions { get; } = new OptionsBag();
+        public object RadioGroupIndex { get; set; }
+        public bool AutoWidth { get { return _owner.AutoSize; } set { _owner.AutoSize = value; } }
+        public bool ReadOnly { get { return !_owner.AutoCheck; } set { _owner.AutoCheck = !value; } }
+    }
+
+    /// <summary>Base of the editor properties: appearance options kept, BeginInit/EndInit of the Designer.</summary>
+    public class OptionsBagItem : ISupportInitialize
+    {
+        public dynamic Appearance { get; } = new OptionsBag();
+        public dynamic AppearanceFocused { get; } = new OptionsBag();
+        public dynamic AppearanceDisabled { get; } = new OptionsBag();
+        public dynamic AllowFocused { get; set; }
+        public string NullText { get; set; }
+        public void BeginInit() { }
+        public void EndInit() { }
+    }
+}
+
+namespace DevExpress.XtraEditors.Controls
+{
+    public enum BorderStyles { Default, NoBorder, Simple, Flat, HotFlat, UltraFlat, Style3D, Office2003 }
+    public enum CheckBoxStyle { Default, CheckBox, Radio, SvgCheckBox, SvgRadioButton, SvgToggle1, SvgStar1 }
+    public enum EditValueChangedFiringMode { Default, Buffered }
+
+    public class CloseUpEventArgs : EventArgs
+    {
+        public CloseUpEventArgs(object value) { Value = value; AcceptValue = true; }
+        public object Value { get; set; }
+        public bool AcceptValue { get; set; }
+        public PopupCloseMode CloseMode { get; set; }
+    }
+    public enum PopupCloseMode { Normal, Cancel, Immediate, CloseUpKey, ButtonClick }
+    public delegate void CloseUpEventHandler(object sender, CloseUpEventArgs e);
+
+    public class InvalidValueExceptionEventArgs : EventArgs
+    {
+        public ExceptionMode ExceptionMode { get; set; }
+        public string ErrorText { get; set; }
+    }
+    public enum ExceptionMode { Default, DisplayError, ThrowException, NoAction, Ignore }
+    public delegate void InvalidValueExceptionEventHandler(object sender, InvalidValueExceptionEventArgs e);
+}
