@@ -32,7 +32,8 @@ namespace DevExpress.XtraEditors
     {
         void System.ComponentModel.ISupportInitialize.BeginInit() { }
         void System.ComponentModel.ISupportInitialize.EndInit() { }
-        public event PaintEventHandler PaintEx { add { Paint += value; } remove { Paint -= value; } }
+        public event XtraPaintEventHandler PaintEx;
+        protected override void OnPaint(PaintEventArgs e) { base.OnPaint(e); PaintEx?.Invoke(this, new XtraPaintEventArgs(e.Graphics, e.ClipRectangle)); }
         public new BorderStyles BorderStyle { get; set; }
     }
 
@@ -136,6 +137,20 @@ namespace DevExpress.XtraEditors
         public object StyleController { get; set; }
         public new ListBoxSortOrder SortOrder { get { return Sorted ? ListBoxSortOrder.Ascending : ListBoxSortOrder.None; } set { Sorted = value != ListBoxSortOrder.None; } }
     }
+
+    public class ListBoxDrawItemEventArgs : EventArgs
+    {
+        public ListBoxDrawItemEventArgs(DrawItemEventArgs e, object item) { Graphics = e.Graphics; Bounds = e.Bounds; Index = e.Index; Item = item; State = e.State; }
+        public Graphics Graphics { get; }
+        public Rectangle Bounds { get; }
+        public int Index { get; }
+        public object Item { get; }
+        public DrawItemState State { get; }
+        public dynamic Appearance { get; } = new OptionsBag();
+        public dynamic Cache { get; } = new OptionsBag();
+        public bool Handled { get; set; }
+    }
+    public delegate void ListBoxDrawItemEventHandler(object sender, ListBoxDrawItemEventArgs e);
 
     public enum ListBoxSortOrder { None, Ascending, Descending }
 
@@ -285,6 +300,14 @@ namespace DevExpress.XtraEditors.Controls
         public ExceptionMode ExceptionMode { get; set; }
         public string ErrorText { get; set; }
     }
+    public class ChangingEventArgs : CancelEventArgs
+    {
+        public ChangingEventArgs(object oldValue, object newValue) { OldValue = oldValue; NewValue = newValue; }
+        public object OldValue { get; }
+        public object NewValue { get; set; }
+    }
+    public delegate void ChangingEventHandler(object sender, ChangingEventArgs e);
+
     public enum ExceptionMode { Default, DisplayError, ThrowException, NoAction, Ignore }
     public delegate void InvalidValueExceptionEventHandler(object sender, InvalidValueExceptionEventArgs e);
 }
