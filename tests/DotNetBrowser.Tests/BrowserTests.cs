@@ -146,6 +146,9 @@ namespace DotNetBrowser.Tests
                 search = "cart:9";
                 objectList.toolFind_Click(null, null);
                 Assert.Equal(hexName, lv.Items[lv.SelectedIndices[0]].Text);
+
+                search = "0xC1C";
+                objectList.toolFind_Click(null, null);
             }, f =>
             {
                 var find = f as frmFind;
@@ -163,7 +166,11 @@ namespace DotNetBrowser.Tests
                     foreach (var open in Application.OpenForms.OfType<frmFind>()) Ui.Click(open, "Cancel");
                 }
             });
-            Assert.Equal(new[] { Properties.Resources.INFO_FIND_NO_OBJ_TITLE + ": " + string.Format(Properties.Resources.INFO_FIND_NO_OBJ, "cart:9") }, notFound);
+            Assert.Equal(new[]
+            {
+                Properties.Resources.INFO_FIND_NO_OBJ_TITLE + ": " + string.Format(Properties.Resources.INFO_FIND_NO_OBJ, "cart:9"),
+                Properties.Resources.PRODUCT_NAME + ": " + Properties.Resources.ERR_INVALID_HEX_KEY,
+            }, notFound);
         }
 
         [Fact]
@@ -282,6 +289,42 @@ namespace DotNetBrowser.Tests
             Ui.Run(() => main.Invoke(null, new object[] { new[] { "/reset", "/singlethreaded" } }), answer);
             Assert.Equal(1024, Config.Load().WindowWidth);
             Assert.Equal(ThreadingMode.ForceSingle, Program.ThreadingMode);
+        }
+
+        [Fact]
+        public void SaysSoWhenTheServiceGoesOffline()
+        {
+            string appName = Store(Obj("cart:1", "a"));
+            var messages = new List<string>();
+            string port = Environment.GetEnvironmentVariable("SVCCLI_SERVER_PORT");
+            Ui.Run(() =>
+            {
+                AppItem app;
+                var main = OpenLists(appName, out app);
+                var objectList = Objects(main, app);
+                var key = Ui.Field<List<SortableSydavanKey>>(objectList, "_keyList")[0].StateServerKey;
+                var pane = new ObjectPane();
+                Environment.SetEnvironmentVariable("SVCCLI_SERVER_PORT", "1");
+                try
+                {
+                    System.Threading.Thread.Sleep(1100); // the service is checked at most once a second
+                    pane.OnSelected(key);
+                    Assert.Contains("offline", Ui.Field<TextBox>(pane, "txtError").Text);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("SVCCLI_SERVER_PORT", port);
+                    System.Threading.Thread.Sleep(1100);
+                }
+            }, f =>
+            {
+                string text = Ui.MessageText(f);
+                if (text == null || f.Tag != null) return;
+                f.Tag = text;
+                messages.Add(text);
+                Ui.Click(f, "OK");
+            });
+            Assert.Equal(new[] { Properties.Resources.WARN_NO_SYDAVAN_SERVICE }, messages);
         }
     }
 }
