@@ -488,6 +488,25 @@ namespace Aldator.Azure
                 await scaleSet.StartExtensionUpgradeVirtualMachineScaleSetRollingUpgradeAsync(WaitUntil.Completed);
             });
 
+        /// <summary>
+        /// Sets the store's gateway port range ("management-secure server") on its scale set.
+        /// </summary>
+        public Task<string> UpdateScaleSetPortsAsync(string resourceGroupName, string scaleSetName, string ports) =>
+            TryAsync(async () =>
+            {
+                var scaleSet = ScaleSet(resourceGroupName, scaleSetName);
+                var patch = new VirtualMachineScaleSetPatch();
+                foreach (var tag in scaleSet.Data.Tags)
+                {
+                    patch.Tags[tag.Key] = tag.Value;
+                }
+                patch.Tags[PortsTag] = ports;
+                await scaleSet.UpdateAsync(WaitUntil.Completed, patch);
+            });
+
+        public Task<string> DeleteScaleSetInstanceAsync(string resourceGroupName, string scaleSetName, string instanceId) =>
+            TryAsync(() => ScaleSet(resourceGroupName, scaleSetName).DeleteInstancesAsync(WaitUntil.Completed, new VirtualMachineScaleSetVmInstanceRequiredIds(new[] { instanceId })));
+
         public Task<string> CancelRollingUpgradeAsync(string resourceGroupName, string deploymentName, string scaleSetName) =>
             TryAsync(() => ScaleSet(resourceGroupName, scaleSetName).CancelVirtualMachineScaleSetRollingUpgradeAsync(WaitUntil.Completed));
     }

@@ -13,9 +13,14 @@ namespace Aldator.Azure
 
         public AzureConfClientADAuth(string clientID, string tenantID, X509Certificate2 cert, string[] scopes)
         {
-            _msalConfidentialClientApp = ConfidentialClientApplicationBuilder.Create(clientID)
-                    .WithCertificate(cert)
-                    .WithAuthority(AzureCloudInstance.AzurePublic, tenantID, true)
+            // Setting AZURE_AUTHORITY_HOST (as Azure.Identity reads it) points sign-in at another authority host.
+            var authorityHost = Environment.GetEnvironmentVariable("AZURE_AUTHORITY_HOST");
+            var builder = ConfidentialClientApplicationBuilder.Create(clientID)
+                    .WithCertificate(cert);
+            builder = string.IsNullOrEmpty(authorityHost)
+                    ? builder.WithAuthority(AzureCloudInstance.AzurePublic, tenantID, true)
+                    : builder.WithAuthority(authorityHost.TrimEnd('/') + "/" + tenantID, false).WithInstanceDiscovery(false);
+            _msalConfidentialClientApp = builder
                     .WithCacheOptions(CacheOptions.EnableSharedCacheOptions)
                     .Build();
 

@@ -107,7 +107,7 @@ namespace sydavan_azure_adapter
 
 				if (string.IsNullOrEmpty(strErrorMsg = Authenticate(strAppId, strTenantId, strCertThumbprint)))
 				{
-					List<AldaTorStoreInfo> liStores = _armClientHandler.GetVMInstances(ref strErrorMsg);
+					List<AldaTorStoreInfo> liStores = _armClientHandler.GetVMInstances(out strErrorMsg);
 
 					if (!string.IsNullOrEmpty(strErrorMsg))
 					{

@@ -3,7 +3,8 @@
 // security groups, scale sets and their instances, deployments), lists and deletes them, runs the
 // scale-set actions (restart, extension rolling upgrade, cancel) and deploys a template's resources
 // (parameters(), concat(), string(), resourceGroup() expressions). It answers one subscription and a small catalogue of
-// locations and VM sizes. Its self-signed certificate is written as PEM for the clients to trust.
+// locations and VM sizes. Sign-in (Entra ID) is not rebuilt: it answers any tenant's discovery documents
+// and hands any client a token. Its self-signed certificate is written as PEM for the clients to trust.
 // Usage: AzureArm <port> <cert.pem> [artifacts folder, served under /artifacts/]
 using System;
 using System.IO;
@@ -31,6 +32,7 @@ namespace AzureArm
             san.AddIpAddress(IPAddress.Loopback);
             san.AddDnsName("localhost");
             request.CertificateExtensions.Add(san.Build());
+            request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
             using var created = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
             var cert = X509CertificateLoader.LoadPkcs12(created.Export(X509ContentType.Pfx), null);
             File.WriteAllText(certPath, cert.ExportCertificatePem());
