@@ -47,6 +47,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.WidgetData
             data.Data.Add(datum);
             if (data.Data.Count > RecentDataPoints) data.Data.RemoveRange(0, data.Data.Count - RecentDataPoints);
             await SetAsync(userId, deploymentKey, widgetName, data);
+            await DataExporter.DataExporterService.ExportAsync(_context, deployment.DeploymentId, entity.WidgetId, widgetName, conn, datum);
 
             if (widget.AnomalyDetectionEnabled && datum.Timestamp - entity.LastAnomalyCaptureTime >= widget.SaveAnomalyDataIntervalSec)
             {
