@@ -40,7 +40,28 @@ namespace Aldator.Azure
 
         public ArmClientHandler(TokenCredential credential, string accessToken, DateTimeOffset expiresOn)
         {
-            _armClient = new ArmClient(credential, null, ClientOptions());
+            _armClient = new ArmClient(new RenewedTokenCredential(new AccessToken(accessToken, expiresOn), credential), null, ClientOptions());
+        }
+
+        /// <summary>
+        /// The token already acquired while it is valid, then the credential's.
+        /// </summary>
+        private sealed class RenewedTokenCredential : TokenCredential
+        {
+            private readonly TokenCredential _credential;
+            private AccessToken _token;
+
+            internal RenewedTokenCredential(AccessToken token, TokenCredential credential)
+            {
+                _token = token;
+                _credential = credential;
+            }
+
+            public override AccessToken GetToken(TokenRequestContext requestContext, System.Threading.CancellationToken cancellationToken) =>
+                _token.ExpiresOn > DateTimeOffset.UtcNow.AddMinutes(5) ? _token : (_token = _credential.GetToken(requestContext, cancellationToken));
+
+            public override async ValueTask<AccessToken> GetTokenAsync(TokenRequestContext requestContext, System.Threading.CancellationToken cancellationToken) =>
+                _token.ExpiresOn > DateTimeOffset.UtcNow.AddMinutes(5) ? _token : (_token = await _credential.GetTokenAsync(requestContext, cancellationToken));
         }
 
         private SubscriptionResource Subscription => _subscription ?? (_subscription = _armClient.GetDefaultSubscription());
