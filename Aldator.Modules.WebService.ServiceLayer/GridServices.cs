@@ -39,29 +39,6 @@ namespace Aldator.Modules.WebService.ServiceLayer.ModuleOrConnectionStats
     }
 }
 
-namespace Aldator.Modules.WebService.ServiceLayer.DataExporter
-{
-    using Aldator.Modules.DataExporter;
-    using Aldator.Modules.DataExporter.Client;
-
-    public interface IDataExporterService
-    {
-        IEnumerable<string> GetAvailableExporterTypes();
-        IEnumerable<DataExporterParameterDetails> GetDataExporterParameters(string exporterType);
-    }
-
-    /// <summary>The data exporters that part 035 defines.</summary>
-    public class DataExporterService : IDataExporterService
-    {
-        public IEnumerable<string> GetAvailableExporterTypes() => DataExporterManager.GetDataExporterDefinitions().Select(d => d.Name);
-
-        /// <summary>The settings of the exporter type; none for an unknown type.</summary>
-        public IEnumerable<DataExporterParameterDetails> GetDataExporterParameters(string exporterType) =>
-            DataExporterManager.GetDataExporterDefinitions().FirstOrDefault(d => d.Name == exporterType)?.ParameterDetails
-            ?? Enumerable.Empty<DataExporterParameterDetails>();
-    }
-}
-
 namespace Aldator.Modules.WebService.ServiceLayer.AiAssistant
 {
     public class AiPromptCache { }
@@ -113,22 +90,6 @@ namespace Aldator.Modules.WebService.ServiceLayer.SystemStatistics
     public class SystemStatisticsService : ISystemStatisticsService { }
 }
 
-namespace Aldator.Modules.WebService.ServiceLayer.Query
-{
-    public interface IQueryService { }
-    public class QueryService : IQueryService { }
-    public interface IContinuousQueryGridService { }
-    public class ContinuousQueryGridService : IContinuousQueryGridService { }
-    public interface IContinuousQueryResultGridService { }
-    public class QueryResultGridService : IContinuousQueryResultGridService { }
-}
-
-namespace Aldator.Modules.WebService.ServiceLayer.QueryHistoricalData
-{
-    public interface IQueryHistoricalDataService { }
-    public class QueryHistoricalDataService : IQueryHistoricalDataService { }
-}
-
 namespace Aldator.Modules.WebService.ServiceLayer.Simulation
 {
     public interface ISimulationService { }
@@ -163,30 +124,3 @@ namespace Aldator.Modules.WebService.ServiceLayer.SharedData
     public class SharedDataService : ISharedDataService { }
 }
 
-namespace Aldator.Modules.WebService.ServiceLayer.ContinuousMachineLearning
-{
-    public interface IContinuousMachineLearningSettingsService { }
-    public class ContinuousMachineLearningSettingsService : IContinuousMachineLearningSettingsService { }
-    public interface IContinuousMachineLearningDataService { }
-    public class ContinuousMachineLearningDataService : IContinuousMachineLearningDataService { }
-}
-
-namespace Aldator.Modules.WebService.ServiceLayer.Widget
-{
-    public interface IWidgetService { }
-    public class WidgetService : IWidgetService { }
-    public interface IWidgetGridService { }
-    public class WidgetGridService : IWidgetGridService { }
-}
-
-namespace Aldator.Modules.WebService.ServiceLayer.WidgetData
-{
-    public interface IWidgetDataService { }
-    public class WidgetDataService : IWidgetDataService { }
-}
-
-namespace Aldator.Modules.WebService.ServiceLayer.WidgetHistoricalData
-{
-    public interface IWidgetHistoricalDataService { }
-    public class WidgetHistoricalDataService : IWidgetHistoricalDataService { }
-}
