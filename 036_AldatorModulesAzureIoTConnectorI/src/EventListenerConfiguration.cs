@@ -38,7 +38,7 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
         {
             _gridConnection = conn;
             _config = config;
-            _stateObjKey = Helper.CreateConnectorStateObjectKey(ConnectionType.Ingress.ToString());
+            _stateObjKey = Helper.CreateConnectorStateObjectKey(ConnectionType.EventHubs.ToString());
             _logger = loggerFactory.CreateLogger<EventListenerConfiguration>();
             _messageSender = new MessageSender(conn);
 

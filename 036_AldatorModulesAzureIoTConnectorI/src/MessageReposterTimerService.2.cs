@@ -9,10 +9,10 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Configuration;
 using Aldator.Client;
 using Aldator.Connectors.Common;
-using Aldator.Modules.AzureIotConnector.Client;
+using Aldator.Modules.AzureIoTConnector.Client;
 using Aldator.Modules.Abstractions;
 using Aldator.Modules.Common;
-using Aldator.Modules.Common.Toolbox;
+using static Aldator.Modules.Common.Toolbox;
 
 namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
 {
@@ -208,7 +208,7 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
                                 notificationMsg = $"Successfully re-sent {numberOfSuccessfullySentMessages} message{pluralMessage} to target {twinOrObject} of the following {Program.ModelOrModule}{pluralTarget}: {modelnames}.";
                             }
 
-                            parentStateObject.Aldatorlogger?.Log(UIAlertSeverity.Information, notificationMsg);
+                            parentStateObject.Aldatorlogger?.Log(UIAlertSeverity.Info, notificationMsg);
                         }
                         catch (Exception ex)
                         {
