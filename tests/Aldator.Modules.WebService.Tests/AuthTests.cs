@@ -114,3 +114,28 @@ public class AuthTests
         Assert.Equal(WebEncoders.Base64UrlEncode(_ws.SigningCertificate.GetCertHash()), key.GetProperty("x5t").GetString());
     }
 }
+
+[Collection("web service")]
+public class RefreshTokenCleanupTests
+{
+    private readonly WebServiceFixture _ws;
+    public RefreshTokenCleanupTests(WebServiceFixture ws) { _ws = ws; }
+
+    [Fact]
+    public async Task Cleanup_removes_tokens_expired_or_revoked_longer_ago_than_kept_and_leaves_live_ones()
+    {
+        using var scope = _ws.Factory.Services.CreateScope();
+        var db = scope.ServiceProvider.GetRequiredService<Aldator.Modules.WebService.DataLayer.EfIdentity.AldatorIdentityDbContext>();
+        var now = DateTime.UtcNow;
+        Aldator.Modules.WebService.DataLayer.EfIdentity.RefreshToken Token(string t, DateTime expires, DateTime? revoked) =>
+            new() { Token = t, UserId = "cleanup", ExpiresAtUtc = expires, AbsoluteExpiresAtUtc = expires, RevokedAtUtc = revoked };
+        db.RefreshTokens.AddRange(Token("old-expired", now.AddDays(-3), null), Token("old-revoked", now.AddDays(1), now.AddDays(-3)),
+            Token("just-expired", now.AddMinutes(-5), null), Token("live", now.AddHours(1), null));
+        await db.SaveChangesAsync();
+
+        var cleanup = scope.ServiceProvider.GetServices<Microsoft.Extensions.Hosting.IHostedService>().OfType<RefreshTokenCleanupService>().Single();
+        Assert.Equal(2, await cleanup.CleanupAsync());
+        db.ChangeTracker.Clear();
+        Assert.Equal(new[] { "just-expired", "live" }, db.RefreshTokens.Where(t => t.UserId == "cleanup").Select(t => t.Token).OrderBy(t => t).ToArray());
+    }
+}

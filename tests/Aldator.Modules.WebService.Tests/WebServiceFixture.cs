@@ -23,6 +23,8 @@ public sealed class WebServiceFixture : IDisposable
     public const string Admin = "admin@localhost.net";
     public const string AdminPassword = "Admin#Pass1";
     public readonly StateServer.Server Grid = StateServer.Server.Start(0);
+    public readonly netDumbster.smtp.SimpleSmtpServer Smtp = 
+        netDumbster.smtp.Configuration.Configure().WithAddress(System.Net.IPAddress.Loopback).WithRandomPort().Build();
     public readonly string Folder = Directory.CreateTempSubdirectory("websvc").FullName;
     public readonly WebApplicationFactory<Program> Factory;
     public readonly X509Certificate2 SigningCertificate;
@@ -44,6 +46,10 @@ public sealed class WebServiceFixture : IDisposable
             ["Security:Authentication:ValidIssuer"] = "https://localhost/auth",
             ["Security:Authentication:OnPremAdminPassword"] = AdminPassword,
             ["Security:Authentication:DefaultAldatorConnectionString"] = $"bootstrapGateways=127.0.0.1:{Grid.Port}",
+            ["EmailNotifier:SmtpHost"] = "127.0.0.1",
+            ["EmailNotifier:SmtpPort"] = Smtp.Configuration.Port.ToString(),
+            ["EmailNotifier:From"] = "webservice@localhost.net",
+            ["EmailNotifier:To"] = Admin,
         };
         Factory = new WebApplicationFactory<Program>().WithWebHostBuilder(builder => {
             builder.ConfigureAppConfiguration((_, config) => config.AddInMemoryCollection(settings));
@@ -81,6 +87,7 @@ public sealed class WebServiceFixture : IDisposable
     {
         Factory.Dispose();
         Grid.Dispose();
+        Smtp.Dispose();
         try { Directory.Delete(Folder, true); } catch (IOException) { }
     }
 
