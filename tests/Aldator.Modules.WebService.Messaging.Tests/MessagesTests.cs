@@ -76,7 +76,8 @@ public sealed class MessagesTests : IDisposable
     public async Task An_instances_messages_are_read_and_acknowledged_with_a_valid_key()
     {
         var connector = new CacheBuilder<string, byte[]>("__aldator_RESTConnector", GridConnection.Connect(GridConnectionString)).Build();
-        await connector.AddOrUpdateAsync("Pumps__p1", MessageList.Pack(new List<byte[]> { Encoding.UTF8.GetBytes("{\"alarm\":true}") }));
+        await connector.AddOrUpdateAsync("Pumps__p1", JsonSerializer.SerializeToUtf8Bytes(
+            new[] { new DataSourceMessage { Timestamp = DateTimeOffset.UtcNow, Message = "{\"alarm\":true}" } }, new JsonSerializerOptions(JsonSerializerDefaults.Web)));
 
         var messages = await _client.GetFromJsonAsync<JsonElement>($"/api/v1/Messages/Pumps/p1?apiKey={ApiKey}");
         Assert.Equal("{\"alarm\":true}", messages[0].GetProperty("message").GetString());
