@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json;
+using Microsoft.Extensions.Configuration;
 using Xunit;
 
 namespace Aldator.Modules.WebService.Tests;
@@ -47,6 +48,23 @@ public class DeploymentTests
         Assert.Equal(HttpStatusCode.NoContent, (await admin.PostAsync($"/api/v1/Deployments/{org}/{dep}/resync", null)).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await admin.PostAsync($"/api/v1/Deployments/{org}/nothing/resync", null)).StatusCode);
         Assert.Equal(HttpStatusCode.BadRequest, (await admin.PutAsJsonAsync($"/api/v1/Deployments/{org}/{dep}/ConnectionString", new { IpAddresses = Array.Empty<string>(), Port = 1 })).StatusCode);
+    }
+
+    [Fact]
+    public async Task The_store_checker_refuses_requests_before_the_grid_answers_and_after_it_failed()
+    {
+        var closed = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+        closed.Start();
+        var closedPort = ((IPEndPoint)closed.LocalEndpoint).Port;
+        closed.Stop();
+
+        var checker = new Aldator.Modules.WebService.ServiceLayer.StoreChecker.StoreCheckerService(
+            new Microsoft.Extensions.Configuration.ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?> {
+                ["Security:Authentication:DefaultAldatorConnectionString"] = $"bootstrapGateways=127.0.0.1:{closedPort}" }).Build(),
+            Microsoft.Extensions.Logging.Abstractions.NullLogger<Aldator.Modules.WebService.ServiceLayer.StoreChecker.StoreCheckerService>.Instance);
+        Assert.Equal(502, Assert.IsType<Microsoft.AspNetCore.Mvc.ObjectResult>(checker.GetActionResultFromStoreConnection()).StatusCode);
+        await checker.CheckAsync();
+        Assert.Equal(503, Assert.IsType<Microsoft.AspNetCore.Mvc.ObjectResult>(checker.GetActionResultFromStoreConnection()).StatusCode);
     }
 
     [Fact]
