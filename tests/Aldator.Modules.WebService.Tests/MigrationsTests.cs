@@ -1,5 +1,6 @@
 using Aldator.Modules.WebService.DataLayer.EfClasses;
 using Aldator.Modules.WebService.DataLayer.EfCode;
+using Aldator.Modules.WebService.DataLayer.EfIdentity;
 using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
@@ -43,5 +44,23 @@ public class MigrationsTests
         using var ctx = new DataContext(options);
         Assert.Equal(7, ctx.Database.GetMigrations().Count());
         Assert.False(ctx.Database.HasPendingModelChanges());
+    }
+
+    [Fact]
+    public void Identity_migrations_create_the_identity_schema_and_match_its_model()
+    {
+        using var conn = new SqliteConnection("Data Source=:memory:");
+        conn.Open();
+        using (var ctx = new AldatorIdentityDbContext(new DbContextOptionsBuilder<AldatorIdentityDbContext>()
+            .UseSqlite(conn, b => b.MigrationsAssembly("IdentityService.SqliteMigrations")).Options)) {
+            ctx.Database.Migrate();
+            ctx.Sessions.Add(new Session { Key = "u1" });
+            ctx.RefreshTokens.Add(new RefreshToken { Token = "t", UserId = "u1", Scopes = new[] { "api.read" } });
+            ctx.SaveChanges();
+            Assert.Equal("api.read", ctx.RefreshTokens.AsNoTracking().Single().Scopes.Single());
+        }
+        using var sql = new AldatorIdentityDbContext(new DbContextOptionsBuilder<AldatorIdentityDbContext>()
+            .UseSqlServer("Server=unused", b => b.MigrationsAssembly("IdentityService.SqlServerMigrations")).Options);
+        Assert.False(sql.Database.HasPendingModelChanges());
     }
 }
