@@ -101,6 +101,14 @@ public class AuthTests
     }
 
     [Fact]
+    public async Task The_console_page_is_served_for_paths_outside_the_API()
+    {
+        var page = await _ws.Client().GetAsync("/dashboard");
+        Assert.Equal(HttpStatusCode.OK, page.StatusCode);
+        Assert.Contains("AldaTor Active Caching", await page.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
     public async Task Discovery_and_JWKS_describe_the_signing_key()
     {
         var client = _ws.Client();
