@@ -83,32 +83,34 @@ namespace Aldator.Client
 
         internal string[] Call(params string[] tokens)
         {
-            if (!_pool.TryTake(out WireConnection c)) c = new WireConnection(Host, Port);
+            WireConnection c = null;
             try
             {
+                if (!_pool.TryTake(out c)) c = new WireConnection(Host, Port);
                 string[] reply = c.Call(tokens);
                 _pool.Add(c);
                 return CheckError(reply);
             }
             catch (Exception e) when (!(e is AldatorException))
             {
-                c.Dispose();
+                c?.Dispose();
                 throw new AldatorServiceUnavailableException("The grid service at " + Host + ":" + Port + " cannot be reached.", e);
             }
         }
 
         internal async Task<string[]> CallAsync(params string[] tokens)
         {
-            if (!_pool.TryTake(out WireConnection c)) c = new WireConnection(Host, Port);
+            WireConnection c = null;
             try
             {
+                if (!_pool.TryTake(out c)) c = new WireConnection(Host, Port);
                 string[] reply = await c.CallAsync(tokens).ConfigureAwait(false);
                 _pool.Add(c);
                 return CheckError(reply);
             }
             catch (Exception e) when (!(e is AldatorException))
             {
-                c.Dispose();
+                c?.Dispose();
                 throw new AldatorServiceUnavailableException("The grid service at " + Host + ":" + Port + " cannot be reached.", e);
             }
         }
