@@ -1,8 +1,10 @@
 using System.IO.Compression;
 using System.Text;
-using System.Text.Json;
 using Aldator.Client;
+using Aldator.Client.GridDeployment;
+using Aldator.DigitalTwin.Client;
 using Aldator.Modules.Common;
+using Aldator.Modules.DigitalTwin.Abstractions;
 using Aldator.Modules.DigitalTwin.RulesEngine.Client;
 using Aldator.Modules.DigitalTwin.RulesEngine.Common;
 using Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel;
@@ -18,7 +20,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.IgHost.Tests;
 public class RulesEngineWorkerTests
 {
     [Fact]
-    public async Task TheWorkerRunsTheDeployedRuleModelOnMessagesSentToItsTwins()
+    public async Task ARuleModelDeployedBy009RunsInItsWorkerAndMessagesSentThroughTheTwinClientChangeTheTwins()
     {
         using var server = StateServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "no-bootstrapper"));
         var conn = GridConnection.Connect($"bootstrapGateways=127.0.0.1:{server.Port}");
@@ -30,17 +32,21 @@ public class RulesEngineWorkerTests
             writer.Write(ThermostatModel.Json);
         }
         await DeploymentManager.AddRulesBasedModelToCacheAsync(zip.ToArray(), "Thermostat", conn, NullLogger.Instance);
+        await DeploymentManager.StartRulesEngineModel(conn, "Thermostat", false, NullLogger.Instance);
 
-        // The worker's own start: its services, then the startup with the parameters 009 deploys it with.
+        // The grid starts this worker from its preinstalled folder, with the startup parameters 009 deployed.
+        string igName = Constants.CreateModuleIGName("Thermostat");
+        StateServer.InvocationGridRecord ig;
+        lock (server.Grid.Sync) ig = server.Grid.InvocationGrids[igName.ToInvocationGridId()];
+        Assert.Equal(typeof(Startup).Namespace, ig.CodeLocation);
         var services = new ServiceCollection().AddHttpClient().AddSingleton(conn).AddSingleton(new MetricsManager(conn))
             .AddSingleton<IConfiguration>(new ConfigurationBuilder().Build()).AddLogging().AddSingleton<ModulePackage>().BuildServiceProvider();
-        new Startup(services.GetRequiredService<ModulePackage>()).Configure(conn, NullLogger.Instance,
-            JsonSerializer.SerializeToUtf8Bytes(new RulesEngineStartupParams("Thermostat")), Constants.CreateModuleIGName("Thermostat"));
+        new Startup(services.GetRequiredService<ModulePackage>()).Configure(conn, NullLogger.Instance, ig.StartupParameters, igName);
 
-        var sender = new MessageSender(conn);
+        var endpoint = new DigitalTwinModelEndpoint(conn, "Thermostat");
+        Assert.Equal(CreateResult.Created, await endpoint.CreateTwinAsync("t1", new { Temperature = 22.5, Alarm = false }));
         byte[] Message(string temp) => Encoding.UTF8.GetBytes("{\"Properties\":{\"Temp\":{\"Type\":\"Number\",\"Value\":\"" + temp + "\"}}}");
-        await sender.SendToDigitalTwinModelAsync("Thermostat", "t1", null, [Message("25")], 0);
-        await sender.SendToDigitalTwinModelAsync("Thermostat", "t1", null, [Message("31.5")], 0);
+        await endpoint.SendAsync("t1", [Message("25"), Message("31.5")]);
 
         var twins = new CacheBuilder<string, RuleBasedDigitalTwinModel>("Thermostat", conn)
             .SetSerialization(RuleBasedModuleSerialization.Serialize, RuleBasedModuleSerialization.Deserialize<RuleBasedDigitalTwinModel>).Build();
