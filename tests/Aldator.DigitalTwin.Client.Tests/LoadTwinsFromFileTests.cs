@@ -14,25 +14,6 @@ public class LoadTwinsFromFileTests
     }
 
     [Fact]
-    public async Task ToolCreatesTheTwinsOfACsvFile()
-    {
-        using var worker = new ThermostatWorker();
-        var path = WriteCsv("Id,Temperature,Alarm", "t1,21.5,false", "t2,35,true");
-        try
-        {
-            Assert.Equal(0, await Program.Main(new[] { worker.ConnectionString, "Thermostat", path }));
-        }
-        finally
-        {
-            File.Delete(path);
-        }
-
-        Assert.Equal(new[] { "t1", "t2" }, worker.Twins.Keys.Order());
-        Assert.Equal("21.5", worker.Twins["t1"].InstanceProperties["Temperature"].Value);
-        Assert.Equal("True", worker.Twins["t2"].InstanceProperties["Alarm"].Value);
-    }
-
-    [Fact]
     public async Task RowWithABadValueIsReported()
     {
         using var worker = new ThermostatWorker();

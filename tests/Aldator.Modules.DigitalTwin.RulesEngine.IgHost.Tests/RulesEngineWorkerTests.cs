@@ -19,11 +19,11 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.IgHost.Tests;
 
 public class RulesEngineWorkerTests
 {
-    [Fact]
-    public async Task ARuleModelDeployedBy009RunsInItsWorkerAndMessagesSentThroughTheTwinClientChangeTheTwins()
+    /// <summary>Deploys the Thermostat model with 009 and starts its worker as the grid does: the startup with the parameters 009 deployed.</summary>
+    private static async Task<GridConnection> DeployThermostatAsync(StateServer.Server server)
     {
-        using var server = StateServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "no-bootstrapper"));
         var conn = GridConnection.Connect($"bootstrapGateways=127.0.0.1:{server.Port}");
+        RulesEngineEnvironmentStatics.RulesEngineModelDefinition = null;
 
         using var zip = new MemoryStream();
         using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
@@ -42,16 +42,47 @@ public class RulesEngineWorkerTests
         var services = new ServiceCollection().AddHttpClient().AddSingleton(conn).AddSingleton(new MetricsManager(conn))
             .AddSingleton<IConfiguration>(new ConfigurationBuilder().Build()).AddLogging().AddSingleton<ModulePackage>().BuildServiceProvider();
         new Startup(services.GetRequiredService<ModulePackage>()).Configure(conn, NullLogger.Instance, ig.StartupParameters, igName);
+        return conn;
+    }
+
+    private static async Task<RuleBasedDigitalTwinModel> ReadTwinAsync(GridConnection conn, string id) =>
+        (await new CacheBuilder<string, RuleBasedDigitalTwinModel>("Thermostat", conn)
+            .SetSerialization(RuleBasedModuleSerialization.Serialize, RuleBasedModuleSerialization.Deserialize<RuleBasedDigitalTwinModel>).Build()
+            .ReadAsync(id)).Value;
+
+    [Fact]
+    public async Task ARuleModelDeployedBy009RunsInItsWorkerAndMessagesSentThroughTheTwinClientChangeTheTwins()
+    {
+        using var server = StateServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "no-bootstrapper"));
+        var conn = await DeployThermostatAsync(server);
 
         var endpoint = new DigitalTwinModelEndpoint(conn, "Thermostat");
         Assert.Equal(CreateResult.Created, await endpoint.CreateTwinAsync("t1", new { Temperature = 22.5, Alarm = false }));
         byte[] Message(string temp) => Encoding.UTF8.GetBytes("{\"Properties\":{\"Temp\":{\"Type\":\"Number\",\"Value\":\"" + temp + "\"}}}");
         await endpoint.SendAsync("t1", [Message("25"), Message("31.5")]);
 
-        var twins = new CacheBuilder<string, RuleBasedDigitalTwinModel>("Thermostat", conn)
-            .SetSerialization(RuleBasedModuleSerialization.Serialize, RuleBasedModuleSerialization.Deserialize<RuleBasedDigitalTwinModel>).Build();
-        var twin = (await twins.ReadAsync("t1")).Value;
+        var twin = await ReadTwinAsync(conn, "t1");
         Assert.Equal(31.5, double.Parse(twin.InstanceProperties["Temperature"].Value, System.Globalization.CultureInfo.InvariantCulture));
         Assert.Equal("True", twin.InstanceProperties["Alarm"].Value);
+    }
+
+    [Fact]
+    public async Task TheCsvLoaderCreatesTheTwinsOfAFileInTheDeployedModelsWorker()
+    {
+        using var server = StateServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "no-bootstrapper"));
+        var conn = await DeployThermostatAsync(server);
+        var path = Path.Combine(Path.GetTempPath(), $"twins-{Guid.NewGuid()}.csv");
+        File.WriteAllLines(path, ["Id,Temperature,Alarm", "t1,21.5,false", "t2,35,true"]);
+        try
+        {
+            Assert.Equal(0, await Streaming.DigitalTwin.LoadTwinsFromFile.Program.Main([conn.ConnectionString, "Thermostat", path]));
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+
+        Assert.Equal("21.5", (await ReadTwinAsync(conn, "t1")).InstanceProperties["Temperature"].Value);
+        Assert.Equal("True", (await ReadTwinAsync(conn, "t2")).InstanceProperties["Alarm"].Value);
     }
 }
