@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using DotNetBrowser.ListItems;
 using DotNetBrowser.UserControls;
 using Sydavan.Client;
+using Sydavan.Tests;
 using Xunit;
 
 namespace DotNetBrowser.Tests

@@ -5,7 +5,10 @@ using System.Threading;
 
 namespace Sydavan.Tests
 {
-    /// <summary>Starts one StateServer stand-in for the test run, on a free port of 127.0.0.1, and points the client at it.</summary>
+    /// <summary>
+    /// Starts one StateServer stand-in for the test run on a free port of 127.0.0.1, and points the
+    /// managed client (SYDAVAN_SERVER) and the native management library (SVCCLI_SERVER_PORT) at it.
+    /// </summary>
     internal static class GridServer
     {
         private static readonly Lazy<Process> s_server = new Lazy<Process>(Start);
@@ -36,7 +39,9 @@ namespace Sydavan.Tests
             };
             p.BeginOutputReadLine();
             if (!started.Wait(TimeSpan.FromSeconds(30))) throw new InvalidOperationException("The StateServer did not start.");
-            Environment.SetEnvironmentVariable("SYDAVAN_SERVER", first.Substring(first.LastIndexOf(' ') + 1));
+            string address = first.Substring(first.LastIndexOf(' ') + 1);
+            Environment.SetEnvironmentVariable("SYDAVAN_SERVER", address);
+            Environment.SetEnvironmentVariable("SVCCLI_SERVER_PORT", address.Substring(address.LastIndexOf(':') + 1));
             return p;
         }
     }
