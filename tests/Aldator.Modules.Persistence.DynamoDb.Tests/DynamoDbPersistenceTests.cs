@@ -1,63 +1,26 @@
-using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using Aldator.Modules.Common;
 using Aldator.Modules.Common.PersistenceProviderDefinitions;
 using Aldator.Modules.Persistence.DynamoDb;
+using AwsEc2.Tests;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
 namespace Aldator.Modules.Persistence.DynamoDb.Tests;
 
 /// <summary>
-/// Starts moto_server on a free loopback port and points the AWS SDK at it with its
+/// Starts moto_server (linked from AwsEc2.Tests) and points the AWS SDK at it with its
 /// AWS_ENDPOINT_URL setting, so no run reaches AWS.
 /// </summary>
-public sealed class MotoServer : IDisposable
+public sealed class MotoEndpoint : IDisposable
 {
-    private readonly Process _process;
+    private readonly MotoServer _moto = new();
 
-    public MotoServer()
-    {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        _process = Process.Start(new ProcessStartInfo("moto_server", $"-H 127.0.0.1 -p {port}")
-        {
-            RedirectStandardOutput = true,
-            RedirectStandardError = true,
-            UseShellExecute = false,
-        })!;
-        _process.OutputDataReceived += (_, _) => { };
-        _process.ErrorDataReceived += (_, _) => { };
-        _process.BeginOutputReadLine();
-        _process.BeginErrorReadLine();
-        var endpoint = $"http://127.0.0.1:{port}";
-        Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL", endpoint);
-        using var http = new HttpClient();
-        for (int i = 0; ; i++)
-        {
-            try
-            {
-                http.GetAsync(endpoint + "/moto-api/").Result.EnsureSuccessStatusCode();
-                break;
-            }
-            catch when (i < 150)
-            {
-                Thread.Sleep(200);
-            }
-        }
-    }
+    public MotoEndpoint() => Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL", _moto.Endpoint);
 
-    public void Dispose()
-    {
-        try { _process.Kill(); } catch (InvalidOperationException) { }
-        _process.Dispose();
-    }
+    public void Dispose() => _moto.Dispose();
 }
 
-public class DynamoDbPersistenceTests : IClassFixture<MotoServer>
+public class DynamoDbPersistenceTests : IClassFixture<MotoEndpoint>
 {
     public class Pump
     {

@@ -2,52 +2,24 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using Amazon;
 using Amazon.EC2;
 using Amazon.EC2.Model;
+using AwsEc2.Tests;
 using Xunit;
 
 namespace SydavanAwsAdapter.Tests
 {
-    // Starts moto_server on a free loopback port; the adapter is given its URL as the region.
+    // Starts moto_server (linked from AwsEc2.Tests); the adapter is given its URL as the region.
     public sealed class MotoFixture : IDisposable
     {
-        private readonly Process process;
+        private readonly MotoServer moto = new MotoServer();
 
         public MotoFixture()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            process = Process.Start(new ProcessStartInfo("moto_server", $"-H 127.0.0.1 -p {port}")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            });
-            process.OutputDataReceived += (s, e) => { };
-            process.ErrorDataReceived += (s, e) => { };
-            process.BeginOutputReadLine();
-            process.BeginErrorReadLine();
-            Url = $"http://127.0.0.1:{port}";
+            Url = moto.Endpoint;
             AWSConfigs.InitializeCollections = true;
             Ec2 = new AmazonEC2Client("AKIDTEST", "secret", new AmazonEC2Config { ServiceURL = Url });
-            for (var i = 0; ; i++)
-            {
-                try
-                {
-                    Ec2.DescribeRegions(new DescribeRegionsRequest());
-                    break;
-                }
-                catch when (i < 100)
-                {
-                    Thread.Sleep(200);
-                }
-            }
         }
 
         public string Url { get; }
@@ -64,11 +36,7 @@ namespace SydavanAwsAdapter.Tests
             return Ec2.RunInstances(request).Reservation.Instances[0].InstanceId;
         }
 
-        public void Dispose()
-        {
-            try { process.Kill(); } catch (InvalidOperationException) { }
-            process.Dispose();
-        }
+        public void Dispose() => moto.Dispose();
     }
 
     public class AwsAdapterTests : IClassFixture<MotoFixture>
