@@ -10,7 +10,7 @@ using Aldator.Azure;
 namespace Aldator.Azure.Tests
 {
     // Starts the ARM stand-in (stubs/AzureArm) on a free loopback port, trusts its certificate and
-    // points the Azure settings at it.
+    // points the Azure settings at it. Also linked into SydavanAzureAdapter.Tests.
     public sealed class ArmFixture : IDisposable
     {
         public const string Subscription = "00000000-0000-0000-0000-000000000001";
@@ -24,7 +24,7 @@ namespace Aldator.Azure.Tests
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            var pem = Path.Combine(Path.GetTempPath(), $"azurearm-{port}.pem");
+            var pem = PemPath = Path.Combine(Path.GetTempPath(), $"azurearm-{port}.pem");
             process = Process.Start(new ProcessStartInfo("dotnet",
                 $"\"{Path.Combine(root, "stubs/AzureArm/bin/Debug/net10.0/AzureArm.dll")}\" {port} \"{pem}\" \"{Path.Combine(root, "stubs/AzureStoreTemplate")}\"")
             {
@@ -43,6 +43,8 @@ namespace Aldator.Azure.Tests
         }
 
         public string Endpoint { get; }
+
+        public string PemPath { get; }
 
         public ArmClientHandler Handler() => new ArmClientHandler("token", DateTimeOffset.UtcNow.AddHours(1), Subscription);
 

@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using Aldator.Azure;
+using Aldator.Azure.Tests;
 using Xunit;
 
 namespace SydavanAzureAdapter.Tests
@@ -16,33 +15,18 @@ namespace SydavanAzureAdapter.Tests
     // in its certificate store.
     public sealed class AzureFixture : IDisposable
     {
-        public const string Subscription = "00000000-0000-0000-0000-000000000001";
-        private readonly Process process;
+        private readonly ArmFixture arm = new ArmFixture();
         public readonly string Home = Path.Combine(Path.GetTempPath(), "azure-adapter-" + Guid.NewGuid().ToString("N"));
         public readonly string Endpoint;
         public readonly string Thumbprint;
 
         public AzureFixture()
         {
-            var root = Path.GetDirectoryName(typeof(AzureFixture).Assembly.Location);
-            while (!File.Exists(Path.Combine(root, "Aldator.slnx"))) root = Path.GetDirectoryName(root);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
             Directory.CreateDirectory(Home);
-            var pem = Path.Combine(Home, "arm.pem");
-            process = Process.Start(new ProcessStartInfo("dotnet",
-                $"\"{Path.Combine(root, "stubs/AzureArm/bin/Debug/net10.0/AzureArm.dll")}\" {port} \"{pem}\" \"{Path.Combine(root, "stubs/AzureStoreTemplate")}\"")
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-            });
-            process.StandardOutput.ReadLine();
-            Endpoint = $"https://127.0.0.1:{port}/";
+            Endpoint = arm.Endpoint;
             try
             {
-                Thumbprint = Prepare(pem);
+                Thumbprint = Prepare(arm.PemPath);
             }
             catch
             {
@@ -53,7 +37,6 @@ namespace SydavanAzureAdapter.Tests
 
         private string Prepare(string pem)
         {
-
             // The adapter's sign-in certificate, in the certificate store and trust of the adapter's home.
             foreach (var command in new[]
             {
@@ -87,10 +70,7 @@ namespace SydavanAzureAdapter.Tests
             }
 
             // The store, deployed as the console would.
-            var stand = new X509Certificate2(File.ReadAllBytes(pem));
-            ServicePointManager.ServerCertificateValidationCallback = (s, cert, chain, errors) => cert != null && cert.GetCertHashString() == stand.Thumbprint;
-            Environment.SetEnvironmentVariable(ArmClientHandler.ArmEndpointSetting, Endpoint);
-            var handler = new ArmClientHandler("token", DateTimeOffset.UtcNow.AddHours(1), Subscription);
+            var handler = arm.Handler();
             Assert.True(handler.CreateResourceGroup("rg1", "eastus2", out var error), error);
             Assert.True(handler.CreateNetworkSecurityGroupIfNotExists("rg1", "nsg1", out error), error);
             Assert.True(handler.CreateOrUpdateVirtualNetwork("rg1", "nsg1", "vnet1", "10.20.0.0/16", new List<(string, string)> { ("DeploymentSubnet-store1", "10.20.2.0/24") }, out error), error);
@@ -139,8 +119,7 @@ namespace SydavanAzureAdapter.Tests
 
         public void Dispose()
         {
-            try { process.Kill(); } catch (InvalidOperationException) { }
-            process.Dispose();
+            arm.Dispose();
             Directory.Delete(Home, true);
         }
     }
