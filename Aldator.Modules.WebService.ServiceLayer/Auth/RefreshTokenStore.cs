@@ -153,7 +153,10 @@ namespace Aldator.Modules.WebService.ServiceLayer.Auth
 
         protected override async Task ExecuteAsync(CancellationToken stoppingToken)
         {
+            // The first pass waits one interval, so that it runs after the start has migrated the identity database.
             while (!stoppingToken.IsCancellationRequested) {
+                try { await Task.Delay(_options.Interval, stoppingToken); }
+                catch (OperationCanceledException) { break; }
                 try {
                     var removed = await CleanupAsync(stoppingToken);
                     if (removed > 0) _logger.LogInformation("Removed {Count} expired or revoked refresh tokens.", removed);
@@ -161,8 +164,6 @@ namespace Aldator.Modules.WebService.ServiceLayer.Auth
                 catch (Exception ex) when (ex is not OperationCanceledException) {
                     _logger.LogWarning(ex, "Refresh token cleanup failed.");
                 }
-                try { await Task.Delay(_options.Interval, stoppingToken); }
-                catch (OperationCanceledException) { break; }
             }
         }
     }
