@@ -95,16 +95,6 @@ namespace Aldator.Modules.WebService.ServiceLayer.Twin
     public class TwinService : ITwinService { }
 }
 
-namespace Aldator.Modules.WebService.ServiceLayer.Recording
-{
-    public interface IMessageRecordingService { }
-    public class MessageRecordingService : IMessageRecordingService { }
-    public interface IPersistedMessageRecordingService { }
-    public class PersistedMessageRecordingService : IPersistedMessageRecordingService { }
-    public interface IMessageRecordingConnectorService { }
-    public class MessageRecordingConnectorService : IMessageRecordingConnectorService { }
-}
-
 namespace Aldator.Modules.WebService.ServiceLayer.IGLiveTracking
 {
     public interface IIGLiveTrackingService { }
