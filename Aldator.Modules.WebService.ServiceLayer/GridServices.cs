@@ -9,6 +9,8 @@ namespace Aldator.Modules.WebService.ServiceLayer.GridLogging
     {
         void LogInformation(string userId, ExternalDeploymentKey key, string message, string? metaCategory = null);
         void LogInformation(string userId, string orgExtId, string deploymentExtId, string message, string metaCategory);
+        void LogWarning(string userId, ExternalDeploymentKey key, string message);
+        void LogError(string userId, ExternalDeploymentKey key, string message);
     }
 
     /// <summary>The deployment's activity log; until the grid's log is written it goes to the service's own log.</summary>
@@ -22,6 +24,12 @@ namespace Aldator.Modules.WebService.ServiceLayer.GridLogging
 
         public void LogInformation(string userId, string orgExtId, string deploymentExtId, string message, string metaCategory) =>
             _logger.LogInformation("[{Org}/{Deployment}] {Category} {User}: {Message}", orgExtId, deploymentExtId, metaCategory, userId, message);
+
+        public void LogWarning(string userId, ExternalDeploymentKey key, string message) =>
+            _logger.LogWarning("[{Org}/{Deployment}] {User}: {Message}", key.ExtOrgId, key.ExtDeploymentId, userId, message);
+
+        public void LogError(string userId, ExternalDeploymentKey key, string message) =>
+            _logger.LogError("[{Org}/{Deployment}] {User}: {Message}", key.ExtOrgId, key.ExtDeploymentId, userId, message);
     }
 }
 

@@ -120,8 +120,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             }
 
             _gridLogger.LogInformation(userId, deploymentKey, $"Message recording added: {recordingId}");
-            return CreatedAtAction(nameof(NewMessageRecording), new { messageRecording.Name, messageRecording.Duration, messageRecording.TimeUnit }, 
-                messageRecording);
+            return CreatedAtAction(nameof(GetMessageRecordingById), new { recordingId }, messageRecording);
         }
 
         /// <summary>

@@ -1,0 +1,95 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
+using Aldator.Client;
+using Aldator.Client.GridDeployment;
+using Aldator.Modules.Common;
+using Xunit;
+
+namespace Aldator.Modules.WebService.Tests;
+
+/// <summary>The routes of widgets, data exporters and message recordings, on the admin's deployment and its grid.</summary>
+[Collection("web service")]
+public class GridServicesHttpTests
+{
+    private readonly WebServiceFixture _ws;
+    public GridServicesHttpTests(WebServiceFixture ws) { _ws = ws; }
+
+    public class Pump
+    {
+        public string Site { get; set; } = "";
+        public double Temperature { get; set; }
+    }
+
+    /// <summary>Publishes the Pump module's properties and objects in the deployment's grid, as a hosted module does.</summary>
+    private GridConnection PutPumps()
+    {
+        var grid = GridConnection.Connect($"bootstrapGateways=127.0.0.1:{_ws.Grid.Port}");
+        SydavanObjectPropertyInfo.GetCache(grid).AddOrUpdate("Pump", new Dictionary<string, string> { ["Site"] = "String", ["Temperature"] = "Double" });
+        var pumps = new CacheBuilder<string, Pump>("Pump", grid).SetSerialization(DefaultModuleSerialization.Serialize, DefaultModuleSerialization.Deserialize<Pump>).Build();
+        pumps.AddOrUpdate("p1", new Pump { Site = "North", Temperature = 80 });
+        pumps.AddOrUpdate("p2", new Pump { Site = "South", Temperature = 40 });
+        return grid;
+    }
+
+    [Fact]
+    public async Task Widgets_are_added_listed_read_updated_charted_and_deleted()
+    {
+        var (admin, _) = await _ws.SignIn(WebServiceFixture.Admin, WebServiceFixture.AdminPassword);
+        var (org, dep) = await _ws.AdminDeployment(admin);
+        PutPumps();
+        var url = $"/api/v1/Widgets/{org}/{dep}";
+        var widget = new { WidgetName = "temps", ModelName = "Pump", StateField = "Temperature", GroupByField = "Site",
+            AggregateFunctionType = "Max", ChartType = "line", AnomalyDetectionEnabled = true };
+        Assert.Equal(HttpStatusCode.Created, (await admin.PostAsJsonAsync(url, widget)).StatusCode);
+        Assert.Contains((await admin.GetFromJsonAsync<JsonElement>(url)).EnumerateArray(), w => w.GetProperty("widgetName").GetString() == "temps");
+
+        var series = await admin.GetFromJsonAsync<JsonElement>($"{url}/temps/data");
+        Assert.Equal(new[] { "North", "South" }, series.GetProperty("data").EnumerateArray().Select(s => s.GetProperty("name").GetString()));
+        Assert.Equal(80m, series.GetProperty("data")[0].GetProperty("data").EnumerateObject().Single().Value.GetDecimal());
+        Assert.Single((await admin.GetFromJsonAsync<JsonElement>($"{url}/temps/historicalData")).GetProperty("data").EnumerateArray());
+
+        var put = await admin.PutAsJsonAsync($"{url}/temps", widget with { ChartType = "pie" });
+        Assert.True(put.StatusCode == HttpStatusCode.NoContent, await put.Content.ReadAsStringAsync());
+        var sections = await admin.GetFromJsonAsync<JsonElement>($"{url}/temps/data");
+        Assert.Equal("pie", sections.GetProperty("chartType").GetString());
+        Assert.Equal(2, sections.GetProperty("data").GetArrayLength());
+
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.DeleteAsync($"{url}/temps")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync($"{url}/temps/data")).StatusCode);
+    }
+
+    [Fact]
+    public async Task A_data_exporter_is_added_started_stopped_and_deleted_and_one_missing_settings_is_refused()
+    {
+        var (admin, _) = await _ws.SignIn(WebServiceFixture.Admin, WebServiceFixture.AdminPassword);
+        var (org, dep) = await _ws.AdminDeployment(admin);
+        var grid = PutPumps();
+        var url = $"/api/v1/DataExporters/{org}/{dep}";
+        const string type = "PowerBI Data Exporter";
+        Assert.Equal(HttpStatusCode.BadRequest, (await admin.PostAsJsonAsync(url, new { DataExporterName = "board", Type = type })).StatusCode);
+        var parameters = new[] { "Azure AD Tenant ID", "Azure AD Client ID", "Azure AD Client Secret", "Power BI Workspace ID" }.ToDictionary(n => n, _ => "x");
+        Assert.Equal(HttpStatusCode.Created, (await admin.PostAsJsonAsync(url, new { DataExporterName = "board", Type = type, Parameters = parameters })).StatusCode);
+        Assert.Contains("board", (await admin.GetFromJsonAsync<string[]>(url))!);
+        Assert.Equal(type, (await admin.GetFromJsonAsync<JsonElement>($"{url}/board")).GetProperty("type").GetString());
+
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.PostAsync($"{url}/board/start", null)).StatusCode);
+        InvocationGridManager.RetrieveInvocationGridObject(grid, "__aldator_export_board".ToInvocationGridId());
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.PostAsync($"{url}/board/stop", null)).StatusCode);
+        Assert.Throws<ObjectNotFoundException>(() => InvocationGridManager.RetrieveInvocationGridObject(grid, "__aldator_export_board".ToInvocationGridId()));
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.DeleteAsync($"{url}/board")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync($"{url}/board")).StatusCode);
+    }
+
+    [Fact]
+    public async Task A_recording_of_zero_duration_is_refused()
+    {
+        var (admin, _) = await _ws.SignIn(WebServiceFixture.Admin, WebServiceFixture.AdminPassword);
+        var (org, dep) = await _ws.AdminDeployment(admin);
+        var url = $"/api/v1/MessageRecording/{org}/{dep}";
+        var refused = await admin.PostAsJsonAsync(url, new { Name = "none", Duration = 0, TimeUnit = "Seconds", MaxRecordingSize = 10 });
+        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+        Assert.Contains("Duration", await refused.Content.ReadAsStringAsync());
+        Assert.Empty((await admin.GetFromJsonAsync<JsonElement>(url)).EnumerateArray());
+    }
+}
