@@ -13,7 +13,8 @@ public sealed class TestDeployment : IDisposable
 {
     public const string User = "user@example.test";
     public readonly ExternalDeploymentKey Key = new("org1", "dep1");
-    public readonly StateServer.Server Server = StateServer.Server.Start(0);
+    /// <summary>The grid stand-in, starting no worker programs: the workers a test needs run in its own process.</summary>
+    public readonly StateServer.Server Server = StateServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "no-bootstrapper"));
     private readonly SqliteConnection _db = new("DataSource=:memory:");
     public readonly DataContext Context;
     public readonly GridConnection Grid;

@@ -138,11 +138,14 @@ public class MessageRecordingTests : IDisposable
         var listed = Assert.Single(await _persisted.GetAllMessageRecordingsFromPersistenceStorage(TestDeployment.User, _d.Key, _recordings, "recdb", true));
         Assert.Equal(("rec1", "first"), (listed.Id, listed.Name));
         Assert.Equal("first", (await _persisted.GetMessageRecordingFromPersistenceStorage(TestDeployment.User, _d.Key, _recordings, "recdb", "rec1"))!.Name);
-        await _recordings.PersistAllMessageRecordings(TestDeployment.User, _d.Key, "recdb");
-        await _recordings.StageAllMessageRecordings(TestDeployment.User, _d.Key, "recdb", _persisted);
-
         await _persisted.DeleteMessageRecordingFromPersistenceStorage(TestDeployment.User, _d.Key, _recordings, "recdb", "rec1");
         Assert.Empty(await _persisted.GetAllMessageRecordingsFromPersistenceStorage(TestDeployment.User, _d.Key, _recordings, "recdb", true));
         Assert.False(await store.DoesMessageRecordingExist("rec1"));
+
+        // Persisting all the deployment's recordings brings rec1 back; staging all of them back from the store is then accepted.
+        await _recordings.PersistAllMessageRecordings(TestDeployment.User, _d.Key, "recdb");
+        for (int i = 0; i < 150 && !await store.DoesMessageRecordingExist("rec1"); i++) await Task.Delay(100);
+        Assert.Single(await _persisted.GetAllMessageRecordingsFromPersistenceStorage(TestDeployment.User, _d.Key, _recordings, "recdb", true));
+        await _recordings.StageAllMessageRecordings(TestDeployment.User, _d.Key, "recdb", _persisted);
     }
 }
