@@ -23,8 +23,8 @@ namespace Aldator.Modules.WebService.DataLayer.EfClasses
     /// <summary>Kind of a file stored with a module.</summary>
     public enum ResourceFileType { Module, Twin, InstanceCsv, MachineLearningAlgorithm }
 
-    /// <summary>State of a module in the web service's database.</summary>
-    public enum ModuleStatus { Added, Stored }
+    /// <summary>State of a module in the web service's database. Asked of an upload, Stored keeps it undeployed; a deployed module is Deployed.</summary>
+    public enum ModuleStatus { Added, Stored, Deployed }
 
     /// <summary>Runtime a module package targets.</summary>
     public enum TargetRuntime { DotNet }

@@ -73,6 +73,28 @@ namespace Aldator.Client.GridDeployment
                 Wire.B64(arguments), Wire.B64(startupParameters), "-", options?.EnableSimulationSupport == true ? "1" : "0");
         }
 
+        /// <summary>
+        /// Deploys an invocation grid whose worker's files travel with it as a zip archive (CodeLocation
+        /// names the archive's version) and has the grid start its worker.
+        /// </summary>
+        public static void DeployZipIG(GridConnection conn, string invocationGridName, string executableName,
+            string arguments, byte[] zipArchive, byte[] startupParameters, InvocationGridOptions options = null)
+        {
+            if (string.IsNullOrWhiteSpace(invocationGridName)) throw new ArgumentException("An invocation grid needs a name.", nameof(invocationGridName));
+            string version;
+            using (var sha = System.Security.Cryptography.SHA256.Create()) version = Convert.ToBase64String(sha.ComputeHash(zipArchive));
+            conn.Call("IG_DEPLOY", invocationGridName.ToInvocationGridId().ToString(), Wire.B64(invocationGridName),
+                ((int)IgDeploymentType.ZipArchive).ToString(), Wire.B64(version), Wire.B64(executableName),
+                Wire.B64(arguments), Wire.B64(startupParameters), Wire.B64(zipArchive), options?.EnableSimulationSupport == true ? "1" : "0");
+        }
+
+        /// <summary>Sends a signal (RunSimulation: "flags time iterationMs") to the workers of an invocation grid; returns how many got it.</summary>
+        public static int SignalIG(GridConnection conn, string invocationGridName, string signalName, string payload)
+        {
+            string[] r = conn.Call("IG_SIGNAL", invocationGridName.ToInvocationGridId().ToString(), Wire.B64(signalName), Wire.B64(payload));
+            return r[0] == nameof(ServerResult.NotFound) ? 0 : int.Parse(r[1]);
+        }
+
         /// <summary>Removes the invocation grid and stops its workers.</summary>
         public static void StopIG(GridConnection conn, string invocationGridName)
         {

@@ -1,0 +1,96 @@
+using System.IO.Compression;
+using System.Text;
+using System.Text.Json;
+using Aldator.Modules.Abstractions;
+using Aldator.Modules.Common;
+using Aldator.Modules.DigitalTwin.RulesEngine.Tests;
+using Aldator.Modules.WebService.DataLayer.EfClasses;
+using Aldator.Modules.WebService.ServiceLayer.GridLogging;
+using Aldator.Modules.WebService.ServiceLayer.ModuleInstance;
+using Aldator.Modules.WebService.ServiceLayer.ModuleOrConnectionStats;
+using Aldator.Modules.WebService.ServiceLayer.ModuleSchema;
+using Aldator.Modules.WebService.ServiceLayer.Twin;
+using Microsoft.Extensions.Logging.Abstractions;
+using Xunit;
+
+namespace Aldator.Modules.WebService.GridServices.Tests;
+
+public class TwinServiceTests
+{
+    internal static ResourceFile ModelZip(string json, string model = "Thermostat")
+    {
+        using var zip = new MemoryStream();
+        using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+        using (var writer = new StreamWriter(archive.CreateEntry("ModelDefinition-" + model + ".json").Open()))
+            writer.Write(json);
+        return new ResourceFile { Filename = model + ".zip", FileContents = zip.ToArray(), ResourceFileType = ResourceFileType.Twin };
+    }
+
+    [Fact]
+    public async Task An_uploaded_model_is_deployed_with_its_instances_and_messages_change_the_twins_state()
+    {
+        using var f = new GridFixture();
+        using var ctx = f.NewContext();
+        var twins = new TwinService(ctx, NullLogger<TwinService>.Instance);
+        var csv = new ResourceFile { Filename = "t.csv", ResourceFileType = ResourceFileType.InstanceCsv,
+            FileContents = Encoding.UTF8.GetBytes("Id,Temperature\nt1,21\nt2,22\n") };
+
+        var worker = f.RunRulesEngineWorkerWhenDeployedAsync("Thermostat");
+        await twins.AddNewTwinModel(GridFixture.User, f.Key, new TwinDetails { ModelName = "Thermostat", Status = ModuleStatus.Added },
+            ModelZip(ThermostatModel.Json), csv, null, "", "", 0, 0);
+        await worker;
+
+        Assert.Equal(ModuleStatus.Deployed, Assert.Single(twins.GetTwinModelDetails(GridFixture.User, f.Key)).Status);
+        var instances = new ModuleInstanceServiceFactory(ctx).GetService("Thermostat");
+        Assert.Equal(new[] { "t1", "t2" }, await instances.GetKeysAsync(GridFixture.User, f.Key));
+
+        // A message, as the messaging web service (007) posts it, changes the twin.
+        await new MessageSender(f.Grid).SendToDigitalTwinModelAsync("Thermostat", "t1", null,
+            [Encoding.UTF8.GetBytes("{\"Properties\":{\"Temp\":{\"Type\":\"Number\",\"Value\":\"31.5\"}}}")], 0);
+        var t1 = (JsonElement)(await instances.GetAsync(GridFixture.User, f.Key, "t1")).Module!;
+        Assert.Equal(31.5, double.Parse(t1.GetProperty("Temperature").ToString(), System.Globalization.CultureInfo.InvariantCulture));
+
+        var fields = await new ModuleSchemaService(ctx).GetPropertiesAsync(GridFixture.User, f.Key, "Thermostat");
+        Assert.Contains("Temperature", fields.Keys);
+        var stats = await new ModuleOrConnectionStatsService(ctx).GetModuleStatisticsAsync(GridFixture.User, f.Key, "Thermostat");
+        Assert.Equal(2, stats!.InstanceCount);
+
+        // An alert the model's host leaves for the model shows in the model's messages, after the service's own.
+        var alert = new MemoryStream();
+        AlertMessageHelper.Serialize(alert, new AlertMessage { Severity = UIAlertSeverity.Warning, Text = "Too hot" });
+        await new Aldator.Client.CacheBuilder<string, byte[]>(Constants.LogMessagesNamespace, f.Grid).Build().AddOrUpdateAsync("Thermostat", alert.ToArray());
+        var logger = new GridLogger(ctx, NullLogger<GridLogger>.Instance);
+        logger.LogInformation(GridFixture.User, f.Key, "Thermostat deployed", "Thermostat");
+        var log = await logger.GetLogHistoryAsync(GridFixture.User, f.Key, null, "Thermostat");
+        Assert.Equal(new[] { "Thermostat deployed", "Too hot" }, log.Select(m => m.Message));
+        Assert.Equal("Warning", log.Last().Severity);
+        Assert.Empty(await logger.GetLogHistoryAsync(GridFixture.User, f.Key));
+        await logger.ClearLogHistoryAsync(GridFixture.User, f.Key, "Thermostat");
+        Assert.Empty(await logger.GetLogHistoryAsync(GridFixture.User, f.Key, null, "Thermostat"));
+
+        Assert.True(await instances.RemoveAsync(GridFixture.User, f.Key, "t2"));
+        Assert.Null(await instances.GetAsync(GridFixture.User, f.Key, "t2"));
+
+        await twins.DeleteTwin(GridFixture.User, f.Key, "Thermostat", removeInstances: true);
+        Assert.Empty(twins.GetTwinModelDetails(GridFixture.User, f.Key));
+        Assert.Empty(await instances.GetKeysAsync(GridFixture.User, f.Key));
+    }
+
+    [Fact]
+    public async Task A_model_with_a_bad_rule_and_an_unknown_model_get_the_services_errors()
+    {
+        using var f = new GridFixture();
+        using var ctx = f.NewContext();
+        var twins = new TwinService(ctx, NullLogger<TwinService>.Instance);
+        var bad = ThermostatModel.Json.Replace("DO Temperature = Incoming.Temp", "DO Temperature = = Incoming.Temp");
+
+        var error = await Assert.ThrowsAsync<ApplicationException>(() => twins.AddNewTwinModel(GridFixture.User, f.Key,
+            new TwinDetails { ModelName = "Thermostat", Status = ModuleStatus.Added }, ModelZip(bad), null, null, "", "", 0, 0));
+        Assert.Contains("Store", error.Message);
+        Assert.Empty(twins.GetTwinModelDetails(GridFixture.User, f.Key));
+
+        Assert.Throws<KeyNotFoundException>(() => twins.GetTwin(GridFixture.User, f.Key, "Nothing"));
+        await Assert.ThrowsAsync<KeyNotFoundException>(() => twins.DeployTwin(GridFixture.User, f.Key, "Nothing"));
+        Assert.Throws<InvalidOperationException>(() => twins.GetTwinModelDetails("stranger@example.test", f.Key));
+    }
+}
