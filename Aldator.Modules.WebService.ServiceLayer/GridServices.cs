@@ -3,50 +3,6 @@
 // until then each is declared with only what the controllers in the build call.
 using Microsoft.Extensions.Logging;
 
-namespace Aldator.Modules.WebService.ServiceLayer.GridLogging
-{
-    public interface IGridLogger
-    {
-        void LogInformation(string userId, ExternalDeploymentKey key, string message, string? metaCategory = null);
-        void LogInformation(string userId, string orgExtId, string deploymentExtId, string message, string metaCategory);
-        void LogWarning(string userId, ExternalDeploymentKey key, string message);
-        void LogError(string userId, ExternalDeploymentKey key, string message);
-    }
-
-    /// <summary>The deployment's activity log; until the grid's log is written it goes to the service's own log.</summary>
-    public class GridLogger : IGridLogger
-    {
-        private readonly ILogger<GridLogger> _logger;
-        public GridLogger(ILogger<GridLogger> logger) { _logger = logger; }
-
-        public void LogInformation(string userId, ExternalDeploymentKey key, string message, string? metaCategory = null) =>
-            LogInformation(userId, key.ExtOrgId, key.ExtDeploymentId, message, metaCategory ?? string.Empty);
-
-        public void LogInformation(string userId, string orgExtId, string deploymentExtId, string message, string metaCategory) =>
-            _logger.LogInformation("[{Org}/{Deployment}] {Category} {User}: {Message}", orgExtId, deploymentExtId, metaCategory, userId, message);
-
-        public void LogWarning(string userId, ExternalDeploymentKey key, string message) =>
-            _logger.LogWarning("[{Org}/{Deployment}] {User}: {Message}", key.ExtOrgId, key.ExtDeploymentId, userId, message);
-
-        public void LogError(string userId, ExternalDeploymentKey key, string message) =>
-            _logger.LogError("[{Org}/{Deployment}] {User}: {Message}", key.ExtOrgId, key.ExtDeploymentId, userId, message);
-    }
-}
-
-namespace Aldator.Modules.WebService.ServiceLayer.ModuleOrConnectionStats
-{
-    public interface IModuleOrConnectionStatsService
-    {
-        void ResetAldatorConnection(string userId, ExternalDeploymentKey key);
-    }
-
-    /// <summary>Statistics read from a deployment's grid. No grid connection is kept yet, so there is none to reset.</summary>
-    public class ModuleOrConnectionStatsService : IModuleOrConnectionStatsService
-    {
-        public void ResetAldatorConnection(string userId, ExternalDeploymentKey key) { }
-    }
-}
-
 namespace Aldator.Modules.WebService.ServiceLayer.Providers
 {
     public interface IProviderService { }
@@ -67,24 +23,6 @@ namespace Aldator.Modules.WebService.ServiceLayer.ConnectionStatistics
     public class ConnectionStatisticsService : IConnectionStatisticsService { }
 }
 
-namespace Aldator.Modules.WebService.ServiceLayer.Module
-{
-    public interface IModuleService { }
-    public class ModuleService : IModuleService { }
-}
-
-namespace Aldator.Modules.WebService.ServiceLayer.ModuleInstance
-{
-    public interface IModuleInstanceServiceFactory { }
-    public class ModuleInstanceServiceFactory : IModuleInstanceServiceFactory { }
-}
-
-namespace Aldator.Modules.WebService.ServiceLayer.ModuleSchema
-{
-    public interface IModuleSchemaService { }
-    public class ModuleSchemaService : IModuleSchemaService { }
-}
-
 namespace Aldator.Modules.WebService.ServiceLayer.SystemStatistics
 {
     public interface ISystemStatisticsService { }
@@ -95,12 +33,6 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
 {
     public interface ISimulationService { }
     public class SimulationService : ISimulationService { }
-}
-
-namespace Aldator.Modules.WebService.ServiceLayer.Twin
-{
-    public interface ITwinService { }
-    public class TwinService : ITwinService { }
 }
 
 namespace Aldator.Modules.WebService.ServiceLayer.IGLiveTracking
