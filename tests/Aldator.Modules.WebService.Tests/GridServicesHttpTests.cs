@@ -92,4 +92,58 @@ public class GridServicesHttpTests
         Assert.Contains("Duration", await refused.Content.ReadAsStringAsync());
         Assert.Empty((await admin.GetFromJsonAsync<JsonElement>(url)).EnumerateArray());
     }
+
+    [Fact]
+    public async Task Queries_run_inline_are_saved_rerun_listed_and_deleted_and_an_unknown_property_is_refused()
+    {
+        var (admin, _) = await _ws.SignIn(WebServiceFixture.Admin, WebServiceFixture.AdminPassword);
+        var (org, dep) = await _ws.AdminDeployment(admin);
+        PutPumps();
+        var url = $"/api/v1/Query/{org}/{dep}";
+        var query = new { ModelName = "Pump", QueryName = "hot", PropertyNames = new[] { "Temperature" }, Where = "Temperature > 50", Continuous = true };
+        var inline = await admin.PutAsJsonAsync($"{url}/Pump/query", query);
+        Assert.Equal("p1", Assert.Single((await inline.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("items").EnumerateArray()).GetProperty("Id").GetString());
+
+        var refused = await admin.PutAsJsonAsync($"{url}/Pump/query", query with { PropertyNames = new[] { "Pressure" } });
+        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+        Assert.Contains("'Pressure' is not a property of 'Pump'", await refused.Content.ReadAsStringAsync());
+
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.PutAsJsonAsync($"{url}/hot", query)).StatusCode);
+        Assert.Equal("hot", Assert.Single((await admin.GetFromJsonAsync<JsonElement>(url)).EnumerateArray()).GetProperty("queryName").GetString());
+        Assert.True((await admin.GetFromJsonAsync<JsonElement>($"{url}/hot")).GetProperty("isRunning").GetBoolean());
+        Assert.Single((await (await admin.PostAsync($"{url}/query/hot", null)).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("items").EnumerateArray());
+
+        Assert.Single((await admin.GetFromJsonAsync<JsonElement>($"{url}/RepeatedQueryResults/hot")).GetProperty("items").EnumerateArray());
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.PostAsync($"{url}/ContinuousQuery/stop/hot", null)).StatusCode);
+        Assert.False(Assert.Single((await admin.GetFromJsonAsync<JsonElement>($"{url}/ContinuousQueryNames")).EnumerateArray()).GetProperty("isRunning").GetBoolean());
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.PostAsync($"{url}/ContinuousQuery/start/hot", null)).StatusCode);
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.GetAsync($"{url}/historicalData/hot")).StatusCode);
+
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.DeleteAsync($"{url}/hot")).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync($"{url}/hot")).StatusCode);
+    }
+
+    [Fact]
+    public async Task The_ai_assistant_keeps_settings_and_notifications_and_chats_through_the_language_model_service()
+    {
+        var (admin, _) = await _ws.SignIn(WebServiceFixture.Admin, WebServiceFixture.AdminPassword);
+        var (org, dep) = await _ws.AdminDeployment(admin);
+        PutPumps();
+        var url = $"/api/v1/account/AiAssistant/{org}/{dep}";
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.PutAsJsonAsync($"{url}/settings",
+            new { ConsentGiven = true, AiEnabled = true, DetectionRefreshInterval = 60, SaveAnomalyDataIntervalSec = 10 })).StatusCode);
+        Assert.Equal(60, (await admin.GetFromJsonAsync<JsonElement>($"{url}/settings")).GetProperty("detectionRefreshInterval").GetInt32());
+
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.PostAsJsonAsync($"{url}/messages", new { Type = "Anomaly", ModuleName = "Pump", InstanceId = "p1", Message = "runs hot" })).StatusCode);
+        Assert.Equal("runs hot", Assert.Single((await admin.GetFromJsonAsync<JsonElement>($"{url}/messages/Pump")).EnumerateArray()).GetProperty("message").GetString());
+        Assert.Single((await admin.GetFromJsonAsync<JsonElement>($"{url}/messages/query?instanceId=p1&messageType=Anomaly")).EnumerateArray());
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.DeleteAsync($"{url}/messages")).StatusCode);
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.GetAsync($"{url}/messages")).StatusCode);
+        Assert.Empty((await admin.GetFromJsonAsync<JsonElement>($"{url}/detectionEnabledNames")).GetProperty("widgetNames").EnumerateArray());
+
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.PutAsJsonAsync($"/api/v1/Organization/{org}/externalApiKeys", new { OpenAIKey = "sk-local" })).StatusCode);
+        var chat = await admin.PostAsJsonAsync($"{url}/chat/Pump", new { Prompt = "Which pumps run hot?" });
+        Assert.Equal("Which pumps run hot?", (await chat.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("response").GetString());
+        Assert.Contains(_ws.Llm.Requests, r => ((string)r["messages"]![0]!["content"]!).Contains("Temperature"));
+    }
 }

@@ -23,6 +23,7 @@ public sealed class WebServiceFixture : IDisposable
     public const string Admin = "admin@localhost.net";
     public const string AdminPassword = "Admin#Pass1";
     public readonly StateServer.Server Grid = StateServer.Server.Start(0);
+    public readonly LlmChat.Server Llm = LlmChat.Server.Start(0);
     public readonly string Folder = Directory.CreateTempSubdirectory("websvc").FullName;
     public readonly WebApplicationFactory<Program> Factory;
     public readonly X509Certificate2 SigningCertificate;
@@ -44,6 +45,7 @@ public sealed class WebServiceFixture : IDisposable
             ["Security:Authentication:ValidIssuer"] = "https://localhost/auth",
             ["Security:Authentication:OnPremAdminPassword"] = AdminPassword,
             ["Security:Authentication:DefaultAldatorConnectionString"] = $"bootstrapGateways=127.0.0.1:{Grid.Port}",
+            ["AiAssistant:ChatCompletionsUrl"] = Llm.Url,
         };
         Factory = new WebApplicationFactory<Program>().WithWebHostBuilder(builder => {
             builder.ConfigureAppConfiguration((_, config) => config.AddInMemoryCollection(settings));
@@ -81,6 +83,7 @@ public sealed class WebServiceFixture : IDisposable
     {
         Factory.Dispose();
         Grid.Dispose();
+        Llm.Dispose();
         try { Directory.Delete(Folder, true); } catch (IOException) { }
     }
 
