@@ -101,5 +101,13 @@ public class ContinuousMachineLearningTests : IDisposable
         Assert.Equal(Key, Assert.Single(worker.Requests));
         await Assert.ThrowsAsync<ArgumentNullException>(() =>
             _data.UpdateAlgorithmToStoreAsync(TestDeployment.User, _d.Key, "Thermostat", "ColdDetector", new MemoryStream(download.ToArray())));
+
+        // The database's copy of the model's algorithm follows the grid's.
+        var module = new Aldator.Modules.WebService.DataLayer.EfClasses.Module { DeploymentId = 1, Name = "Thermostat" };
+        _d.Context.Modules.Add(module);
+        await _d.Context.SaveChangesAsync();
+        await new DbSynchronizationManager(_d.Context, _settings, NullLogger.Instance).SyncMlAlgorithmEntriesFromStoreToDb(TestDeployment.User, _d.Key);
+        var copy = Assert.Single(module.ResourceFiles);
+        Assert.Equal("HeatDetector", AnomalyDetectionManager.GetAlgorithmReferenceNameFromResourceFile(new MemoryStream(copy.FileContents)).referenceName);
     }
 }

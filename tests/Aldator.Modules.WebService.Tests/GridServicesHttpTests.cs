@@ -146,4 +146,30 @@ public class GridServicesHttpTests
         Assert.Equal("Which pumps run hot?", (await chat.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("response").GetString());
         Assert.Contains(_ws.Llm.Requests, r => ((string)r["messages"]![0]!["content"]!).Contains("Temperature"));
     }
+
+    [Fact]
+    public async Task Retraining_settings_are_read_and_changed_and_retraining_data_counted_and_deleted()
+    {
+        var (admin, _) = await _ws.SignIn(WebServiceFixture.Admin, WebServiceFixture.AdminPassword);
+        var (org, dep) = await _ws.AdminDeployment(admin);
+        string conn = $"bootstrapGateways=127.0.0.1:{_ws.Grid.Port}";
+        await Aldator.Modules.MachineLearning.AnomalyDetectionManager.AddRuleBasedAlgorithmAndMetadataToStore("Boiler", conn,
+            new MachineLearningTrainedAlgorithmInfo { ReferenceName = "Overheat", DigitalTwinModelName = "Boiler", AlgorithmType = BinaryClassificationAlgorithm.FastTree },
+            new MachineLearningAlgorithmRetrainingSettings { DigitalTwinModelName = "Boiler", AlgorithmReferenceName = "Overheat", AlgorithmType = BinaryClassificationAlgorithm.FastTree },
+            new byte[] { 1 }, null);
+        await new RetrainingDataManager(conn, null).AddDataAsync("Boiler", "Overheat", new RetrainingData { Values = new[] { 1f }, IsAnomaly = true });
+        var url = $"/api/v1/account/ContinuousMachineLearning/{org}/{dep}";
+
+        Assert.Equal("None", (await admin.GetFromJsonAsync<JsonElement>($"{url}/retrainingSettings/Boiler/Overheat")).GetProperty("autoRetrainingLevel").GetString());
+        Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync($"{url}/retrainingSettings/Boiler/Underheat")).StatusCode);
+        var settings = new { DigitalTwinModelName = "Boiler", AlgorithmReferenceName = "Overheat", AlgorithmType = "FastTree", AutoRetrainingLevel = "Immediate", MinimumNumberOfDataPointsForRetraining = 50 };
+        Assert.Equal(HttpStatusCode.OK, (await admin.PutAsJsonAsync($"{url}/retrainingSettings/Boiler/Overheat", settings)).StatusCode);
+        Assert.Equal(HttpStatusCode.BadRequest, (await admin.PutAsJsonAsync($"{url}/retrainingSettings/Boiler/Overheat", settings with { AlgorithmType = "TensorFlowModel" })).StatusCode);
+        var listed = Assert.Single((await admin.GetFromJsonAsync<JsonElement>($"{url}/algorithms/Boiler")).EnumerateArray());
+        Assert.Equal(50, listed.GetProperty("minimumNumberOfDataPointsForRetraining").GetInt32());
+
+        Assert.Equal(1, await admin.GetFromJsonAsync<int>($"{url}/retrainingData/Boiler/Overheat/count"));
+        Assert.Equal(HttpStatusCode.OK, (await admin.DeleteAsync($"{url}/retrainingData/Boiler/Overheat")).StatusCode);
+        Assert.Equal(0, await admin.GetFromJsonAsync<int>($"{url}/retrainingData/Boiler/Overheat/count"));
+    }
 }
