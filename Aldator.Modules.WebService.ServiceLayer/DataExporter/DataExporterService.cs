@@ -143,6 +143,9 @@ namespace Aldator.Modules.WebService.ServiceLayer.DataExporter
             await _context.SaveChangesAsync();
         }
 
+        /// <summary>How soon a written row reaches the exporter's worker.</summary>
+        internal static readonly TimeSpan ExportEventInterval = TimeSpan.FromSeconds(1);
+
         /// <summary>Hands a widget's new datum to the running exporters of the deployment that take it.</summary>
         internal static async Task ExportAsync(DataContext context, int deploymentId, int widgetId, string widgetName,
             Aldator.Client.GridConnection conn, WidgetDatum datum)
@@ -152,12 +155,16 @@ namespace Aldator.Modules.WebService.ServiceLayer.DataExporter
                 .Select(e => e.DataExporterName).ToList();
             foreach (string name in exporters)
             {
+                // The exporter's worker takes each row from its store event, so the row is written behind.
                 var cache = DeploymentGrid.NamedObjects<object>(conn, "__aldator_export_data_" + Helper.RemoveWhitespaces(name));
+                var policy = cache.GetPolicyBuilder();
+                policy.BackingStoreMode = Aldator.Client.BackingStoreMode.WriteBehind;
+                policy.BackingStoreEventInterval = ExportEventInterval;
                 await cache.AddOrUpdateAsync(widgetName, new
                 {
                     Timestamp = datum.Timestamp,
                     Values = datum.Values.ToDictionary(v => v.Group, v => v.Value)
-                });
+                }, policy.Build());
             }
         }
 

@@ -37,14 +37,19 @@ public class DataExporterServiceTests : IDisposable
         var ig = InvocationGridManager.RetrieveInvocationGridObject(_d.Grid, "__aldator_export_SalesBoard".ToInvocationGridId());
         Assert.Equal(DataExporterStatus.Running, _exporters.GetDataExporter(TestDeployment.User, _d.Key, "Sales Board").Status);
 
+        // As the exporter's worker (037) does, take each row from the export namespace's store events.
+        var exportCache = new CacheBuilder<string, JsonElement>("__aldator_export_data_SalesBoard", _d.Grid)
+            .SetSerialization(CamelCaseJsonSerialization.Serialize, CamelCaseJsonSerialization.Deserialize<JsonElement>).Build();
+        var rows = new System.Collections.Concurrent.ConcurrentQueue<(string, ExporterWorkItem)>();
+        ServiceEvents.SetStoreObjectHandler<string, JsonElement>(exportCache, (widget, row) => rows.Enqueue((widget, new ExporterWorkItem(row))));
+
         _d.PutPumps(("p1", new() { Site = "North", Temperature = 80 }));
         var widgets = new WidgetService(_d.Context, new WidgetGridService(_d.Context));
         widgets.AddNewWidget(TestDeployment.User, _d.Key, new WidgetDetails { WidgetName = "temps", ModelName = "Pump", StateField = "Temperature", AggregateFunctionType = AggregateFunctionType.Max });
         await new WidgetDataService(_d.Context, new WidgetHistoricalDataService(_d.Context)).GetAsync(TestDeployment.User, _d.Key, "temps");
-        var exportCache = new CacheBuilder<string, JsonElement>("__aldator_export_data_SalesBoard", _d.Grid)
-            .SetSerialization(CamelCaseJsonSerialization.Serialize, CamelCaseJsonSerialization.Deserialize<JsonElement>).Build();
-        var row = new ExporterWorkItem(exportCache.Read("temps").Value);
-        Assert.Equal(("Temperature", 80.0), Assert.Single(row.Values));
+        for (int i = 0; i < 50 && rows.IsEmpty; i++) await Task.Delay(100);
+        var (widgetName, row) = Assert.Single(rows);
+        Assert.Equal(("temps", ("Temperature", 80.0)), (widgetName, Assert.Single(row.Values)));
 
         await _exporters.StopDataExporter(TestDeployment.User, _d.Key, "Sales Board");
         Assert.Throws<ObjectNotFoundException>(() => InvocationGridManager.RetrieveInvocationGridObject(_d.Grid, ig.ID));
