@@ -101,6 +101,14 @@ public class AuthTests
     }
 
     [Fact]
+    public async Task The_console_page_is_served_for_paths_outside_the_API()
+    {
+        var page = await _ws.Client().GetAsync("/dashboard");
+        Assert.Equal(HttpStatusCode.OK, page.StatusCode);
+        Assert.Contains("AldaTor Active Caching", await page.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
     public async Task Discovery_and_JWKS_describe_the_signing_key()
     {
         var client = _ws.Client();
@@ -112,5 +120,30 @@ public class AuthTests
         var rsa = _ws.SigningCertificate.GetRSAPublicKey()!.ExportParameters(false);
         Assert.Equal(WebEncoders.Base64UrlEncode(rsa.Modulus!), key.GetProperty("n").GetString());
         Assert.Equal(WebEncoders.Base64UrlEncode(_ws.SigningCertificate.GetCertHash()), key.GetProperty("x5t").GetString());
+    }
+}
+
+[Collection("web service")]
+public class RefreshTokenCleanupTests
+{
+    private readonly WebServiceFixture _ws;
+    public RefreshTokenCleanupTests(WebServiceFixture ws) { _ws = ws; }
+
+    [Fact]
+    public async Task Cleanup_removes_tokens_expired_or_revoked_longer_ago_than_kept_and_leaves_live_ones()
+    {
+        using var scope = _ws.Factory.Services.CreateScope();
+        var db = scope.ServiceProvider.GetRequiredService<Aldator.Modules.WebService.DataLayer.EfIdentity.AldatorIdentityDbContext>();
+        var now = DateTime.UtcNow;
+        Aldator.Modules.WebService.DataLayer.EfIdentity.RefreshToken Token(string t, DateTime expires, DateTime? revoked) =>
+            new() { Token = t, UserId = "cleanup", ExpiresAtUtc = expires, AbsoluteExpiresAtUtc = expires, RevokedAtUtc = revoked };
+        db.RefreshTokens.AddRange(Token("old-expired", now.AddDays(-3), null), Token("old-revoked", now.AddDays(1), now.AddDays(-3)),
+            Token("just-expired", now.AddMinutes(-5), null), Token("live", now.AddHours(1), null));
+        await db.SaveChangesAsync();
+
+        var cleanup = scope.ServiceProvider.GetServices<Microsoft.Extensions.Hosting.IHostedService>().OfType<RefreshTokenCleanupService>().Single();
+        Assert.Equal(2, await cleanup.CleanupAsync());
+        db.ChangeTracker.Clear();
+        Assert.Equal(new[] { "just-expired", "live" }, db.RefreshTokens.Where(t => t.UserId == "cleanup").Select(t => t.Token).OrderBy(t => t).ToArray());
     }
 }

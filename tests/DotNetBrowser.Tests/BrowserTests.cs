@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using DotNetBrowser.ListItems;
 using DotNetBrowser.UserControls;
 using Sydavan.Client;
+using Sydavan.Tests;
 using Xunit;
 
 namespace DotNetBrowser.Tests
@@ -146,6 +147,9 @@ namespace DotNetBrowser.Tests
                 search = "cart:9";
                 objectList.toolFind_Click(null, null);
                 Assert.Equal(hexName, lv.Items[lv.SelectedIndices[0]].Text);
+
+                search = "0xC1C";
+                objectList.toolFind_Click(null, null);
             }, f =>
             {
                 var find = f as frmFind;
@@ -163,7 +167,11 @@ namespace DotNetBrowser.Tests
                     foreach (var open in Application.OpenForms.OfType<frmFind>()) Ui.Click(open, "Cancel");
                 }
             });
-            Assert.Equal(new[] { Properties.Resources.INFO_FIND_NO_OBJ_TITLE + ": " + string.Format(Properties.Resources.INFO_FIND_NO_OBJ, "cart:9") }, notFound);
+            Assert.Equal(new[]
+            {
+                Properties.Resources.INFO_FIND_NO_OBJ_TITLE + ": " + string.Format(Properties.Resources.INFO_FIND_NO_OBJ, "cart:9"),
+                Properties.Resources.PRODUCT_NAME + ": " + Properties.Resources.ERR_INVALID_HEX_KEY,
+            }, notFound);
         }
 
         [Fact]
@@ -225,6 +233,99 @@ namespace DotNetBrowser.Tests
                 }
             });
             Assert.Equal(new[] { Properties.Resources.WARN_CONFIRM_DELETE }, asked);
+        }
+
+        [Fact]
+        public void ExportsTheObjectListWithItsMetadataToAFile()
+        {
+            string appName = Store(Obj("cart:1", "a"), Obj("cart:2", new string('x', 5000)));
+            string file = Path.Combine(Path.GetTempPath(), appName + ".txt");
+            Ui.Run(() =>
+            {
+                AppItem app;
+                var main = OpenLists(appName, out app);
+                var objectList = Objects(main, app);
+                int counted = 0;
+                objectList.ObjectCountChanged += (s, e) => counted++;
+                Ui.Call(objectList, "exportToFileToolStripMenuItem_Click", null, EventArgs.Empty);
+                Ui.WaitFor(() => counted == 1);
+            }, f =>
+            {
+                var name = Ui.All(f).OfType<ComboBox>().FirstOrDefault(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
+                if (name == null || f.Tag != null) return;
+                f.Tag = file;
+                name.Text = file;
+                Ui.Click(f, "Save");
+            });
+            var lines = File.ReadAllLines(file);
+            File.Delete(file);
+            Assert.Equal(3, lines.Length);
+            Assert.StartsWith("\"Object ID\",\"Size (KB)\",", lines[0]);
+            var cart2 = lines.Single(l => l.StartsWith("\"cart:2\","));
+            Assert.Equal(14, cart2.Split(new[] { "\",\"" }, StringSplitOptions.None).Length);
+            Assert.StartsWith("\"cart:2\",\"4.", cart2);
+        }
+
+        [Fact]
+        public void StartsWithItsSwitchesAndShowsTheLicenceServersAnswer()
+        {
+            var messages = new List<string>();
+            var answered = new HashSet<Form>();
+            var main = typeof(frmMain).Assembly.GetType("DotNetBrowser.Program").GetMethod("Main", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            Action<Form> answer = f =>
+            {
+                string text = Ui.MessageText(f);
+                if (text == null || !answered.Add(f)) return;
+                messages.Add(text);
+                Ui.Click(f, "OK");
+            };
+
+            Ui.Run(() => main.Invoke(null, new object[] { new[] { "/fullerrors", "-MultiThreaded" } }), answer);
+            Assert.Equal(new[] { Properties.Resources.WARN_NOT_LICENSED }, messages);
+            Assert.True(Program.ShowFullErrors);
+            Assert.Equal(ThreadingMode.ForceMulti, Program.ThreadingMode);
+
+            new Config { WindowWidth = 777 }.Save();
+            Assert.Equal(777, Config.Load().WindowWidth);
+            Ui.Run(() => main.Invoke(null, new object[] { new[] { "/reset", "/singlethreaded" } }), answer);
+            Assert.Equal(1024, Config.Load().WindowWidth);
+            Assert.Equal(ThreadingMode.ForceSingle, Program.ThreadingMode);
+        }
+
+        [Fact]
+        public void SaysSoWhenTheServiceGoesOffline()
+        {
+            string appName = Store(Obj("cart:1", "a"));
+            var messages = new List<string>();
+            string port = Environment.GetEnvironmentVariable("SVCCLI_SERVER_PORT");
+            Ui.Run(() =>
+            {
+                AppItem app;
+                var main = OpenLists(appName, out app);
+                var objectList = Objects(main, app);
+                var key = Ui.Field<List<SortableSydavanKey>>(objectList, "_keyList")[0].StateServerKey;
+                var pane = new ObjectPane();
+                Environment.SetEnvironmentVariable("SVCCLI_SERVER_PORT", "1");
+                try
+                {
+                    System.Threading.Thread.Sleep(1100); // the service is checked at most once a second
+                    pane.OnSelected(key);
+                    Assert.Contains("offline", Ui.Field<TextBox>(pane, "txtError").Text);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("SVCCLI_SERVER_PORT", port);
+                    System.Threading.Thread.Sleep(1100);
+                }
+            }, f =>
+            {
+                string text = Ui.MessageText(f);
+                if (text == null || f.Tag != null) return;
+                f.Tag = text;
+                messages.Add(text);
+                Ui.Click(f, "OK");
+            });
+            Assert.Equal(new[] { Properties.Resources.WARN_NO_SYDAVAN_SERVICE }, messages);
         }
     }
 }
