@@ -1,4 +1,3 @@
-using System.Collections.Concurrent;
 using Aldator.Client;
 using Aldator.Modules.WebService.DataLayer.EfCode;
 
@@ -7,13 +6,11 @@ namespace Aldator.Modules.WebService.ServiceLayer
     /// <summary>The data grid of a deployment: its connection string is kept with the deployment in the database.</summary>
     internal static class GridAccess
     {
-        private static readonly ConcurrentDictionary<string, GridConnection> Connections = new();
-
         internal static GridConnection Connect(DataLayer.EfClasses.Deployment deployment)
         {
             if (string.IsNullOrWhiteSpace(deployment.AldatorConnectionString))
                 throw new InvalidOperationException($"Deployment {deployment.Name} has no AldaTor connection string.");
-            return Connections.GetOrAdd(deployment.AldatorConnectionString, GridConnection.Connect);
+            return Grid.DeploymentGrid.Connect(deployment);
         }
 
         /// <summary>The deployment the user may reach and its grid.</summary>

@@ -40,7 +40,28 @@ namespace Aldator.Azure
 
         public ArmClientHandler(TokenCredential credential, string accessToken, DateTimeOffset expiresOn)
         {
-            _armClient = new ArmClient(credential, null, ClientOptions());
+            _armClient = new ArmClient(new RenewedTokenCredential(new AccessToken(accessToken, expiresOn), credential), null, ClientOptions());
+        }
+
+        /// <summary>
+        /// The token already acquired while it is valid, then the credential's.
+        /// </summary>
+        private sealed class RenewedTokenCredential : TokenCredential
+        {
+            private readonly TokenCredential _credential;
+            private AccessToken _token;
+
+            internal RenewedTokenCredential(AccessToken token, TokenCredential credential)
+            {
+                _token = token;
+                _credential = credential;
+            }
+
+            public override AccessToken GetToken(TokenRequestContext requestContext, System.Threading.CancellationToken cancellationToken) =>
+                _token.ExpiresOn > DateTimeOffset.UtcNow.AddMinutes(5) ? _token : (_token = _credential.GetToken(requestContext, cancellationToken));
+
+            public override async ValueTask<AccessToken> GetTokenAsync(TokenRequestContext requestContext, System.Threading.CancellationToken cancellationToken) =>
+                _token.ExpiresOn > DateTimeOffset.UtcNow.AddMinutes(5) ? _token : (_token = await _credential.GetTokenAsync(requestContext, cancellationToken));
         }
 
         private SubscriptionResource Subscription => _subscription ?? (_subscription = _armClient.GetDefaultSubscription());
@@ -487,6 +508,25 @@ namespace Aldator.Azure
                 await scaleSet.GetVirtualMachineScaleSetExtensions().CreateOrUpdateAsync(WaitUntil.Completed, UpgradeExtensionName, extension);
                 await scaleSet.StartExtensionUpgradeVirtualMachineScaleSetRollingUpgradeAsync(WaitUntil.Completed);
             });
+
+        /// <summary>
+        /// Sets the store's gateway port range ("management-secure server") on its scale set.
+        /// </summary>
+        public Task<string> UpdateScaleSetPortsAsync(string resourceGroupName, string scaleSetName, string ports) =>
+            TryAsync(async () =>
+            {
+                var scaleSet = ScaleSet(resourceGroupName, scaleSetName);
+                var patch = new VirtualMachineScaleSetPatch();
+                foreach (var tag in scaleSet.Data.Tags)
+                {
+                    patch.Tags[tag.Key] = tag.Value;
+                }
+                patch.Tags[PortsTag] = ports;
+                await scaleSet.UpdateAsync(WaitUntil.Completed, patch);
+            });
+
+        public Task<string> DeleteScaleSetInstanceAsync(string resourceGroupName, string scaleSetName, string instanceId) =>
+            TryAsync(() => ScaleSet(resourceGroupName, scaleSetName).DeleteInstancesAsync(WaitUntil.Completed, new VirtualMachineScaleSetVmInstanceRequiredIds(new[] { instanceId })));
 
         public Task<string> CancelRollingUpgradeAsync(string resourceGroupName, string deploymentName, string scaleSetName) =>
             TryAsync(() => ScaleSet(resourceGroupName, scaleSetName).CancelVirtualMachineScaleSetRollingUpgradeAsync(WaitUntil.Completed));

@@ -1,0 +1,60 @@
+// The grid-facing services that Startup registers. Their members are written with the issues that bring in the
+// controllers calling them (modules, twins, connections, queries, widgets, recordings, shared data, ML, AI);
+// until then each is declared with only what the controllers in the build call.
+using Microsoft.Extensions.Logging;
+
+namespace Aldator.Modules.WebService.ServiceLayer.AiAssistant
+{
+    public class AiPromptCache { }
+    public interface IAiAssistantService { }
+    public class AiAssistantService : IAiAssistantService { }
+}
+
+namespace Aldator.Modules.WebService.ServiceLayer.Providers
+{
+    public interface IProviderService { }
+    public class ProviderService : IProviderService { }
+}
+
+namespace Aldator.Modules.WebService.ServiceLayer.Connection
+{
+    public interface IConnectionService { }
+    public class ConnectionService : IConnectionService { }
+    public interface IConnectionMetadataService { }
+    public class ConnectionMetadataService : IConnectionMetadataService { }
+}
+
+namespace Aldator.Modules.WebService.ServiceLayer.ConnectionStatistics
+{
+    public interface IConnectionStatisticsService { }
+    public class ConnectionStatisticsService : IConnectionStatisticsService { }
+}
+
+namespace Aldator.Modules.WebService.ServiceLayer.SystemStatistics
+{
+    public interface ISystemStatisticsService { }
+    public class SystemStatisticsService : ISystemStatisticsService { }
+}
+
+namespace Aldator.Modules.WebService.ServiceLayer.Simulation
+{
+    public interface ISimulationService { }
+    public class SimulationService : ISimulationService { }
+}
+
+namespace Aldator.Modules.WebService.ServiceLayer.Recording
+{
+    public interface IMessageRecordingService { }
+    public class MessageRecordingService : IMessageRecordingService { }
+    public interface IPersistedMessageRecordingService { }
+    public class PersistedMessageRecordingService : IPersistedMessageRecordingService { }
+    public interface IMessageRecordingConnectorService { }
+    public class MessageRecordingConnectorService : IMessageRecordingConnectorService { }
+}
+
+namespace Aldator.Modules.WebService.ServiceLayer.IGLiveTracking
+{
+    public interface IIGLiveTrackingService { }
+    public class IGLiveTrackingService : IIGLiveTrackingService { }
+}
+
