@@ -164,7 +164,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
                     settingsToStore.MaximumNumberOfDataPointsToHold = retrainingSettings.MaximumNumberOfDataPointsToHold;
                     settingsToStore.TimeOfLastUpdate = DateTimeOffset.UtcNow;
                     settingsToStore.MinimumTimeBetweenRetrainingsInMinutes = retrainingSettings.MinimumTimeBetweenRetrainingsInMinutes;
-                    if (settingsToStore.AutoRetrainingLevel == RetrainingLevel.Automatic && !MachineLearningAlgorithmRetrainingSettings.SupportsAutomatedRetraining(settingsToStore.AlgorithmType))
+                    if (settingsToStore.AutoRetrainingLevel == RetrainingLevel.Immediate && !MachineLearningAlgorithmRetrainingSettings.SupportsAutomatedRetraining(settingsToStore.AlgorithmType))
                     {
                         var retrainingMessage = "The Machine Learning algorithm type cannot be automatically retrained.";
                         _logger.LogError(retrainingMessage);
@@ -176,7 +176,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
                     Filename = machineLearningFile.FileName,
                     FileContents = algorithm,
                     ResourceFileType = ResourceFileType.MachineLearningAlgorithm,
-                    Parameters = CamelCaseJsonSerialization.Serialize<MachineLearningAlgorithmRetrainingSettings>(settingsToStore)
+                    Parameters = CamelCaseJsonSerialization.Serialize(settingsToStore)
                 };
             }
             {
