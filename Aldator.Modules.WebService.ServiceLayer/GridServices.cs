@@ -24,24 +24,6 @@ namespace Aldator.Modules.WebService.ServiceLayer.Connection
     public class ConnectionMetadataService : IConnectionMetadataService { }
 }
 
-namespace Aldator.Modules.WebService.ServiceLayer.ConnectionStatistics
-{
-    public interface IConnectionStatisticsService { }
-    public class ConnectionStatisticsService : IConnectionStatisticsService { }
-}
-
-namespace Aldator.Modules.WebService.ServiceLayer.SystemStatistics
-{
-    public interface ISystemStatisticsService { }
-    public class SystemStatisticsService : ISystemStatisticsService { }
-}
-
-namespace Aldator.Modules.WebService.ServiceLayer.Simulation
-{
-    public interface ISimulationService { }
-    public class SimulationService : ISimulationService { }
-}
-
 namespace Aldator.Modules.WebService.ServiceLayer.Recording
 {
     public interface IMessageRecordingService { }
@@ -50,11 +32,5 @@ namespace Aldator.Modules.WebService.ServiceLayer.Recording
     public class PersistedMessageRecordingService : IPersistedMessageRecordingService { }
     public interface IMessageRecordingConnectorService { }
     public class MessageRecordingConnectorService : IMessageRecordingConnectorService { }
-}
-
-namespace Aldator.Modules.WebService.ServiceLayer.IGLiveTracking
-{
-    public interface IIGLiveTrackingService { }
-    public class IGLiveTrackingService : IIGLiveTrackingService { }
 }
 

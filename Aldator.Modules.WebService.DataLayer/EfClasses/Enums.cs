@@ -36,3 +36,12 @@ namespace Aldator.Modules.WebService.DataLayer.EfClasses
         [EnumMember(Value = "Deployed")] Deployed
     }
 }
+
+namespace Aldator.Modules.WebService.DataLayer.EfClasses
+{
+    /// <summary>What a user asks of a deployment's simulation.</summary>
+    public enum SimulationCommand { Start, Pause, Resume, Stop }
+
+    /// <summary>State of a deployment's simulation (Simulation.Status).</summary>
+    public enum SimulationStatus { Stopped, Running, Paused }
+}

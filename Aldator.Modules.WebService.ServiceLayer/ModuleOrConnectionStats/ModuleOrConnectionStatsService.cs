@@ -90,7 +90,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.ModuleOrConnectionStats
         public void ResetAldatorConnection(string userId, ExternalDeploymentKey deploymentKey) =>
             GridAccess.Bytes(_context.Open(userId, deploymentKey).Grid, SamplesNamespace).ClearAsync().GetAwaiter().GetResult();
 
-        private static List<MetricsSnapshot> ReadMetrics(GridConnection grid)
+        internal static List<MetricsSnapshot> ReadMetrics(GridConnection grid)
         {
             var cache = GridAccess.Bytes(grid, Constants.MetricsNamespace);
             return cache.ReadLocalKeys().Select(k => cache.Read(k)).Where(r => r.Result == ServerResult.Retrieved)
@@ -133,7 +133,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.ModuleOrConnectionStats
         private record Sample(long Messages, long Bytes, DateTimeOffset At, decimal Rate);
 
         /// <summary>The totals over all hosts, and the rate since the previous reading (the last rate when readings come too close).</summary>
-        private static async Task<(long Messages, long Bytes, decimal Rate)> TotalsAsync(GridConnection grid, string key, List<MetricsSnapshot> snapshots)
+        internal static async Task<(long Messages, long Bytes, decimal Rate)> TotalsAsync(GridConnection grid, string key, List<MetricsSnapshot> snapshots)
         {
             long messages = snapshots.Sum(s => s.MessagesProcessed), bytes = snapshots.Sum(s => s.BytesProcessed);
             var samples = GridAccess.Bytes(grid, SamplesNamespace);

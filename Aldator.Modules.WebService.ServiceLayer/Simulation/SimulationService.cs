@@ -1,0 +1,183 @@
+using System.Collections.Concurrent;
+using System.Globalization;
+using Aldator.Client;
+using Aldator.Client.GridDeployment;
+using Aldator.Modules.Common;
+using Aldator.Modules.WebService.DataLayer.EfClasses;
+using Aldator.Modules.WebService.DataLayer.EfCode;
+using Aldator.Modules.WebService.ServiceLayer.Module;
+using Microsoft.Extensions.Logging;
+
+namespace Aldator.Modules.WebService.ServiceLayer.Simulation
+{
+    public enum SimulationTimeUnit { Milliseconds, Seconds, Minutes, Hours }
+
+    /// <summary>What a user sets when starting a simulation.</summary>
+    public class SimulationShortParameters
+    {
+        public DateTimeOffset StartTime { get; set; }
+        public DateTimeOffset EndTime { get; set; }
+        public int TimeInterval { get; set; } = 1;
+        public SimulationTimeUnit TimeUnit { get; set; } = SimulationTimeUnit.Seconds;
+        /// <summary>How much faster than real time the steps are sent; 0 sends them as fast as the models take them.</summary>
+        public double TargetSpeedup { get; set; } = 1;
+    }
+
+    public class SimulationParameters : SimulationShortParameters
+    {
+        public SimulationStatus Status { get; set; }
+        /// <summary>The simulation time of the last step sent.</summary>
+        public DateTimeOffset CurrentTime { get; set; }
+        public IEnumerable<string> Models { get; set; } = Array.Empty<string>();
+    }
+
+    public interface ISimulationService
+    {
+        Task<SimulationParameters> GetSimulationParameters(string userId, ExternalDeploymentKey deploymentKey);
+        Task<string> ProcessSimulationCommand(string userId, ExternalDeploymentKey deploymentKey, SimulationCommand commandName, SimulationShortParameters simulationParams);
+    }
+
+    /// <summary>
+    /// Runs a deployment's simulation: the deployed twin models' invocation grids get the grid's RunSimulation signal
+    /// to start, then one step per time interval (paced by the target speedup) until the end time or a stop.
+    /// </summary>
+    public class SimulationService : ISimulationService
+    {
+        /// <summary>The last run of each deployment, running or not.</summary>
+        private static readonly ConcurrentDictionary<string, Run> Runs = new();
+        private readonly DataContext _context;
+        private readonly ILogger<SimulationService> _logger;
+
+        public SimulationService(DataContext context, ILogger<SimulationService> logger)
+        {
+            _context = context;
+            _logger = logger;
+        }
+
+        private sealed class Run
+        {
+            public required GridConnection Grid;
+            public required List<string> IgNames;
+            public required SimulationShortParameters Parameters;
+            public DateTimeOffset Current;
+            public SimulationStatus Status = SimulationStatus.Running;
+            public CancellationTokenSource? Stepping;
+        }
+
+        public Task<SimulationParameters> GetSimulationParameters(string userId, ExternalDeploymentKey deploymentKey)
+        {
+            var deployment = _context.GetDeployment(userId, deploymentKey);
+            var saved = _context.Simulations.Where(s => s.DeploymentId == deployment.DeploymentId).OrderByDescending(s => s.SimulationId).FirstOrDefault();
+            var models = TwinModels(deployment.DeploymentId);
+            Runs.TryGetValue(RunKey(deployment), out var run);
+            var p = saved == null ? new SimulationParameters() : new SimulationParameters
+            {
+                StartTime = saved.StartTime, EndTime = saved.EndTime, TimeInterval = saved.TimeInterval,
+                TimeUnit = (SimulationTimeUnit)saved.TimeUnit, TargetSpeedup = saved.TargetSpeedup,
+                Status = (SimulationStatus)saved.Status, CurrentTime = saved.StopTime
+            };
+            if (run != null) { p.Status = run.Status; p.CurrentTime = run.Current; }
+            p.Models = models;
+            return Task.FromResult(p);
+        }
+
+        public async Task<string> ProcessSimulationCommand(string userId, ExternalDeploymentKey deploymentKey, SimulationCommand commandName, SimulationShortParameters simulationParams)
+        {
+            var (deployment, grid) = _context.Open(userId, deploymentKey);
+            Runs.TryGetValue(RunKey(deployment), out var run);
+            switch (commandName)
+            {
+                case SimulationCommand.Start:
+                    if (run != null && run.Status != SimulationStatus.Stopped) throw new InvalidOperationException("A simulation is already running; stop it first.");
+                    if (simulationParams.EndTime <= simulationParams.StartTime || simulationParams.TimeInterval <= 0)
+                        throw new InvalidOperationException("The simulation needs an end time after its start time and a positive time interval.");
+                    var igNames = TwinModels(deployment.DeploymentId).Select(Constants.CreateModuleIGName).ToList();
+                    if (igNames.Count == 0) throw new InvalidOperationException("No digital twin model is deployed to simulate.");
+                    run = new Run { Grid = grid, IgNames = igNames, Parameters = simulationParams, Current = simulationParams.StartTime };
+                    Runs[RunKey(deployment)] = run;
+                    Signal(run, 1, run.Current);
+                    StartStepping(run, deployment.DeploymentId);
+                    break;
+                case SimulationCommand.Pause:
+                    if (run?.Status != SimulationStatus.Running) throw new InvalidOperationException("No simulation is running.");
+                    run.Stepping?.Cancel();
+                    run.Status = SimulationStatus.Paused;
+                    break;
+                case SimulationCommand.Resume:
+                    if (run?.Status != SimulationStatus.Paused) throw new InvalidOperationException("No simulation is paused.");
+                    run.Status = SimulationStatus.Running;
+                    StartStepping(run, deployment.DeploymentId);
+                    break;
+                case SimulationCommand.Stop:
+                    if (run == null || run.Status == SimulationStatus.Stopped) throw new InvalidOperationException("No simulation is running.");
+                    Stop(run, deployment.DeploymentId);
+                    break;
+            }
+            Save(deployment.DeploymentId, run!);
+            await Task.CompletedTask;
+            return $"Simulation {commandName}: {run!.Status} at {run.Current.ToString("u", CultureInfo.InvariantCulture)}";
+        }
+
+        private static string RunKey(DataLayer.EfClasses.Deployment d) => d.AldatorConnectionString + "|" + d.DeploymentId;
+
+        private List<string> TwinModels(int deploymentId) =>
+            _context.Modules.Where(m => m.DeploymentId == deploymentId && m.ModuleType == ModuleKinds.DigitalTwin && m.Status == ModuleStatus.Deployed)
+                .OrderBy(m => m.Name).Select(m => m.Name).ToList();
+
+        private void Save(int deploymentId, Run run)
+        {
+            var sim = _context.Simulations.Where(s => s.DeploymentId == deploymentId).OrderByDescending(s => s.SimulationId).FirstOrDefault();
+            if (sim == null) _context.Simulations.Add(sim = new DataLayer.EfClasses.Simulation { DeploymentId = deploymentId });
+            var p = run.Parameters;
+            sim.StartTime = p.StartTime; sim.EndTime = p.EndTime; sim.TimeInterval = p.TimeInterval; sim.TimeUnit = (int)p.TimeUnit;
+            sim.TargetSpeedup = p.TargetSpeedup; sim.Status = (int)run.Status; sim.StopTime = run.Current;
+            _context.SaveChanges();
+        }
+
+        private static TimeSpan Interval(SimulationShortParameters p) => p.TimeUnit switch
+        {
+            SimulationTimeUnit.Milliseconds => TimeSpan.FromMilliseconds(p.TimeInterval),
+            SimulationTimeUnit.Minutes => TimeSpan.FromMinutes(p.TimeInterval),
+            SimulationTimeUnit.Hours => TimeSpan.FromHours(p.TimeInterval),
+            _ => TimeSpan.FromSeconds(p.TimeInterval)
+        };
+
+        /// <summary>RunSimulation signal: flags (1 start, 2 stop, 0 step), the simulation time in Unix milliseconds, the step in milliseconds.</summary>
+        private void Signal(Run run, uint flags, DateTimeOffset time)
+        {
+            foreach (var ig in run.IgNames)
+                InvocationGridManager.SignalIG(run.Grid, ig, "RunSimulation",
+                    $"{flags} {time.ToUnixTimeMilliseconds()} {(uint)Interval(run.Parameters).TotalMilliseconds}");
+        }
+
+        private void StartStepping(Run run, int deploymentId)
+        {
+            var cts = run.Stepping = new CancellationTokenSource();
+            var interval = Interval(run.Parameters);
+            var pause = run.Parameters.TargetSpeedup > 0 ? interval / run.Parameters.TargetSpeedup : TimeSpan.Zero;
+            _ = Task.Run(async () =>
+            {
+                try
+                {
+                    while (!cts.IsCancellationRequested && run.Current + interval <= run.Parameters.EndTime)
+                    {
+                        await Task.Delay(pause, cts.Token);
+                        run.Current += interval;
+                        Signal(run, 0, run.Current);
+                    }
+                    if (!cts.IsCancellationRequested) Stop(run, deploymentId);
+                }
+                catch (OperationCanceledException) { }
+                catch (Exception ex) { _logger.LogError(ex, "The simulation of deployment {Deployment} stopped stepping.", deploymentId); }
+            });
+        }
+
+        private void Stop(Run run, int deploymentId)
+        {
+            run.Stepping?.Cancel();
+            if (run.Status == SimulationStatus.Stopped) return;
+            run.Status = SimulationStatus.Stopped;
+            Signal(run, 2, run.Current);
+        }
+    }
+}
