@@ -3,13 +3,6 @@
 // until then each is declared with only what the controllers in the build call.
 using Microsoft.Extensions.Logging;
 
-namespace Aldator.Modules.WebService.ServiceLayer.AiAssistant
-{
-    public class AiPromptCache { }
-    public interface IAiAssistantService { }
-    public class AiAssistantService : IAiAssistantService { }
-}
-
 namespace Aldator.Modules.WebService.ServiceLayer.Providers
 {
     public interface IProviderService { }
@@ -23,14 +16,3 @@ namespace Aldator.Modules.WebService.ServiceLayer.Connection
     public interface IConnectionMetadataService { }
     public class ConnectionMetadataService : IConnectionMetadataService { }
 }
-
-namespace Aldator.Modules.WebService.ServiceLayer.Recording
-{
-    public interface IMessageRecordingService { }
-    public class MessageRecordingService : IMessageRecordingService { }
-    public interface IPersistedMessageRecordingService { }
-    public class PersistedMessageRecordingService : IPersistedMessageRecordingService { }
-    public interface IMessageRecordingConnectorService { }
-    public class MessageRecordingConnectorService : IMessageRecordingConnectorService { }
-}
-
