@@ -1105,7 +1105,7 @@ public class ConnectionsController : ControllerBase
                 Name = recordingName,
                 StartTime = currTime,
                 Duration = recDurationSecs,
-                TimeUnit = TimeIntervalUnit.Second,
+                TimeUnit = TimeIntervalUnit.Seconds,
                 Status = MessageRecordingStatus.InProgress,
                 PersistenceProvider = string.Empty,
                 ExportTime = DateTimeOffset.MinValue,

@@ -1,0 +1,96 @@
+using System.Data;
+using System.Text.Json.Nodes;
+using Aldator.Client;
+using Aldator.Modules.Common;
+using Aldator.Modules.Common.AlertProviderDefinitions;
+using Aldator.Modules.Common.PersistenceProviderDefinitions;
+using Aldator.Modules.WebService.DataLayer.EfClasses;
+using Aldator.Modules.WebService.DataLayer.EfCode;
+using Aldator.Modules.WebService.ServiceLayer.Connection;
+using ConnectionEntity = Aldator.Modules.WebService.DataLayer.EfClasses.Connection;
+
+namespace Aldator.Modules.WebService.ServiceLayer.Providers
+{
+    public interface IProviderService
+    {
+        bool IsPersistenceProviderByType(string type);
+        bool IsAlertProviderByType(string type);
+        Task AddProviderAsync(string userId, ExternalDeploymentKey deploymentKey, ConnectionDetails provider);
+        ConnectionEntity? GetProviderByName(string userId, ExternalDeploymentKey deploymentKey, string name);
+        Task DeleteProviderAsync(string userId, ExternalDeploymentKey deploymentKey, ConnectionEntity provider);
+    }
+
+    /// <summary>
+    /// Persistence and alert providers: kept as the deployment's connections, and in the grid where the module hosts
+    /// look them up (the provider directory: name and type; the definitions: the settings as JSON under the name).
+    /// </summary>
+    public class ProviderService : IProviderService
+    {
+        private readonly DataContext _context;
+
+        public ProviderService(DataContext context)
+        {
+            _context = context;
+        }
+
+        public bool IsPersistenceProviderByType(string type) => PersistenceProviderStatics.IsPersistenceProvider(type);
+
+        public bool IsAlertProviderByType(string type) => AlertProviderStatics.IsAlertProvider(type);
+
+        public async Task AddProviderAsync(string userId, ExternalDeploymentKey deploymentKey, ConnectionDetails provider)
+        {
+            var (deployment, grid) = _context.Open(userId, deploymentKey);
+            if (_context.Connections.Any(c => c.DeploymentId == deployment.DeploymentId && c.ConnectionName == provider.ConnectionName))
+                throw new DuplicateNameException($"A connection named {provider.ConnectionName} already exists.");
+            var kind = IsPersistenceProviderByType(provider.Type) ? ProviderType.Persistence : ProviderType.Alerting;
+
+            var definition = new JsonObject();
+            foreach (var (name, value) in provider.Parameters)
+                definition[JsonNamingPolicyName(name)] = bool.TryParse(value, out var b) ? JsonValue.Create(b)
+                    : long.TryParse(value, out var n) ? JsonValue.Create(n) : JsonValue.Create(value);
+            await ProviderDefinitions.GetCache(grid, kind).AddOrUpdateAsync(provider.ConnectionName, definition.ToJsonString());
+            await UpdateDirectoryAsync(grid, kind, list =>
+            {
+                list.RemoveAll(p => p.Name == provider.ConnectionName);
+                list.Add(new ProviderDirectoryItem { Name = provider.ConnectionName, Type = provider.Type });
+            });
+
+            _context.Connections.Add(new ConnectionEntity
+            {
+                DeploymentId = deployment.DeploymentId, ConnectionName = provider.ConnectionName, Type = provider.Type, Status = ConnectionStatus.Deployed,
+                ConnectionParameters = provider.Parameters.Select(p => new ConnectionParameter { ParameterName = p.Key, Argument = p.Value }).ToList()
+            });
+            _context.SaveChanges();
+        }
+
+        public ConnectionEntity? GetProviderByName(string userId, ExternalDeploymentKey deploymentKey, string name)
+        {
+            var deployment = _context.GetDeployment(userId, deploymentKey);
+            var connection = _context.Connections.SingleOrDefault(c => c.DeploymentId == deployment.DeploymentId && c.ConnectionName == name);
+            return connection != null && (IsPersistenceProviderByType(connection.Type!) || IsAlertProviderByType(connection.Type!)) ? connection : null;
+        }
+
+        public async Task DeleteProviderAsync(string userId, ExternalDeploymentKey deploymentKey, ConnectionEntity provider)
+        {
+            var (_, grid) = _context.Open(userId, deploymentKey);
+            var kind = IsPersistenceProviderByType(provider.Type!) ? ProviderType.Persistence : ProviderType.Alerting;
+            await UpdateDirectoryAsync(grid, kind, list => list.RemoveAll(p => p.Name == provider.ConnectionName));
+            await ProviderDefinitions.GetCache(grid, kind).RemoveAsync(provider.ConnectionName);
+            _context.Connections.Remove(provider);
+            _context.SaveChanges();
+        }
+
+        private static string JsonNamingPolicyName(string name) => System.Text.Json.JsonNamingPolicy.CamelCase.ConvertName(name.Replace(" ", ""));
+
+        private static async Task UpdateDirectoryAsync(GridConnection grid, ProviderType kind, Action<List<ProviderDirectoryItem>> change)
+        {
+            var cache = ProviderDirectory.GetCache(grid);
+            var key = kind == ProviderType.Persistence ? Constants.PersistenceProviderDirectoryKey : Constants.AlertProviderDirectoryKey;
+            var read = await cache.ReadExclusiveOrAddAsync(key, () => new List<ProviderDirectoryItem>());
+            var list = read.Value ?? new List<ProviderDirectoryItem>();
+            change(list);
+            if (read.Result == ServerResult.Retrieved) await cache.UpdateAndReleaseExclusiveAsync(key, list, read.LockToken);
+            else await cache.AddOrUpdateAsync(key, list);
+        }
+    }
+}
