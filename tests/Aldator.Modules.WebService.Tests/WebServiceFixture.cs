@@ -25,6 +25,7 @@ public sealed class WebServiceFixture : IDisposable
     public readonly StateServer.Server Grid = StateServer.Server.Start(0);
     public readonly netDumbster.smtp.SimpleSmtpServer Smtp = 
         netDumbster.smtp.Configuration.Configure().WithAddress(System.Net.IPAddress.Loopback).WithRandomPort().Build();
+    public readonly LlmChat.Server Llm = LlmChat.Server.Start(0);
     public readonly string Folder = Directory.CreateTempSubdirectory("websvc").FullName;
     public readonly WebApplicationFactory<Program> Factory;
     public readonly X509Certificate2 SigningCertificate;
@@ -50,6 +51,7 @@ public sealed class WebServiceFixture : IDisposable
             ["EmailNotifier:SmtpPort"] = Smtp.Configuration.Port.ToString(),
             ["EmailNotifier:From"] = "webservice@localhost.net",
             ["EmailNotifier:To"] = Admin,
+            ["AiAssistant:ChatCompletionsUrl"] = Llm.Url,
         };
         Factory = new WebApplicationFactory<Program>().WithWebHostBuilder(builder => {
             builder.ConfigureAppConfiguration((_, config) => config.AddInMemoryCollection(settings));
@@ -88,6 +90,7 @@ public sealed class WebServiceFixture : IDisposable
         Factory.Dispose();
         Grid.Dispose();
         Smtp.Dispose();
+        Llm.Dispose();
         try { Directory.Delete(Folder, true); } catch (IOException) { }
     }
 
