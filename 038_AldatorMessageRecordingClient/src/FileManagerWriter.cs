@@ -178,7 +178,10 @@ namespace Aldator.MessageRecording.Client
                 this.Status = msgRecState.Status;
                 switch (this.Status)
                 {
+                    // A running recording: Enabled as 038 starts and enables it, Recording as the web service names it.
                     case MessageRecordingStatus.Started:
+                    case MessageRecordingStatus.Enabled:
+                    case MessageRecordingStatus.Recording:
                         {
                             var recStartTime = DateTimeOffset.FromUnixTimeSeconds(msgRecState.StartTime);
                             if (recStartTime.Year < 1900)
@@ -278,6 +281,8 @@ namespace Aldator.MessageRecording.Client
                         switch (this.Status)
                         {
                             case MessageRecordingStatus.Started:
+                            case MessageRecordingStatus.Enabled:
+                            case MessageRecordingStatus.Recording:
                                 recordingMetadataObject.StopTime = DateTimeOffset.UtcNow;
                                 recordingMetadataObject.Status = MessageRecordingStatus.Complete;
                                 break;
