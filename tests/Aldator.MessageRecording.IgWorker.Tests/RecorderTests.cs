@@ -105,4 +105,23 @@ public sealed class RecorderTests : IDisposable
         Assert.Equal(MessageRecordingStatus.Complete, RecordedMetadata().Status);
         Assert.True(ServiceManager.GetMsgRecControlObject(_grid.Connection, "rec1")!.StopTime > 0);
     }
+
+    [Fact]
+    public async Task RecordingEndsAfterItsDuration()
+    {
+        await StartWorkersAsync(TimeSpan.FromSeconds(2));
+        await ServiceManager.StartMessageRecordingConnector("rec1", "rec1", "first", DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+            TimeSpan.FromSeconds(2), 10, _grid.Connection, InitialConnectorState.Enabled);
+        await Task.Delay(300);
+        await SendAsync("during");
+
+        Assert.True(await Grid.EventuallyAsync(() => Task.FromResult(
+            ServiceManager.GetMsgRecControlObject(_grid.Connection, "rec1")!.Status == MessageRecordingStatus.Complete)));
+        await Task.Delay(300);
+        await SendAsync("after");
+        await Task.Delay(300);
+
+        Assert.Equal("during", Assert.Single(RecordedEntries()).Message);
+        Assert.Equal(MessageRecordingStatus.Complete, RecordedMetadata().Status);
+    }
 }
