@@ -6,6 +6,7 @@ public enum MessageType : short
 {
     Unknown = 0,
     Message = 1,
+    /// <summary>Messages a twin sends back to its data source, which a connector hands on to the connected device.</summary>
     Connect = 2
 }
 
@@ -23,7 +24,7 @@ public class MessageList
 
     public IReadOnlyList<byte[]> Messages { get; set; } = Array.Empty<byte[]>();
 
-    public static byte[] Pack(List<byte[]> messages)
+    public static byte[] Pack(List<byte[]> messages, MessageType messageType = MessageType.Message)
     {
         ArgumentNullException.ThrowIfNull(messages);
         if (messages.Count > short.MaxValue)
@@ -36,7 +37,7 @@ public class MessageList
             writer.Write(ListCheckCode);
             writer.Write((byte)1);
             writer.Write((byte)0);
-            writer.Write((short)MessageType.Message);
+            writer.Write((short)messageType);
             writer.Write((short)messages.Count);
             foreach (var message in messages)
             {
@@ -68,7 +69,7 @@ public class MessageList
         reader.ReadByte();
         var result = new MessageList { MessageType = (MessageType)reader.ReadInt16() };
         int count = reader.ReadInt16();
-        if (result.MessageType == MessageType.Message)
+        if (result.MessageType is MessageType.Message or MessageType.Connect)
         {
             var messages = new List<byte[]>(count);
             for (int i = 0; i < count; i++)

@@ -40,15 +40,16 @@ public class MessageSender
         return PostAsync(GetCache(recordingAppId), objectId, info, messages, null);
     }
 
+    /// <summary>Sends messages to a twin, or, packed as <see cref="MessageType.Connect"/>, back to the namespace of its data source.</summary>
     public Task SendToDigitalTwinModelAsync(uint targetAppId, string objectId, string? verb, IList<byte[]> messages,
-        long simulationTimestamp, uint senderAppId, TimeSpan? timeout = null)
+        long simulationTimestamp, uint senderAppId, TimeSpan? timeout = null, MessageType messageType = MessageType.Message)
     {
         var info = new MessageModuleEventInfo
         {
             TargetModuleName = GetCache(targetAppId).Name, TargetId = objectId, Verb = NullIfEmpty(verb),
             Timestamp = simulationTimestamp, SenderAppId = senderAppId
         };
-        return PostAsync(GetCache(targetAppId), objectId, info, messages, timeout);
+        return PostAsync(GetCache(targetAppId), objectId, info, messages, timeout, messageType);
     }
 
     public Task SendToDigitalTwinModelAsync(string modelName, string objectId, string? verb, List<byte[]> messages, long simulationTimestamp)
@@ -78,9 +79,9 @@ public class MessageSender
     }
 
     private static async Task PostAsync(Cache<string, byte[]> cache, string objectId, MessageModuleEventInfo info,
-        IEnumerable<byte[]> messages, TimeSpan? timeout)
+        IEnumerable<byte[]> messages, TimeSpan? timeout, MessageType messageType = MessageType.Message)
     {
-        var response = await cache.PostEventAsync(objectId, info.ToJsonString(), MessageList.Pack(messages.ToList()),
+        var response = await cache.PostEventAsync(objectId, info.ToJsonString(), MessageList.Pack(messages.ToList(), messageType),
             timeout ?? DefaultTimeout).ConfigureAwait(false);
         if (response.Result != ServerResult.Delivered)
         {

@@ -932,9 +932,9 @@ namespace Aldator.MessageRecording.Client
                     EnableSimulationSupport = true
                 };
 
-                // Prepare seeds the 1024 partition objects before the group is ensured, so they
-                // exist when the Prepare command reaches it.
-                if (playerCommand == MessagePlayerCommand.Prepare)
+                // Starting playback seeds the 1024 partition objects before the group is ensured,
+                // so they exist when the start command reaches it.
+                if (playerCommand == MessagePlayerCommand.StartMessagePlayback)
                 {
                     await AddOrUpdateMessageRecordingPlayerTwins(conn, igId, recordingId);
                 }
@@ -953,9 +953,9 @@ namespace Aldator.MessageRecording.Client
                                                                 bytesMsgPlayerCommandParameter, igOptions);
                 }   
 
-                // Prepare is sent here, inside the try, so its failure stops the group. Prepare is
+                // The start is sent here, inside the try, so its failure stops the group. It is
                 // in neither list below, so it is sent only once.
-                if (playerCommand == MessagePlayerCommand.Prepare)
+                if (playerCommand == MessagePlayerCommand.StartMessagePlayback)
                 {   
                     InvokeMessageRecordingPlayerCommand(sourceIGNamespace, conn, param);
                 }
@@ -963,7 +963,7 @@ namespace Aldator.MessageRecording.Client
             }
             catch (Exception ex)
             {
-                // A failure in seeding, starting or Prepare stops the player group and rethrows
+                // A failure in seeding, starting or the start command stops the player group and rethrows
                 // with the original message; the logged text adds a prefix the thrown one lacks.
                 var strLog = "Unexpected error while starting up the Message Recording Player (" + ex.Message + ").";
                 _logger.LogError(ex, strLog);
@@ -974,19 +974,19 @@ namespace Aldator.MessageRecording.Client
 
             // These commands are sent after the try, so a failure here reaches the caller without
             // StopIG being called. They go through InvokeOnce to every host of the group.
-            if (playerCommand == MessagePlayerCommand.Reset ||
-                playerCommand == MessagePlayerCommand.Start ||
-                playerCommand == MessagePlayerCommand.Stop ||
-                playerCommand == MessagePlayerCommand.PrepareFromSMI ||
-                playerCommand == MessagePlayerCommand.BuildMFI ||
-                playerCommand == MessagePlayerCommand.RunPlugins)
+            if (playerCommand == MessagePlayerCommand.PersistMessages ||
+                playerCommand == MessagePlayerCommand.StageMessages ||
+                playerCommand == MessagePlayerCommand.GetRecordingContent ||
+                playerCommand == MessagePlayerCommand.DeleteMultipleRecordings ||
+                playerCommand == MessagePlayerCommand.StageMultipleRecordings ||
+                playerCommand == MessagePlayerCommand.PersistMultipleRecordings)
             {
                 InvokeMessageRecordingPlayerCommand("__MessageRecordingPlayer_IG", conn, param);
             }
-            else if (playerCommand == MessagePlayerCommand.PrepareAdvanced ||
-                     playerCommand == MessagePlayerCommand.AddOrUpdateTwin ||
-                     playerCommand == MessagePlayerCommand.TestFilterAdvanced ||
-                     playerCommand == MessagePlayerCommand.PostMessageBatch)
+            else if (playerCommand == MessagePlayerCommand.GetPersistedMessageRecording ||
+                     playerCommand == MessagePlayerCommand.GetAllPersistedMessageRecordings ||
+                     playerCommand == MessagePlayerCommand.DeletePersistedMessageRecording ||
+                     playerCommand == MessagePlayerCommand.DeleteAllPersistedMessageRecordings)
             {
                 // These commands go to the persisted-messages control object through a
                 // single-object invoke, not to the worker group. Commands in neither list, such as
@@ -1022,15 +1022,15 @@ namespace Aldator.MessageRecording.Client
 
             try
             {
-                // Shutdown carries no recording id and no parameter.
+                // The stop carries no recording id and no parameter.
                 var param = new MessagePlayerCommandParameter()
                 {
                     RecordingId = string.Empty,
-                    CommandId = MessagePlayerCommand.Shutdown,
+                    CommandId = MessagePlayerCommand.StopMessagePlayback,
                     Parameter = null
                 };
 
-                // Shutdown is sent before StopIG. If the invoke throws, StopIG isn't reached and
+                // The stop is sent before StopIG. If the invoke throws, StopIG isn't reached and
                 // the exception is wrapped below.
                 InvokeMessageRecordingPlayerCommand("__MessageRecordingPlayer_IG", conn, param);
                 Aldator.Client.GridDeployment.InvocationGridManager.StopIG(conn, "__MessageRecordingPlayer_IG");
@@ -1212,7 +1212,7 @@ namespace Aldator.MessageRecording.Client
                     }
                     throw new Exception(strLog);
 
-                case ServerResult.Retrieved:
+                case ServerResult.InvokeCompleted:
 
                     if (resp.ResultObject == null)
                     {

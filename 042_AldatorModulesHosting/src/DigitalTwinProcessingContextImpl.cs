@@ -38,7 +38,7 @@ internal class DigitalTwinProcessingContextImpl<TDigitalTwinModel, TMessageProce
     /// <summary>Sends the message back to the namespace whose messages created this instance.</summary>
     public override Task SendToDataSourceAsync(byte[] message) =>
         _observer.ModulePackage.MessageSender.SendToDigitalTwinModelAsync(_instance.SourceNamespaceAppId, _instance.Id, null,
-            [message], 0, _observer.ModelAppId);
+            [message], 0, _observer.ModelAppId, messageType: Aldator.Modules.Common.MessageType.Connect);
 
     public override Task SendToTwinAsync(string targetModel, string targetTwinId, byte[] message) =>
         _observer.ModulePackage.MessageSender.SendToDigitalTwinModelAsync(targetModel, targetTwinId, null, [message], 0);

@@ -1,5 +1,9 @@
 using System.Text;
 using Aldator.Client;
+using Aldator.Client.GridDeployment;
+using Aldator.InvocationGrid.Hosting;
+using Aldator.MessageRecording.Client;
+using Microsoft.Extensions.Logging;
 using Aldator.Connectors.Common;
 using Aldator.Connectors.Common.MessageRecording;
 using Aldator.MessageRecording.Client.Parameters;
@@ -54,15 +58,37 @@ public sealed class PlayerGrid : IDisposable
     }
 
     /// <summary>Builds the worker's services and runs its startup, with the startup parameter the player is deployed with.</summary>
-    public void StartPlayer(Action<ModulePackage>? moreModules = null)
+    public void StartPlayer(Action<ModulePackage>? moreModules = null, byte[]? startupParam = null)
     {
         var services = new ServiceCollection().AddHttpClient().AddSingleton(Connection).AddSingleton(new MetricsManager(Connection))
             .AddSingleton(Configuration).AddLogging().AddSingleton<ModulePackage>().BuildServiceProvider();
         Package = services.GetRequiredService<ModulePackage>();
         moreModules?.Invoke(Package);
         new Startup(Package, null!, Configuration, NullLogger<Startup>.Instance, NullLoggerFactory.Instance)
-            .Configure(Connection, NullLogger.Instance, Parameter(MessagePlayerCommand.Prepare, "rec1"), IgName);
+            .Configure(Connection, NullLogger.Instance, startupParam ?? Parameter(MessagePlayerCommand.StartMessagePlayback, "rec1"), IgName);
     }
+
+    sealed class DeployedPlayer(PlayerGrid grid, Action<ModulePackage>? moreModules) : IInvocationGridStartup
+    {
+        public void Configure(GridConnection gridConnection, ILogger logger, byte[] startupParam, string igName) =>
+            grid.StartPlayer(moreModules, startupParam);
+    }
+
+    /// <summary>
+    /// Stands in for the grid's start of the worker process: once the recording client has deployed the player's
+    /// invocation grid, its worker joins it in this process, with the startup parameter the client gave.
+    /// </summary>
+    public Task JoinWhenDeployedAsync(Action<ModulePackage>? moreModules = null) => Task.Run(async () =>
+    {
+        uint igId = IgName.ToInvocationGridId();
+        while (true)
+        {
+            try { InvocationGridManager.RetrieveInvocationGridObject(Connection, igId); break; }
+            catch (ObjectNotFoundException) { await Task.Delay(20); }
+        }
+        Environment.SetEnvironmentVariable("SYDAVAN_IG_ID", igId.ToString());
+        await new InvocationGridService(Connection, new DeployedPlayer(this, moreModules), NullLogger<InvocationGridService>.Instance).StartAsync(default);
+    });
 
     public static byte[] Parameter(MessagePlayerCommand command, string recordingId, object? parameter = null)
     {
@@ -92,6 +118,10 @@ public sealed class PlayerGrid : IDisposable
 
     public void Dispose()
     {
+        Environment.SetEnvironmentVariable("SYDAVAN_IG_ID", null);
+        // The signals are process-wide, and each grid here stands for a worker process of its own: its modules stop listening.
+        foreach (var signal in typeof(InvocationGridSignals).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
+            signal.SetValue(null, null);
         Server.Dispose();
         Directory.Delete(BaseFolder, true);
     }
@@ -109,9 +139,11 @@ public class PersistenceTests
         ProviderDirectory.GetCache(grid.Connection).AddOrUpdate(Constants.PersistenceProviderDirectoryKey,
             [new ProviderDirectoryItem { Name = "recdb", Type = "SQLite" }]);
         ProviderDefinitions.GetCache(grid.Connection, ProviderType.Persistence).AddOrUpdate("recdb", CamelCaseJsonSerialization.Serialize(definition));
-        grid.StartPlayer();
+        var worker = grid.JoinWhenDeployedAsync();
 
-        grid.Command(MessagePlayerCommand.PersistMessages, "rec1", "recdb");
+        // The recording client starts the player with its first command and sends the command to it.
+        await ServiceManager.StartMessageRecordingPlayerAndProcessCommand("rec1", MessagePlayerCommand.PersistMessages, "recdb", grid.Connection);
+        await worker;
 
         IMessagePersistenceProvider store = new MessageSqlitePersistenceProvider(definition, NullLogger.Instance, false);
         async Task<List<MessageRecordingEntry>> EntriesAsync() =>
@@ -120,10 +152,7 @@ public class PersistenceTests
         Assert.Equal(new[] { "m0", "m1", "m2", "m3", "m4" }, (await EntriesAsync()).OrderBy(e => e.Timestamp).Select(e => e.Message));
 
         // Listing publishes the persisted recordings' metadata to the grid for the web service.
-        var control = new CacheBuilder<Guid, byte[]>("__aldator_msg_rec_persisted_ctl", grid.Connection).Build();
-        var response = await control.SingleObjectInvokeAsync(ConnectorConstants.PersistedMessagesSMIObjectKey, "persisted_msgs_smi_call",
-            PlayerGrid.Parameter(MessagePlayerCommand.GetAllPersistedMessageRecordings, "", "recdb"));
-        Assert.Equal(ServerResult.InvokeCompleted, response.Result);
+        await ServiceManager.StartMessageRecordingPlayerAndProcessCommand("", MessagePlayerCommand.GetAllPersistedMessageRecordings, "recdb", grid.Connection);
         var listed = new CacheBuilder<string, MessageRecordingMetadata>("__aldator_persisted_msg_recordings", grid.Connection)
             .SetSerialization(CamelCaseJsonSerialization.Serialize, CamelCaseJsonSerialization.Deserialize<MessageRecordingMetadata>).Build();
         Assert.Equal("first", (await listed.ReadAsync("rec1")).Value.Name);

@@ -33,6 +33,11 @@ namespace StateServer.Commands
         static Session ListenerById(Grid g, string id) =>
             g.Listeners.TryGetValue(id, out var l) ? l : null;
 
+        static bool IsStarting(Grid g, string igId)
+        {
+            lock (g.Sync) return g.InvocationGrids.TryGetValue(uint.Parse(igId), out var ig) && ig.WorkerPids.Count == 0;
+        }
+
         static TimeSpan Ms(string token) => long.TryParse(token, out long ms) && ms > 0 ? TimeSpan.FromMilliseconds(ms) : Grid.HandlerWait;
 
         /// <summary>POST appId key info payload timeoutMs → Delivered | UnhandledExceptionInCallback error | Timeout</summary>
@@ -58,6 +63,9 @@ namespace StateServer.Commands
         static async Task<string> InvokeOnce(Session s, string[] a)
         {
             var l = s.Grid.FindListener("INVOKE_ONCE", a[0], a[1]);
+            // An IG that is deployed and whose worker has not joined yet is still starting: wait for its handler.
+            for (var until = DateTime.UtcNow + Ms(a[3]); l == null && DateTime.UtcNow < until && IsStarting(s.Grid, a[0]); l = s.Grid.FindListener("INVOKE_ONCE", a[0], a[1]))
+                await Task.Delay(50);
             if (l == null) return Wire.Join("UnhandledExceptionInCallback", Wire.B64($"No worker of invocation grid {a[0]} handles '{Wire.Text(a[1])}'."));
             return Wire.Join(await l.SendEventAsync("INVOKE_ONCE", a[0], a[1], new[] { a[2] }, Ms(a[3])));
         }
