@@ -6,6 +6,8 @@
  */
 using Microsoft.Extensions.Configuration;
 using Aldator.Client;
+using Aldator.Connectors.Common.MessageRecording;
+using Aldator.MessageRecording.Client.Parameters;
 using Aldator.InvocationGrid.Hosting;
 using Aldator.Modules.Common;
 using Aldator.Modules.Hosting;
@@ -38,8 +40,14 @@ namespace Aldator.MessageRecording.Player
 			var metricsManager = new MetricsManager(conn);
 
 			//The AldaTor IG initialization
+			// Startup demands a serialized MessagePlayerCommandParameter as the IG's startup parameter, as the
+			// recording client gives it; a debug start gives one that names no recording.
 			if (args.Length > 0 && args[0].ToLower() == "--debug")
-				DebugHelper.StartIG("__MessageRecordingPlayer_IG", null, 45846, "bootstrapGateways=localhost;ignoreKeyAppId=true");
+			{
+				var debugStartupParam = new MemoryStream();
+				CamelCaseJsonSerialization.Serialize(new MessagePlayerCommandParameter { RecordingId = string.Empty, CommandId = MessagePlayerCommand.StartMessagePlayback }, debugStartupParam);
+				DebugHelper.StartIG("__MessageRecordingPlayer_IG", debugStartupParam.ToArray(), 45846, "bootstrapGateways=localhost;ignoreKeyAppId=true");
+			}
 			
 			// Exceptions from registering services, building or running the host are logged as
 			// fatal and then swallowed, so Main returns normally.
