@@ -377,22 +377,16 @@ namespace Aldator.Modules.WebService.ServiceLayer.Recording
                 .SetSerialization(CamelCaseJsonSerialization.Serialize, CamelCaseJsonSerialization.Deserialize<MessageRecordingMetadata>)
                 .Build();
 
-        /// <summary>Makes sure the player runs, then calls its persisted-recordings object; throws with the player's message when it failed.</summary>
+        /// <summary>Makes sure the player runs and calls its persisted-recordings object (038 sends the call); throws with the player's message when it failed.</summary>
         private static async Task InvokeAsync(GridConnection conn, MessagePlayerCommand command, string recordingId, string persistenceProviderName)
         {
-            await ServiceManager.StartMessageRecordingPlayerAndProcessCommand(recordingId, command, persistenceProviderName, conn);
-            var payload = new MemoryStream();
-            CamelCaseJsonSerialization.Serialize(new MessagePlayerCommandParameter { RecordingId = recordingId, CommandId = command, Parameter = persistenceProviderName }, payload);
-            var response = await new CacheBuilder<Guid, byte[]>("__aldator_msg_rec_persisted_ctl", conn).Build()
-                .SingleObjectInvokeAsync(ConnectorConstants.PersistedMessagesSMIObjectKey, "persisted_msgs_smi_call", payload.ToArray());
-            if (response.Result != ServerResult.InvokeCompleted && response.Result != ServerResult.Retrieved)
+            try
             {
-                throw new ApplicationException(response.ErrorData != null ? Encoding.UTF8.GetString(response.ErrorData) : $"The message recording player answered {response.Result}.");
+                await ServiceManager.StartMessageRecordingPlayerAndProcessCommand(recordingId, command, persistenceProviderName, conn);
             }
-            var result = CamelCaseJsonSerialization.Deserialize<SMIOperationResult>(new MemoryStream(response.ResultObject));
-            if (!result.Result)
+            catch (Exception e) when (e.GetType() == typeof(Exception))
             {
-                throw new ApplicationException(result.ResultMessage);
+                throw new ApplicationException(e.Message, e);
             }
         }
 

@@ -37,7 +37,8 @@ public class MessageRecordingTests : IDisposable
     public void Dispose()
     {
         _d.Dispose();
-        Directory.Delete(_baseFolder, true);
+        // The player may still be writing into the folder it was given; a leftover temporary folder is no failure.
+        try { Directory.Delete(_baseFolder, true); } catch (IOException) { }
     }
 
     /// <summary>Stands for the recording connector's worker: every host answers each state change as done.</summary>
