@@ -1,4 +1,3 @@
-using System.Text.Json;
 using Aldator.Client;
 using Aldator.Modules.WebService.DataLayer.EfCode;
 
@@ -57,8 +56,9 @@ namespace Aldator.Modules.WebService.ServiceLayer.ModuleInstance
             var read = await Cache(userId, deploymentKey).ReadAsync(id);
             if (read.Result != ServerResult.Retrieved) return null!;
             object module;
-            try { module = JsonSerializer.Deserialize<JsonElement>(read.Value); }
-            catch (JsonException) { module = Convert.ToBase64String(read.Value); }
+            // The controllers answer with Newtonsoft.Json, so the object is handed on as its JSON tree.
+            try { module = Newtonsoft.Json.Linq.JToken.Parse(System.Text.Encoding.UTF8.GetString(read.Value)); }
+            catch (Newtonsoft.Json.JsonException) { module = Convert.ToBase64String(read.Value); }
             return new ModuleInstance { Id = id, ModuleName = _moduleName, Module = module };
         }
 

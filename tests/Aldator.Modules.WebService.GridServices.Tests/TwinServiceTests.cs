@@ -47,8 +47,8 @@ public class TwinServiceTests
         // A message, as the messaging web service (007) posts it, changes the twin.
         await new MessageSender(f.Grid).SendToDigitalTwinModelAsync("Thermostat", "t1", null,
             [Encoding.UTF8.GetBytes("{\"Properties\":{\"Temp\":{\"Type\":\"Number\",\"Value\":\"31.5\"}}}")], 0);
-        var t1 = (JsonElement)(await instances.GetAsync(GridFixture.User, f.Key, "t1")).Module!;
-        Assert.Equal(31.5, double.Parse(t1.GetProperty("Temperature").ToString(), System.Globalization.CultureInfo.InvariantCulture));
+        var t1 = (Newtonsoft.Json.Linq.JToken)(await instances.GetAsync(GridFixture.User, f.Key, "t1")).Module!;
+        Assert.Equal(31.5, (double)t1["Temperature"]!);
 
         var fields = await new ModuleSchemaService(ctx).GetPropertiesAsync(GridFixture.User, f.Key, "Thermostat");
         Assert.Contains("Temperature", fields.Keys);

@@ -1,0 +1,121 @@
+using System.IO.Compression;
+using System.Net;
+using System.Net.Http.Headers;
+using System.Net.Http.Json;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Text.Json;
+using Aldator.Modules.WebService.Api;
+using Aldator.Modules.WebService.ServiceLayer.Auth;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+using MessagingStartup = Aldator.Modules.WebService.Messaging.Api.Startup;
+
+namespace Aldator.Modules.WebService.EndToEnd.Tests;
+
+public sealed class TwinEndToEndTests : IDisposable
+{
+    private const string Admin = "admin@localhost.net", Password = "Admin#Pass1";
+    private readonly StateServer.Server _grid = StateServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "IgBootstrapper.dll"));
+    private readonly string _folder = Directory.CreateTempSubdirectory("e2e").FullName;
+    private readonly WebApplicationFactory<Program> _webService;
+    private readonly WebApplicationFactory<MessagingStartup> _messaging;
+
+    private const string Counter = """
+    {
+      "ModelName": "Counter", "LanguageVersion": "2",
+      "InstancePropertyDefinitions": [ { "Name": "Id", "Type": "String" }, { "Name": "Model", "Type": "String" }, { "Name": "Count", "Type": "Number" } ],
+      "MessagePropertiesDefinition": { "Incoming": [ { "Name": "Amount", "Type": "Number" } ] },
+      "MessageRules": [ { "Name": "Sum", "Text": "DO Count = Count + Incoming.Amount" } ]
+    }
+    """;
+
+    public TwinEndToEndTests()
+    {
+        using (var rsa = RSA.Create(2048))
+        {
+            var request = new CertificateRequest("CN=localhost", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            using var cert = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(10));
+            File.WriteAllBytes(Path.Combine(_folder, "signing.pfx"), cert.Export(X509ContentType.Pfx, "pw"));
+        }
+        string grid = $"bootstrapGateways=127.0.0.1:{_grid.Port}", db = $"Data Source={Path.Combine(_folder, "ws.db")}";
+        var settings = new Dictionary<string, string?>
+        {
+            ["DatabaseType"] = "sqlite", ["DeploymentType"] = "OnPrem",
+            ["ConnectionStrings:sqlite"] = db,
+            ["ConnectionStrings:IdentityDBConnection"] = $"Data Source={Path.Combine(_folder, "identity.db")}",
+            ["Security:Authentication:SigningCertificate:Path"] = Path.Combine(_folder, "signing.pfx"),
+            ["Security:Authentication:SigningCertificate:Password"] = "pw",
+            ["Security:Authentication:ValidIssuer"] = "https://localhost/auth",
+            ["Security:Authentication:OnPremAdminPassword"] = Password,
+            ["Security:Authentication:DefaultAldatorConnectionString"] = grid,
+            ["Security:Authentication:RequireApiKey"] = "false",
+        };
+        _webService = new WebApplicationFactory<Program>().WithWebHostBuilder(b =>
+        {
+            b.ConfigureAppConfiguration((_, c) => c.AddInMemoryCollection(settings));
+            b.ConfigureServices(s => s.AddTransient<IStartupFilter, AcPortFilter>());
+        });
+        _ = _webService.Server;
+        Program.SeedOnPremAdmin(_webService.Services);
+        _webService.Services.GetRequiredService<Aldator.Modules.WebService.ServiceLayer.StoreChecker.IStoreCheckerService>().CheckAsync().Wait();
+        _messaging = new WebApplicationFactory<MessagingStartup>().WithWebHostBuilder(b => b.ConfigureAppConfiguration((_, c) => c.AddInMemoryCollection(settings)));
+    }
+
+    [Fact]
+    public async Task An_uploaded_model_runs_in_its_worker_and_messages_through_the_messaging_api_change_the_twins_read_back()
+    {
+        var web = _webService.CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("https://localhost") });
+        var login = await (await web.PostAsJsonAsync("/auth/loginpwd", new { Username = Admin, Password })).Content.ReadFromJsonAsync<JsonElement>();
+        web.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", login.GetProperty("access_token").GetString());
+        var org = (await web.GetFromJsonAsync<JsonElement>("/api/v1/Organization"))[0].GetProperty("organizationExternalId").GetString();
+        var dep = (await web.GetFromJsonAsync<JsonElement>($"/api/v1/Organization/{org}/Deployments"))[0].GetProperty("externalId").GetString();
+        var twins = $"/api/v1/Twins/{org}/{dep}";
+
+        using var zip = new MemoryStream();
+        using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+        using (var writer = new StreamWriter(archive.CreateEntry("ModelDefinition-Counter.json").Open()))
+            writer.Write(Counter);
+        var upload = await web.PostAsync(twins, new MultipartFormDataContent {
+            { new StringContent("Counter"), "TwinDetails.ModelName" }, { new StringContent("Added"), "TwinDetails.Status" },
+            { new ByteArrayContent(zip.ToArray()), "modelFile", "Counter.zip" },
+            { new ByteArrayContent(Encoding.UTF8.GetBytes("Id,Count\nc1,1\nc2,2\n")), "instanceCsvFile", "counters.csv" } });
+        Assert.True(upload.StatusCode == HttpStatusCode.Created, await upload.Content.ReadAsStringAsync());
+        Assert.Equal(2, (await web.GetFromJsonAsync<JsonElement>($"{twins}/Counter/instances")).GetArrayLength());
+
+        var messaging = _messaging.CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("https://localhost") });
+        const string add = "{\"Properties\":{\"Amount\":{\"Type\":\"Number\",\"Value\":\"5\"}}}";
+        var posted = await messaging.PostAsync("/api/v1/Messages/Counter/c1", new StringContent($"[{add},{add}]", Encoding.UTF8, "application/json"));
+        Assert.Equal(HttpStatusCode.Accepted, posted.StatusCode);
+
+        // The messaging API posts the messages to the twin in the grid; the worker's rule adds them up.
+        var c1 = await web.GetFromJsonAsync<JsonElement>($"{twins}/Counter/instances/c1");
+        Assert.Equal(11, c1.GetProperty("Count").GetDouble());
+
+        Assert.Equal(HttpStatusCode.NoContent, (await web.PostAsync($"{twins}/Counter/restart", null)).StatusCode);
+        Assert.Equal(HttpStatusCode.NoContent, (await web.DeleteAsync($"{twins}/Counter?removeInstances=true")).StatusCode);
+    }
+
+    public void Dispose()
+    {
+        _messaging.Dispose();
+        _webService.Dispose();
+        _grid.Dispose();
+        try { Directory.Delete(_folder, true); } catch (IOException) { }
+    }
+
+    /// <summary>The test host has no sockets: requests are given the AC console's port, as Kestrel would.</summary>
+    private sealed class AcPortFilter : IStartupFilter
+    {
+        public Action<IApplicationBuilder> Configure(Action<IApplicationBuilder> next) => app =>
+        {
+            app.Use((context, nextMiddleware) => { context.Connection.LocalPort = AppSSLPorts.ACPort; return nextMiddleware(context); });
+            next(app);
+        };
+    }
+}
