@@ -158,6 +158,18 @@ namespace Aldator.Console
             }
         }
 
+        /// <summary>Where the update check asks for the latest product version.</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("http://www.product-updates.example/console/latest")]
+        public string UpdateCheckUrl
+        {
+            get { return (string)this["UpdateCheckUrl"]; }
+            set
+            {
+                this["UpdateCheckUrl"] = value;
+            }
+        }
+
         [UserScopedSetting]
         [DefaultSettingValue("false")]
         public bool ShowAwsNode

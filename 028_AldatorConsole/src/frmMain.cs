@@ -241,7 +241,7 @@ namespace Aldator.Console
             // If local GeoServer has not been configured, select and flash the client
             // node if its present, otherwise flash the local host node.
 
-            if (_remClientNode != null && _remClientNode.RemoteClientConfig.Status == StoreStatus.Stopped)
+            if (_remClientNode != null && _remClientNode.RemoteClientConfig.Status == StoreStatus.Inactive)
             {
                 bool bConfigDetected = false;
 
@@ -580,7 +580,7 @@ namespace Aldator.Console
 
             if (_root.RemoteClientConfig != null)          // are we a GS client?
             {
-                if (store.Status == StoreStatus.Running)   // make sure our connection is still alive
+                if (store.Status == StoreStatus.Active)   // make sure our connection is still alive
                 {
                     bCheckStats = true;                    // refresh q/a always if remote client is active, regardless of server-side active status
                 }
@@ -591,7 +591,7 @@ namespace Aldator.Console
                 {
                     if (h.IsLocal)
                     {
-                        if (h.Status == HostStatus.Running)
+                        if (h.Status == HostStatus.Active)
                         {
                             bCheckStats = true;
 
@@ -697,7 +697,7 @@ namespace Aldator.Console
                 case BackRestStatus.Restore:
                     barStatus.Text = "Restore in progress.";
                     break;
-                case BackRestStatus.Idle:
+                case BackRestStatus.Inactive:
                     barStatus.Text = String.Empty;
                     break;
                 default:
@@ -798,10 +798,10 @@ namespace Aldator.Console
 
                 switch (((NavItems.HostNavItem)treeNav.SelectedNavItem).Host.Status)
                 {
-                    case HostStatus.Stopped:
+                    case HostStatus.Inactive:
                         mnuJoinLeaveStore.Caption = "&Join Store";
                         break;
-                    case HostStatus.Running:
+                    case HostStatus.Active:
                         mnuJoinLeaveStore.Caption = "&Leave Store";
                         break;
                     default:
@@ -875,14 +875,14 @@ namespace Aldator.Console
 
                 switch (item.RemoteStore.Status)
                 {
-                    case StoreStatus.Running:
+                    case StoreStatus.Active:
                         mnuStartRemote.Enabled = false;
                         mnuSyncRemote.Enabled = false;
                         mnuStopRemote.Enabled = true;
                         mnuTestRemote.Enabled = true;
                         mnuRemoveRemote.Enabled = true;
                         break;
-                    case StoreStatus.Stopped:
+                    case StoreStatus.Inactive:
                         mnuStartRemote.Enabled = true;
                         mnuStopRemote.Enabled = false;
                         mnuTestRemote.Enabled = true;
@@ -901,7 +901,7 @@ namespace Aldator.Console
                         break;
                 }
 
-                if (store.Status != StoreStatus.Running)
+                if (store.Status != StoreStatus.Active)
                 {
                     mnuStartRemote.Enabled = false;
                     mnuSyncRemote.Enabled = false;
@@ -927,7 +927,7 @@ namespace Aldator.Console
         {
             if (_root.RemoteClientConfig != null)
             {
-                if (_root.RemoteClientConfig.Status == StoreStatus.Running)
+                if (_root.RemoteClientConfig.Status == StoreStatus.Active)
                     mnuPopulateRemoteClient.Enabled = true;
                 else
                     mnuPopulateRemoteClient.Enabled = false;

@@ -17,6 +17,12 @@ namespace DevExpress.Utils
         public GraphicsCache(Graphics g) { Graphics = g; }
         public Graphics Graphics { get; }
         public int DeviceDpi => (int)Graphics.DpiX;
+        public void FillRectangle(Brush brush, int x, int y, int width, int height) { Graphics.FillRectangle(brush, x, y, width, height); }
+        public void DrawRectangle(int x, int y, int width, int height, Color color, int thickness)
+        {
+            using (var pen = new Pen(color, thickness)) Graphics.DrawRectangle(pen, x, y, width, height);
+        }
+        public void DrawString(string s, Font font, Brush brush, float x, float y) { Graphics.DrawString(s, font, brush, x, y); }
     }
 
     public class XtraPaintEventArgs : PaintEventArgs
@@ -309,4 +315,33 @@ namespace DevExpress.XtraCharts
             }
         }
     }
+}
+
+namespace DevExpress.Utils.Drawing
+{
+    [Flags] public enum ObjectState { Normal = 0, Hot = 1, Pressed = 2, Disabled = 4, Selected = 8 }
+
+    public class ObjectPainter { }
+    public class SortedShapeObjectPainter : ObjectPainter { }
+
+    public class DrawElementInfo
+    {
+        public ObjectPainter ElementPainter { get; set; }
+        public bool Visible { get; set; } = true;
+    }
+
+    public class HeaderObjectInfoArgs
+    {
+        public System.Collections.Generic.List<DrawElementInfo> InnerElements { get; } = new System.Collections.Generic.List<DrawElementInfo>();
+    }
+}
+
+namespace DevExpress.XtraGrid.Views.Layout
+{
+    public class LayoutView : Grid.GridView { }
+}
+
+namespace DevExpress.XtraGrid.Views.Layout.ViewInfo
+{
+    public class LayoutViewHitInfo : Grid.ViewInfo.GridHitInfo { }
 }

@@ -12,12 +12,12 @@ namespace DevExpress.Utils
     public enum HorzAlignment { Default, Near, Center, Far }
     public enum VertAlignment { Default, Top, Center, Bottom }
     public enum WordWrap { Default, Wrap, NoWrap }
+    public enum SvgImageColorizationMode { Default, None, Full, CommonPalette }
 
     public class ToolTipItem
     {
         public string Text { get; set; }
-        public bool AllowHtmlText { get; set; }
-        public DefaultBoolean AllowHtmlTextEx { get; set; }
+        public DefaultBoolean AllowHtmlText { get; set; }
     }
     public class ToolTipTitleItem : ToolTipItem { }
     public class ToolTipSeparatorItem : ToolTipItem { }

@@ -39,5 +39,11 @@ namespace DevExpress.LookAndFeel
         public LookAndFeelStyle Style { get; set; }
         public bool UseDefaultLookAndFeel { get; set; } = true;
         public bool UseWindowsXPTheme { get; set; }
+        public string ActiveSvgPaletteName { get; set; }
+        public static UserLookAndFeel Default { get; } = new UserLookAndFeel();
+        public bool CompactUIModeForced { get; private set; }
+        public static void ForceCompactUIMode(bool compact, bool updateOpenForms) { Default.CompactUIModeForced = compact; }
+        public void SetSkinStyle(string skinName) { SkinName = skinName; }
+        public void SetSkinStyle(string skinName, string paletteName) { SkinName = skinName; ActiveSvgPaletteName = paletteName; }
     }
 }

@@ -209,14 +209,12 @@ namespace DevExpress.XtraBars
         public BarManager Manager { get; set; }
         public DefaultBoolean DrawMenuSideStrip { get; set; }
         public LinksInfo LinksPersistInfo { get; } = new LinksInfo();
-        public event CancelEventHandler Popup;
+        public event EventHandler Popup;
         public ContextMenuStrip Menu { get; private set; }
 
         public void ShowPopup(Point screenPoint)
         {
-            var args = new CancelEventArgs();
-            Popup?.Invoke(this, args);
-            if (args.Cancel) return;
+            Popup?.Invoke(this, EventArgs.Empty);
             Menu = new ContextMenuStrip();
             foreach (var link in LinksPersistInfo)
             {

@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraEditors.Controls;
@@ -37,10 +38,27 @@ namespace DevExpress.XtraEditors
         public new BorderStyles BorderStyle { get; set; }
     }
 
-    public class SplitContainerControl : SplitContainer
+    public class SplitGroupPanel : PanelControl { }
+
+    /// <summary>Two panels side by side with a splitter between them; SplitterPosition is the first panel's width.</summary>
+    public class SplitContainerControl : Control, ISupportInitialize
     {
-        public SplitterPanel Panel1Ex => Panel1;
-        public int SplitterPosition { get { return SplitterDistance; } set { if (value > 0) SplitterDistance = value; } }
+        private readonly Splitter _splitter = new Splitter { Dock = DockStyle.Left, Width = 5 };
+
+        public SplitContainerControl()
+        {
+            Panel1 = new SplitGroupPanel { Dock = DockStyle.Left, Width = 200, Name = "Panel1" };
+            Panel2 = new SplitGroupPanel { Dock = DockStyle.Fill, Name = "Panel2" };
+            Controls.Add(Panel2);
+            Controls.Add(_splitter);
+            Controls.Add(Panel1);
+        }
+
+        public SplitGroupPanel Panel1 { get; }
+        public SplitGroupPanel Panel2 { get; }
+        public int SplitterPosition { get { return Panel1.Width; } set { if (value > 0) Panel1.Width = value; } }
+        public void BeginInit() { }
+        public void EndInit() { }
     }
 
     public class LabelControl : Label, System.ComponentModel.ISupportInitialize
@@ -135,7 +153,26 @@ namespace DevExpress.XtraEditors
         void System.ComponentModel.ISupportInitialize.BeginInit() { }
         void System.ComponentModel.ISupportInitialize.EndInit() { }
         public object StyleController { get; set; }
-        public new ListBoxSortOrder SortOrder { get { return Sorted ? ListBoxSortOrder.Ascending : ListBoxSortOrder.None; } set { Sorted = value != ListBoxSortOrder.None; } }
+        public SortOrder SortOrder { get { return Sorted ? SortOrder.Ascending : SortOrder.None; } set { Sorted = value != SortOrder.None; } }
+        public new List<object> SelectedItems => new List<object>(base.SelectedItems.Cast<object>());
+
+        private ListBoxDrawItemEventHandler _drawItem;
+        /// <summary>Owner drawing: each item is handed to DrawItem; one the handler leaves is drawn as text.</summary>
+        public new event ListBoxDrawItemEventHandler DrawItem
+        {
+            add { _drawItem += value; DrawMode = DrawMode.OwnerDrawFixed; }
+            remove { _drawItem -= value; }
+        }
+
+        protected override void OnDrawItem(DrawItemEventArgs e)
+        {
+            base.OnDrawItem(e);
+            if (_drawItem == null || e.Index < 0 || e.Index >= Items.Count) return;
+            e.DrawBackground();
+            var args = new ListBoxDrawItemEventArgs(e, Items[e.Index]);
+            _drawItem(this, args);
+            if (!args.Handled) TextRenderer.DrawText(e.Graphics, GetItemText(Items[e.Index]), e.Font, e.Bounds, e.ForeColor, TextFormatFlags.Left);
+        }
     }
 
     public class ListBoxDrawItemEventArgs : EventArgs
@@ -240,7 +277,13 @@ namespace DevExpress.XtraEditors.Repository
     {
         private readonly ComboBoxEdit _owner;
         public RepositoryItemComboBox(ComboBoxEdit owner) { _owner = owner; Buttons = new EditorButtonCollection(() => { }); }
-        public ComboBox.ObjectCollection Items => _owner.Items;
+        public ComboBoxItemCollection Items => _items ?? (_items = new ComboBoxItemCollection(_owner.Items));
+        private ComboBoxItemCollection _items;
+        public event EventHandler SelectedIndexChanged { add { _owner.SelectedIndexChanged += value; } remove { _owner.SelectedIndexChanged -= value; } }
+        public event EventHandler Popup { add { _owner.DropDown += value; } remove { _owner.DropDown -= value; } }
+        public event CloseUpEventHandler CloseUp { add { _owner.CloseUp += value; } remove { _owner.CloseUp -= value; } }
+        public event ChangingEventHandler EditValueChanging;
+        public DevExpress.Utils.DefaultBoolean AllowNullInput { get; set; }
         public EditorButtonCollection Buttons { get; }
         public TextEditStyles TextEditStyle
         {
@@ -253,6 +296,26 @@ namespace DevExpress.XtraEditors.Repository
         public EditValueChangedFiringMode EditValueChangedFiringMode { get; set; }
         public dynamic Mask { get; } = new OptionsBag();
         public dynamic MaskSettings { get; } = new OptionsBag();
+    }
+
+    /// <summary>The combo box's items, taking any sequence in AddRange.</summary>
+    public class ComboBoxItemCollection : System.Collections.IEnumerable
+    {
+        private readonly ComboBox.ObjectCollection _items;
+        internal ComboBoxItemCollection(ComboBox.ObjectCollection items) { _items = items; }
+        public int Count => _items.Count;
+        public object this[int index] { get { return _items[index]; } set { _items[index] = value; } }
+        public int Add(object item) => _items.Add(item);
+        public void AddRange(System.Collections.IEnumerable items) { foreach (var i in items) _items.Add(i); }
+        public void Clear() { _items.Clear(); }
+        public bool Contains(object item) => _items.Contains(item);
+        public int IndexOf(object item) => _items.IndexOf(item);
+        public void Insert(int index, object item) { _items.Insert(index, item); }
+        public void Remove(object item) { _items.Remove(item); }
+        public void RemoveAt(int index) { _items.RemoveAt(index); }
+        public void BeginUpdate() { }
+        public void EndUpdate() { }
+        public System.Collections.IEnumerator GetEnumerator() => _items.GetEnumerator();
     }
 
     public class RepositoryItemCheckEdit : OptionsBagItem
@@ -282,7 +345,7 @@ namespace DevExpress.XtraEditors.Repository
 namespace DevExpress.XtraEditors.Controls
 {
     public enum BorderStyles { Default, NoBorder, Simple, Flat, HotFlat, UltraFlat, Style3D, Office2003 }
-    public enum CheckBoxStyle { Default, CheckBox, Radio, SvgCheckBox, SvgRadioButton, SvgToggle1, SvgStar1 }
+    public enum CheckBoxStyle { Default, CheckBox, Radio, SvgCheckBox, SvgCheckBox1, SvgRadioButton, SvgRadioButton1, SvgRadioButton2, SvgRadio1, SvgRadio2, SvgToggle1, SvgStar1 }
     public enum EditValueChangedFiringMode { Default, Buffered }
 
     public class CloseUpEventArgs : EventArgs

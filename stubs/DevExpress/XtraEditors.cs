@@ -85,6 +85,7 @@ namespace DevExpress.XtraEditors
 
         public RepositoryItemSpinEdit Properties { get; private set; }
         public StyleController StyleController { get; set; }
+        public SuperToolTip SuperTip { get; set; }
 
         public object EditValue
         {
@@ -134,6 +135,8 @@ namespace DevExpress.XtraEditors.Repository
     public class MaskProperties
     {
         public string EditMask { get; set; }
+        public bool UseMaskAsDisplayFormat { get; set; }
+        public object MaskType { get; set; }
     }
 
     public class RepositoryItemSpinEdit : RepositoryItem
@@ -161,6 +164,25 @@ namespace DevExpress.XtraEditors.Repository
         {
             get { return _owner.Maximum; }
             set { _owner.Maximum = value; }
+        }
+
+        public decimal MinValue
+        {
+            get { return _owner.Minimum; }
+            set { _owner.Minimum = value; }
+        }
+
+        public dynamic MaskSettings { get; } = new OptionsBag();
+        public Controls.EditValueChangedFiringMode EditValueChangedFiringMode { get; set; }
+        public DefaultBoolean AllowNullInput { get; set; }
+        public bool AutoHeight { get; set; } = true;
+        public bool ReadOnly { get { return _owner.ReadOnly; } set { _owner.ReadOnly = value; } }
+        public event Controls.ChangingEventHandler EditValueChanging;
+        internal bool RaiseChanging(object oldValue, object newValue)
+        {
+            var e = new Controls.ChangingEventArgs(oldValue, newValue);
+            EditValueChanging?.Invoke(_owner, e);
+            return !e.Cancel;
         }
     }
 }

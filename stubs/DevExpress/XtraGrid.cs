@@ -53,7 +53,7 @@ namespace DevExpress.XtraGrid
         public void EndUpdate() { }
     }
 
-    public enum GridMenuType { User, Column, Group, Row, Summary, AutoFilter }
+    public enum ColumnSortMode { Default, Value, DisplayText, Custom }
 }
 
 namespace DevExpress.XtraGrid.Columns
@@ -68,7 +68,8 @@ namespace DevExpress.XtraGrid.Columns
         public int MinWidth { get; set; }
         public int VisibleIndex { get; set; } = -1;
         public bool Visible { get { return _visible || VisibleIndex >= 0; } set { _visible = value; if (!value) VisibleIndex = -1; else if (VisibleIndex < 0) VisibleIndex = int.MaxValue; } }
-        public UnboundColumnType UnboundDataType { get; set; }
+        public Type UnboundDataType { get; set; }
+        public ColumnSortMode SortMode { get; set; }
         public string UnboundExpression { get; set; }
         public ColumnSortOrder SortOrder { get; set; }
         public dynamic AppearanceCell { get; } = new OptionsBag();
@@ -146,6 +147,7 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 namespace DevExpress.XtraGrid.Views.Grid
 {
     public enum DrawFocusRectStyle { None, CellFocus, RowFocus, RowFullFocus }
+    public enum GridMenuType { User, Column, Group, Row, Summary, AutoFilter }
 
     public class GridViewMenu : DXPopupMenu { }
 
@@ -165,7 +167,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public Graphics Graphics { get; set; }
         public Rectangle Bounds { get; set; }
         public bool Handled { get; set; }
-        public dynamic Info { get; } = new OptionsBag();
+        public Utils.Drawing.HeaderObjectInfoArgs Info { get; } = new Utils.Drawing.HeaderObjectInfoArgs();
         public dynamic Appearance { get; } = new OptionsBag();
         public dynamic Cache { get; } = new OptionsBag();
         public void DefaultDraw() { }

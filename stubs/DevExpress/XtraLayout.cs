@@ -194,7 +194,7 @@ namespace DevExpress.XtraLayout
             private readonly TabbedControlGroup _owner;
             internal TabPageCollection(TabbedControlGroup owner) { _owner = owner; }
             public new void Add(LayoutControlGroup g) { g.Parent = _owner.Parent; g.ParentTabbedGroup = _owner; base.Add(g); }
-            public void AddRange(LayoutControlGroup[] groups) { foreach (var g in groups) Add(g); }
+            public void AddRange(BaseLayoutItem[] groups) { foreach (var g in groups) Add((LayoutControlGroup)g); }
         }
     }
 

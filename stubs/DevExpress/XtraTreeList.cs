@@ -50,8 +50,8 @@ namespace DevExpress.XtraTreeList
     public class TreeListOptionsBehavior { public bool Editable { get; set; } = true; }
     public class TreeListOptionsCustomization { public bool AllowFilter { get; set; } = true; }
     public class TreeListOptionsMenu { public bool EnableColumnMenu { get; set; } = true; public bool ShowExpandCollapseItems { get; set; } = true; }
-    public class TreeListOptionsSelection { public bool EnableAppearanceFocusedCell { get; set; } = true; public bool MultiSelect { get; set; } }
-    public class TreeListOptionsView { public bool ShowIndicator { get; set; } = true; }
+    public class TreeListOptionsSelection { public bool EnableAppearanceFocusedCell { get; set; } = true; public bool MultiSelect { get; set; } public bool SelectNodesOnRightClick { get; set; } }
+    public class TreeListOptionsView { public bool ShowIndicator { get; set; } = true; public DrawFocusRectStyle FocusRectStyle { get; set; } }
 
     public class TreeListColumnCollection : Collection<TreeListColumn>
     {
@@ -75,7 +75,7 @@ namespace DevExpress.XtraTreeList
     }
 
     /// <summary>A tree whose nodes hold one value per column.</summary>
-    public class TreeList : UserControl, ISupportInitialize
+    public partial class TreeList : UserControl, ISupportInitialize
     {
         private readonly TreeView _tree = new TreeView();
         private readonly Label _header = new Label();
@@ -216,6 +216,8 @@ namespace DevExpress.XtraTreeList.Columns
         public string Caption { get; set; }
         public string FieldName { get; set; }
         public string Name { get; set; }
+        public int Width { get; set; } = 75;
+        public int MinWidth { get; set; }
         public TreeListOptionsColumn OptionsColumn { get; } = new TreeListOptionsColumn();
 
         /// <summary>The column's position in its tree's column collection.</summary>
@@ -264,7 +266,7 @@ namespace DevExpress.XtraTreeList.Nodes
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
-    public class TreeListNode
+    public partial class TreeListNode
     {
         private readonly TreeList _tree;
         private readonly object[] _values;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DevExpress.Utils;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraTreeList;
-using Aldator.Console.Common;
 using Aldator.Console.NavItems;
 using Aldator.Console.UserControls;
 

@@ -168,7 +168,7 @@ namespace Aldator.Console.NavItems
                 case HostStatus.Isolated:
                     this.ImageIndex = (int)HostImageListIndex.Isolated;
                     break;
-                case HostStatus.NotRegistered:
+                case HostStatus.NotReady:
                     this.ImageIndex = (int)HostImageListIndex.NotReady;
                     break;
                 case HostStatus.Unknown:

@@ -45,7 +45,7 @@ namespace Aldator.Console.NavItems
         {
             switch (_remClientConfig.Status)
             {
-                case StoreStatus.Connected:
+                case StoreStatus.Active:
                     ImageIndex = (int)RemoteStoreClientListIndex.Active;
                     break;
                 case StoreStatus.Disconnected:

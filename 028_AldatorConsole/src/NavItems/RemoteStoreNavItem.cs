@@ -51,7 +51,7 @@ namespace Aldator.Console.NavItems
         {
             switch (_remStore.Status)
             {
-                case StoreStatus.Connected:
+                case StoreStatus.Active:
                     ImageIndex = (int)RemoteStoreImageListIndex.Active;
                     break;
                 case StoreStatus.Disconnected:

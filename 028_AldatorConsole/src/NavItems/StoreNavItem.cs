@@ -94,7 +94,7 @@ namespace Aldator.Console.NavItems
         {
             switch (status)
             {
-                case StoreStatus.Connected:
+                case StoreStatus.Active:
                     ImageIndex = (int)StoreImageListIndex.Active;
                     break;
                 case StoreStatus.Disconnected:

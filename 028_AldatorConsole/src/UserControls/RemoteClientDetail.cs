@@ -313,7 +313,7 @@ namespace Aldator.Console.UserControls
         {
             switch (remClientConfig.Status)
             {
-                case StoreStatus.Connected:
+                case StoreStatus.Active:
 
                     lblStatusVal.Text = "Connected";
                     btnPopulate.Enabled = true;
@@ -321,7 +321,7 @@ namespace Aldator.Console.UserControls
                     btnAdd.Enabled = true;
                     break;
 
-                case StoreStatus.StoreUnknown:
+                case StoreStatus.Unknown:
 
                     lblStatusVal.Text = "Not configured";
                     btnPopulate.Enabled = false;
@@ -329,7 +329,7 @@ namespace Aldator.Console.UserControls
                     btnAdd.Enabled = true;
                     break;
 
-                case StoreStatus.Unavailable:
+                case StoreStatus.Disconnected:
 
                     lblStatusVal.Text = "Unable to connect";
                     btnPopulate.Enabled = false;
@@ -515,29 +515,29 @@ namespace Aldator.Console.UserControls
                 // internal-error message.
                 switch (ex.BadParameter)
                 {
-                    case BadParameterErrorValues.DuplicateGateway:
+                    case BadParameterErrorValues.ERR_VAL_DUP_GATEWAY:
                         errorMsg = Properties.Resources.ERR_DUPLICATE_GATEWAY;
                         ipGateway.Focus();
                         break;
 
-                    case BadParameterErrorValues.InvalidIPAddress:
+                    case BadParameterErrorValues.ERR_VAL_BAD_HOST_ID:
                         errorMsg = Properties.Resources.ERR_INVALID_IP_ADDRESS;
                         ipGateway.Focus();
                         break;
 
-                    case BadParameterErrorValues.InvalidPort:
+                    case BadParameterErrorValues.ERR_VAL_BAD_SVR_PORT:
                         errorMsg = Properties.Resources.ERR_INVALID_PORT;
                         txtSvrPort.Focus();
                         txtSvrPort.SelectAll();
                         break;
 
-                    case BadParameterErrorValues.SslSvrPortInUse:
+                    case BadParameterErrorValues.ERR_VAL_DUP_SSL_SVR_PORT:
                         errorMsg = Properties.Resources.ERR_SSL_SVR_PORT_IN_USE;
                         txtSvrPort.Focus();
                         txtSvrPort.SelectAll();
                         break;
 
-                    case BadParameterErrorValues.TooManyGateways:
+                    case BadParameterErrorValues.ERR_VAL_TOO_MANY_GATEWAYS:
                         errorMsg = Properties.Resources.ERR_TOO_MANY_GATEWAYS;
                         break;
 
@@ -579,7 +579,7 @@ namespace Aldator.Console.UserControls
                     GridView view = gridGateways.MainView as GridView;
                     foreach (int row in view.GetSelectedRows())
                     {
-                        Gateway gateway = view.GetRow(row) as Gateway;
+                        Sydavan.ClientMgt.Gateway gateway = view.GetRow(row) as Sydavan.ClientMgt.Gateway;
                         _remClientConfig.Gateways.Remove(gateway.IPAddress, gateway.Port);
                     }
 
@@ -617,7 +617,7 @@ namespace Aldator.Console.UserControls
                 string errorMsg = null;
                 // Only a duplicate-gateway error gets its own message here; every other parameter
                 // code is formatted into the internal-error text.
-                if (ex.BadParameter == BadParameterErrorValues.DuplicateGateway)
+                if (ex.BadParameter == BadParameterErrorValues.ERR_VAL_DUP_GATEWAY)
                 {
                     errorMsg = Properties.Resources.ERR_DUPLICATE_GATEWAY;
                     ipGateway.Focus();
@@ -850,7 +850,7 @@ namespace Aldator.Console.UserControls
             // Public without SSL, and PublicSsl checks Public with SSL.
             switch (storeConfig.GatewayType)
             {
-                case StoreAccessGatewayType.PrivateOnly:
+                case StoreAccessGatewayType.Private:
                     rdoPrivateGateway.Checked = true;
                     chkUseSslCloud.Checked = false;
                     break;
@@ -858,7 +858,7 @@ namespace Aldator.Console.UserControls
                     rdoPublicGateway.Checked = true;
                     chkUseSslCloud.Checked = false;
                     break;
-                case StoreAccessGatewayType.PublicSsl:
+                case StoreAccessGatewayType.PublicSSL:
                     rdoPublicGateway.Checked = true;
                     chkUseSslCloud.Checked = true;
                     break;
@@ -955,11 +955,11 @@ namespace Aldator.Console.UserControls
                 // Public with the SSL box checked gives PublicSsl, and Public alone gives Public.
                 if (rdoPrivateGateway.Checked)
                 {
-                    storeConfig.GatewayType = StoreAccessGatewayType.PrivateOnly;
+                    storeConfig.GatewayType = StoreAccessGatewayType.Private;
                 }
                 else if (chkUseSslCloud.Checked)
                 {
-                    storeConfig.GatewayType = StoreAccessGatewayType.PublicSsl;
+                    storeConfig.GatewayType = StoreAccessGatewayType.PublicSSL;
                 }
                 else
                 {

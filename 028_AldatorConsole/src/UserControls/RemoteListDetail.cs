@@ -34,7 +34,7 @@ namespace Aldator.Console.UserControls
         /// Starts as TrialValid and changes only through GeosLicensing; OnSelected reads it each
         /// time the tab is shown.
         /// </summary>
-        private GeoServerLicensing _geosLicensing = GeoServerLicensing.TrialValid;
+        private GeoServerLicensing _geosLicensing = GeoServerLicensing.DisasterRecovery;
         private Config _config;
         /// <summary>
         /// Holds the modal progress form only while a store list is being fetched;
@@ -118,19 +118,19 @@ namespace Aldator.Console.UserControls
             // leaves the current choice as it is; any other value throws, so the tab never opens
             // unlicensed.
             switch (GeosLicensing) {
-                case GeoServerLicensing.TrialValid: {
+                case GeoServerLicensing.DisasterRecovery: {
                     rbAccessModePull.Enabled = false;
                     rbAccessModePull.Checked = false;
                     rbAccessModePull.Text = "Pull (not licensed)";
                     rbAccessModePush.Checked = true;
                     break;                    
                 }
-                case GeoServerLicensing.FullyLicensed: {
+                case GeoServerLicensing.Full: {
                     rbAccessModePull.Enabled = true;
                     rbAccessModePull.Text = "Pull";
                     break;
                 }
-                case GeoServerLicensing.NotLicensed: {
+                case GeoServerLicensing.Disabled: {
                     throw new InvalidOperationException("GeoServer is not licensed.");
                 }
                 default: { 
@@ -398,7 +398,7 @@ namespace Aldator.Console.UserControls
                 // parameter value.
                 string msg = null;
                 switch (cliEx.BadParameter) {
-                    case BadParameterErrorValues.RemoteStoreNameInvalid: {
+                    case BadParameterErrorValues.ERR_VAL_BAD_REMSTORE_NAME: {
                         msg = Resources.ERR_INVALID_REMOTE_STORE_NAME;
                         txtStoreName.Focus();
                         txtStoreName.SelectAll();
@@ -406,41 +406,41 @@ namespace Aldator.Console.UserControls
                     }
                     // Cloud adapter errors use the exception's own text, since no fixed message
                     // resource is used for them.
-                    case BadParameterErrorValues.CloudAdapterInvalid: {
+                    case BadParameterErrorValues.ERR_ACCESSING_SERVICE: {
                         msg = cliEx.Message;
                         txtStoreName.Focus();
                         txtStoreName.SelectAll();
                         break;
                     }
-                    case BadParameterErrorValues.IPAddressInvalid: {
+                    case BadParameterErrorValues.ERR_VAL_BAD_HOST_ID: {
                         msg = Resources.ERR_INVALID_IP_ADDRESS;
                         ipGateway.Focus();
                         break;
                     }
-                    case BadParameterErrorValues.IPPortInvalid: {
+                    case BadParameterErrorValues.ERR_VAL_BAD_SVR_PORT: {
                         msg = Resources.ERR_INVALID_PORT;
                         txtSvrPort.Focus();
                         txtSvrPort.SelectAll();
                         break;
                     }
-                    case BadParameterErrorValues.IPMgtPortInvalid: {
+                    case BadParameterErrorValues.ERR_VAL_BAD_DISC_PORT: {
                         msg = Resources.ERR_INVALID_PORT;
                         txtMgtPort.Focus();
                         txtMgtPort.SelectAll();
                         break;
                     }
                     // When both ports are the same, focus goes to the management port.
-                    case BadParameterErrorValues.PortsMustBeDifferent: {
+                    case BadParameterErrorValues.ERR_VAL_SAME_PORTS: {
                         msg = Resources.ERR_PORTS_MUST_BE_DIFFERENT;
                         txtMgtPort.Focus();
                         break;
                     }
-                    case BadParameterErrorValues.RemoteStoreGatewayIdenticalAcrossStores: {
+                    case BadParameterErrorValues.ERR_VAL_DUP_REMSTORE: {
                         msg = Resources.ERR_DUPLICATE_GATEWAY_ACROSS_STORES;
                         ipGateway.Focus();
                         break;
                     }                    
-                    case BadParameterErrorValues.TooManyRemoteStores: {
+                    case BadParameterErrorValues.ERR_VAL_TOO_MANY_REMSTORES: {
                         msg = Resources.ERR_TOO_MANY_REMSTORES;
                         ipGateway.Focus();
                         break;

@@ -248,13 +248,13 @@ namespace Aldator.Console.UserControls
                     btnRestore.Enabled = true;
                     btnCancelBackRest.Enabled = false;
                     break;
-                case BackRestStatus.InProgressBackup:
+                case BackRestStatus.Backup:
                     lblBackRestStatusVal.Text = "Backup in progress";
                     btnBackup.Enabled = false;
                     btnRestore.Enabled = false;
                     btnCancelBackRest.Enabled = true;
                     break;
-                case BackRestStatus.InProgressRestore:
+                case BackRestStatus.Restore:
                     lblBackRestStatusVal.Text = "Restore in progress";
                     btnBackup.Enabled = false;
                     btnRestore.Enabled = false;
@@ -336,14 +336,14 @@ namespace Aldator.Console.UserControls
                 case StoreStatus.Inactive:
                     lblStatusVal.Text = "Inactive";
                     break;
-                case StoreStatus.ActiveReadOnly:
+                case StoreStatus.ReadOnly:
                     lblStatusVal.Text = "Read only";
                     break;
                 case StoreStatus.Unknown:
                     lblStatusVal.Text = "Unknown";
                     lblNumHostsVal.Text = "Unknown";
                     break;
-                case StoreStatus.ActiveNotReady:
+                case StoreStatus.NotReady:
                     lblStatusVal.Text = "Active (Not Ready)";
                     break;
             }
@@ -566,10 +566,10 @@ namespace Aldator.Console.UserControls
             {
                 switch (_store.HeatMap[i].Status)
                 {
-                    case HeatMapStatus.Ready:
+                    case HeatMapStatus.Idle:
                         storeMapGrid.Items[i].StateListIndex = 0;
                         break;
-                    case HeatMapStatus.Working:
+                    case HeatMapStatus.Busy:
                         storeMapGrid.Items[i].StateListIndex = 1;
                         break;
                     case HeatMapStatus.Moving:
@@ -578,7 +578,7 @@ namespace Aldator.Console.UserControls
                     case HeatMapStatus.NotReady:
                         storeMapGrid.Items[i].StateListIndex = 3;
                         break;
-                    case HeatMapStatus.NoHost:
+                    case HeatMapStatus.Null:
                         storeMapGrid.Items[i].StateListIndex = 4;
                         break;
                     default:

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using DevExpress.XtraWizard;
+using Aldator.Azure;
+
+namespace Aldator.Console.Azure
+{
+    /// <summary>
+    /// Launches a new store on Azure: its name, resource group, location, VM size, instance count and admin
+    /// password; the network takes the defaults (the store's virtual network, subnets and security group).
+    /// The launch runs through the Azure controller; the wizard closes when it is accepted.
+    /// </summary>
+    public class frmLaunchNewAzureGroupWizard : XtraForm
+    {
+        private readonly AzureDirectory _directory;
+        private readonly AzureController _controller;
+        internal readonly WizardControl wizardControl = new WizardControl { Dock = DockStyle.Fill, Name = "wizardControl" };
+        internal readonly TextEdit txtStoreName = new TextEdit { Name = "txtStoreName", Location = new Point(160, 12), Width = 260 };
+        internal readonly TextEdit txtResourceGroup = new TextEdit { Name = "txtResourceGroup", Location = new Point(160, 44), Width = 260 };
+        internal readonly ComboBoxEdit cbLocation = new ComboBoxEdit { Name = "cbLocation", Location = new Point(160, 76), Width = 260 };
+        internal readonly ComboBoxEdit cbVmSize = new ComboBoxEdit { Name = "cbVmSize", Location = new Point(160, 108), Width = 260 };
+        internal readonly NumericUpDown spinInstanceCount = new NumericUpDown { Name = "spinInstanceCount", Location = new Point(160, 140), Minimum = 1, Maximum = 64, Value = 2 };
+        internal readonly TextEdit txtAdminPassword = new TextEdit { Name = "txtAdminPassword", Location = new Point(160, 172), Width = 260, UseSystemPasswordChar = true };
+        private readonly WizardPage pageStore = new WizardPage { Name = "pageStore", Text = "Store" };
+
+        public frmLaunchNewAzureGroupWizard(AzureDirectory directory, AzureController controller)
+        {
+            _directory = directory;
+            _controller = controller;
+            Text = "Launch New Azure Store";
+            ClientSize = new Size(460, 290);
+            StartPosition = FormStartPosition.CenterParent;
+            string[] labels = { "Store name:", "Resource group:", "Location:", "VM size:", "Instances:", "Admin password:" };
+            for (int i = 0; i < labels.Length; i++)
+                pageStore.Controls.Add(new Label { Text = labels[i], Location = new Point(8, 14 + 32 * i), AutoSize = true });
+            pageStore.Controls.AddRange(new Control[] { txtStoreName, txtResourceGroup, cbLocation, cbVmSize, spinInstanceCount, txtAdminPassword });
+            wizardControl.Pages.AddRange(new BaseWizardPage[]
+            {
+                new WelcomeWizardPage { Name = "pageWelcome", Text = "Welcome", IntroductionText = "This wizard launches a new store on Azure." },
+                pageStore,
+            });
+            wizardControl.NextClick += wizardControl_NextClick;
+            Controls.Add(wizardControl);
+            cbLocation.Items.AddRange(new object[] { "eastus", "eastus2", "westus2", "westeurope" });
+            cbLocation.SelectedIndex = 1;
+            cbVmSize.Items.Add(Constants.DefaultVirtualMachineSize);
+            cbVmSize.SelectedIndex = 0;
+        }
+
+        private async void wizardControl_NextClick(object sender, WizardCommandButtonClickEventArgs e)
+        {
+            if (e.Page != pageStore) return;
+            e.Handled = true;
+            string store = txtStoreName.Text.Trim(), group = txtResourceGroup.Text.Trim();
+            if (store.Length == 0 || group.Length == 0 || txtAdminPassword.Text.Length == 0)
+            {
+                XtraMessageBox.Show(this, "Enter a store name, a resource group and an admin password.", Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+            var p = new SYDAVANDeploymentParameters { ClientIPs = new List<string>() };
+            p.ResourceGroup.Value = group;
+            p.Location.Value = cbLocation.Text;
+            p.DeploymentName.Value = store;
+            p.DeploymentUniqueId.Value = store + "-" + DateTime.UtcNow.ToString("yyyyMMddHHmmss");
+            p.NetworkSecurityGroupName.Value = Constants.DefaultNetworkSecurityGroup.networkSecurityGroupName;
+            p.VirtualNetworkName.Value = Constants.DefaultVirtualNetwork.virtualNetworkName;
+            p.VirtualNetworkAddress.Value = Constants.DefaultVirtualNetworkAddressSpace;
+            p.ClientAppSubnet.Value = "10.10.1.0/24";
+            p.DeploymentSubnet.Name = p.DeploymentSubnetName.Value = "DeploymentSubnet-" + store;
+            p.DeploymentSubnet.Value = "10.10.2.0/24";
+            p.VMSize.Value = cbVmSize.Text;
+            p.NumberOfSYDAVANInstances.Value = (int)spinInstanceCount.Value;
+            p.AdminUserName.Value = Constants.DefaultAdminUserName;
+            p.AdminPassword.Value = txtAdminPassword.Text;
+            p.ArtifactsPublicUrl.Value = Constants.ArtifactsPublicUrl;
+            p.SydavanPorts.ManagementPort = 720;
+            p.SydavanPorts.ServerPort = 721;
+            p.SydavanPorts.InterconnectPort = 722;
+            p.SydavanPorts.SecureManagementPort = 723;
+            p.SydavanPorts.SecureServerPort = 724;
+            if (_directory?.MyWanIp != null) p.ClientIPs.Add(_directory.MyWanIp.ToString());
+            try
+            {
+                await _controller.LaunchNewGroupAsync(p, new object());
+                DialogResult = DialogResult.OK;
+                Close();
+            }
+            catch (Exception ex)
+            {
+                XtraMessageBox.Show(this, "Unable to launch the store.\r\n\r\n" + ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+    }
+}
