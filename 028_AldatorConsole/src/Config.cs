@@ -320,12 +320,16 @@ namespace Aldator.Console
             base.OnSettingsSaving(sender, e);
         }
 
+        private bool _upgrading;
+
         protected override void OnSettingsLoaded(object sender, SettingsLoadedEventArgs e)
         {
             //if newer version detected, upgrade application settings based on
             //previous version's settings, then set the SettingsUpgraded flag.
-            if (!SettingsUpgraded)
+            // Mono's Upgrade reloads the settings, which raises SettingsLoaded again: upgrade once.
+            if (!SettingsUpgraded && !_upgrading)
             {
+                _upgrading = true;
                 try
                 {
                     this.Upgrade();
@@ -336,6 +340,7 @@ namespace Aldator.Console
                     this.Reset();
                 }
                 SettingsUpgraded = true;
+                _upgrading = false;
             }
 
             //decrypt saved sensitive data

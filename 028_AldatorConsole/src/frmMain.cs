@@ -29,6 +29,9 @@ namespace Aldator.Console
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         static extern bool FlashWindow(IntPtr hwnd, bool bInvert);
 
+        // user32.dll exists on Windows only; elsewhere (Mono) the calls are skipped.
+        static readonly bool IsWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
+
         SydavanRoot _root = null;
         IStore store = null;
         NavItems.NavItem _currentNavItem = null;
@@ -258,7 +261,7 @@ namespace Aldator.Console
                 {
                     treeNav.SelectedNavItem = _remClientNode;
 
-                    FlashWindow(this.Handle, true);
+                    if (IsWindows) FlashWindow(this.Handle, true);
 
                     XtraMessageBox.Show(Properties.Resources.PROMPT_FOR_REMCLIENT_CONFIG,
                         Properties.Resources.PRODUCT_NAME, MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -285,7 +288,7 @@ namespace Aldator.Console
 
                         ((Console.UserControls.HostDetail)pnlDetail.Controls[0]).SelectConfigTab();
 
-                        FlashWindow(this.Handle, true);
+                        if (IsWindows) FlashWindow(this.Handle, true);
 
                         XtraMessageBox.Show(Properties.Resources.PROMPT_FOR_CONFIG,
                             Properties.Resources.PRODUCT_NAME, MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -1544,6 +1547,9 @@ namespace Aldator.Console
         private static Control GetFocusedControl()
         {
             Control focusedControl = null;
+
+            if (!IsWindows)
+                return Form.ActiveForm?.ActiveControl;
 
             IntPtr focusedHandle = GetFocus();
 

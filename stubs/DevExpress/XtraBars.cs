@@ -201,7 +201,7 @@ namespace DevExpress.XtraBars
         }
     }
 
-    public class PopupMenu : Component
+    public class PopupMenu : Component, ISupportInitialize
     {
         public PopupMenu() { }
         public PopupMenu(IContainer container) { container?.Add(this); }
@@ -211,6 +211,8 @@ namespace DevExpress.XtraBars
         public LinksInfo LinksPersistInfo { get; } = new LinksInfo();
         public event EventHandler Popup;
         public ContextMenuStrip Menu { get; private set; }
+        public void BeginInit() { }
+        public void EndInit() { }
 
         public void ShowPopup(Point screenPoint)
         {

@@ -82,8 +82,16 @@ namespace Aldator.Console.UserControls
                 ("Use multicast", _host.UseMulticast.ToString()),
                 ("Auto join", _host.AutoJoin.ToString()),
                 ("Max store memory (MB)", _host.MaxStoreMemory.ToString()),
-                ("Licence expiration", _host.LicenseExpirationDate.ToString("d")),
+                ("Licence expiration", DateOrNone(() => _host.LicenseExpirationDate, Properties.Resources.NO_LICENSE_EXPIRATION)),
+                ("Maintenance expiration", DateOrNone(() => _host.MaintenanceExpirationDate, Properties.Resources.NO_MAINTENANCE_EXPIRATION)),
                 ("GeoServer licensing", _host.GeoServerLicenseMode.ToString()));
+        }
+
+        /// <summary>A licence date, or the text for a date that is not set.</summary>
+        private static string DateOrNone(Func<DateTime> date, string none)
+        {
+            try { return date().ToString("d"); }
+            catch (NullDateException) { return none; }
         }
 
         private static void Fill(ListView list, params (string Name, string Value)[] rows)
