@@ -251,7 +251,7 @@ namespace DevExpress.XtraLayout
         {
             if (!_tabStrips.TryGetValue(tg, out var strip))
             {
-                strip = new FlowLayoutPanel { AutoSize = true, WrapContents = false, Location = tg.Location, Name = tg.Name + "_tabs" };
+                strip = new FlowLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, Location = tg.Location, Name = tg.Name + "_tabs" };
                 _tabStrips[tg] = strip;
                 Controls.Add(strip);
             }
