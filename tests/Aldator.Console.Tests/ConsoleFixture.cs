@@ -83,6 +83,10 @@ namespace Aldator.Console.Tests
             Ui(() => m.Invoke(o, args));
         }
 
+        /// <summary>Calls a private method of an object on the current thread.</summary>
+        public static object InvokePrivate(object o, string method, params object[] args) =>
+            o.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(o, args);
+
         /// <summary>Starts an action on the UI thread without waiting (it may open a modal dialog).</summary>
         public void Begin(Action a) => Form.BeginInvoke(a);
 

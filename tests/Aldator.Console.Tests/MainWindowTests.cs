@@ -18,7 +18,8 @@ namespace Aldator.Console.Tests
             Assert.Equal(Properties.Resources.PRODUCT_NAME, _c.Ui(() => _c.Form.Text));
             var tree = ConsoleFixture.Field<NavTree>(_c.Form, "treeNav");
             _c.WaitUntil(() => tree.Nodes.Count > 0 && tree.Nodes[0].Nodes.Count > 0);
-            Assert.Equal("Local Store", _c.Ui(() => (string)tree.Nodes[0][0]));
+            // "Local Store" until a name is set (another test names it).
+            Assert.Matches("^(Local Store|Store: .+)$", _c.Ui(() => (string)tree.Nodes[0][0]));
             Assert.Equal("127.0.0.1(Local)", _c.Ui(() => (string)tree.Nodes[0].Nodes[0][0]));
         }
     }
