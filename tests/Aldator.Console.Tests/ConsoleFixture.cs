@@ -24,6 +24,7 @@ namespace Aldator.Console.Tests
         public string ConnectionString => "bootstrapGateways=127.0.0.1:" + Port;
         public string TempDir { get; } = Path.Combine(Path.GetTempPath(), "console-tests-" + Guid.NewGuid().ToString("N"));
         public frmMain Form { get; private set; }
+        public List<string> Messages { get; } = new List<string>();
 
         public ConsoleFixture()
         {
@@ -100,7 +101,8 @@ namespace Aldator.Console.Tests
                 if (f != null) return f;
                 Thread.Sleep(50);
             }
-            throw new TimeoutException("No " + typeof(T).Name + " opened");
+            throw new TimeoutException("No " + typeof(T).Name + " opened; open: " +
+                string.Join(", ", Ui(() => Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + (f is XtraMessageBoxForm m ? "(" + m.MessageText + ")" : "")).ToList())));
         }
 
         /// <summary>Waits for a message box, answers it, and returns its text.</summary>
@@ -108,7 +110,8 @@ namespace Aldator.Console.Tests
         {
             var box = WaitForForm<XtraMessageBoxForm>(null, timeoutMs);
             string text = box.MessageText;
-            Ui(() => { box.DialogResult = answer; });
+            Messages.Add(text);
+            box.Invoke((Action)(() => { box.DialogResult = answer; }));   // on the box's own thread
             return text;
         }
 
