@@ -28,6 +28,8 @@ namespace Aldator.Console.Tests
         public void StoreInfoStatsHostGridChartAndPartitionMap()
         {
             var detail = SelectStore();
+            var tabs = ConsoleFixture.Field<TabbedControlGroup>(detail, "tabbedControlGroup1");
+            _c.Ui(() => { tabs.SelectedTabPage = ConsoleFixture.Field<LayoutControlGroup>(detail, "storeInfoTab"); });
             _c.WaitUntil(() => ConsoleFixture.Field<LabelControl>(detail, "lblNumHostsVal").Text == "1");
             Assert.Equal("Active", _c.Ui(() => ConsoleFixture.Field<LabelControl>(detail, "lblStatusVal").Text));
             Assert.True(_c.Ui(() => ConsoleFixture.Field<LabelControl>(detail, "lblStatusVal").Visible));
@@ -39,7 +41,6 @@ namespace Aldator.Console.Tests
             var chart = ConsoleFixture.Field<PerfChart>(detail, "perfChart");
             Assert.Equal(8, _c.Ui(() => ConsoleFixture.Field<DevExpress.XtraCharts.ChartControl>(chart, "chart").Series.Count));
 
-            var tabs = ConsoleFixture.Field<TabbedControlGroup>(detail, "tabbedControlGroup1");
             var mapTab = ConsoleFixture.Field<LayoutControlGroup>(detail, "storeMapTab");
             _c.Ui(() => { tabs.SelectedTabPage = mapTab; });
             var map = ConsoleFixture.Field<StatusGrid>(detail, "storeMapGrid");
