@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Reflection;
 using System.Threading.Tasks;
 
 namespace Aldator.Console
@@ -18,7 +17,7 @@ namespace Aldator.Console
     /// <summary>
     /// Asks the update service (the UpdateCheckUrl setting) for the latest product version: a GET of
     /// {url}?version={this console's version}, answered by the version as text on the first line. A newer
-    /// version is an update; with UpdateInterest.MaintenanceReleasesOnly only one of the same major.minor counts.
+    /// version is an update; with UpdateInterest.MaintenanceReleasesOnly only one of the same major version counts.
     /// </summary>
     public class ProductUpdateChecker
     {
@@ -29,7 +28,8 @@ namespace Aldator.Console
             _config = config;
         }
 
-        public static Version CurrentVersion => Assembly.GetExecutingAssembly().GetName().Version;
+        /// <summary>The installed product's version (as the update dialog shows it).</summary>
+        public static Version CurrentVersion => Sydavan.ClientMgt.Library.Version;
 
         public IAsyncResult BeginCheck(AsyncCallback callback, object state)
         {
@@ -58,7 +58,7 @@ namespace Aldator.Console
                 var latest = new Version(line);
                 bool newer = latest > current;
                 if (newer && _config.UpdateInterest == UpdateInterest.MaintenanceReleasesOnly)
-                    newer = latest.Major == current.Major && latest.Minor == current.Minor;
+                    newer = latest.Major == current.Major;
 
                 return new ProductUpdateCheckResult
                 {

@@ -71,7 +71,7 @@ namespace Aldator.Console.Tests
         {
             for (var t = o.GetType(); t != null; t = t.BaseType)
             {
-                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
                 if (f != null) return (T)f.GetValue(o);
             }
             throw new MissingFieldException(o.GetType().Name, name);
@@ -127,7 +127,16 @@ namespace Aldator.Console.Tests
 
         public void Dispose()
         {
-            try { if (Form != null && !Form.IsDisposed) Form.BeginInvoke((Action)(() => Application.ExitThread())); } catch { }
+            try
+            {
+                if (Form != null && !Form.IsDisposed)
+                    Form.BeginInvoke((Action)(() =>
+                    {
+                        foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f != Form).ToList()) f.Close();
+                        Application.ExitThread();
+                    }));
+            }
+            catch { }
             try { _server.Kill(); } catch (InvalidOperationException) { }
             _server.Dispose();
         }
