@@ -35,6 +35,7 @@ namespace DevExpress.XtraTreeList
     {
         private object _dataSource;
         private bool _boundHooked;
+        private bool _rebuilding;
 
         public string KeyFieldName { get; set; } = "ID";
         public string ParentFieldName { get; set; } = "ParentID";
@@ -66,7 +67,7 @@ namespace DevExpress.XtraTreeList
                 if (!_boundHooked)
                 {
                     _boundHooked = true;
-                    TreeView.AfterSelect += (s, e) => SelectionChanged?.Invoke(this, EventArgs.Empty);
+                    TreeView.AfterSelect += (s, e) => { if (!_rebuilding) SelectionChanged?.Invoke(this, EventArgs.Empty); };
                 }
                 RebuildBound();
             }
@@ -85,6 +86,7 @@ namespace DevExpress.XtraTreeList
         {
             var list = _dataSource as IList;
             object focusedKey = FocusedNode?.Key;
+            _rebuilding = true;
             TreeView.BeginUpdate();
             Nodes.Clear();
             if (list != null)
@@ -115,7 +117,10 @@ namespace DevExpress.XtraTreeList
                 TreeView.ExpandAll();
             }
             TreeView.EndUpdate();
-            if (focusedKey != null) FocusedNode = FindNodeByKeyID(focusedKey);
+            var focused = focusedKey == null ? null : FindNodeByKeyID(focusedKey);
+            if (focused != null) FocusedNode = focused;
+            _rebuilding = false;
+            if (focusedKey != null && focused == null) SelectionChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public TreeListNode FindNodeByKeyID(object key)
