@@ -1,0 +1,5 @@
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Aldator.Modules.Hosting.Tests")]
+[assembly: InternalsVisibleTo("Aldator.MessageRecording.Player.Tests")]
+[assembly: InternalsVisibleTo("Aldator.Modules.Hosting.Recording.Tests")]
