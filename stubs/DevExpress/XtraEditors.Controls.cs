@@ -209,6 +209,11 @@ namespace DevExpress.XtraEditors
 
         public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
+            // Shown from a worker thread: shown on the UI thread of the program's first form instead
+            // (Mono's Windows Forms draws from one thread only).
+            var ui = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.IsHandleCreated && !f.IsDisposed);
+            if (ui != null && ui.InvokeRequired)
+                return (DialogResult)ui.Invoke(new Func<DialogResult>(() => Show(null, text, caption, buttons, icon)));
             using (var f = new XtraMessageBoxForm(text, caption, buttons))
                 return owner == null ? f.ShowDialog() : f.ShowDialog(owner);
         }
