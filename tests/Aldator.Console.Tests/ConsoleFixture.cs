@@ -102,7 +102,8 @@ namespace Aldator.Console.Tests
                 Thread.Sleep(50);
             }
             throw new TimeoutException("No " + typeof(T).Name + " opened; open: " +
-                string.Join(", ", Ui(() => Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + (f is XtraMessageBoxForm m ? "(" + m.MessageText + ")" : "")).ToList())));
+                string.Join(", ", Ui(() => Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + "[" + f.Text + "]" + (f is XtraMessageBoxForm m ? "(" + m.MessageText + ")" : "")).ToList())) +
+                "; answered: " + string.Join(" | ", Messages));
         }
 
         /// <summary>Waits for a message box, answers it, and returns its text.</summary>
