@@ -158,6 +158,18 @@ namespace Aldator.Console
             }
         }
 
+        /// <summary>Where the update check asks for the latest product version.</summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("http://www.product-updates.example/console/latest")]
+        public string UpdateCheckUrl
+        {
+            get { return (string)this["UpdateCheckUrl"]; }
+            set
+            {
+                this["UpdateCheckUrl"] = value;
+            }
+        }
+
         [UserScopedSetting]
         [DefaultSettingValue("false")]
         public bool ShowAwsNode
@@ -308,12 +320,16 @@ namespace Aldator.Console
             base.OnSettingsSaving(sender, e);
         }
 
+        private bool _upgrading;
+
         protected override void OnSettingsLoaded(object sender, SettingsLoadedEventArgs e)
         {
             //if newer version detected, upgrade application settings based on
             //previous version's settings, then set the SettingsUpgraded flag.
-            if (!SettingsUpgraded)
+            // Mono's Upgrade reloads the settings, which raises SettingsLoaded again: upgrade once.
+            if (!SettingsUpgraded && !_upgrading)
             {
+                _upgrading = true;
                 try
                 {
                     this.Upgrade();
@@ -324,6 +340,7 @@ namespace Aldator.Console
                     this.Reset();
                 }
                 SettingsUpgraded = true;
+                _upgrading = false;
             }
 
             //decrypt saved sensitive data

@@ -29,6 +29,9 @@ namespace Aldator.Console
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         static extern bool FlashWindow(IntPtr hwnd, bool bInvert);
 
+        // user32.dll exists on Windows only; elsewhere (Mono) the calls are skipped.
+        static readonly bool IsWindows = Environment.OSVersion.Platform == PlatformID.Win32NT;
+
         SydavanRoot _root = null;
         IStore store = null;
         NavItems.NavItem _currentNavItem = null;
@@ -241,7 +244,7 @@ namespace Aldator.Console
             // If local GeoServer has not been configured, select and flash the client
             // node if its present, otherwise flash the local host node.
 
-            if (_remClientNode != null && _remClientNode.RemoteClientConfig.Status == StoreStatus.Stopped)
+            if (_remClientNode != null && _remClientNode.RemoteClientConfig.Status == StoreStatus.Inactive)
             {
                 bool bConfigDetected = false;
 
@@ -258,7 +261,7 @@ namespace Aldator.Console
                 {
                     treeNav.SelectedNavItem = _remClientNode;
 
-                    FlashWindow(this.Handle, true);
+                    if (IsWindows) FlashWindow(this.Handle, true);
 
                     XtraMessageBox.Show(Properties.Resources.PROMPT_FOR_REMCLIENT_CONFIG,
                         Properties.Resources.PRODUCT_NAME, MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -285,7 +288,7 @@ namespace Aldator.Console
 
                         ((Console.UserControls.HostDetail)pnlDetail.Controls[0]).SelectConfigTab();
 
-                        FlashWindow(this.Handle, true);
+                        if (IsWindows) FlashWindow(this.Handle, true);
 
                         XtraMessageBox.Show(Properties.Resources.PROMPT_FOR_CONFIG,
                             Properties.Resources.PRODUCT_NAME, MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -580,7 +583,7 @@ namespace Aldator.Console
 
             if (_root.RemoteClientConfig != null)          // are we a GS client?
             {
-                if (store.Status == StoreStatus.Running)   // make sure our connection is still alive
+                if (store.Status == StoreStatus.Active)   // make sure our connection is still alive
                 {
                     bCheckStats = true;                    // refresh q/a always if remote client is active, regardless of server-side active status
                 }
@@ -591,7 +594,7 @@ namespace Aldator.Console
                 {
                     if (h.IsLocal)
                     {
-                        if (h.Status == HostStatus.Running)
+                        if (h.Status == HostStatus.Active)
                         {
                             bCheckStats = true;
 
@@ -697,7 +700,7 @@ namespace Aldator.Console
                 case BackRestStatus.Restore:
                     barStatus.Text = "Restore in progress.";
                     break;
-                case BackRestStatus.Idle:
+                case BackRestStatus.Inactive:
                     barStatus.Text = String.Empty;
                     break;
                 default:
@@ -798,10 +801,10 @@ namespace Aldator.Console
 
                 switch (((NavItems.HostNavItem)treeNav.SelectedNavItem).Host.Status)
                 {
-                    case HostStatus.Stopped:
+                    case HostStatus.Inactive:
                         mnuJoinLeaveStore.Caption = "&Join Store";
                         break;
-                    case HostStatus.Running:
+                    case HostStatus.Active:
                         mnuJoinLeaveStore.Caption = "&Leave Store";
                         break;
                     default:
@@ -875,14 +878,14 @@ namespace Aldator.Console
 
                 switch (item.RemoteStore.Status)
                 {
-                    case StoreStatus.Running:
+                    case StoreStatus.Active:
                         mnuStartRemote.Enabled = false;
                         mnuSyncRemote.Enabled = false;
                         mnuStopRemote.Enabled = true;
                         mnuTestRemote.Enabled = true;
                         mnuRemoveRemote.Enabled = true;
                         break;
-                    case StoreStatus.Stopped:
+                    case StoreStatus.Inactive:
                         mnuStartRemote.Enabled = true;
                         mnuStopRemote.Enabled = false;
                         mnuTestRemote.Enabled = true;
@@ -901,7 +904,7 @@ namespace Aldator.Console
                         break;
                 }
 
-                if (store.Status != StoreStatus.Running)
+                if (store.Status != StoreStatus.Active)
                 {
                     mnuStartRemote.Enabled = false;
                     mnuSyncRemote.Enabled = false;
@@ -927,7 +930,7 @@ namespace Aldator.Console
         {
             if (_root.RemoteClientConfig != null)
             {
-                if (_root.RemoteClientConfig.Status == StoreStatus.Running)
+                if (_root.RemoteClientConfig.Status == StoreStatus.Active)
                     mnuPopulateRemoteClient.Enabled = true;
                 else
                     mnuPopulateRemoteClient.Enabled = false;
@@ -1544,6 +1547,9 @@ namespace Aldator.Console
         private static Control GetFocusedControl()
         {
             Control focusedControl = null;
+
+            if (!IsWindows)
+                return Form.ActiveForm?.ActiveControl;
 
             IntPtr focusedHandle = GetFocus();
 

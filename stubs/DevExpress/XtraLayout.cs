@@ -194,7 +194,7 @@ namespace DevExpress.XtraLayout
             private readonly TabbedControlGroup _owner;
             internal TabPageCollection(TabbedControlGroup owner) { _owner = owner; }
             public new void Add(LayoutControlGroup g) { g.Parent = _owner.Parent; g.ParentTabbedGroup = _owner; base.Add(g); }
-            public void AddRange(LayoutControlGroup[] groups) { foreach (var g in groups) Add(g); }
+            public void AddRange(BaseLayoutItem[] groups) { foreach (var g in groups) Add((LayoutControlGroup)g); }
         }
     }
 
@@ -251,7 +251,7 @@ namespace DevExpress.XtraLayout
         {
             if (!_tabStrips.TryGetValue(tg, out var strip))
             {
-                strip = new FlowLayoutPanel { AutoSize = true, WrapContents = false, Location = tg.Location, Name = tg.Name + "_tabs" };
+                strip = new FlowLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, Location = tg.Location, Name = tg.Name + "_tabs" };
                 _tabStrips[tg] = strip;
                 Controls.Add(strip);
             }
