@@ -145,7 +145,8 @@ public class MessageRecordingTests : IDisposable
 
         // Persisting all the deployment's recordings brings rec1 back; staging all of them back from the store is then accepted.
         await _recordings.PersistAllMessageRecordings(TestDeployment.User, _d.Key, "recdb");
-        for (int i = 0; i < 150 && !await store.DoesMessageRecordingExist("rec1"); i++) await Task.Delay(100);
+        // The player keeps an operation backup ("rec1-b") until the persist is done.
+        for (int i = 0; i < 150 && (!await store.DoesMessageRecordingExist("rec1") || await store.DoesMessageRecordingExist("rec1-b")); i++) await Task.Delay(100);
         Assert.Single(await _persisted.GetAllMessageRecordingsFromPersistenceStorage(TestDeployment.User, _d.Key, _recordings, "recdb", true));
         await _recordings.StageAllMessageRecordings(TestDeployment.User, _d.Key, "recdb", _persisted);
     }
