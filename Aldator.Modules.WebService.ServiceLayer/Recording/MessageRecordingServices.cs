@@ -273,24 +273,18 @@ namespace Aldator.Modules.WebService.ServiceLayer.Recording
         }
 
         /// <summary>
-        /// Makes sure the player runs in the grid (038 starts it when it does not), then sends it the
-        /// command through its command handler and throws with what the hosts report when one failed.
+        /// Makes sure the player runs in the grid (038 starts it when it does not) and sends it the
+        /// command once through 038, which throws with what the hosts report when one failed.
         /// </summary>
         internal static async Task RunPlayerCommandAsync(GridConnection conn, MessagePlayerCommand command, string recordingIds, string parameter)
         {
-            await ServiceManager.StartMessageRecordingPlayerAndProcessCommand(recordingIds, command, parameter, conn);
-            var payload = new MemoryStream();
-            CamelCaseJsonSerialization.Serialize(new MessagePlayerCommandParameter { RecordingId = recordingIds, CommandId = command, Parameter = parameter }, payload);
-            var response = conn.InvokeOnce(PlayerIgName, ServiceManager.MessagePlayerCommandInvokeOnceHandler, payload.ToArray(), TimeSpan.FromMinutes(2));
-            if (response.Result != ServerResult.InvokeCompleted)
+            try
             {
-                throw new ApplicationException(response.ErrorData != null ? Encoding.UTF8.GetString(response.ErrorData) : $"The message recording player answered {response.Result}.");
+                await ServiceManager.StartMessageRecordingPlayerAndProcessCommand(recordingIds, command, parameter, conn);
             }
-            var hosts = CamelCaseJsonSerialization.Deserialize<List<InvokeOnceEvalHostResult>>(new MemoryStream(response.ResultObject));
-            var failed = hosts.Where(h => !h.Result).Select(h => $"Host {h.HostIP} - {h.ResultMessage}.").ToList();
-            if (hosts.Count == 0 || failed.Count > 0)
+            catch (Exception ex) when (!SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
-                throw new ApplicationException(failed.Count > 0 ? string.Join(" ", failed) : $"No player host processed the {command} command.");
+                throw new ApplicationException(ex.Message, ex);
             }
         }
 
