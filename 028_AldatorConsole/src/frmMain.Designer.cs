@@ -580,6 +580,7 @@ namespace Aldator.Console
             this.mnuAwsConnections.Caption = "&Manage Connections...";
             this.mnuAwsConnections.Id = 40;
             this.mnuAwsConnections.Name = "mnuAwsConnections";
+            this.mnuAwsConnections.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.mnuAwsConnections_Click);
             // 
             // barButtonItem1
             // 

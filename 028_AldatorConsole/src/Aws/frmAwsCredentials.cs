@@ -67,8 +67,8 @@ namespace Aldator.Console.Aws
 
         private void btnOK_Click(object sender, EventArgs e)
         {
+            // Kept in the settings, which the main window saves on closing (saving encrypts the keys in place).
             _config.AwsConnections = _connections.ToList();
-            _config.Save();
             DialogResult = DialogResult.OK;
             Close();
         }
