@@ -203,6 +203,14 @@ namespace Aldator.Console.Tests
 
         static void Click(AwsDetail page, string button) => ConsoleFixture.Field<SimpleButton>(page, button).PerformClick();
 
+        /// <summary>The store names CloudStores' AWS worker reports for a connection.</summary>
+        static List<string> StoreNames(AwsConnection conn)
+        {
+            var e = new DoWorkEventArgs(conn);
+            CloudStores.RetrieveAwsStores(null, e);
+            return (List<string>)e.Result;
+        }
+
         List<EC2InstanceGridItem> Rows(AwsDetail page) =>
             _c.Ui(() => ConsoleFixture.Field<BindingList<EC2InstanceGridItem>>(page, "_gridItems").ToList());
 
@@ -239,6 +247,7 @@ namespace Aldator.Console.Tests
             Assert.All(Rows(page), r => { Assert.Equal("aws-page-store", r.StoreName); Assert.Equal("running", r.Status); });
             _c.Ui(() => Click(page, "btnRefreshStores"));
             _c.WaitUntil(() => stores.Text == "aws-page-store" && ConsoleFixture.Field<LabelControl>(page, "lblInstanceCount").Text == "2");
+            Assert.Equal(new[] { "aws-page-store" }, StoreNames(conn));   // as client configuration lists a connection's stores
 
             // Resize to three instances.
             var spin = ConsoleFixture.Field<SpinEdit>(page, "spinNewInstanceCount");
@@ -268,6 +277,7 @@ namespace Aldator.Console.Tests
             _c.WaitUntil(() => Rows(page).Count == 0, 30000);
             _c.Ui(() => Click(page, "btnRefreshStores"));
             Assert.Equal("<No stores found>", _c.Ui(() => stores.Text));
+            Assert.Empty(StoreNames(conn));
         }
 
         [Fact]

@@ -41,6 +41,12 @@ namespace Aldator.Console.Aws
         /// <summary>The newest template version that this console can launch.</summary>
         public const int ConsoleTemplateVersion = 5;
 
+        static AwsConnection()
+        {
+            // The served AWSSDK 4 leaves response lists null when empty; the console's EC2 calls (CloudStores, the AWS page) expect v3's lists.
+            Amazon.AWSConfigs.InitializeCollections = true;
+        }
+
         public string AccessKey { get; set; }
         public string SecretKey { get; set; }
         public AwsEndpoint Endpoint { get; set; }
