@@ -62,23 +62,31 @@ namespace Aldator.Console.Tests
             _moto.ErrorDataReceived += (s, e) => { };
             _moto.BeginOutputReadLine();
             _moto.BeginErrorReadLine();
-            for (int i = 0; ; i++)
+            try
             {
-                try { Request("GET", "/moto-api/", null); break; }
-                catch (WebException) when (i < 150) { Thread.Sleep(200); }
+                for (int i = 0; ; i++)
+                {
+                    try { Request("GET", "/moto-api/", null); break; }
+                    catch (WebException) when (i < 150) { Thread.Sleep(200); }
+                }
+
+                // The AWS controller (017) and its CloudFormation stand-in find the service through AWS_ENDPOINT_URL.
+                Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL", "https://" + HostAndPort);
+                Request("PUT", "/templates", "");
+                string dir = Path.GetDirectoryName(typeof(AwsMoto).Assembly.Location);
+                while (!File.Exists(Path.Combine(dir, "Aldator.slnx"))) dir = Path.GetDirectoryName(dir);
+                Request("PUT", "/templates/store.yaml", File.ReadAllText(Path.Combine(dir, "stubs", "AwsStoreTemplate", "store.yaml")));
+
+                using (var ec2 = new AmazonEC2Client("AKIDTEST", "secret", new AmazonEC2Config { ServiceURL = "https://" + HostAndPort, AuthenticationRegion = "us-east-1" }))
+                {
+                    AddImage(ec2, "5", "5.1.0.0", "Store 5.1");
+                    AddImage(ec2, "6", "6.0.0.0", "Store 6.0");
+                }
             }
-
-            // The AWS controller (017) and its CloudFormation stand-in find the service through AWS_ENDPOINT_URL.
-            Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL", "https://" + HostAndPort);
-            Request("PUT", "/templates", "");
-            string dir = Path.GetDirectoryName(typeof(AwsMoto).Assembly.Location);
-            while (!File.Exists(Path.Combine(dir, "Aldator.slnx"))) dir = Path.GetDirectoryName(dir);
-            Request("PUT", "/templates/store.yaml", File.ReadAllText(Path.Combine(dir, "stubs", "AwsStoreTemplate", "store.yaml")));
-
-            using (var ec2 = new AmazonEC2Client("AKIDTEST", "secret", new AmazonEC2Config { ServiceURL = "https://" + HostAndPort, AuthenticationRegion = "us-east-1" }))
+            catch
             {
-                AddImage(ec2, "5", "5.1.0.0", "Store 5.1");
-                AddImage(ec2, "6", "6.0.0.0", "Store 6.0");
+                Dispose();
+                throw;
             }
         }
 
