@@ -42,8 +42,11 @@ namespace DevExpress.XtraWaitForm
 {
     public class ProgressPanel : Label, ISupportInitialize
     {
-        public string Caption { get { return Text; } set { Text = value; } }
-        public string Description { get; set; }
+        private string _caption, _description;
+        /// <summary>The panel shows its caption over its description; its own Text (set by designers) is not shown.</summary>
+        public string Caption { get { return _caption; } set { _caption = value; base.Text = _caption + "\r\n" + _description; } }
+        public string Description { get { return _description; } set { _description = value; base.Text = _caption + "\r\n" + _description; } }
+        public override string Text { get { return base.Text; } set { } }
         public object StyleController { get; set; }
         public dynamic Appearance { get; } = new OptionsBag();
         public dynamic AppearanceCaption { get; } = new OptionsBag();
