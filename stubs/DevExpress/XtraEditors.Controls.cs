@@ -146,6 +146,15 @@ namespace DevExpress.XtraEditors
         public RepositoryItemCheckEdit Properties { get; }
         public object StyleController { get; set; }
         public object EditValue { get { return Checked; } set { Checked = value is bool b && b; } }
+
+        /// <summary>Check edits of one radio group (Properties.RadioGroupIndex) under one parent: checking one unchecks the others.</summary>
+        protected override void OnCheckedChanged(EventArgs e)
+        {
+            if (Checked && Properties.RadioGroupIndex != null && Parent != null)
+                foreach (var other in Parent.Controls.OfType<CheckEdit>())
+                    if (other != this && Equals(other.Properties.RadioGroupIndex, Properties.RadioGroupIndex)) other.Checked = false;
+            base.OnCheckedChanged(e);
+        }
     }
 
     public class ListBoxControl : ListBox, System.ComponentModel.ISupportInitialize

@@ -154,6 +154,10 @@ namespace DevExpress.XtraEditors.Repository
         public MaskProperties Mask { get; private set; }
         public bool NullValuePromptShowForEmptyValue { get; set; }
 
+        // The Designer sets EditValue before MinValue/MaxValue: the range applies from EndInit.
+        public override void BeginInit() { ((System.ComponentModel.ISupportInitialize)_owner).BeginInit(); }
+        public override void EndInit() { ((System.ComponentModel.ISupportInitialize)_owner).EndInit(); }
+
         public bool IsFloatValue
         {
             get { return _owner.DecimalPlaces > 0; }

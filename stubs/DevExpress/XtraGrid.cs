@@ -232,7 +232,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             if (g.Columns.Count == 0) BuildColumns();
             object ds = GridControl.DataSource;
             g.DataSource = null;
-            if (ds != null) g.DataSource = ds is IList || ds is IListSource ? ds : new BindingSource(ds, null);
+            if (ds != null) g.DataSource = ds is IList || ds is IListSource ? ds : ds is ICollection c ? new ArrayList(c) : (object)new BindingSource(ds, null);
         }
 
         private void OnGridMouseUp(object sender, MouseEventArgs e)

@@ -9,7 +9,7 @@ namespace Sydavan.ClientMgt.PInvoke
     // Managed wrapper
     public unsafe partial class MGTI_STORE_ACC_INFO : IDisposable
     {
-        [StructLayout(LayoutKind.Sequential, Size = 672)]
+        [StructLayout(LayoutKind.Sequential, Size = 736)]
         public unsafe struct __Internal
         {
             internal uint reserved0;
@@ -22,9 +22,9 @@ namespace Sydavan.ClientMgt.PInvoke
 
             internal fixed sbyte storename[80];
 
-            internal fixed sbyte win_svc[33];
+            internal fixed sbyte win_svc[65];
 
-            internal fixed sbyte linux_svc[33];
+            internal fixed sbyte linux_svc[65];
 
             internal fixed sbyte svc_parm[516];
         }

@@ -467,8 +467,8 @@ namespace Sydavan.ClientMgt.PInvoke
 
         public string linux_svc
         {
-            get { return MarshalUtil.GetString(Encoding.ASCII, ((__Internal*)__Instance)->linux_svc, 33); }
-            set { MarshalUtil.SetString(Encoding.ASCII, value, ((__Internal*)__Instance)->linux_svc, 33); }
+            get { return MarshalUtil.GetString(Encoding.ASCII, ((__Internal*)__Instance)->linux_svc, 65); }
+            set { MarshalUtil.SetString(Encoding.ASCII, value, ((__Internal*)__Instance)->linux_svc, 65); }
         }
 
         public bool selected
@@ -485,8 +485,8 @@ namespace Sydavan.ClientMgt.PInvoke
 
         public string win_svc
         {
-            get { return MarshalUtil.GetString(Encoding.ASCII, ((__Internal*)__Instance)->win_svc, 33); }
-            set { MarshalUtil.SetString(Encoding.ASCII, value, ((__Internal*)__Instance)->win_svc, 33); }
+            get { return MarshalUtil.GetString(Encoding.ASCII, ((__Internal*)__Instance)->win_svc, 65); }
+            set { MarshalUtil.SetString(Encoding.ASCII, value, ((__Internal*)__Instance)->win_svc, 65); }
         }
 
     }

@@ -60,7 +60,7 @@ namespace Sydavan.ClientMgt.PInvoke
         public static int MGTI_MAX_PROVPARMS { get; } = 4;
         public static int MGTI_INSTALL_PATH_MAXLEN { get; } = 240;
         public static int MGTI_MAX_STORE_ACC_DESCR { get; } = 32;
-        public static int MGTI_MAX_PROVSVCNAME_LEN { get; } = 32;
+        public static int MGTI_MAX_PROVSVCNAME_LEN { get; } = 64;   // the console's adapter paths (CloudStores) are longer than 32
         public static int MGTI_MAX_PROVSVCPATH_LEN { get; } = Sydavan.ClientMgt.PInvoke.mgt_info_Literals.MGTI_INSTALL_PATH_MAXLEN + Sydavan.ClientMgt.PInvoke.mgt_info_Literals.MGTI_MAX_PROVSVCNAME_LEN;
         public static int MGTI_MAX_PROVPARM_LEN { get; } = 128;
         public static int MGTI_MAX_STOR_ACC_ATTRIB_LEN { get; } = 16;

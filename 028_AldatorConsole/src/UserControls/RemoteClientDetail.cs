@@ -1928,6 +1928,7 @@ namespace Aldator.Console.UserControls
             lvStoreConfigs.StyleController = layoutControl1;
             lvStoreConfigs.TabIndex = 7;
             lvStoreConfigs.DrawItem += new ListBoxDrawItemEventHandler(lvStoreConfigs_DrawItem);
+            lvStoreConfigs.SelectedIndexChanged += new EventHandler(lvStoreConfigs_SelectedIndexChanged);
             // 
             // lblMgtPortVal
             // 
