@@ -205,7 +205,7 @@ namespace Aldator.Console.Tests
         public void AStoreLaunchedOnAwsIsOfferedToTheClientConfigurationAndATerminatedOneRemoved()
         {
             var access = new ClientStoreAccess();
-            var detail = Open(new ClientConfig(), access, out var node);
+            Open(new ClientConfig(), access, out var node);
             var field = typeof(frmMain).GetField("_remClientNode", BindingFlags.Instance | BindingFlags.NonPublic);
             _c.Ui(() => field.SetValue(_c.Form, node));
             try
@@ -217,7 +217,7 @@ namespace Aldator.Console.Tests
                 Assert.Contains("connect to the new store", _c.Answer(DialogResult.Yes));
                 // The entry is added; making it the active one goes to the management service, which refuses.
                 Assert.StartsWith("Unable to perform automatic remote client configuration.", _c.Answer(DialogResult.OK));
-                _c.Ui(() => { });
+                _c.Ui(() => { });   // the handler has ended
                 AssertEntry(access["new-store"], StoreAccessGatewayType.Public, "AwsAdapter\\sydavan_aws_adapter.exe", "AKID", "secret", "us-east-1");
 
                 handler = typeof(frmMain).GetMethod("StoreTerminatedHandler", BindingFlags.Instance | BindingFlags.NonPublic);
