@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraWizard;
@@ -11,7 +12,8 @@ namespace Aldator.Console.Azure
     /// <summary>
     /// Launches a new store on Azure: its name, resource group, location, VM size, instance count and admin
     /// password; the network takes the defaults (the store's virtual network, subnets and security group).
-    /// The launch runs through the Azure controller; the wizard closes when it is accepted.
+    /// Leaving the store page launches the store through the Azure controller; the wizard moves on to its last page when
+    /// the launch has completed, or shows its error.
     /// </summary>
     public class frmLaunchNewAzureGroupWizard : XtraForm
     {
@@ -25,6 +27,7 @@ namespace Aldator.Console.Azure
         internal readonly NumericUpDown spinInstanceCount = new NumericUpDown { Name = "spinInstanceCount", Location = new Point(160, 140), Minimum = 1, Maximum = 64, Value = 2 };
         internal readonly TextEdit txtAdminPassword = new TextEdit { Name = "txtAdminPassword", Location = new Point(160, 172), Width = 260, UseSystemPasswordChar = true };
         private readonly WizardPage pageStore = new WizardPage { Name = "pageStore", Text = "Store" };
+        internal readonly Label lblResult = new Label { Name = "lblResult", Location = new Point(8, 14), AutoSize = true };
 
         public frmLaunchNewAzureGroupWizard(AzureDirectory directory, AzureController controller)
         {
@@ -37,10 +40,13 @@ namespace Aldator.Console.Azure
             for (int i = 0; i < labels.Length; i++)
                 pageStore.Controls.Add(new Label { Text = labels[i], Location = new Point(8, 14 + 32 * i), AutoSize = true });
             pageStore.Controls.AddRange(new Control[] { txtStoreName, txtResourceGroup, cbLocation, cbVmSize, spinInstanceCount, txtAdminPassword });
+            var done = new CompletionWizardPage { Name = "pageDone", Text = "Done" };
+            done.Controls.Add(lblResult);
             wizardControl.Pages.AddRange(new BaseWizardPage[]
             {
                 new WelcomeWizardPage { Name = "pageWelcome", Text = "Welcome", IntroductionText = "This wizard launches a new store on Azure." },
                 pageStore,
+                done,
             });
             wizardControl.NextClick += wizardControl_NextClick;
             Controls.Add(wizardControl);
@@ -82,15 +88,28 @@ namespace Aldator.Console.Azure
             p.SydavanPorts.SecureManagementPort = 723;
             p.SydavanPorts.SecureServerPort = 724;
             if (_directory?.MyWanIp != null) p.ClientIPs.Add(_directory.MyWanIp.ToString());
+            var state = new object();
+            var launched = new TaskCompletionSource<AzureCompletedEventArgs>();
+            EventHandler<AzureCompletedEventArgs> completed = (s, a) => { if (a.UserState == state) launched.TrySetResult(a); };
+            _controller.OperationCompleted += completed;
             try
             {
-                await _controller.LaunchNewGroupAsync(p, new object());
-                DialogResult = DialogResult.OK;
-                Close();
+                using (new WaitCursorManager(this))
+                {
+                    await _controller.LaunchNewGroupAsync(p, state);
+                    var result = await launched.Task;
+                    if (result.Error != null) throw result.Error;
+                }
+                lblResult.Text = "The store " + store + " was launched.";
+                wizardControl.SelectedPage = wizardControl.Pages[wizardControl.Pages.Count - 1];
             }
             catch (Exception ex)
             {
                 XtraMessageBox.Show(this, "Unable to launch the store.\r\n\r\n" + ex.Message, Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            finally
+            {
+                _controller.OperationCompleted -= completed;
             }
         }
     }
