@@ -241,6 +241,9 @@ namespace Aldator.Console.Tests
                 Wait(() => rows.Count == 0 && stores.Text == "<No stores found>", "the store gone from the page");
                 Assert.Equal("{\"value\":[]}", _arm.Get("subscriptions/" + Subscription + "/resourceGroups/SYDAVAN-RG-TEST/providers/Microsoft.Compute/virtualMachineScaleSets"));
                 Assert.Equal("{\"value\":[]}", _arm.Get("subscriptions/" + Subscription + "/resourceGroups/SYDAVAN-RG-TEST/providers/Microsoft.Resources/deployments"));
+                string vnet = _arm.Get("subscriptions/" + Subscription + "/resourceGroups/SYDAVAN-RG-TEST/providers/Microsoft.Network/virtualNetworks/SYDAVAN-VNet");
+                Assert.Contains("\"name\":\"ClientAppSubnet\"", vnet);
+                Assert.DoesNotContain("DeploymentSubnet-store1", vnet);
             });
         }
 

@@ -74,6 +74,7 @@ namespace Aldator.Console.Azure
             p.NetworkSecurityGroupName.Value = Constants.DefaultNetworkSecurityGroup.networkSecurityGroupName;
             p.VirtualNetworkName.Value = Constants.DefaultVirtualNetwork.virtualNetworkName;
             p.VirtualNetworkAddress.Value = Constants.DefaultVirtualNetworkAddressSpace;
+            p.ClientAppSubnet.Name = Constants.ClientAppSubnetName;
             p.ClientAppSubnet.Value = "10.10.1.0/24";
             p.DeploymentSubnet.Name = p.DeploymentSubnetName.Value = "DeploymentSubnet-" + store;
             p.DeploymentSubnet.Value = "10.10.2.0/24";
