@@ -35,12 +35,22 @@ namespace Aldator.Console.Tests
         {
             string root = Path.GetDirectoryName(typeof(AzureArmStandIn).Assembly.Location);
             while (!File.Exists(Path.Combine(root, "Aldator.slnx"))) root = Path.GetDirectoryName(root);
+            string ipUrl = "http://127.0.0.1:" + FreePort() + "/";
+            _whatsMyIp.Prefixes.Add(ipUrl);
+            _whatsMyIp.Start();
+            _whatsMyIp.BeginGetContext(AnswerIp, null);
+            Environment.SetEnvironmentVariable("ALDATOR_WHATSMYIP_URL", ipUrl);
+
             int port = FreePort();
             string pem = Path.Combine(Path.GetTempPath(), "azurearm-" + port + ".pem");
             _arm = Process.Start(new ProcessStartInfo("dotnet",
                 $"\"{Path.Combine(root, "stubs/AzureArm/bin/Debug/net10.0/AzureArm.dll")}\" {port} \"{pem}\" \"{Path.Combine(root, "stubs/AzureStoreTemplate")}\"")
             { UseShellExecute = false, RedirectStandardOutput = true });
-            _arm.StandardOutput.ReadLine();
+            if (_arm.StandardOutput.ReadLine() == null || !File.Exists(pem))
+            {
+                Dispose();
+                throw new InvalidOperationException("the ARM stand-in did not start");
+            }
             var cert = new X509Certificate2(Convert.FromBase64String(File.ReadAllText(pem)
                 .Replace("-----BEGIN CERTIFICATE-----", "").Replace("-----END CERTIFICATE-----", "").Trim()));
             ServicePointManager.ServerCertificateValidationCallback = (s, c, chain, errors) =>
@@ -48,12 +58,6 @@ namespace Aldator.Console.Tests
             Endpoint = "https://127.0.0.1:" + port + "/";
             Environment.SetEnvironmentVariable(ArmClientHandler.ArmEndpointSetting, Endpoint);
             Environment.SetEnvironmentVariable("ALDATOR_AZURE_ARTIFACTS_URL", Endpoint + "artifacts/");
-
-            string ipUrl = "http://127.0.0.1:" + FreePort() + "/";
-            _whatsMyIp.Prefixes.Add(ipUrl);
-            _whatsMyIp.Start();
-            _whatsMyIp.BeginGetContext(AnswerIp, null);
-            Environment.SetEnvironmentVariable("ALDATOR_WHATSMYIP_URL", ipUrl);
         }
 
         public string Endpoint { get; }
