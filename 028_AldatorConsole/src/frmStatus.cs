@@ -66,6 +66,9 @@ namespace Aldator.Console
                 return;
             }
 
+            // The job starts once the dialog's loop runs, so a job that ends at once closes a shown form:
+            // Mono's modal loop never ends for a form closed and disposed in its own Load.
+            await Task.Yield();
             await _loadTask.Invoke();
         }
 

@@ -32,8 +32,14 @@ namespace DevExpress.Utils
     {
         public DefaultToolTipController() { }
         public DefaultToolTipController(IContainer container) { container?.Add(this); }
-        public dynamic DefaultController { get; } = new OptionsBag();
+        public ToolTipController DefaultController { get; } = new ToolTipController();
         public void SetAllowHtmlText(Control control, DefaultBoolean value) { }
+    }
+
+    /// <summary>The controller of the tool tips; the stand-in shows no hyperlinks in them, so HyperlinkClick is never raised.</summary>
+    public class ToolTipController : Component
+    {
+        public event HyperlinkClickEventHandler HyperlinkClick;
     }
 
     /// <summary>A named collection of SVG images (an entry may be null where the art is missing).</summary>
