@@ -151,7 +151,8 @@ namespace Aldator.Console.Tests
         [Fact]
         public void ListLaunchResizeRebootAndTerminateAStore()
         {
-            var page = OpenPage(_google.Connection("proj-page"));
+            var connection = _google.Connection("proj-page");
+            var page = OpenPage(connection);
             Assert.Empty(Rows(page));
             var stores = F<ComboBoxEdit>(page, "cbExistingStoreNames");
             Assert.Equal("<No stores found>", _c.Ui(() => stores.Text));
@@ -176,6 +177,10 @@ namespace Aldator.Console.Tests
             _c.Call(page, "btnRefreshStores_Click", null, EventArgs.Empty);
             Assert.Equal("store1", _c.Ui(() => stores.Text));
             Assert.Equal("2", F<LabelControl>(page, "lblInstanceCount").Text);
+            // The client configuration's store list reads the connection's stores the same way.
+            var retrieval = new DoWorkEventArgs(connection);
+            CloudStores.RetrieveGoogleStores(null, retrieval);
+            Assert.Equal(new[] { "store1" }, (List<string>)retrieval.Result);
 
             // Resize to three hosts.
             _c.Ui(() => { F<SpinEdit>(page, "spinNewInstanceCount").Value = 3; });
