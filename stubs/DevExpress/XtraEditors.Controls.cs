@@ -74,17 +74,23 @@ namespace DevExpress.XtraEditors
 
     public enum LabelAutoSizeMode { Default, None, Horizontal, Vertical }
 
-    public class HyperlinkLabelControl : LinkLabel, System.ComponentModel.ISupportInitialize
+    /// <summary>A label that looks like a link and raises HyperlinkClick when clicked (a plain Label: Mono's LinkLabel painter can fail on a link region it has not laid out yet).</summary>
+    public class HyperlinkLabelControl : Label, System.ComponentModel.ISupportInitialize
     {
+        public HyperlinkLabelControl()
+        {
+            ForeColor = System.Drawing.Color.Blue;
+            Cursor = Cursors.Hand;
+        }
         void System.ComponentModel.ISupportInitialize.BeginInit() { }
         void System.ComponentModel.ISupportInitialize.EndInit() { }
         public object StyleController { get; set; }
         public event HyperlinkClickEventHandler HyperlinkClick;
 
-        protected override void OnLinkClicked(LinkLabelLinkClickedEventArgs e)
+        protected override void OnClick(EventArgs e)
         {
-            base.OnLinkClicked(e);
-            HyperlinkClick?.Invoke(this, new HyperlinkClickEventArgs { Text = Text, Link = e.Link?.LinkData as string });
+            base.OnClick(e);
+            HyperlinkClick?.Invoke(this, new HyperlinkClickEventArgs { Text = Text });
         }
     }
 
