@@ -1,5 +1,4 @@
 using System.Data;
-using System.Text;
 using Aldator.Client;
 using Aldator.Client.QuerySupport;
 using Aldator.Connectors.Common;
@@ -82,7 +81,6 @@ namespace Aldator.Modules.WebService.ServiceLayer.Recording
     /// </summary>
     public class MessageRecordingService : IMessageRecordingService
     {
-        internal const string PlayerIgName = "__MessageRecordingPlayer_IG";
         private readonly DataContext _context;
         private readonly IMessageRecordingConnectorService _connector;
         private readonly ILogger _logger;
