@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -48,10 +47,7 @@ namespace Aldator.Console.Tests
             Run("cert-sync", "--quiet --user \"" + cert + "\"");
             Environment.SetEnvironmentVariable("AWS_CA_BUNDLE", cert);   // the AWS SDK checks its own connections against this
 
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            Port = ConsoleFixture.FreePort();
             _recording = Path.Combine(_dir, "requests");
             var psi = new ProcessStartInfo("moto_server", "-H 127.0.0.1 -p " + Port + " -c \"" + cert + "\" -k \"" + key + "\"")
             { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
@@ -73,9 +69,7 @@ namespace Aldator.Console.Tests
                 // The AWS controller (017) and its CloudFormation stand-in find the service through AWS_ENDPOINT_URL.
                 Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL", "https://" + HostAndPort);
                 Request("PUT", "/templates", "");
-                string dir = Path.GetDirectoryName(typeof(AwsMoto).Assembly.Location);
-                while (!File.Exists(Path.Combine(dir, "Aldator.slnx"))) dir = Path.GetDirectoryName(dir);
-                Request("PUT", "/templates/store.yaml", File.ReadAllText(Path.Combine(dir, "stubs", "AwsStoreTemplate", "store.yaml")));
+                Request("PUT", "/templates/store.yaml", File.ReadAllText(Path.Combine(ConsoleFixture.Root, "stubs", "AwsStoreTemplate", "store.yaml")));
 
                 using (var ec2 = new AmazonEC2Client("AKIDTEST", "secret", new AmazonEC2Config { ServiceURL = "https://" + HostAndPort, AuthenticationRegion = "us-east-1" }))
                 {

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Security;
-using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Windows.Forms;
@@ -33,15 +32,14 @@ namespace Aldator.Console.Tests
 
         public AzureArmStandIn()
         {
-            string root = Path.GetDirectoryName(typeof(AzureArmStandIn).Assembly.Location);
-            while (!File.Exists(Path.Combine(root, "Aldator.slnx"))) root = Path.GetDirectoryName(root);
-            string ipUrl = "http://127.0.0.1:" + FreePort() + "/";
+            string root = ConsoleFixture.Root;
+            string ipUrl = "http://127.0.0.1:" + ConsoleFixture.FreePort() + "/";
             _whatsMyIp.Prefixes.Add(ipUrl);
             _whatsMyIp.Start();
             _whatsMyIp.BeginGetContext(AnswerIp, null);
             Environment.SetEnvironmentVariable("ALDATOR_WHATSMYIP_URL", ipUrl);
 
-            int port = FreePort();
+            int port = ConsoleFixture.FreePort();
             string pem = Path.Combine(Path.GetTempPath(), "azurearm-" + port + ".pem");
             _arm = Process.Start(new ProcessStartInfo("dotnet",
                 $"\"{Path.Combine(root, "stubs/AzureArm/bin/Debug/net10.0/AzureArm.dll")}\" {port} \"{pem}\" \"{Path.Combine(root, "stubs/AzureStoreTemplate")}\"")
@@ -61,15 +59,6 @@ namespace Aldator.Console.Tests
         }
 
         public string Endpoint { get; }
-
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
 
         void AnswerIp(IAsyncResult ar)
         {

@@ -29,9 +29,7 @@ namespace Aldator.Console.Tests
         public ConsoleFixture()
         {
             Directory.CreateDirectory(TempDir);
-            string dir = Path.GetDirectoryName(typeof(ConsoleFixture).Assembly.Location);
-            while (!File.Exists(Path.Combine(dir, "Aldator.slnx"))) dir = Path.GetDirectoryName(dir);
-            string dll = Path.Combine(dir, "stubs", "StateServer", "bin", "Debug", "net10.0", "StateServer.dll");
+            string dll = Path.Combine(Root, "stubs", "StateServer", "bin", "Debug", "net10.0", "StateServer.dll");
             _server = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" 0") { UseShellExecute = false, RedirectStandardOutput = true });
             string line = _server.StandardOutput.ReadLine() ?? throw new InvalidOperationException("StateServer did not start");
             Port = int.Parse(line.Substring(line.LastIndexOf(':') + 1));
@@ -61,6 +59,26 @@ namespace Aldator.Console.Tests
             _ui.Start();
             Assert.True(shown.Wait(TimeSpan.FromSeconds(60)), "the main window did not show");
             if (failure != null) throw failure;
+        }
+
+        /// <summary>The repository's root folder (the one holding Aldator.slnx).</summary>
+        public static readonly string Root = FindRoot();
+
+        static string FindRoot()
+        {
+            string dir = Path.GetDirectoryName(typeof(ConsoleFixture).Assembly.Location);
+            while (!File.Exists(Path.Combine(dir, "Aldator.slnx"))) dir = Path.GetDirectoryName(dir);
+            return dir;
+        }
+
+        /// <summary>A loopback port that is free now, for a stand-in to listen on.</summary>
+        public static int FreePort()
+        {
+            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
         }
 
         /// <summary>Runs on the UI thread.</summary>

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Aldator.Console.GoogleCloud;
@@ -35,12 +33,8 @@ namespace Aldator.Console.Tests
                 PrivateKey = openssl.StandardOutput.ReadToEnd();
                 openssl.WaitForExit();
             }
-            string root = Path.GetDirectoryName(typeof(GoogleApisStandIn).Assembly.Location);
-            while (!File.Exists(Path.Combine(root, "Aldator.slnx"))) root = Path.GetDirectoryName(root);
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            string root = ConsoleFixture.Root;
+            int port = ConsoleFixture.FreePort();
             _process = Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(root, "stubs/GoogleApis/bin/Debug/net10.0/GoogleApis.dll") + "\" " + port + " \"" + Path.Combine(root, "stubs/GoogleDeploymentFiles") + "\"")
                 { UseShellExecute = false, RedirectStandardOutput = true });
             _process.StandardOutput.ReadLine();
