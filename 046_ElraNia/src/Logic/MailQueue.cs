@@ -79,7 +79,10 @@ namespace ElraNia.Logic
                     continue;
                 var mimeMessage = GetMimeMessage(message);
                 if (mimeMessage == null)
+                {
+                    ItemsFailed++;
                     continue;
+                }
                 Log.Information("Got message {messageId} to send", mimeMessage.MessageId);
                 try
                 {
