@@ -25,15 +25,17 @@ namespace ElraNia.Tests
         }
 
         [Fact]
-        public void QueuedMailIsSentOncePerRecipientWhenMultiAsMultiMail()
+        public void QueuedMailIsSentOncePerRecipientWhenMultiAsMultiMailAndAMalformedAddressFails()
         {
             var server = new SmtpListener();
             using (var smtp = NewSmtp(server.Port, server.Port))
             {
                 smtp.PrimaryMultiAsMultiMail = true;
                 smtp.AddMail("a@example.test, b@example.test", "Status report", "All hosts up.", primary: true);
-                WaitFor(() => smtp.Primary_mail_send_count == 2);
+                smtp.AddMail("not an address", "Bad", "body", primary: true);
+                WaitFor(() => smtp.Primary_mail_send_count == 2 && smtp.Primary_failed_count == 1);
                 Assert.Equal(2, smtp.Primary_mail_send_count);
+                Assert.Equal(1, smtp.Primary_failed_count);
                 Assert.True(server.Mails.TryTake(out var mail, 5000));
                 Assert.Contains("Subject: Status report", mail);
                 Assert.Contains("X-Mailer: ElraNia test", mail);
