@@ -61,7 +61,7 @@ namespace StateServer.Commands
             o.ExpiresAt = o.Timeout > TimeSpan.Zero ? now + o.Timeout : DateTime.MaxValue;
         }
 
-        static void Written(Grid g, Namespace ns, StoredObject o, DateTime now)
+        internal static void Written(Grid g, Namespace ns, StoredObject o, DateTime now)
         {
             o.Updated = now;
             o.UpdateCount++;
@@ -268,7 +268,10 @@ namespace StateServer.Commands
             lock (s.Grid.Sync) return Wire.Join("OK", ns.Objects.Count.ToString());
         }
 
-        /// <summary>SINVOKE appId key Get|Increment payload → InvokeCompleted value | NotFound (Increment: a 64-bit little-endian count, created at 0)</summary>
+        /// <summary>
+        /// SINVOKE appId key Get|Increment payload → InvokeCompleted value. Get: the object's value, empty when it is not held.
+        /// Increment: acknowledges the REST connector's answers that the last Get returned, and answers those left (see RestConnectorAnswers).
+        /// </summary>
         [Command("SINVOKE")]
         static async Task<string> ServerInvoke(Session s, string[] a)
         {
@@ -277,18 +280,14 @@ namespace StateServer.Commands
             if (!await WaitForLockAsync(g, ns, a[1], null)) return "Timeout";
             lock (g.Sync)
             {
-                var now = DateTime.UtcNow;
                 ns.Objects.TryGetValue(a[1], out var o);
                 switch (a[2])
                 {
                     case "Get":
-                        return o == null ? "NotFound" : Wire.Join("InvokeCompleted", Wire.B64(o.Value));
+                        if (o != null) o.AnswersRead = o.AnswerCount;
+                        return Wire.Join("InvokeCompleted", Wire.B64(o?.Value));
                     case "Increment":
-                        if (o == null) ns.Objects[a[1]] = o = new StoredObject { Key = a[1], Value = new byte[8], Created = now };
-                        long count = (o.Value.Length == 8 ? BitConverter.ToInt64(o.Value, 0) : 0) + 1;
-                        o.Value = BitConverter.GetBytes(count);
-                        Written(g, ns, o, now);
-                        return Wire.Join("InvokeCompleted", Wire.B64(o.Value));
+                        return Wire.Join("InvokeCompleted", Wire.B64(o == null ? null : RestConnectorAnswers.Acknowledge(g, ns, o)));
                     default:
                         return Wire.Join("NotSupported");
                 }

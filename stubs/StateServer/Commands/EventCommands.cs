@@ -40,11 +40,12 @@ namespace StateServer.Commands
 
         static TimeSpan Ms(string token) => long.TryParse(token, out long ms) && ms > 0 ? TimeSpan.FromMilliseconds(ms) : Grid.HandlerWait;
 
-        /// <summary>POST appId key info payload timeoutMs → Delivered | UnhandledExceptionInCallback error | Timeout</summary>
+        /// <summary>POST appId key info payload timeoutMs → Delivered | UnhandledExceptionInCallback error | Timeout. With no worker listening, the REST connector's namespace keeps what is posted to it.</summary>
         [Command("POST")]
         static async Task<string> Post(Session s, string[] a)
         {
             var l = s.Grid.FindListener("POST", a[0]);
+            if (l == null && a[0] == RestConnectorAnswers.AppId) return RestConnectorAnswers.Keep(s.Grid, Wire.Text(a[2]), Wire.Bytes(a[3]));
             if (l == null) return Wire.Join("UnhandledExceptionInCallback", Wire.B64("No posted-event handler is registered for namespace " + a[0] + "."));
             return Wire.Join(await l.SendEventAsync("POST", a[0], null, new[] { a[1], a[2], a[3] }, Ms(a[4])));
         }
