@@ -1,29 +1,34 @@
 using System.Collections.Concurrent;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Http.Json;
 using System.Text;
 using System.Text.Json;
 using Aldator.Client;
+using Aldator.Client.GridDeployment;
 using Aldator.Client.KeyEncoding;
 using Aldator.Modules.Common;
+using Aldator.Modules.DigitalTwin.RulesEngine.Client;
 using Aldator.Modules.WebService.DataLayer.EfClasses;
 using Aldator.Modules.WebService.DataLayer.EfCode;
 using Aldator.Modules.WebService.Messaging.Api;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
 namespace Aldator.Modules.WebService.Messaging.Tests;
 
 /// <summary>
 /// The messaging API (007) on ASP.NET Core's test host, over a web-service database made by the SQLite migrations
-/// with one API key, and the grid stand-in in process; the tests play the module and the REST connector's side.
+/// with one API key, and the grid stand-in in process, which starts the rules-engine worker from the preinstalled-IG folder
+/// (.ci/run links it there); the posting test plays the module's side.
 /// </summary>
 public sealed class MessagesTests : IDisposable
 {
     private const string ApiKey = "0123456789abcdef0123456789abcdef01234567";
-    private readonly StateServer.Server _grid = StateServer.Server.Start(0);
+    private readonly StateServer.Server _grid = StateServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "IgBootstrapper.dll"));
     private readonly string _folder = Directory.CreateTempSubdirectory("msgapi").FullName;
     private readonly WebApplicationFactory<Startup> _factory;
     private readonly HttpClient _client;
@@ -73,16 +78,45 @@ public sealed class MessagesTests : IDisposable
     }
 
     [Fact]
-    public async Task An_instances_messages_are_read_and_acknowledged_with_a_valid_key()
+    public async Task A_twins_answers_to_its_data_source_are_read_and_acknowledged_with_a_valid_key()
     {
-        var connector = new CacheBuilder<string, byte[]>("__aldator_RESTConnector", GridConnection.Connect(GridConnectionString)).Build();
-        await connector.AddOrUpdateAsync("Pumps__p1", JsonSerializer.SerializeToUtf8Bytes(
-            new[] { new DataSourceMessage { Timestamp = DateTimeOffset.UtcNow, Message = "{\"alarm\":true}" } }, new JsonSerializerOptions(JsonSerializerDefaults.Web)));
+        // The README's example model, whose rule answers its data source when too hot, run by the rules-engine worker that the grid starts.
+        var conn = GridConnection.Connect(GridConnectionString);
+        using var zip = new MemoryStream();
+        using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+            archive.CreateEntryFromFile(Path.Combine(AppContext.BaseDirectory, "ModelDefinition-Thermostat.json"), "ModelDefinition-Thermostat.json");
+        await DeploymentManager.AddRulesBasedModelToCacheAsync(zip.ToArray(), "Thermostat", conn, NullLogger.Instance);
+        await DeploymentManager.StartRulesEngineModel(conn, "Thermostat", false, NullLogger.Instance);
+        var igId = Constants.CreateModuleIGName("Thermostat").ToInvocationGridId();
+        for (int i = 0; i < 600 && !WorkerJoined(igId); i++) await Task.Delay(100);
 
-        var messages = await _client.GetFromJsonAsync<JsonElement>($"/api/v1/Messages/Pumps/p1?apiKey={ApiKey}");
-        Assert.Equal("{\"alarm\":true}", messages[0].GetProperty("message").GetString());
-        var ack = await _client.PostAsync($"/api/v1/Messages/Pumps/p1/ack?apiKey={ApiKey}", null);
-        Assert.Equal(HttpStatusCode.OK, ack.StatusCode);
+        const string path = $"/api/v1/Messages/Thermostat/t1?apiKey={ApiKey}";
+        async Task Post(string temp) => Assert.Equal(HttpStatusCode.Accepted, (await _client.PostAsync(path, new StringContent(
+            "[{\"Properties\":{\"Temp\":{\"Type\":\"Number\",\"Value\":\"" + temp + "\"}}}]", Encoding.UTF8, "application/json"))).StatusCode);
+        async Task<string[]> Answers()
+        {
+            var response = await _client.GetAsync(path);
+            if (response.StatusCode == HttpStatusCode.NoContent) return [];
+            return (await response.EnsureSuccessStatusCode().Content.ReadFromJsonAsync<JsonElement>()).EnumerateArray().Select(m => JsonDocument.Parse(m.GetProperty("message").GetString()!)
+                .RootElement.GetProperty("Properties").GetProperty("Temperature").GetProperty("Value").ToString()).ToArray();
+        }
+        async Task Ack() => Assert.Equal(HttpStatusCode.OK, (await _client.PostAsync($"/api/v1/Messages/Thermostat/t1/ack?apiKey={ApiKey}", null)).StatusCode);
+
+        await Post("21");
+        Assert.Empty(await Answers());
+        await Post("31.5");
+        Assert.Equal(["31.5"], await Answers());
+        // An answer that comes after the read stays through the acknowledgement.
+        await Post("32");
+        await Ack();
+        Assert.Equal(["32"], await Answers());
+        await Ack();
+        Assert.Empty(await Answers());
+    }
+
+    private bool WorkerJoined(uint igId)
+    {
+        lock (_grid.Grid.Sync) return _grid.Grid.InvocationGrids.TryGetValue(igId, out var ig) && ig.WorkerPids.Count > 0;
     }
 
     [Fact]
