@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.Json.Serialization;
 
 namespace Aldator.Modules.DigitalTwin.RulesEngine.Common;
 
@@ -395,6 +396,8 @@ public class ManagedList<T>
         _list.Add(item);
     }
 
+    // JSON fills the list in place, since it has no setter.
+    [JsonObjectCreationHandling(JsonObjectCreationHandling.Populate)]
     public List<T> Items
     {
         get

@@ -10,6 +10,7 @@ using Aldator.Modules.DigitalTwin.RulesEngine.Common;
 using Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel;
 using Aldator.Modules.DigitalTwin.RulesEngine.Tests;
 using Aldator.Modules.Hosting;
+using Dapper;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -19,8 +20,11 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.IgHost.Tests;
 
 public class RulesEngineWorkerTests
 {
-    /// <summary>Deploys the Thermostat model with 009 and starts its worker as the grid does: the startup with the parameters 009 deployed.</summary>
-    private static async Task<GridConnection> DeployThermostatAsync(StateServer.Server server)
+    /// <summary>
+    /// Deploys the Thermostat model with 009 and starts its worker as the grid does: the startup with the parameters 009 deployed.
+    /// With a store, the model's settings name a SQLite provider on that file that loads through and writes behind every second, as 004 sets them.
+    /// </summary>
+    private static async Task<GridConnection> DeployThermostatAsync(StateServer.Server server, string? store = null)
     {
         var conn = GridConnection.Connect($"bootstrapGateways=127.0.0.1:{server.Port}");
         RulesEngineEnvironmentStatics.RulesEngineModelDefinition = null;
@@ -32,6 +36,13 @@ public class RulesEngineWorkerTests
             writer.Write(ThermostatModel.Json);
         }
         await DeploymentManager.AddRulesBasedModelToCacheAsync(zip.ToArray(), "Thermostat", conn, NullLogger.Instance);
+        if (store != null)
+        {
+            await ProviderDefinitions.GetCache(conn, ProviderType.Persistence).AddOrUpdateAsync("Store", $"{{\"connectionString\":\"Data Source={store}\"}}");
+            await ProviderDirectory.GetCache(conn).AddOrUpdateAsync(Constants.PersistenceProviderDirectoryKey, [new ProviderDirectoryItem { Name = "Store", Type = "SQLite" }]);
+            await ModuleConfigs.GetCache(conn).AddOrUpdateAsync("Thermostat",
+                new ModuleConfig { PersistenceProviderName = "Store", BackingStorePolicy = BackingStorePolicy.LoadThrough | BackingStorePolicy.WriteBehind, WriteBehindIntervalSecs = 1 });
+        }
         await DeploymentManager.StartRulesEngineModel(conn, "Thermostat", false, NullLogger.Instance);
 
         // The grid starts this worker from its preinstalled folder, with the startup parameters 009 deployed.
@@ -50,6 +61,8 @@ public class RulesEngineWorkerTests
             .SetSerialization(RuleBasedModuleSerialization.Serialize, RuleBasedModuleSerialization.Deserialize<RuleBasedDigitalTwinModel>).Build()
             .ReadAsync(id)).Value;
 
+    private static byte[] Message(string temp) => Encoding.UTF8.GetBytes("{\"Properties\":{\"Temp\":{\"Type\":\"Number\",\"Value\":\"" + temp + "\"}}}");
+
     [Fact]
     public async Task ARuleModelDeployedBy009RunsInItsWorkerAndMessagesSentThroughTheTwinClientChangeTheTwins()
     {
@@ -58,7 +71,6 @@ public class RulesEngineWorkerTests
 
         var endpoint = new DigitalTwinModelEndpoint(conn, "Thermostat");
         Assert.Equal(CreateResult.Created, await endpoint.CreateTwinAsync("t1", new { Temperature = 22.5, Alarm = false }));
-        byte[] Message(string temp) => Encoding.UTF8.GetBytes("{\"Properties\":{\"Temp\":{\"Type\":\"Number\",\"Value\":\"" + temp + "\"}}}");
         await endpoint.SendAsync("t1", [Message("25"), Message("31.5")]);
 
         var twin = await ReadTwinAsync(conn, "t1");
@@ -84,5 +96,36 @@ public class RulesEngineWorkerTests
 
         Assert.Equal("21.5", (await ReadTwinAsync(conn, "t1")).InstanceProperties["Temperature"].Value);
         Assert.Equal("True", (await ReadTwinAsync(conn, "t2")).InstanceProperties["Alarm"].Value);
+    }
+
+    [Fact]
+    public async Task ATwinWrittenBehindToSqliteIsLoadedBackByTheWorkerAfterItLeftTheGrid()
+    {
+        var store = Path.Combine(Path.GetTempPath(), $"twins-{Guid.NewGuid()}.db");
+        try
+        {
+            using (var server = StateServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "no-bootstrapper")))
+            {
+                var conn = await DeployThermostatAsync(server, store);
+                await new DigitalTwinModelEndpoint(conn, "Thermostat").SendAsync("t1", [Message("31.5")]);
+                using var db = new System.Data.SQLite.SQLiteConnection($"Data Source={store}");
+                for (int i = 0; i < 50 && db.ExecuteScalar<int>("SELECT COUNT(*) FROM AldatorModuleInstances") == 0; i++) await Task.Delay(100);
+            }
+
+            // A new grid holds no twin: the message loads t1 from its row, whose alarm a reading of 25 would not raise,
+            // with the reading its spike detection kept.
+            using var next = StateServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "no-bootstrapper"));
+            var nextConn = await DeployThermostatAsync(next, store);
+            await new DigitalTwinModelEndpoint(nextConn, "Thermostat").SendAsync("t1", [Message("25")]);
+            var twin = await ReadTwinAsync(nextConn, "t1");
+            Assert.Equal("25", twin.InstanceProperties["Temperature"].Value);
+            Assert.Equal("True", twin.InstanceProperties["Alarm"].Value);
+            Assert.Equal([31.5f, 25f], twin.AnomalyDetectionDataPoints["Temperature"].Items.Select(p => p.Data));
+        }
+        finally
+        {
+            System.Data.SQLite.SQLiteConnection.ClearAllPools();
+            File.Delete(store);
+        }
     }
 }
