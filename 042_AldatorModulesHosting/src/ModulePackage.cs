@@ -436,7 +436,7 @@ public class ModulePackage
             sharedModelDataAccessor,
             this,
             metrics,
-            timerManager);
+            timerManager) { AnomalyDetectionProviders = observer.AnomalyDetectionProviders };
 
         // Keyed by cache Id. A second module whose cache Id is already present makes this Add
         // throw.
@@ -810,7 +810,7 @@ public class ModulePackage
             digitalTwinCache,
             sharedModelDataAccessor,
             this,
-            metrics);
+            metrics) { AnomalyDetectionProviders = observer.AnomalyDetectionProviders };
 
         // The same cache-Id rule applies as for real-time registrations, since both kinds share
         // this dictionary.

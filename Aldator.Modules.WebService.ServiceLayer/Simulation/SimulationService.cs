@@ -1,7 +1,5 @@
 using System.Collections.Concurrent;
 using System.Globalization;
-using Aldator.Client;
-using Aldator.Client.GridDeployment;
 using Aldator.Modules.Common;
 using Aldator.Modules.WebService.DataLayer.EfClasses;
 using Aldator.Modules.WebService.DataLayer.EfCode;
@@ -38,13 +36,13 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
     }
 
     /// <summary>
-    /// Runs a deployment's simulation: the deployed twin models' invocation grids get the grid's RunSimulation signal
-    /// to start, then one step per time interval (paced by the target speedup) until the end time or a stop.
+    /// Runs a deployment's simulation over the deployed twin models' invocation grids (see <see cref="SimulationRun"/>):
+    /// start, steps paced by the workers' reports and the target speedup until the end time or a stop, pause and resume.
     /// </summary>
     public class SimulationService : ISimulationService
     {
         /// <summary>The last run of each deployment, running or not.</summary>
-        private static readonly ConcurrentDictionary<string, Run> Runs = new();
+        private static readonly ConcurrentDictionary<string, SimulationRun> Runs = new();
         private readonly DataContext _context;
         private readonly ILogger<SimulationService> _logger;
 
@@ -52,16 +50,6 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
         {
             _context = context;
             _logger = logger;
-        }
-
-        private sealed class Run
-        {
-            public required GridConnection Grid;
-            public required List<string> IgNames;
-            public required SimulationShortParameters Parameters;
-            public DateTimeOffset Current;
-            public SimulationStatus Status = SimulationStatus.Running;
-            public CancellationTokenSource? Stepping;
         }
 
         public Task<SimulationParameters> GetSimulationParameters(string userId, ExternalDeploymentKey deploymentKey)
@@ -93,28 +81,23 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
                         throw new InvalidOperationException("The simulation needs an end time after its start time and a positive time interval.");
                     var igNames = TwinModels(deployment.DeploymentId).Select(Constants.CreateModuleIGName).ToList();
                     if (igNames.Count == 0) throw new InvalidOperationException("No digital twin model is deployed to simulate.");
-                    run = new Run { Grid = grid, IgNames = igNames, Parameters = simulationParams, Current = simulationParams.StartTime };
-                    Runs[RunKey(deployment)] = run;
-                    Signal(run, 1, run.Current);
-                    StartStepping(run, deployment.DeploymentId);
+                    run = Runs[RunKey(deployment)] = new SimulationRun(grid, igNames, simulationParams, _logger);
+                    await run.StartAsync();
                     break;
                 case SimulationCommand.Pause:
                     if (run?.Status != SimulationStatus.Running) throw new InvalidOperationException("No simulation is running.");
-                    run.Stepping?.Cancel();
-                    run.Status = SimulationStatus.Paused;
+                    run.Pause();
                     break;
                 case SimulationCommand.Resume:
                     if (run?.Status != SimulationStatus.Paused) throw new InvalidOperationException("No simulation is paused.");
-                    run.Status = SimulationStatus.Running;
-                    StartStepping(run, deployment.DeploymentId);
+                    run.Resume();
                     break;
                 case SimulationCommand.Stop:
                     if (run == null || run.Status == SimulationStatus.Stopped) throw new InvalidOperationException("No simulation is running.");
-                    Stop(run, deployment.DeploymentId);
+                    await run.StopAsync();
                     break;
             }
             Save(deployment.DeploymentId, run!);
-            await Task.CompletedTask;
             return $"Simulation {commandName}: {run!.Status} at {run.Current.ToString("u", CultureInfo.InvariantCulture)}";
         }
 
@@ -124,7 +107,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
             _context.Modules.Where(m => m.DeploymentId == deploymentId && m.ModuleType == ModuleKinds.DigitalTwin && m.Status == ModuleStatus.Deployed)
                 .OrderBy(m => m.Name).Select(m => m.Name).ToList();
 
-        private void Save(int deploymentId, Run run)
+        private void Save(int deploymentId, SimulationRun run)
         {
             var sim = _context.Simulations.Where(s => s.DeploymentId == deploymentId).OrderByDescending(s => s.SimulationId).FirstOrDefault();
             if (sim == null) _context.Simulations.Add(sim = new DataLayer.EfClasses.Simulation { DeploymentId = deploymentId });
@@ -132,52 +115,6 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
             sim.StartTime = p.StartTime; sim.EndTime = p.EndTime; sim.TimeInterval = p.TimeInterval; sim.TimeUnit = (int)p.TimeUnit;
             sim.TargetSpeedup = p.TargetSpeedup; sim.Status = (int)run.Status; sim.StopTime = run.Current;
             _context.SaveChanges();
-        }
-
-        private static TimeSpan Interval(SimulationShortParameters p) => p.TimeUnit switch
-        {
-            SimulationTimeUnit.Milliseconds => TimeSpan.FromMilliseconds(p.TimeInterval),
-            SimulationTimeUnit.Minutes => TimeSpan.FromMinutes(p.TimeInterval),
-            SimulationTimeUnit.Hours => TimeSpan.FromHours(p.TimeInterval),
-            _ => TimeSpan.FromSeconds(p.TimeInterval)
-        };
-
-        /// <summary>RunSimulation signal: flags (1 start, 2 stop, 0 step), the simulation time in Unix milliseconds, the step in milliseconds.</summary>
-        private void Signal(Run run, uint flags, DateTimeOffset time)
-        {
-            foreach (var ig in run.IgNames)
-                InvocationGridManager.SignalIG(run.Grid, ig, "RunSimulation",
-                    $"{flags} {time.ToUnixTimeMilliseconds()} {(uint)Interval(run.Parameters).TotalMilliseconds}");
-        }
-
-        private void StartStepping(Run run, int deploymentId)
-        {
-            var cts = run.Stepping = new CancellationTokenSource();
-            var interval = Interval(run.Parameters);
-            var pause = run.Parameters.TargetSpeedup > 0 ? interval / run.Parameters.TargetSpeedup : TimeSpan.Zero;
-            _ = Task.Run(async () =>
-            {
-                try
-                {
-                    while (!cts.IsCancellationRequested && run.Current + interval <= run.Parameters.EndTime)
-                    {
-                        await Task.Delay(pause, cts.Token);
-                        run.Current += interval;
-                        Signal(run, 0, run.Current);
-                    }
-                    if (!cts.IsCancellationRequested) Stop(run, deploymentId);
-                }
-                catch (OperationCanceledException) { }
-                catch (Exception ex) { _logger.LogError(ex, "The simulation of deployment {Deployment} stopped stepping.", deploymentId); }
-            });
-        }
-
-        private void Stop(Run run, int deploymentId)
-        {
-            run.Stepping?.Cancel();
-            if (run.Status == SimulationStatus.Stopped) return;
-            run.Status = SimulationStatus.Stopped;
-            Signal(run, 2, run.Current);
         }
     }
 }

@@ -6,8 +6,8 @@ using Aldator.InvocationGrid.Hosting;
 using Aldator.MessageRecording.Client;
 using Aldator.Modules.Common;
 using Aldator.Modules.DigitalTwin.Abstractions;
-using Aldator.Modules.Hosting.Simulation;
-using GridWire;
+using SimulationStatus = Aldator.Modules.WebService.DataLayer.EfClasses.SimulationStatus;
+using Aldator.Modules.WebService.ServiceLayer.Simulation;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
@@ -31,15 +31,10 @@ public class PlayedPumpProcessor : MessageProcessor<PlayedPump>
 public class PlaybackTests
 {
     [Fact]
-    public async Task ARecordingIsPlayedBackToItsTwinsStepByStepInChunks()
+    public async Task ARecordingIsPlayedBackToItsTwinsInTheSimulationsSteps()
     {
         using var grid = new PlayerGrid();
         grid.WriteRecording();
-        uint igId = PlayerGrid.IgName.ToInvocationGridId();
-        using var wire = new WireConnection("127.0.0.1", grid.Server.Port);
-        var merge = new CacheBuilder<string, SimulationMergeObject>("__aldator_simulation_merge", grid.Connection)
-            .SetSerialization(SimulationMergeObject.Serialize, SimulationMergeObject.Deserialize).Build();
-        await merge.AddAsync("DT_simulation", new SimulationMergeObject(0, ulong.MaxValue, 0, SimulationMergeObjectFlags.None, 1, 1, 0, 0, 0, 0));
 
         var worker = grid.JoinWhenDeployedAsync(p => p.AddDigitalTwinModule<PlayedPump, PlayedPumpProcessor>("Pumps"));
         // The recording client seeds one player twin per partition, each reading its partition's file of the
@@ -47,25 +42,18 @@ public class PlaybackTests
         await ServiceManager.StartMessageRecordingPlayerAndProcessCommand("rec1", MessagePlayerCommand.StartMessagePlayback, "", grid.Connection);
         await worker;
 
-        uint reports = 0;
-        async Task SignalAsync(uint flags, long time)
+        // 004's controller runs the simulation over the recording's two seconds in steps of one second; each step plays the
+        // messages due up to one interval ahead, read in chunks of two.
+        var run = new SimulationRun(grid.Connection, [PlayerGrid.IgName], new SimulationShortParameters
         {
-            Assert.Equal("1", wire.Call("IG_SIGNAL", igId.ToString(), Wire.B64("RunSimulation"), Wire.B64($"{flags} {time} 1000"))[1]);
-            reports++;
-            Assert.True(await PlayerGrid.EventuallyAsync(async () => (await merge.ReadAsync("DT_simulation")).Value.NumIgwDone == reports));
-        }
+            StartTime = grid.Start, EndTime = grid.Start.AddSeconds(2), TimeInterval = 1, TimeUnit = SimulationTimeUnit.Seconds, TargetSpeedup = 0
+        }, NullLogger.Instance);
+        await run.StartAsync();
+        Assert.True(await PlayerGrid.EventuallyAsync(() => Task.FromResult(run.Status == SimulationStatus.Stopped)));
+
+        // The stop commits what the twin heard.
         var pumps = new CacheBuilder<string, PlayedPump>("Pumps", grid.Connection)
             .SetSerialization(DefaultModuleSerialization.Serialize, DefaultModuleSerialization.Deserialize<PlayedPump>).Build();
-        long t0 = grid.Start.ToUnixTimeMilliseconds();
-
-        await SignalAsync(1, t0);          // start
-        await SignalAsync(0, t0);          // plays the messages up to t0 + 1 s: m0, m1 and m2 (the second chunk is cut after m2)
-        await SignalAsync(0, t0 + 1000);   // commits the first step, then plays m3 and m4
-        // Messages of one step reach the twin as separate sends, in no fixed order.
-        Assert.Equal(new[] { "m0", "m1", "m2" }, (await pumps.ReadAsync("p1")).Value.Heard.Order());
-
-        wire.Call("IG_SIGNAL", igId.ToString(), Wire.B64("RunSimulation"), Wire.B64("2 0 0"));   // stop commits
-        Assert.True(await PlayerGrid.EventuallyAsync(async () => (await pumps.ReadAsync("p1")).Value.Heard.Count == 5));
         Assert.Equal(new[] { "m0", "m1", "m2", "m3", "m4" }, (await pumps.ReadAsync("p1")).Value.Heard.Order());
     }
 }

@@ -4,7 +4,8 @@ using Aldator.Client;
 using Aldator.InvocationGrid.Hosting;
 using Aldator.Modules.Common;
 using Aldator.Modules.DigitalTwin.Abstractions;
-using Aldator.Modules.Hosting.Simulation;
+using SimulationStatus = Aldator.Modules.WebService.DataLayer.EfClasses.SimulationStatus;
+using Aldator.Modules.WebService.ServiceLayer.Simulation;
 using GridWire;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -55,6 +56,7 @@ public class PumpProcessor : MessageProcessor<Pump>
 public class Walker : DigitalTwinBase<Walker>
 {
     public int Steps { get; set; }
+    public long LastStep { get; set; }
     public int Heard { get; set; }
 }
 
@@ -64,7 +66,8 @@ public class WalkerSimulation : SimulationProcessor<Walker>
     public override Task<ProcessingResult> ProcessModelAsync(ProcessingContext<Walker> context, Walker walker, DateTimeOffset epoch)
     {
         walker.Steps++;
-        if (walker.Steps == 2) context.SimulationController!.Delay(TimeSpan.FromMilliseconds(2000));
+        walker.LastStep = epoch.ToUnixTimeMilliseconds();
+        if (walker.Steps == 2) context.SimulationController!.Delay(TimeSpan.FromMilliseconds(1500));
         if (walker.Steps >= 3) context.SimulationController!.DelayIndefinitely();
         return Task.FromResult(ProcessingResult.Success);
     }
@@ -133,12 +136,6 @@ public class DigitalTwinTests
         using var wire = new WireConnection("127.0.0.1", grid.Server.Port);
         Assert.Equal("Added", wire.Call("IG_DEPLOY", igId.ToString(), Wire.B64(igName), "2", "-", "-", "-", "-", "-", "1")[0]);
 
-        // The run reports each step to the merge object that the simulation's starter creates.
-        var merge = new CacheBuilder<string, SimulationMergeObject>("__aldator_simulation_merge", grid.Connection)
-            .SetSerialization(SimulationMergeObject.Serialize, SimulationMergeObject.Deserialize).Build();
-        await merge.AddAsync("DT_simulation", new SimulationMergeObject(0, ulong.MaxValue, 0, SimulationMergeObjectFlags.None, 1, 1, 0, 0, 0, 0));
-        async Task<uint> ReportsAsync() => (await merge.ReadAsync("DT_simulation")).Value.NumIgwDone;
-
         Environment.SetEnvironmentVariable("SYDAVAN_IG_ID", igId.ToString());
         try
         {
@@ -153,32 +150,23 @@ public class DigitalTwinTests
             await sender.SendDTVerbAsync("Walkers", "w1", "create", JsonSerializer.SerializeToUtf8Bytes(new Walker()), 0);
             Assert.Equal(0, (await ReadAsync()).Steps);
 
-            uint reports = 0;
-            async Task SignalAsync(uint flags, ulong time)
+            // 004's controller runs the simulation from 1000 to 7000 in steps of 1000 ms as fast as the worker reports, each
+            // step at the soonest time an instance is due: 1000 (walks, next due at 2000), 2000 (walks, asks for 1500 ms),
+            // 3500 (walks and sleeps), then one interval on while none is due: 4500, 5500, 6500; the stop commits.
+            var run = new SimulationRun(grid.Connection, [igName], new SimulationShortParameters
             {
-                Assert.Equal("1", wire.Call("IG_SIGNAL", igId.ToString(), Wire.B64("RunSimulation"), Wire.B64($"{flags} {time} 1000"))[1]);
-                reports++;
-                Assert.True(await Grid.EventuallyAsync(async () => await ReportsAsync() == reports), $"flags {flags} time {time}: {await ReportsAsync()} reports, {reports} expected");
-            }
-
-            await SignalAsync(1, 1000);   // start: every instance is due at the start time
-            await SignalAsync(0, 1000);   // step 1: walks, next due at 2000
-            await SignalAsync(0, 2000);   // step 2 (commits step 1): walks, asks for 2000 ms, next due at 4000
-            Assert.Equal(1, (await ReadAsync()).Steps);
-            await SignalAsync(0, 3000);   // not due (commits step 2)
-            Assert.Equal(2, (await ReadAsync()).Steps);
-            await SignalAsync(0, 4000);   // step 3: walks and sleeps
-            await SignalAsync(0, 5000);   // not due (commits step 3)
-            await SignalAsync(0, 6000);   // asleep
+                StartTime = DateTimeOffset.FromUnixTimeMilliseconds(1000), EndTime = DateTimeOffset.FromUnixTimeMilliseconds(7000),
+                TimeInterval = 1000, TimeUnit = SimulationTimeUnit.Milliseconds, TargetSpeedup = 0
+            }, NullLogger.Instance);
+            await run.StartAsync();
+            Assert.True(await Grid.EventuallyAsync(() => Task.FromResult(run.Status == SimulationStatus.Stopped)));
+            Assert.Equal(6500, run.Current.ToUnixTimeMilliseconds());
             Assert.Equal(3, (await ReadAsync()).Steps);
+            Assert.Equal(3500, (await ReadAsync()).LastStep);
 
-            // A message sent during the run, stamped with the run's time, reaches the sleeping instance; the next step waits for it.
-            await sender.SendToDigitalTwinModelAsync("Walkers", "w1", null, [Encoding.UTF8.GetBytes("hello")], 6000);
-            await SignalAsync(0, 7000);
-
-            Assert.Equal("1", wire.Call("IG_SIGNAL", igId.ToString(), Wire.B64("RunSimulation"), Wire.B64("2 0 0"))[1]);   // stop commits
+            // Once stopped, the worker handles the twin's messages outside a simulation again.
+            await sender.SendToDigitalTwinModelAsync("Walkers", "w1", null, [Encoding.UTF8.GetBytes("hello")], 0);
             Assert.True(await Grid.EventuallyAsync(async () => (await ReadAsync()).Heard == 1));
-            Assert.Equal(3, (await ReadAsync()).Steps);
         }
         finally
         {

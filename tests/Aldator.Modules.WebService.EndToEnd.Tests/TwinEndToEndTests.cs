@@ -70,6 +70,48 @@ public sealed class TwinEndToEndTests : IDisposable
     [Fact]
     public async Task An_uploaded_model_runs_in_its_worker_and_messages_through_the_messaging_api_change_the_twins_read_back()
     {
+        var (web, twins) = await DeployCounterAsync();
+        await PostAmountsAsync();
+
+        // The messaging API posts the messages to the twin in the grid; the worker's rule adds them up.
+        var c1 = await web.GetFromJsonAsync<JsonElement>($"{twins}/Counter/instances/c1");
+        Assert.Equal(11, c1.GetProperty("Count").GetDouble());
+
+        Assert.Equal(HttpStatusCode.NoContent, (await web.PostAsync($"{twins}/Counter/restart", null)).StatusCode);
+        Assert.Equal(HttpStatusCode.NoContent, (await web.DeleteAsync($"{twins}/Counter?removeInstances=true")).StatusCode);
+    }
+
+    [Fact]
+    public async Task A_simulation_over_the_models_worker_steps_pauses_resumes_and_stops_and_messages_are_processed_after_it()
+    {
+        var (web, twins) = await DeployCounterAsync();
+        var simulation = twins.Replace("/Twins/", "/Simulation/");
+        var start = DateTimeOffset.UnixEpoch;
+        var parameters = new { StartTime = start, EndTime = start.AddHours(1), TimeInterval = 1, TargetSpeedup = 10 };
+        async Task CommandAsync(string command)
+        {
+            var answer = await web.PostAsJsonAsync($"{simulation}/{command}", parameters);
+            Assert.True(answer.StatusCode == HttpStatusCode.NoContent, $"{command}: {await answer.Content.ReadAsStringAsync()}");
+        }
+        async Task<JsonElement> ReadAsync() => await web.GetFromJsonAsync<JsonElement>(simulation);
+
+        // Start returns once the worker has reported its start; each step waits for the worker's report.
+        await CommandAsync("Start");
+        for (int i = 0; i < 100 && (await ReadAsync()).GetProperty("currentTime").GetDateTimeOffset() < start.AddSeconds(2); i++) await Task.Delay(100);
+        Assert.True((await ReadAsync()).GetProperty("currentTime").GetDateTimeOffset() >= start.AddSeconds(2));
+        await CommandAsync("Pause");
+        await CommandAsync("Resume");
+        await CommandAsync("Stop");
+        Assert.Equal("Stopped", (await ReadAsync()).GetProperty("status").GetString());
+
+        // Once the worker has stopped, it processes real messages again.
+        await PostAmountsAsync();
+        Assert.Equal(11, (await web.GetFromJsonAsync<JsonElement>($"{twins}/Counter/instances/c1")).GetProperty("Count").GetDouble());
+    }
+
+    /// <summary>Signs in as the administrator and uploads the Counter model with the twins c1 and c2; returns the client and the twins route.</summary>
+    private async Task<(HttpClient Web, string Twins)> DeployCounterAsync()
+    {
         var web = _webService.CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("https://localhost") });
         var login = await (await web.PostAsJsonAsync("/auth/loginpwd", new { Username = Admin, Password })).Content.ReadFromJsonAsync<JsonElement>();
         web.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", login.GetProperty("access_token").GetString());
@@ -87,18 +129,16 @@ public sealed class TwinEndToEndTests : IDisposable
             { new ByteArrayContent(Encoding.UTF8.GetBytes("Id,Count\nc1,1\nc2,2\n")), "instanceCsvFile", "counters.csv" } });
         Assert.True(upload.StatusCode == HttpStatusCode.Created, await upload.Content.ReadAsStringAsync());
         Assert.Equal(2, (await web.GetFromJsonAsync<JsonElement>($"{twins}/Counter/instances")).GetArrayLength());
+        return (web, twins);
+    }
 
+    /// <summary>Posts two messages that add 5 each to twin c1 through the messaging API.</summary>
+    private async Task PostAmountsAsync()
+    {
         var messaging = _messaging.CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("https://localhost") });
         const string add = "{\"Properties\":{\"Amount\":{\"Type\":\"Number\",\"Value\":\"5\"}}}";
         var posted = await messaging.PostAsync("/api/v1/Messages/Counter/c1", new StringContent($"[{add},{add}]", Encoding.UTF8, "application/json"));
         Assert.Equal(HttpStatusCode.Accepted, posted.StatusCode);
-
-        // The messaging API posts the messages to the twin in the grid; the worker's rule adds them up.
-        var c1 = await web.GetFromJsonAsync<JsonElement>($"{twins}/Counter/instances/c1");
-        Assert.Equal(11, c1.GetProperty("Count").GetDouble());
-
-        Assert.Equal(HttpStatusCode.NoContent, (await web.PostAsync($"{twins}/Counter/restart", null)).StatusCode);
-        Assert.Equal(HttpStatusCode.NoContent, (await web.DeleteAsync($"{twins}/Counter?removeInstances=true")).StatusCode);
     }
 
     public void Dispose()

@@ -35,6 +35,9 @@ abstract class ModelRegistration
     public ISharedData ModelSharedData { get; }
     public ModulePackage ModulePackage { get; }
 
+    /// <summary>The model's anomaly-detection providers, the same dictionary its observer keeps and refreshes.</summary>
+    public IDictionary<string, IAnomalyDetectionProvider> AnomalyDetectionProviders { get; init; } = new Dictionary<string, IAnomalyDetectionProvider>();
+
     public Aldator.Modules.Common.Metrics Metrics { get; }
     public ILogger Logger { get; }
 

@@ -6,7 +6,7 @@
  */
 namespace Aldator.Modules.Hosting.Simulation;
 
-class SimulationMergeObject
+public class SimulationMergeObject
 {
     public SimulationMergeObject(ulong curSimTime, ulong minNextTime, uint numIgwDone, SimulationMergeObjectFlags flags,
         uint totIgs, uint numHosts, uint code, uint reserved, uint numInbound, uint numOutbound)

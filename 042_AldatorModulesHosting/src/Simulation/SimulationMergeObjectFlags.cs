@@ -7,7 +7,7 @@ namespace Aldator.Modules.Hosting.Simulation
     /// Flags that can be applied to a simulation merge object.
     /// </summary>
     [Flags]
-    internal enum SimulationMergeObjectFlags : uint
+    public enum SimulationMergeObjectFlags : uint
     {
         /// <summary>No flags.</summary>
         None = 0,

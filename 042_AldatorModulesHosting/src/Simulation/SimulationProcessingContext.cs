@@ -1,7 +1,7 @@
 /*
  * What a twin's code may use while the simulation runtime runs it: simulated time, the simulation
- * controller, the model's timers and shared data. Messages go through the runtime, stamped with the
- * step they were sent in.
+ * controller, the model's timers, shared data and anomaly-detection providers. Messages go through
+ * the runtime, stamped with the step they were sent in.
  */
 using Aldator.Client.KeyEncoding;
 using Aldator.Modules.DigitalTwin.Abstractions;
@@ -41,7 +41,7 @@ internal class SimulationProcessingContext<TDigitalTwin> : ProcessingContext<TDi
 
     public override ISimulationController? SimulationController => _controller;
 
-    public override IDictionary<string, IAnomalyDetectionProvider> AnomalyDetectionProviders { get; } = new Dictionary<string, IAnomalyDetectionProvider>();
+    public override IDictionary<string, IAnomalyDetectionProvider> AnomalyDetectionProviders => _cachedInstance.ModelRegistration.AnomalyDetectionProviders;
 
     public override IAzureDigitalTwinsProvider? AzureDigitalTwinsProvider => null;
 
