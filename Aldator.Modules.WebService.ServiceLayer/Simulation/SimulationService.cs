@@ -1,5 +1,7 @@
 using System.Collections.Concurrent;
 using System.Globalization;
+using Aldator.Client;
+using Aldator.Client.GridDeployment;
 using Aldator.Modules.Common;
 using Aldator.Modules.WebService.DataLayer.EfClasses;
 using Aldator.Modules.WebService.DataLayer.EfCode;
@@ -36,11 +38,14 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
     }
 
     /// <summary>
-    /// Runs a deployment's simulation over the deployed twin models' invocation grids (see <see cref="SimulationRun"/>):
-    /// start, steps paced by the workers' reports and the target speedup until the end time or a stop, pause and resume.
+    /// Runs a deployment's simulation over the deployed twin models' invocation grids and, when it runs, the message
+    /// recording player's (see <see cref="SimulationRun"/>): start, steps paced by the workers' reports and the target
+    /// speedup until the end time or a stop, pause and resume.
     /// </summary>
     public class SimulationService : ISimulationService
     {
+        /// <summary>The message recording player's invocation grid (034, started by 038); when it runs, it plays back in the steps.</summary>
+        private const string PlayerIgName = "__MessageRecordingPlayer_IG";
         /// <summary>The last run of each deployment, running or not.</summary>
         private static readonly ConcurrentDictionary<string, SimulationRun> Runs = new();
         private readonly DataContext _context;
@@ -81,6 +86,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
                         throw new InvalidOperationException("The simulation needs an end time after its start time and a positive time interval.");
                     var igNames = TwinModels(deployment.DeploymentId).Select(Constants.CreateModuleIGName).ToList();
                     if (igNames.Count == 0) throw new InvalidOperationException("No digital twin model is deployed to simulate.");
+                    if (IsDeployed(grid, PlayerIgName)) igNames.Add(PlayerIgName);
                     run = Runs[RunKey(deployment)] = new SimulationRun(grid, igNames, simulationParams, _logger);
                     await run.StartAsync();
                     break;
@@ -106,6 +112,12 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
         private List<string> TwinModels(int deploymentId) =>
             _context.Modules.Where(m => m.DeploymentId == deploymentId && m.ModuleType == ModuleKinds.DigitalTwin && m.Status == ModuleStatus.Deployed)
                 .OrderBy(m => m.Name).Select(m => m.Name).ToList();
+
+        private static bool IsDeployed(GridConnection grid, string igName)
+        {
+            try { InvocationGridManager.RetrieveInvocationGridObject(grid, igName.ToInvocationGridId()); return true; }
+            catch (ObjectNotFoundException) { return false; }
+        }
 
         private void Save(int deploymentId, SimulationRun run)
         {
