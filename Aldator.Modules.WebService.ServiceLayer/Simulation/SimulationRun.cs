@@ -18,7 +18,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
     public sealed class SimulationRun
     {
         /// <summary>How long a round waits for every worker's report.</summary>
-        internal static TimeSpan ReportWait = TimeSpan.FromSeconds(60);
+        private static readonly TimeSpan ReportWait = TimeSpan.FromSeconds(60);
 
         private const string MergeNamespace = "__aldator_simulation_merge", MergeKey = "DT_simulation";
         // The RunSimulation signal's flags, as the workers read them.
