@@ -2,7 +2,9 @@ using System.Text.Json;
 using Aldator.Client;
 using Aldator.Connectors.Common;
 using Aldator.Modules.Common;
+using Aldator.Modules.Common.AlertProviderDefinitions;
 using Aldator.Modules.Common.Diagnostics;
+using Aldator.Modules.Common.PersistenceProviderDefinitions;
 using Aldator.Modules.WebService.DataLayer.EfCode;
 using Aldator.Modules.WebService.ServiceLayer.Module;
 
@@ -72,7 +74,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.ModuleOrConnectionStats
         public async Task<IEnumerable<ConnectionStatistics>> GetAllConnectionStatisticsAsync(string userId, ExternalDeploymentKey deploymentKey)
         {
             var (deployment, grid) = _context.Open(userId, deploymentKey);
-            var connections = _context.Connections.Where(c => c.DeploymentId == deployment.DeploymentId).ToList();
+            var connections = _context.Connections.Where(c => c.DeploymentId == deployment.DeploymentId).AsEnumerable().Where(IsMessaging).ToList();
             var metrics = ReadMetrics(grid);
             var result = new List<ConnectionStatistics>();
             foreach (var c in connections) result.Add(await ConnectionStatsAsync(grid, metrics, c));
@@ -83,7 +85,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.ModuleOrConnectionStats
         {
             var (deployment, grid) = _context.Open(userId, deploymentKey);
             var connection = _context.Connections.SingleOrDefault(c => c.DeploymentId == deployment.DeploymentId && c.ConnectionName == connectionName);
-            return connection == null ? null : await ConnectionStatsAsync(grid, ReadMetrics(grid), connection);
+            return connection == null || !IsMessaging(connection) ? null : await ConnectionStatsAsync(grid, ReadMetrics(grid), connection);
         }
 
         /// <summary>Forgets the previous readings, so the next rates start afresh.</summary>
@@ -116,6 +118,10 @@ namespace Aldator.Modules.WebService.ServiceLayer.ModuleOrConnectionStats
                 AverageSize = keys.Any() ? (decimal)size / keys.Count() : 0
             };
         }
+
+        /// <summary>Providers are kept as connections too; they have no connector and no statistics.</summary>
+        private static bool IsMessaging(DataLayer.EfClasses.Connection c) =>
+            !PersistenceProviderStatics.IsPersistenceProvider(c.Type!) && !AlertProviderStatics.IsAlertProvider(c.Type!);
 
         private static async Task<ConnectionStatistics> ConnectionStatsAsync(GridConnection grid, List<MetricsSnapshot> metrics, DataLayer.EfClasses.Connection connection)
         {
