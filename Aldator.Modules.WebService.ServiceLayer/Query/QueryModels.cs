@@ -1,3 +1,7 @@
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using Aldator.Modules.WebService.ServiceLayer.Grid;
+
 namespace Aldator.Modules.WebService.ServiceLayer.Query
 {
     /// <summary>What a query reads: a model's objects, the properties returned, a where clause and a row limit, plus how the UI shows it.</summary>
@@ -50,6 +54,18 @@ namespace Aldator.Modules.WebService.ServiceLayer.Query
         public string QueryName { get; set; } = string.Empty;
         public string ModelName { get; set; } = string.Empty;
         public long Timestamp { get; set; }
+        [JsonConverter(typeof(PlainItemsConverter))]
         public List<Dictionary<string, object?>> Items { get; set; } = new();
+    }
+
+    /// <summary>Reads the items kept in the grid back with plain values (an object would read back as a JsonElement).</summary>
+    internal class PlainItemsConverter : JsonConverter<List<Dictionary<string, object?>>>
+    {
+        public override List<Dictionary<string, object?>> Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options) =>
+            JsonSerializer.Deserialize<List<Dictionary<string, JsonElement>>>(ref reader, options)!
+                .Select(item => item.ToDictionary(p => p.Key, p => DeploymentGrid.ToPlainValue(p.Value))).ToList();
+
+        public override void Write(Utf8JsonWriter writer, List<Dictionary<string, object?>> value, JsonSerializerOptions options) =>
+            JsonSerializer.Serialize(writer, value, options);
     }
 }
