@@ -1,5 +1,8 @@
 using Aldator.Client;
 using Aldator.Modules.WebService.DataLayer.EfCode;
+using Aldator.Modules.WebService.ServiceLayer.Connection;
+using Aldator.Modules.WebService.ServiceLayer.Module;
+using Aldator.Modules.WebService.ServiceLayer.Twin;
 using Microsoft.EntityFrameworkCore;
 
 namespace Aldator.Modules.WebService.ServiceLayer.Deployment
@@ -73,12 +76,23 @@ namespace Aldator.Modules.WebService.ServiceLayer.Deployment
 
     /// <summary>
     /// Checks a deployment against its data grid: the deployment must exist for the user and have a connection string,
-    /// and the grid must answer (AldatorServiceUnavailableException otherwise).
+    /// and the grid must answer (AldatorServiceUnavailableException otherwise). Then deploys its modules, twin models and
+    /// connections to the grid again.
     /// </summary>
     public class DeploymentAdministrationService : IDeploymentAdministrationService
     {
         private readonly DataContext _context;
-        public DeploymentAdministrationService(DataContext context) { _context = context; }
+        private readonly IModuleService _modules;
+        private readonly ITwinService _twins;
+        private readonly IConnectionService _connections;
+
+        public DeploymentAdministrationService(DataContext context, IModuleService modules, ITwinService twins, IConnectionService connections)
+        {
+            _context = context;
+            _modules = modules;
+            _twins = twins;
+            _connections = connections;
+        }
 
         public async Task ValidateAndResyncDeploymentComponents(string userId, ExternalDeploymentKey key)
         {
@@ -87,6 +101,9 @@ namespace Aldator.Modules.WebService.ServiceLayer.Deployment
                 throw new ApplicationException($"Deployment {deployment.Name} has no data grid connection string.");
             }
             await GridConnection.ConnectAsync(deployment.AldatorConnectionString);
+            await _modules.DeployAllModules(userId, key);
+            await _twins.DeployAllTwins(userId, key);
+            await _connections.DeployAllConnections(userId, key);
         }
     }
 }
