@@ -82,6 +82,7 @@ public class QueryServiceTests : IDisposable
 
         var history = await _history.GetAsync(TestDeployment.User, _d.Key, "hot");
         Assert.Equal(new[] { 2, 3 }, history!.Results.Select(r => r.Items.Count));
+        Assert.Equal(95m, history.Results[0].Items[1]["temperature"]);
         await _queries.UpdateQueryInDb(TestDeployment.User, _d.Key, "plain", Spec("Running = true"));
         await Assert.ThrowsAsync<ArgumentException>(() => _queries.StopExistingContinuousQuery(TestDeployment.User, _d.Key, "plain"));
     }
