@@ -102,6 +102,16 @@ public class GridRoutesTests
         Assert.True(added.StatusCode == HttpStatusCode.Created, await added.Content.ReadAsStringAsync());
         var summary = await admin.GetFromJsonAsync<JsonElement>($"/api/v1/Connections/{org}/{dep}/connectionSummary");
         Assert.Equal("alerts", summary.GetProperty("alertConnections")[0].GetProperty("connectionName").GetString());
+
+        // The statistics cover the messaging connections; the provider kept beside them has none.
+        var kafka = await admin.PostAsync($"/api/v1/Connections/{org}/{dep}", new MultipartFormDataContent {
+            { new StringContent("kafka"), "ConnectionName" }, { new StringContent("Kafka"), "Type" }, { new StringContent("Disabled"), "Status" },
+            { new StringContent("bootstrap.servers=127.0.0.1:9"), "parameters[On-premises Kafka connect properties]" }, { new StringContent("Counter,in"), "parameters[Consume Topics]" } });
+        Assert.True(kafka.StatusCode == HttpStatusCode.Created, await kafka.Content.ReadAsStringAsync());
+        var statistics = await admin.GetFromJsonAsync<JsonElement>($"/api/v1/Connections/{org}/{dep}/statistics");
+        Assert.Equal("kafka", Assert.Single(statistics.EnumerateArray()).GetProperty("connectionName").GetString());
+        Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync($"/api/v1/Connections/{org}/{dep}/alerts/statistics")).StatusCode);
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.DeleteAsync($"/api/v1/Connections/{org}/{dep}/kafka")).StatusCode);
         Assert.Equal(HttpStatusCode.NoContent, (await admin.DeleteAsync($"/api/v1/Connections/{org}/{dep}/alerts")).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await admin.DeleteAsync($"/api/v1/Connections/{org}/{dep}/alerts")).StatusCode);
     }
