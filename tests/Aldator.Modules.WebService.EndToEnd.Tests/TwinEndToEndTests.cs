@@ -21,10 +21,11 @@ namespace Aldator.Modules.WebService.EndToEnd.Tests;
 public sealed class TwinEndToEndTests : IDisposable
 {
     private const string Admin = "admin@localhost.net", Password = "Admin#Pass1";
-    private readonly StateServer.Server _grid = StateServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "IgBootstrapper.dll"));
+    private StateServer.Server _grid = StateServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "IgBootstrapper.dll"));
     private readonly string _folder = Directory.CreateTempSubdirectory("e2e").FullName;
     private readonly WebApplicationFactory<Program> _webService;
     private readonly WebApplicationFactory<MessagingStartup> _messaging;
+    private readonly Dictionary<string, string?> _settings;
 
     private const string Counter = """
     {
@@ -44,7 +45,7 @@ public sealed class TwinEndToEndTests : IDisposable
             File.WriteAllBytes(Path.Combine(_folder, "signing.pfx"), cert.Export(X509ContentType.Pfx, "pw"));
         }
         string grid = $"bootstrapGateways=127.0.0.1:{_grid.Port}", db = $"Data Source={Path.Combine(_folder, "ws.db")}";
-        var settings = new Dictionary<string, string?>
+        var settings = _settings = new Dictionary<string, string?>
         {
             ["DatabaseType"] = "sqlite", ["DeploymentType"] = "OnPrem",
             ["ConnectionStrings:sqlite"] = db,
@@ -96,6 +97,22 @@ public sealed class TwinEndToEndTests : IDisposable
         // The messaging API posts the messages to the twin in the grid; the worker's rule adds them up.
         var c1 = await web.GetFromJsonAsync<JsonElement>($"{twins}/Counter/instances/c1");
         Assert.Equal(11, c1.GetProperty("Count").GetDouble());
+
+        // The grid restarts empty (here a new one, which the deployment and the messaging API are pointed at): resync deploys the
+        // model again, its worker joins, and a message creates a twin.
+        _grid.Dispose();
+        _grid = StateServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "IgBootstrapper.dll"));
+        var moved = await web.PutAsJsonAsync($"/api/v1/Deployments/{org}/{dep}/ConnectionString", new { IpAddresses = new[] { "127.0.0.1" }, Port = _grid.Port });
+        Assert.Equal(HttpStatusCode.Accepted, moved.StatusCode);
+        Assert.Equal(HttpStatusCode.NoContent, (await web.PostAsync($"/api/v1/Deployments/{org}/{dep}/resync", null)).StatusCode);
+        bool Joined() { lock (_grid.Grid.Sync) return _grid.Grid.ServiceLog.Any(l => l.Contains("joined IG '__aldator_module_IG_Counter'")); }
+        for (var deadline = DateTime.UtcNow.AddSeconds(60); !Joined(); await Task.Delay(250))
+            Assert.True(DateTime.UtcNow < deadline, "The model's worker did not join the restarted grid.");
+        _settings["Security:Authentication:DefaultAldatorConnectionString"] = $"bootstrapGateways=127.0.0.1:{_grid.Port}";
+        using (var restarted = new WebApplicationFactory<MessagingStartup>().WithWebHostBuilder(b => b.ConfigureAppConfiguration((_, c) => c.AddInMemoryCollection(_settings))))
+            Assert.Equal(HttpStatusCode.Accepted, (await restarted.CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("https://localhost") })
+                .PostAsync("/api/v1/Messages/Counter/c3", new StringContent($"[{add}]", Encoding.UTF8, "application/json"))).StatusCode);
+        Assert.Equal(5, (await web.GetFromJsonAsync<JsonElement>($"{twins}/Counter/instances/c3")).GetProperty("Count").GetDouble());
 
         Assert.Equal(HttpStatusCode.NoContent, (await web.PostAsync($"{twins}/Counter/restart", null)).StatusCode);
         Assert.Equal(HttpStatusCode.NoContent, (await web.DeleteAsync($"{twins}/Counter?removeInstances=true")).StatusCode);
