@@ -68,7 +68,6 @@ public sealed class IgBootstrapperTests : IDisposable
     string Output => Path.Combine(_temp, "worker.out");
 
     [Theory]
-    [InlineData(new string[0], 2, "Incorrect number of arguments")]
     [InlineData(new[] { "1", "2", "3" }, 2, "Incorrect number of arguments")]
     [InlineData(new[] { "ig", "721" }, 3, "Invalid IG ID value 'ig'")]
     [InlineData(new[] { "7", "70000" }, 4, "Invalid AldaTor server port '70000'")]

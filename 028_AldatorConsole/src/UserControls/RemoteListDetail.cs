@@ -31,7 +31,7 @@ namespace Aldator.Console.UserControls
         /// </summary>
         private IRemoteStoreCollection _remStoreColl;
         /// <summary>
-        /// Starts as TrialValid and changes only through GeosLicensing; OnSelected reads it each
+        /// Starts as DisasterRecovery and changes only through GeosLicensing; OnSelected reads it each
         /// time the tab is shown.
         /// </summary>
         private GeoServerLicensing _geosLicensing = GeoServerLicensing.DisasterRecovery;
