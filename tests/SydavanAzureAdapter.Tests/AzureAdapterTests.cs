@@ -37,37 +37,32 @@ namespace SydavanAzureAdapter.Tests
 
         private string Prepare(string pem)
         {
-            // The adapter's sign-in certificate, in the certificate store and trust of the adapter's home.
-            foreach (var command in new[]
-            {
-                $"req -x509 -newkey rsa:2048 -nodes -keyout \"{Home}/client.key\" -out \"{Home}/client.pem\" -days 30 -subj /CN=sydavan-adapter",
-                $"x509 -in \"{Home}/client.pem\" -outform der -out \"{Home}/client.cer\"",
-                $"pkcs12 -export -out \"{Home}/client.pfx\" -inkey \"{Home}/client.key\" -in \"{Home}/client.pem\" -passout pass:x -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1",
-            })
-            {
-                using (var openssl = Process.Start(new ProcessStartInfo("openssl", command) { UseShellExecute = false, RedirectStandardError = true }))
-                {
-                    openssl.StandardError.ReadToEnd();
-                    openssl.WaitForExit();
-                }
-            }
-            var certificate = new X509Certificate2(Path.Combine(Home, "client.pem"));
+            // The adapter's sign-in certificate, in the certificate store and trust of the adapter's home. Its key is
+            // fixed: Mono's store hands out a certificate without its key when one of the key's numbers, at its padded
+            // length, begins with a zero byte (about one new key in twenty-five), and the adapter then fails to sign in.
+            var key = Path.Combine(Path.GetDirectoryName(typeof(AzureFixture).Assembly.Location), "client.key");
             foreach (var (tool, arguments) in new[]
             {
+                ("openssl", $"req -x509 -key \"{key}\" -out \"{Home}/client.pem\" -days 30 -subj /CN=sydavan-adapter"),
+                ("openssl", $"x509 -in \"{Home}/client.pem\" -outform der -out \"{Home}/client.cer\""),
+                ("openssl", $"pkcs12 -export -out \"{Home}/client.pfx\" -inkey \"{key}\" -in \"{Home}/client.pem\" -passout pass:x -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1"),
                 ("certmgr", $"-add -c My \"{Home}/client.cer\""),
                 ("certmgr", $"-importKey -c -p x My \"{Home}/client.pfx\""),
                 ("cert-sync", $"--quiet --user \"{Home}/client.pem\""),
                 ("cert-sync", $"--quiet --user \"{pem}\""),
             })
             {
-                var start = new ProcessStartInfo(tool, arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+                var start = new ProcessStartInfo(tool, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
                 start.EnvironmentVariables["HOME"] = Home;
                 using (var run = Process.Start(start))
                 {
-                    run.StandardOutput.ReadToEnd();
+                    var errors = run.StandardError.ReadToEndAsync();
+                    var output = run.StandardOutput.ReadToEnd();
                     run.WaitForExit();
+                    Assert.True(run.ExitCode == 0, $"{tool} {arguments}: exit code {run.ExitCode}\n{output}{errors.Result}");
                 }
             }
+            var certificate = new X509Certificate2(Path.Combine(Home, "client.pem"));
 
             // The store, deployed as the console would.
             var handler = arm.Handler();
