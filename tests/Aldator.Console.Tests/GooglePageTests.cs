@@ -116,7 +116,6 @@ namespace Aldator.Console.Tests
             {
                 ConsoleFixture.Field<TextEdit>(wizard, "txtStoreName").Text = store;
                 ConsoleFixture.Field<SpinEdit>(wizard, "spinNewInstanceCount").Value = count;
-                ConsoleFixture.Field<ComboBoxEdit>(wizard, "cbInstanceType").SelectedItem = "e2-medium";
                 ConsoleFixture.Field<TextEdit>(wizard, "tbSecretName").Text = "sydavan-license";
             });
             Assert.Equal("pageSummary", _c.Ui(() => wizard.wizardControl.SelectedPage.Name));
