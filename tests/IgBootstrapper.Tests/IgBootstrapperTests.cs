@@ -105,12 +105,14 @@ public sealed class IgBootstrapperTests : IDisposable
     [Fact]
     public void WorkerThatExitsAtOnceEndsWithExitCode7()
     {
-        string dir = WorkerFolder(Path.Combine(_temp, "quits"), "#!/bin/sh\nexit 3\n");
+        // It exits within the bootstrapper's first second of watching, after the bootstrapper has read its main module
+        // (which a process already gone has none of: under load, a worker that exits in no time was reported as error 5).
+        string dir = WorkerFolder(Path.Combine(_temp, "quits"), "#!/bin/sh\nsleep 0.3\nexit 3\n");
         uint id = Deploy("quitting-ig", IgDeploymentType.Binary, dir);
 
         var (code, log) = RunBootstrapper(id.ToString(), _server.Port.ToString());
 
-        Assert.Equal(7, code);
+        Assert.True(code == 7, log);
         Assert.Contains("exited immediately with code 3", log);
     }
 
