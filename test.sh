@@ -13,9 +13,10 @@ dotnet test Aldator.slnx --no-build -nologo 2>&1 | tee "$log"
 while read -r f p; do failed=$((failed + f)); passed=$((passed + p)); done < <(
   sed -nE 's/.*Failed: *([0-9]+), Passed: *([0-9]+),.*/\1 \2/p' "$log")
 runner=$(ls ~/.nuget/packages/xunit.runner.console/*/tools/net472/xunit.console.exe | tail -1)
-# One X server for all the net48 (WinForms) tests, on the first free display from :90.
+# One X server for all the net48 (WinForms) tests, on the first free display from :90; -noreset keeps it
+# from resetting when a test program closes its last connection (a program starting then could not open the display).
 n=90; while [ -e /tmp/.X$n-lock ]; do n=$((n + 1)); done
-Xvfb :$n -screen 0 1280x1024x24 -nolisten tcp >/dev/null 2>&1 & xvfb=$!
+Xvfb :$n -screen 0 1280x1024x24 -nolisten tcp -noreset >/dev/null 2>&1 & xvfb=$!
 export DISPLAY=:$n; sleep 1
 for dll in tests/*/bin/Debug/net48/*.Tests.dll; do
   [ -e "$dll" ] || continue
