@@ -959,7 +959,7 @@ public class ModulePackage
     /// combined; Stop combined with SuppressCheckpoint gives 6.
     /// </summary>
     [Flags]
-    private enum RunSimulationEventFlags : uint
+    public enum RunSimulationEventFlags : uint
     {
         None = 0,
         Start = 1,

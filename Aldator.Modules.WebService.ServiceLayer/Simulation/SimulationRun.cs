@@ -1,6 +1,7 @@
 using Aldator.Client;
 using Aldator.Client.GridDeployment;
 using Aldator.Modules.Hosting.Simulation;
+using RunSimulationEventFlags = Aldator.Modules.Hosting.ModulePackage.RunSimulationEventFlags;
 using Aldator.Modules.WebService.DataLayer.EfClasses;
 using Microsoft.Extensions.Logging;
 
@@ -21,8 +22,6 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
         private static readonly TimeSpan ReportWait = TimeSpan.FromSeconds(60);
 
         private const string MergeNamespace = "__aldator_simulation_merge", MergeKey = "DT_simulation";
-        // The RunSimulation signal's flags, as the workers read them.
-        private const uint StepFlags = 0, StartFlags = 1, StopFlags = 2, SuppressCheckpoint = 4, RedoTimestep = 8;
 
         private readonly GridConnection _grid;
         private readonly List<string> _igNames;
@@ -70,7 +69,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
             await _round.WaitAsync();
             try
             {
-                await RoundAsync(StartFlags, Current);
+                await RoundAsync(RunSimulationEventFlags.Start, Current);
                 if (_workers == 0) throw new InvalidOperationException("No worker of the deployed models is running.");
             }
             catch
@@ -123,7 +122,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
                     try
                     {
                         if (paused.IsCancellationRequested || Status != SimulationStatus.Running) return;
-                        var reports = await RoundAsync(_redo ? RedoTimestep | SuppressCheckpoint : StepFlags, _next);
+                        var reports = await RoundAsync(_redo ? RunSimulationEventFlags.RedoTimestep | RunSimulationEventFlags.SuppressCheckpoint : RunSimulationEventFlags.None, _next);
                         Current = _next;
                         _redo = reports.NumInbound != reports.NumOutbound;
                         if (!_redo)
@@ -153,12 +152,12 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
         {
             if (Status == SimulationStatus.Stopped) return;
             Status = SimulationStatus.Stopped;
-            try { await RoundAsync(StopFlags, Current); }
+            try { await RoundAsync(RunSimulationEventFlags.Stop, Current); }
             catch (ApplicationException ex) { _logger.LogWarning(ex, "The simulation was stopped without every worker's report."); }
         }
 
         /// <summary>Writes the merge object for a round, signals the workers and returns their merged reports.</summary>
-        private async Task<SimulationMergeObject> RoundAsync(uint flags, DateTimeOffset time)
+        private async Task<SimulationMergeObject> RoundAsync(RunSimulationEventFlags flags, DateTimeOffset time)
         {
             ulong ms = (ulong)time.ToUnixTimeMilliseconds();
             // TotIgs: the run's invocation grids; NumHosts: the workers of each that answered the last signal.
@@ -169,14 +168,14 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
                 throw new ApplicationException($"The simulation merge object could not be written: {written.Result}.");
             _workers = 0;
             foreach (var ig in _igNames)
-                _workers += InvocationGridManager.SignalIG(_grid, ig, "RunSimulation", $"{flags} {ms} {(uint)Interval.TotalMilliseconds}");
+                _workers += InvocationGridManager.SignalIG(_grid, ig, "RunSimulation", $"{(uint)flags} {ms} {(uint)Interval.TotalMilliseconds}");
             var deadline = DateTime.UtcNow + ReportWait;
             while (true)
             {
                 var read = await _merge.ReadAsync(MergeKey);
                 if (read.Result == ServerResult.Retrieved && read.Value.NumIgwDone >= _workers) return read.Value;
                 if (DateTime.UtcNow > deadline)
-                    throw new ApplicationException($"Not every worker of the simulation reported the {(flags == StartFlags ? "start" : flags == StopFlags ? "stop" : "step")} at {time:u} in time.");
+                    throw new ApplicationException($"Not every worker of the simulation reported the {(flags == RunSimulationEventFlags.Start ? "start" : flags == RunSimulationEventFlags.Stop ? "stop" : "step")} at {time:u} in time.");
                 await Task.Delay(10);
             }
         }
