@@ -8,6 +8,7 @@ using System.IO;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using Aldator.Client.KeyEncoding;
 using GridWire;
 
 namespace StateServer
@@ -24,14 +25,7 @@ namespace StateServer.Commands
     internal static class RestConnectorAnswers
     {
         /// <summary>The app id of the namespace "__aldator_RESTConnector".</summary>
-        public static readonly string AppId = AppIdOf("__aldator_RESTConnector");
-
-        static string AppIdOf(string name)
-        {
-            uint id = 2166136261;
-            foreach (byte b in Encoding.UTF8.GetBytes(name)) id = (id ^ b) * 16777619;
-            return id.ToString();
-        }
+        public static readonly string AppId = "__aldator_RESTConnector".ToAppId().ToString();
 
         /// <summary>Keeps the messages of a posted event (info: the event info's JSON, payload: a message list) after the sending twin's earlier answers.</summary>
         public static string Keep(Grid g, string info, byte[] payload)
