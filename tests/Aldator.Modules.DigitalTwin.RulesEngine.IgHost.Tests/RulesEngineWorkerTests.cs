@@ -109,7 +109,13 @@ public class RulesEngineWorkerTests
                 var conn = await DeployThermostatAsync(server, store);
                 await new DigitalTwinModelEndpoint(conn, "Thermostat").SendAsync("t1", [Message("31.5")]);
                 using var db = new System.Data.SQLite.SQLiteConnection($"Data Source={store}");
-                for (int i = 0; i < 50 && db.ExecuteScalar<int>("SELECT COUNT(*) FROM AldatorModuleInstances") == 0; i++) await Task.Delay(100);
+                // The worker may hold the file while it writes: a busy read is tried again.
+                for (int i = 0; i < 50; i++)
+                {
+                    try { if (db.ExecuteScalar<int>("SELECT COUNT(*) FROM AldatorModuleInstances") > 0) break; }
+                    catch (System.Data.SQLite.SQLiteException e) when (e.ResultCode == System.Data.SQLite.SQLiteErrorCode.Busy) { }
+                    await Task.Delay(100);
+                }
             }
 
             // A new grid holds no twin: the message loads t1 from its row, whose alarm a reading of 25 would not raise,
