@@ -101,7 +101,9 @@ namespace Aldator.Modules.WebService.ServiceLayer.Module
         {
             var (deployment, grid) = _context.Open(userId, deploymentKey);
             var module = Find(deployment, moduleName, ModuleKinds.ModulePackage);
-            await RemoveFromGridAsync(grid, IgNameOf(module), module.Name, removeInstances);
+            // The package's worker runs its other modules too: it stops with the last of them.
+            var lastOfPackage = PackageMates(module).All(m => m.ModuleId == module.ModuleId);
+            await RemoveFromGridAsync(grid, lastOfPackage ? IgNameOf(module) : null, module.Name, removeInstances);
             _context.Modules.Remove(module);
             _context.SaveChanges();
         }
@@ -208,10 +210,10 @@ namespace Aldator.Modules.WebService.ServiceLayer.Module
             catch (ObjectNotFoundException) { }
         }
 
-        /// <summary>Stops the module's worker and drops what the grid keeps about it; its objects too when asked.</summary>
-        internal static async Task RemoveFromGridAsync(GridConnection grid, string igName, string moduleName, bool removeInstances)
+        /// <summary>Stops the module's worker (when an invocation grid is named) and drops what the grid keeps about it; its objects too when asked.</summary>
+        internal static async Task RemoveFromGridAsync(GridConnection grid, string? igName, string moduleName, bool removeInstances)
         {
-            StopIG(grid, igName);
+            if (igName != null) StopIG(grid, igName);
             await ModuleConfigs.GetCache(grid).RemoveAsync(moduleName);
             await SydavanObjectPropertyInfo.GetCache(grid).RemoveAsync(moduleName);
             await SydavanObjectPropertyInfo.GetCsvInitCache(grid).RemoveAsync(moduleName);
