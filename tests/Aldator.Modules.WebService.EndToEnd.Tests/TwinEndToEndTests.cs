@@ -6,6 +6,8 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
+using Aldator.Client;
+using Aldator.Modules.Common;
 using Aldator.Modules.WebService.Api;
 using Aldator.Modules.WebService.ServiceLayer.Auth;
 using Microsoft.AspNetCore.Builder;
@@ -129,15 +131,46 @@ public sealed class TwinEndToEndTests : IDisposable
         Assert.Equal(11, (await web.GetFromJsonAsync<JsonElement>($"{twins}/Counter/instances/c1")).GetProperty("Count").GetDouble());
     }
 
+    [Fact]
+    public async Task The_example_module_package_runs_from_its_zip_and_deleting_one_of_its_modules_leaves_the_other_running()
+    {
+        var (web, deployment) = await SignInAsync();
+        var modules = $"/api/v1/Modules/{deployment}";
+        string root = AppContext.BaseDirectory;
+        while (!File.Exists(Path.Combine(root, "Aldator.slnx"))) root = Path.GetDirectoryName(root.TrimEnd('/'))!;
+        using var zip = new MemoryStream();
+        ZipFile.CreateFromDirectory(Path.Combine(root, "examples/Sensors/bin/Debug/net10.0"), zip);
+        var upload = await web.PostAsync(modules, new MultipartFormDataContent {
+            { new StringContent("Deployed"), "status" }, { new StringContent("0"), "backingStorePolicy" }, { new StringContent("0"), "writeBehindIntervalSecs" },
+            { new ByteArrayContent(zip.ToArray()), "moduleFile", "Sensors.zip" } });
+        Assert.True(upload.StatusCode == HttpStatusCode.Created, await upload.Content.ReadAsStringAsync());
+        bool Joined() { lock (_grid.Grid.Sync) return _grid.Grid.ServiceLog.Any(l => l.Contains("joined IG '__aldator_module_IG_Sensors'")); }
+        for (var deadline = DateTime.UtcNow.AddSeconds(60); !Joined(); await Task.Delay(250))
+            Assert.True(DateTime.UtcNow < deadline, "The package's worker did not join its invocation grid.");
+
+        var messaging = _messaging.CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("https://localhost") });
+        async Task<int> PostReadingAsync()
+        {
+            var posted = await messaging.PostAsync("/api/v1/Messages/Readings/s1", new StringContent("[{\"value\":21.5}]", Encoding.UTF8, "application/json"));
+            Assert.Equal(HttpStatusCode.Accepted, posted.StatusCode);
+            return (await web.GetFromJsonAsync<JsonElement>($"{modules}/Readings/sampleInstances"))[0].GetProperty("Count").GetInt32();
+        }
+        Assert.Equal(1, await PostReadingAsync());
+        var limits = new CacheBuilder<string, byte[]>("Limits", GridConnection.Connect($"bootstrapGateways=127.0.0.1:{_grid.Port}")).Build();
+        var set = await limits.SingleObjectInvokeAsync("s1", "set", new SmiRequestPayload { StringKey = "s1", Payload = "30"u8.ToArray() }.ToBytes());
+        Assert.Equal("30", Encoding.UTF8.GetString(SmiResponsePayload.ParseSmiResponsePayload(set.ResultObject).Payload!));
+
+        // The package's worker runs on for the module that is left.
+        Assert.Equal(HttpStatusCode.NoContent, (await web.DeleteAsync($"{modules}/Limits")).StatusCode);
+        Assert.Equal(2, await PostReadingAsync());
+        Assert.Equal(HttpStatusCode.NoContent, (await web.DeleteAsync($"{modules}/Readings")).StatusCode);
+    }
+
     /// <summary>Signs in as the administrator and uploads the Counter model with the twins c1 and c2; returns the client and the twins route.</summary>
     private async Task<(HttpClient Web, string Twins)> DeployCounterAsync()
     {
-        var web = _webService.CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("https://localhost") });
-        var login = await (await web.PostAsJsonAsync("/auth/loginpwd", new { Username = Admin, Password })).Content.ReadFromJsonAsync<JsonElement>();
-        web.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", login.GetProperty("access_token").GetString());
-        var org = (await web.GetFromJsonAsync<JsonElement>("/api/v1/Organization"))[0].GetProperty("organizationExternalId").GetString();
-        var dep = (await web.GetFromJsonAsync<JsonElement>($"/api/v1/Organization/{org}/Deployments"))[0].GetProperty("externalId").GetString();
-        var twins = $"/api/v1/Twins/{org}/{dep}";
+        var (web, deployment) = await SignInAsync();
+        var twins = $"/api/v1/Twins/{deployment}";
 
         using var zip = new MemoryStream();
         using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
@@ -150,6 +183,17 @@ public sealed class TwinEndToEndTests : IDisposable
         Assert.True(upload.StatusCode == HttpStatusCode.Created, await upload.Content.ReadAsStringAsync());
         Assert.Equal(2, (await web.GetFromJsonAsync<JsonElement>($"{twins}/Counter/instances")).GetArrayLength());
         return (web, twins);
+    }
+
+    /// <summary>Signs in as the administrator; returns the client and the on-premises "{org}/{deployment}".</summary>
+    private async Task<(HttpClient Web, string Deployment)> SignInAsync()
+    {
+        var web = _webService.CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("https://localhost") });
+        var login = await (await web.PostAsJsonAsync("/auth/loginpwd", new { Username = Admin, Password })).Content.ReadFromJsonAsync<JsonElement>();
+        web.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", login.GetProperty("access_token").GetString());
+        var org = (await web.GetFromJsonAsync<JsonElement>("/api/v1/Organization"))[0].GetProperty("organizationExternalId").GetString();
+        var dep = (await web.GetFromJsonAsync<JsonElement>($"/api/v1/Organization/{org}/Deployments"))[0].GetProperty("externalId").GetString();
+        return (web, $"{org}/{dep}");
     }
 
     /// <summary>Posts two messages that add 5 each to twin c1 through the messaging API.</summary>
