@@ -12,7 +12,9 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.IgHost;
 
 /// <summary>
 /// Reads the model name from the startup parameters 009 deploys the worker with, points the rules engine at
-/// the model's definition in the grid and registers the model's twins with 029's rule-based processor.
+/// the model's definition in the grid and registers the model's twins with 029's rule-based processor; a model
+/// whose definition has simulation rules is registered as a simulation module, so that 029's simulation processor
+/// runs them at each step of a simulation.
 /// </summary>
 internal class Startup(ModulePackage modulePackage) : IInvocationGridStartup
 {
@@ -25,7 +27,16 @@ internal class Startup(ModulePackage modulePackage) : IInvocationGridStartup
         RulesEngineEnvironmentStatics.ConnectionStringToCache = gridConnection.ConnectionString;
         RulesEngineEnvironmentStatics.ModelName = startupParams.ModelName;
 
-        modulePackage.AddRuleBasedDigitalTwinModule<RuleBasedDigitalTwinModel, RuleBasedTwinMessageProcessor>(startupParams.ModelName);
+        var definition = modulePackage.RulesEngineCache.Read(startupParams.ModelName).Value;
+        if (definition?.SimulationRules?.Count > 0)
+        {
+            modulePackage.IsRulesBasedModel = true;
+            modulePackage.AddSimulationModule<RuleBasedDigitalTwinModel, RuleBasedTwinSimulationProcessor, RuleBasedTwinMessageProcessor>(startupParams.ModelName);
+        }
+        else
+        {
+            modulePackage.AddRuleBasedDigitalTwinModule<RuleBasedDigitalTwinModel, RuleBasedTwinMessageProcessor>(startupParams.ModelName);
+        }
         logger.LogInformation("Rule model {ModelName} is running in invocation grid {IgName}.", startupParams.ModelName, igName);
     }
 }

@@ -787,11 +787,13 @@ public class ModulePackage
         where TSimulationProcessor : Aldator.Modules.DigitalTwin.Abstractions.SimulationProcessor<TDigitalTwinModel>
         where TMessageProcessor : Aldator.Modules.DigitalTwin.Abstractions.MessageProcessor<TDigitalTwinModel>
     {
-        // Simulation modules always use the default serializer and never change IsRulesBasedModel,
-        // so they follow the plain-model schema path below.
+        // Simulation modules never change IsRulesBasedModel. Plain models use the default serializer
+        // and reflection-built schemas; a rules-based model (the rules-engine worker sets the flag
+        // first) keeps the rule-based serializer and the schemas of its definition.
         var resolvedOptions = new DigitalTwinModuleOptionsBuilder<TDigitalTwinModel>().Build();
 
-        var digitalTwinCache = BuildModuleCache<TDigitalTwinModel>(modelName, DefaultModuleSerialization.Serialize<TDigitalTwinModel>, DefaultModuleSerialization.Deserialize<TDigitalTwinModel>);
+        var digitalTwinCache = !IsRulesBasedModel ? BuildModuleCache<TDigitalTwinModel>(modelName, DefaultModuleSerialization.Serialize<TDigitalTwinModel>, DefaultModuleSerialization.Deserialize<TDigitalTwinModel>)
+            : BuildModuleCache<TDigitalTwinModel>(modelName, RuleBasedModuleSerialization.Serialize<TDigitalTwinModel>, RuleBasedModuleSerialization.Deserialize<TDigitalTwinModel>);
         var metrics = _metricsManager.CreateDigitalTwinMetrics(modelName);
         var sharedModelDataAccessor = BuildSharedModelDataAccessor(modelName, Configuration);
         var timerManagerLogger = LoggerFactory.CreateLogger($"DigitalTwinTimerManager[{modelName}]");
@@ -838,14 +840,14 @@ public class ModulePackage
         });
 
         // Simulation models get only the widget and CSV schemas; no AI metadata entry is created.
-        var objectPropertyInfo = GetSydavanObjectPropertyInfo<TDigitalTwinModel>();
+        var objectPropertyInfo = !IsRulesBasedModel ? GetSydavanObjectPropertyInfo<TDigitalTwinModel>() : observer.BuildRulesBasedModelSchemaInfoForWidgetsAndCsv(modelName, false)!;
         var sydavanObjectInfoResponse = _sydavanObjectPropertyInfoCache.AddOrUpdate(modelName, objectPropertyInfo);
         if (sydavanObjectInfoResponse.Result != ServerResult.Added && sydavanObjectInfoResponse.Result != ServerResult.Updated)
         {
             throw new Exception($"Unexpected result writing object property info for module '{modelName}' with response: {sydavanObjectInfoResponse.Result}");
         }
 
-        var modelPropertyInfo = BuildModelPropertyInfoForCsv<TDigitalTwinModel>();
+        var modelPropertyInfo = !IsRulesBasedModel ? BuildModelPropertyInfoForCsv<TDigitalTwinModel>() : observer.BuildRulesBasedModelSchemaInfoForWidgetsAndCsv(modelName, true)!;
         sydavanObjectInfoResponse = _csvInitPropertyInfoCache.AddOrUpdate(modelName, modelPropertyInfo);
         if (sydavanObjectInfoResponse.Result != ServerResult.Added && sydavanObjectInfoResponse.Result != ServerResult.Updated)
         {

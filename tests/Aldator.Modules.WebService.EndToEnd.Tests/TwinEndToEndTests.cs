@@ -38,6 +38,17 @@ public sealed class TwinEndToEndTests : IDisposable
     }
     """;
 
+    /// <summary>The Counter model with a simulation rule that counts the steps of a run.</summary>
+    private const string TickingCounter = """
+    {
+      "ModelName": "Counter", "LanguageVersion": "2",
+      "InstancePropertyDefinitions": [ { "Name": "Id", "Type": "String" }, { "Name": "Model", "Type": "String" }, { "Name": "Count", "Type": "Number" }, { "Name": "Ticks", "Type": "Number" } ],
+      "MessagePropertiesDefinition": { "Incoming": [ { "Name": "Amount", "Type": "Number" } ] },
+      "MessageRules": [ { "Name": "Sum", "Text": "DO Count = Count + Incoming.Amount" } ],
+      "SimulationRules": [ { "Name": "Tick", "Text": "DO Ticks = Ticks + 1" } ]
+    }
+    """;
+
     public TwinEndToEndTests()
     {
         using (var rsa = RSA.Create(2048))
@@ -104,7 +115,7 @@ public sealed class TwinEndToEndTests : IDisposable
     [Fact]
     public async Task A_simulation_over_the_models_worker_steps_pauses_resumes_and_stops_and_messages_are_processed_after_it()
     {
-        var (web, twins) = await DeployCounterAsync();
+        var (web, twins) = await DeployCounterAsync(TickingCounter, "Id,Count,Ticks\nc1,1,0\nc2,2,0\n");
         var simulation = twins.Replace("/Twins/", "/Simulation/");
         var start = DateTimeOffset.UnixEpoch;
         var parameters = new { StartTime = start, EndTime = start.AddHours(1), TimeInterval = 1, TargetSpeedup = 10 };
@@ -122,15 +133,21 @@ public sealed class TwinEndToEndTests : IDisposable
         await CommandAsync("Pause");
         await CommandAsync("Resume");
         await CommandAsync("Stop");
-        Assert.Equal("Stopped", (await ReadAsync()).GetProperty("status").GetString());
+        var stopped = await ReadAsync();
+        Assert.Equal("Stopped", stopped.GetProperty("status").GetString());
+
+        // The model's simulation rule ran on each twin once at each step, from the start time to the last step.
+        var steps = (stopped.GetProperty("currentTime").GetDateTimeOffset() - start).TotalSeconds + 1;
+        foreach (var id in new[] { "c1", "c2" })
+            Assert.Equal(steps, (await web.GetFromJsonAsync<JsonElement>($"{twins}/Counter/instances/{id}")).GetProperty("Ticks").GetDouble());
 
         // Once the worker has stopped, it processes real messages again.
         await PostAmountsAsync();
         Assert.Equal(11, (await web.GetFromJsonAsync<JsonElement>($"{twins}/Counter/instances/c1")).GetProperty("Count").GetDouble());
     }
 
-    /// <summary>Signs in as the administrator and uploads the Counter model with the twins c1 and c2; returns the client and the twins route.</summary>
-    private async Task<(HttpClient Web, string Twins)> DeployCounterAsync()
+    /// <summary>Signs in as the administrator and uploads the Counter model (or the given definition) with the twins c1 and c2; returns the client and the twins route.</summary>
+    private async Task<(HttpClient Web, string Twins)> DeployCounterAsync(string definition = Counter, string csv = "Id,Count\nc1,1\nc2,2\n")
     {
         var web = _webService.CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("https://localhost") });
         var login = await (await web.PostAsJsonAsync("/auth/loginpwd", new { Username = Admin, Password })).Content.ReadFromJsonAsync<JsonElement>();
@@ -142,11 +159,11 @@ public sealed class TwinEndToEndTests : IDisposable
         using var zip = new MemoryStream();
         using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
         using (var writer = new StreamWriter(archive.CreateEntry("ModelDefinition-Counter.json").Open()))
-            writer.Write(Counter);
+            writer.Write(definition);
         var upload = await web.PostAsync(twins, new MultipartFormDataContent {
             { new StringContent("Counter"), "TwinDetails.ModelName" }, { new StringContent("Added"), "TwinDetails.Status" },
             { new ByteArrayContent(zip.ToArray()), "modelFile", "Counter.zip" },
-            { new ByteArrayContent(Encoding.UTF8.GetBytes("Id,Count\nc1,1\nc2,2\n")), "instanceCsvFile", "counters.csv" } });
+            { new ByteArrayContent(Encoding.UTF8.GetBytes(csv)), "instanceCsvFile", "counters.csv" } });
         Assert.True(upload.StatusCode == HttpStatusCode.Created, await upload.Content.ReadAsStringAsync());
         Assert.Equal(2, (await web.GetFromJsonAsync<JsonElement>($"{twins}/Counter/instances")).GetArrayLength());
         return (web, twins);
