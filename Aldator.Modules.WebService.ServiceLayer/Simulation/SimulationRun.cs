@@ -48,6 +48,9 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
 
         public SimulationShortParameters Parameters { get; }
 
+        /// <summary>Called once the run has stopped and its workers have reported the stop, however it ended.</summary>
+        public Action<SimulationRun>? Stopped { get; init; }
+
         /// <summary>The simulation time of the last step sent.</summary>
         public DateTimeOffset Current { get; private set; }
 
@@ -154,6 +157,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
             Status = SimulationStatus.Stopped;
             try { await RoundAsync(RunSimulationEventFlags.Stop, Current); }
             catch (ApplicationException ex) { _logger.LogWarning(ex, "The simulation was stopped without every worker's report."); }
+            Stopped?.Invoke(this);
         }
 
         /// <summary>Writes the merge object for a round, signals the workers and returns their merged reports.</summary>

@@ -6,6 +6,7 @@ using Aldator.Modules.Common;
 using Aldator.Modules.WebService.DataLayer.EfClasses;
 using Aldator.Modules.WebService.DataLayer.EfCode;
 using Aldator.Modules.WebService.ServiceLayer.Module;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
 namespace Aldator.Modules.WebService.ServiceLayer.Simulation
@@ -50,11 +51,13 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
         private static readonly ConcurrentDictionary<string, SimulationRun> Runs = new();
         private readonly DataContext _context;
         private readonly ILogger<SimulationService> _logger;
+        private readonly IServiceScopeFactory _scopes;
 
-        public SimulationService(DataContext context, ILogger<SimulationService> logger)
+        public SimulationService(DataContext context, ILogger<SimulationService> logger, IServiceScopeFactory scopes)
         {
             _context = context;
             _logger = logger;
+            _scopes = scopes;
         }
 
         public Task<SimulationParameters> GetSimulationParameters(string userId, ExternalDeploymentKey deploymentKey)
@@ -87,7 +90,12 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
                     var igNames = TwinModels(deployment.DeploymentId).Select(Constants.CreateModuleIGName).ToList();
                     if (igNames.Count == 0) throw new InvalidOperationException("No digital twin model is deployed to simulate.");
                     if (IsDeployed(grid, PlayerIgName)) igNames.Add(PlayerIgName);
-                    run = Runs[RunKey(deployment)] = new SimulationRun(grid, igNames, simulationParams, _logger);
+                    // A run that ends by itself (its end time, a worker's stop flag) is saved then, outside this request.
+                    var deploymentId = deployment.DeploymentId;
+                    run = Runs[RunKey(deployment)] = new SimulationRun(grid, igNames, simulationParams, _logger)
+                    {
+                        Stopped = stopped => { using var scope = _scopes.CreateScope(); Save(scope.ServiceProvider.GetRequiredService<DataContext>(), deploymentId, stopped); }
+                    };
                     await run.StartAsync();
                     break;
                 case SimulationCommand.Pause:
@@ -103,7 +111,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
                     await run.StopAsync();
                     break;
             }
-            Save(deployment.DeploymentId, run!);
+            Save(_context, deployment.DeploymentId, run!);
             return $"Simulation {commandName}: {run!.Status} at {run.Current.ToString("u", CultureInfo.InvariantCulture)}";
         }
 
@@ -119,14 +127,14 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
             catch (ObjectNotFoundException) { return false; }
         }
 
-        private void Save(int deploymentId, SimulationRun run)
+        private static void Save(DataContext context, int deploymentId, SimulationRun run)
         {
-            var sim = _context.Simulations.Where(s => s.DeploymentId == deploymentId).OrderByDescending(s => s.SimulationId).FirstOrDefault();
-            if (sim == null) _context.Simulations.Add(sim = new DataLayer.EfClasses.Simulation { DeploymentId = deploymentId });
+            var sim = context.Simulations.Where(s => s.DeploymentId == deploymentId).OrderByDescending(s => s.SimulationId).FirstOrDefault();
+            if (sim == null) context.Simulations.Add(sim = new DataLayer.EfClasses.Simulation { DeploymentId = deploymentId });
             var p = run.Parameters;
             sim.StartTime = p.StartTime; sim.EndTime = p.EndTime; sim.TimeInterval = p.TimeInterval; sim.TimeUnit = (int)p.TimeUnit;
             sim.TargetSpeedup = p.TargetSpeedup; sim.Status = (int)run.Status; sim.StopTime = run.Current;
-            _context.SaveChanges();
+            context.SaveChanges();
         }
     }
 }

@@ -7,6 +7,8 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
 using Aldator.Modules.WebService.Api;
+using Aldator.Modules.WebService.DataLayer.EfClasses;
+using Aldator.Modules.WebService.DataLayer.EfCode;
 using Aldator.Modules.WebService.ServiceLayer.Auth;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -140,6 +142,13 @@ public sealed class TwinEndToEndTests : IDisposable
         var steps = (stopped.GetProperty("currentTime").GetDateTimeOffset() - start).TotalSeconds + 1;
         foreach (var id in new[] { "c1", "c2" })
             Assert.Equal(steps, (await web.GetFromJsonAsync<JsonElement>($"{twins}/Counter/instances/{id}")).GetProperty("Ticks").GetDouble());
+
+        // A run that reaches its end time is saved as stopped, as a restarted 004 reads it.
+        parameters = parameters with { EndTime = start.AddSeconds(2), TargetSpeedup = 0 };
+        await CommandAsync("Start");
+        int Saved() { using var scope = _webService.Services.CreateScope(); return scope.ServiceProvider.GetRequiredService<DataContext>().Simulations.Single().Status; }
+        for (int i = 0; i < 100 && Saved() != (int)SimulationStatus.Stopped; i++) await Task.Delay(100);
+        Assert.Equal((int)SimulationStatus.Stopped, Saved());
 
         // Once the worker has stopped, it processes real messages again.
         await PostAmountsAsync();
