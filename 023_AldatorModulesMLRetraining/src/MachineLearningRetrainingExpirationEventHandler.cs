@@ -152,10 +152,11 @@ namespace Aldator.Modules.MLRetraining
                     }
                 }
 
-                // Then request a reload of the algorithms that were successfully retrained and stored:
+                // Then request a reload of the algorithms that were successfully retrained and stored, each from its own model:
                 if (storedIgNames.Count() > 0)
                 {
-                    MLRetrainingManager.SendMachineLearningAlgorithmReloadRequest(_connection, digitalTwinName, storedIgNames, _logger);
+                    foreach (var model in storedIgNames.GroupBy(k => k.Split("__")[0]))
+                        MLRetrainingManager.SendMachineLearningAlgorithmReloadRequest(_connection, model.Key, model.ToList(), _logger);
                 }
                 else
                 {

@@ -4,6 +4,7 @@ using System.IO.Compression;
 using Aldator.Client;
 using Aldator.Modules.Common;
 using Aldator.Modules.DigitalTwin.RulesEngine.Client;
+using Aldator.Modules.MachineLearning;
 using Aldator.Modules.WebService.DataLayer.EfClasses;
 using Aldator.Modules.WebService.DataLayer.EfCode;
 using Aldator.Modules.WebService.ServiceLayer.Module;
@@ -197,6 +198,14 @@ namespace Aldator.Modules.WebService.ServiceLayer.Twin
             {
                 var config = ModuleService.ConfigOf(module);
                 var (algorithms, hasSimulationRules) = await DeploymentManager.AddRulesBasedModelToCacheAsync(model.FileContents, module.Name, grid, _logger);
+                // An algorithm uploaded beside the model goes to the grid with its retraining settings, as the algorithm upload route's does.
+                foreach (var ml in module.ResourceFiles.Where(f => f.ResourceFileType == ResourceFileType.MachineLearningAlgorithm))
+                {
+                    var settings = CamelCaseJsonSerialization.Deserialize<MachineLearningAlgorithmRetrainingSettings>(ml.Parameters!);
+                    await AnomalyDetectionManager.GetAlgoRetrainingSettingsCache(grid).AddOrUpdateAsync(MachineLearningTrainedAlgorithmInfo.GetStoreKey(module.Name, settings.AlgorithmReferenceName), settings);
+                    AnomalyDetectionManager.AddCodeBasedAlgorithmFileAndMetadataToStore(module.Name, grid.ConnectionString, new MemoryStream(ml.FileContents), _logger);
+                    algorithms.Add(settings.AlgorithmReferenceName);
+                }
                 config.MachineLearningAlgorithms = algorithms;
                 await ModuleConfigs.GetCache(grid).AddOrUpdateAsync(module.Name, config);
                 await DeploymentManager.StartRulesEngineModel(grid, module.Name, hasSimulationRules, _logger);

@@ -27,7 +27,7 @@ public class ContinuousMachineLearningTests : IDisposable
 
     public void Dispose() => _d.Dispose();
 
-    private static readonly List<MachineLearningColumnMapping> Mappings = new()
+    internal static readonly List<MachineLearningColumnMapping> Mappings = new()
     {
         new() { ColumnName = "Temperature", ColumnPositionInFile = 0, InternalIndex = 1 },
         new() { ColumnName = "Anomaly", ColumnPositionInFile = 1, InternalIndex = -1 },
@@ -35,6 +35,14 @@ public class ContinuousMachineLearningTests : IDisposable
 
     /// <summary>Trains a small detector and stores it as a rule model's deployment does.</summary>
     private async Task StoreTrainedAlgorithmAsync()
+    {
+        var info = new MachineLearningTrainedAlgorithmInfo { ReferenceName = "HeatDetector", DigitalTwinModelName = "Thermostat", AlgorithmType = BinaryClassificationAlgorithm.FastTree, ColumnMappings = Mappings };
+        var settings = new MachineLearningAlgorithmRetrainingSettings { DigitalTwinModelName = "Thermostat", AlgorithmReferenceName = "HeatDetector", AlgorithmType = BinaryClassificationAlgorithm.FastTree };
+        await AnomalyDetectionManager.AddRuleBasedAlgorithmAndMetadataToStore("Thermostat", _d.Grid.ConnectionString, info, settings, await TrainAsync(), null);
+    }
+
+    /// <summary>A FastTree detector of Temperature: readings above 5 are anomalies.</summary>
+    internal static async Task<byte[]> TrainAsync()
     {
         var lines = new List<string> { "Temperature,Anomaly" };
         for (int i = 0; i < 200; i++) lines.Add(string.Join(",", (i % 4 == 0 ? 6 + i % 3 : 1 + i % 3).ToString(CultureInfo.InvariantCulture), i % 4 == 0));
@@ -45,10 +53,7 @@ public class ContinuousMachineLearningTests : IDisposable
             var exclude = BinaryClassificationAlgorithms.GetAvailableAlgorithms().Where(a => a != BinaryClassificationAlgorithm.FastTree).ToList();
             var results = await BinaryClassificationExperimentManager.RunManualExperiment("Readings", exclude, path, 60, 2, Mappings, (_, _) => { }, _ => { });
             var model = results[nameof(BinaryClassificationAlgorithm.FastTree)].PredictionModel;
-            var info = new MachineLearningTrainedAlgorithmInfo { ReferenceName = "HeatDetector", DigitalTwinModelName = "Thermostat", AlgorithmType = BinaryClassificationAlgorithm.FastTree, ColumnMappings = Mappings };
-            var settings = new MachineLearningAlgorithmRetrainingSettings { DigitalTwinModelName = "Thermostat", AlgorithmReferenceName = "HeatDetector", AlgorithmType = BinaryClassificationAlgorithm.FastTree };
-            await AnomalyDetectionManager.AddRuleBasedAlgorithmAndMetadataToStore("Thermostat", _d.Grid.ConnectionString, info, settings,
-                model.GetAlgorithmAsMemoryStream(model.Transformer).ToArray(), null);
+            return model.GetAlgorithmAsMemoryStream(model.Transformer).ToArray();
         }
         finally
         {

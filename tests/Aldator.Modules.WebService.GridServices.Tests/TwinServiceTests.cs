@@ -1,6 +1,7 @@
 using System.IO.Compression;
 using System.Text;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using Aldator.Modules.Abstractions;
 using Aldator.Modules.Common;
 using Aldator.Modules.DigitalTwin.RulesEngine.Tests;
@@ -33,11 +34,27 @@ public class TwinServiceTests
         using var ctx = f.NewContext();
         var twins = new TwinService(ctx, NullLogger<TwinService>.Instance);
         var csv = new ResourceFile { Filename = "t.csv", ResourceFileType = ResourceFileType.InstanceCsv,
-            FileContents = Encoding.UTF8.GetBytes("Id,Temperature\nt1,21\nt2,22\n") };
+            FileContents = Encoding.UTF8.GetBytes("Id,Temperature,Hot\nt1,21,false\nt2,22,false\n") };
+
+        // The model predicts with an algorithm uploaded beside it: its metadata and trained algorithm, with retraining settings, as 004 keeps them.
+        var model = JsonNode.Parse(ThermostatModel.Json)!;
+        model["InstancePropertyDefinitions"]!.AsArray().Add(new JsonObject { ["Name"] = "Hot", ["Type"] = "Boolean" });
+        model["MessageRules"]!.AsArray().Add(new JsonObject { ["Name"] = "Predict", ["Text"] = "DO Hot = GET_ANOMALY_PREDICTION(\"Readings\")" });
+        model["DataCollectionAnomalyDetectionDefinitions"] = new JsonArray(new JsonObject { ["DataCollectionName"] = "Readings", ["MachineLearningAlgorithmReferenceName"] = "HeatDetector" });
+        using var algorithm = new MemoryStream();
+        using (var archive = new ZipArchive(algorithm, ZipArchiveMode.Create, true))
+        {
+            using (var writer = new StreamWriter(archive.CreateEntry("HeatDetector.json").Open()))
+                writer.Write(JsonSerializer.Serialize(new MachineLearningTrainedAlgorithmInfo { ReferenceName = "HeatDetector", AlgorithmType = BinaryClassificationAlgorithm.FastTree, ColumnMappings = ContinuousMachineLearningTests.Mappings }));
+            using var entry = archive.CreateEntry("HeatDetector.zip").Open();
+            entry.Write(await ContinuousMachineLearningTests.TrainAsync());
+        }
+        var ml = new ResourceFile { Filename = "HeatDetector.zip", ResourceFileType = ResourceFileType.MachineLearningAlgorithm, FileContents = algorithm.ToArray(),
+            Parameters = CamelCaseJsonSerialization.Serialize(new MachineLearningAlgorithmRetrainingSettings { DigitalTwinModelName = "Thermostat", AlgorithmReferenceName = "HeatDetector" }) };
 
         var worker = f.RunRulesEngineWorkerWhenDeployedAsync("Thermostat");
         await twins.AddNewTwinModel(GridFixture.User, f.Key, new TwinDetails { ModelName = "Thermostat", Status = ModuleStatus.Added },
-            ModelZip(ThermostatModel.Json), csv, null, "", "", 0, 0);
+            ModelZip(model.ToJsonString()), csv, ml, "", "", 0, 0);
         await worker;
 
         Assert.Equal(ModuleStatus.Deployed, Assert.Single(twins.GetTwinModelDetails(GridFixture.User, f.Key)).Status);
@@ -49,6 +66,7 @@ public class TwinServiceTests
             [Encoding.UTF8.GetBytes("{\"Properties\":{\"Temp\":{\"Type\":\"Number\",\"Value\":\"31.5\"}}}")], 0);
         var t1 = (Newtonsoft.Json.Linq.JToken)(await instances.GetAsync(GridFixture.User, f.Key, "t1")).Module!;
         Assert.Equal(31.5, (double)t1["Temperature"]!);
+        Assert.True((bool)t1["Hot"]!);
 
         var fields = await new ModuleSchemaService(ctx).GetPropertiesAsync(GridFixture.User, f.Key, "Thermostat");
         Assert.Contains("Temperature", fields.Keys);
