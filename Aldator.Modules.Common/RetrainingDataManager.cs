@@ -82,7 +82,10 @@ public class RetrainingDataManager
         return all.Where(d => d.Timestamp > since).ToList();
     }
 
-    /// <summary>Stores a retrained algorithm's bytes in place of the old ones.</summary>
+    /// <summary>
+    /// Stores a retrained algorithm's bytes in place of the old ones, and its settings' time of
+    /// last update, so that the next retraining takes only the data reported after this one.
+    /// </summary>
     public async Task<bool> SaveRetrainedAlgorithm(string digitalTwinModelName, string algorithmReferenceName, MemoryStream algorithm)
     {
         if (_conn == null)
@@ -93,6 +96,18 @@ public class RetrainingDataManager
         var key = MachineLearningTrainedAlgorithmInfo.GetStoreKey(digitalTwinModelName, algorithmReferenceName);
         var cache = new CacheBuilder<string, byte[]>(Constants.MachineLearningAlgorithmsNamespace, _conn).Build();
         var result = await cache.AddOrUpdateAsync(key, algorithm.ToArray()).ConfigureAwait(false);
-        return result.Result == ServerResult.Added || result.Result == ServerResult.Updated;
+        if (result.Result != ServerResult.Added && result.Result != ServerResult.Updated) return false;
+
+        var settingsCache = new CacheBuilder<string, MachineLearningAlgorithmRetrainingSettings>(Constants.MachineLearningRetrainingSettingsNamespace, _conn)
+            .SetSerialization(CamelCaseJsonSerialization.Serialize, CamelCaseJsonSerialization.Deserialize<MachineLearningAlgorithmRetrainingSettings>)
+            .Build();
+        var settings = await settingsCache.ReadAsync(key).ConfigureAwait(false);
+        if (settings.Result != ServerResult.Retrieved)
+        {
+            _logger.LogError("The retraining settings of {Key} could not be read: {Result}", key, settings.Result);
+            return false;
+        }
+        settings.Value.TimeOfLastUpdate = DateTimeOffset.UtcNow;
+        return (await settingsCache.UpdateAsync(key, settings.Value).ConfigureAwait(false)).Result == ServerResult.Updated;
     }
 }

@@ -67,15 +67,15 @@ public class RetrainingWorkerTests
             ReferenceName = "HeatDetector", DigitalTwinModelName = "Thermostat",
             AlgorithmType = BinaryClassificationAlgorithm.LbfgsLogisticRegression, ColumnMappings = Mappings,
         };
-        MachineLearningAlgorithmRetrainingSettings Settings(string algorithm, RetrainingLevel level) => new()
+        MachineLearningAlgorithmRetrainingSettings Settings(string model, string algorithm, RetrainingLevel level) => new()
         {
-            DigitalTwinModelName = "Thermostat", AlgorithmReferenceName = algorithm, AlgorithmType = BinaryClassificationAlgorithm.LbfgsLogisticRegression,
+            DigitalTwinModelName = model, AlgorithmReferenceName = algorithm, AlgorithmType = BinaryClassificationAlgorithm.LbfgsLogisticRegression,
             AutoRetrainingLevel = level, MinimumNumberOfDataPointsForRetraining = 20, TimeOfLastUpdate = DateTimeOffset.UtcNow.AddDays(-1),
         };
         byte[] trained = await TrainAsync();
-        await AnomalyDetectionManager.AddRuleBasedAlgorithmAndMetadataToStore("Thermostat", connectionString, info, Settings("HeatDetector", RetrainingLevel.Immediate), trained, null);
-        info.ReferenceName = "Gatherer";
-        await AnomalyDetectionManager.AddRuleBasedAlgorithmAndMetadataToStore("Thermostat", connectionString, info, Settings("Gatherer", RetrainingLevel.GatherDataOnly), trained, null);
+        await AnomalyDetectionManager.AddRuleBasedAlgorithmAndMetadataToStore("Thermostat", connectionString, info, Settings("Thermostat", "HeatDetector", RetrainingLevel.Immediate), trained, null);
+        (info.ReferenceName, info.DigitalTwinModelName) = ("Gatherer", "Boiler");
+        await AnomalyDetectionManager.AddRuleBasedAlgorithmAndMetadataToStore("Boiler", connectionString, info, Settings("Boiler", "Gatherer", RetrainingLevel.GatherDataOnly), trained, null);
 
         // New data reported by the twins since the last training.
         var data = new RetrainingDataManager(connectionString, NullLogger.Instance);
@@ -83,11 +83,13 @@ public class RetrainingWorkerTests
         {
             var point = new RetrainingData { Values = [i % 2 == 0 ? 8f : 2f, 1f], IsAnomaly = i % 2 == 0 };
             await data.AddDataAsync("Thermostat", "HeatDetector", point);
-            await data.AddDataAsync("Thermostat", "Gatherer", point);
+            await data.AddDataAsync("Boiler", "Gatherer", point);
         }
 
         var recorder = new ReloadRecorder(conn);
         ServiceEvents.SetInvokeOnceHandler(Constants.CreateModuleIGName("Thermostat").ToInvocationGridId(), "Reload ML Algorithm", recorder);
+        var boiler = new ReloadRecorder(conn);
+        ServiceEvents.SetInvokeOnceHandler(Constants.CreateModuleIGName("Boiler").ToInvocationGridId(), "Reload ML Algorithm", boiler);
 
         new Startup().Configure(conn, NullLogger.Instance, Array.Empty<byte>(), "__ML_Retraining_IgWorker");
 
@@ -104,6 +106,11 @@ public class RetrainingWorkerTests
         Assert.Equal("Thermostat__HeatDetector", recorder.Requests.First());
         var stored = await AnomalyDetectionManager.GetAlgoContentCache(conn).ReadAsync("Thermostat__HeatDetector");
         Assert.NotEqual(trained, stored.Value);
+
+        // The timer expires again every 200 ms: without new data nothing is retrained, and the other model is asked nothing.
+        await Task.Delay(2000);
+        Assert.Single(recorder.Requests);
+        Assert.Empty(boiler.Requests);
     }
 
     private static async Task<bool> Eventually(Func<Task<bool>> condition)
