@@ -165,6 +165,7 @@ public class GridServicesHttpTests
         var settings = new { DigitalTwinModelName = "Boiler", AlgorithmReferenceName = "Overheat", AlgorithmType = "FastTree", AutoRetrainingLevel = "Immediate", MinimumNumberOfDataPointsForRetraining = 50 };
         Assert.Equal(HttpStatusCode.OK, (await admin.PutAsJsonAsync($"{url}/retrainingSettings/Boiler/Overheat", settings)).StatusCode);
         Assert.Equal(HttpStatusCode.BadRequest, (await admin.PutAsJsonAsync($"{url}/retrainingSettings/Boiler/Overheat", settings with { AlgorithmType = "TensorFlowModel" })).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await admin.PutAsJsonAsync($"{url}/retrainingSettings/Boiler/Underheat", settings with { AlgorithmReferenceName = "Underheat" })).StatusCode);
         var listed = Assert.Single((await admin.GetFromJsonAsync<JsonElement>($"{url}/algorithms/Boiler")).EnumerateArray());
         Assert.Equal(50, listed.GetProperty("minimumNumberOfDataPointsForRetraining").GetInt32());
 

@@ -194,6 +194,11 @@ namespace Aldator.Modules.WebService.Api.Controllers
                     return StatusCode(StatusCodes.Status500InternalServerError);
                 }
             }
+            catch (KeyNotFoundException ex)
+            {
+                _logger.LogWarning(ex, "User {0} attempted to update a nonexistent setting: {1}/{2}", userId, modelName, algorithmReferenceName);
+                return NotFound();
+            }
             catch (InvalidOperationException ex)
             {
                 _logger.LogWarning(ex, "User {0} was forbidden from adding retraining settings for ML algorithm {1}",
