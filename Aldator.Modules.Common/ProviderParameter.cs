@@ -15,7 +15,7 @@ public class ProviderParameter
 
     public string Description { get; set; } = string.Empty;
 
-    /// <summary>The settings of a definition class: text settings without a nullable mark must be given; flags, numbers, choices and nullable ones may be left out.</summary>
+    /// <summary>The settings of a definition class: text settings (strings and URLs) without a nullable mark must be given; flags, numbers, choices and nullable ones may be left out.</summary>
     internal static IEnumerable<ProviderParameter> Describe(Type definition)
     {
         var nullability = new NullabilityInfoContext();
@@ -26,7 +26,7 @@ public class ProviderParameter
             {
                 Name = JsonNamingPolicy.CamelCase.ConvertName(p.Name),
                 Type = type.IsEnum ? "enum" : type == typeof(bool) ? "bool" : type == typeof(int) ? "int" : "string",
-                Required = p.PropertyType == typeof(string) && nullability.Create(p).WriteState == NullabilityState.NotNull,
+                Required = !p.PropertyType.IsValueType && nullability.Create(p).WriteState == NullabilityState.NotNull,
                 Description = p.GetCustomAttribute<DescriptionAttribute>()?.Description ?? string.Empty
             };
         }).ToList();

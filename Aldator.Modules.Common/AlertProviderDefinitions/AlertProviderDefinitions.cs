@@ -45,4 +45,6 @@ public static class AlertProviderStatics
 
     public static IEnumerable<ProviderParameter> GetProviderParameters(string providerType) =>
         ProviderParameter.Describe(_definitions[providerType]);
+
+    public static Type GetProviderDefinitionType(string providerType) => _definitions[providerType];
 }

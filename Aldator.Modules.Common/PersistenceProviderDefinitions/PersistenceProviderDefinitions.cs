@@ -78,7 +78,7 @@ public class AzureDigitalTwinsPersistenceProviderDefinition
     public string ClientSecret { get; set; } = string.Empty;
 
     [Description("The URL of the Azure Digital Twins instance.")]
-    public Uri? EndpointUrl { get; set; }
+    public Uri EndpointUrl { get; set; } = null!;
 
     [Description("The least time between two writes of a twin, in milliseconds.")]
     public int PersistenceIntervalMilliseconds { get; set; }
@@ -103,4 +103,6 @@ public static class PersistenceProviderStatics
 
     public static IEnumerable<ProviderParameter> GetProviderParameters(string providerType) =>
         ProviderParameter.Describe(_definitions[providerType]);
+
+    public static Type GetProviderDefinitionType(string providerType) => _definitions[providerType];
 }

@@ -2,6 +2,7 @@ using Aldator.Client;
 using Aldator.Modules.WebService.DataLayer.EfCode;
 using Aldator.Modules.WebService.ServiceLayer.Connection;
 using Aldator.Modules.WebService.ServiceLayer.Module;
+using Aldator.Modules.WebService.ServiceLayer.Providers;
 using Aldator.Modules.WebService.ServiceLayer.Twin;
 using Microsoft.EntityFrameworkCore;
 
@@ -76,8 +77,8 @@ namespace Aldator.Modules.WebService.ServiceLayer.Deployment
 
     /// <summary>
     /// Checks a deployment against its data grid: the deployment must exist for the user and have a connection string,
-    /// and the grid must answer (AldatorServiceUnavailableException otherwise). Then deploys its modules, twin models and
-    /// connections to the grid again.
+    /// and the grid must answer (AldatorServiceUnavailableException otherwise). Then writes its providers to the grid again
+    /// and deploys its modules, twin models and connections, whose workers read the providers when they start.
     /// </summary>
     public class DeploymentAdministrationService : IDeploymentAdministrationService
     {
@@ -85,13 +86,15 @@ namespace Aldator.Modules.WebService.ServiceLayer.Deployment
         private readonly IModuleService _modules;
         private readonly ITwinService _twins;
         private readonly IConnectionService _connections;
+        private readonly IProviderService _providers;
 
-        public DeploymentAdministrationService(DataContext context, IModuleService modules, ITwinService twins, IConnectionService connections)
+        public DeploymentAdministrationService(DataContext context, IModuleService modules, ITwinService twins, IConnectionService connections, IProviderService providers)
         {
             _context = context;
             _modules = modules;
             _twins = twins;
             _connections = connections;
+            _providers = providers;
         }
 
         public async Task ValidateAndResyncDeploymentComponents(string userId, ExternalDeploymentKey key)
@@ -101,6 +104,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Deployment
                 throw new ApplicationException($"Deployment {deployment.Name} has no data grid connection string.");
             }
             await GridConnection.ConnectAsync(deployment.AldatorConnectionString);
+            await _providers.DeployAllProviders(userId, key);
             await _modules.DeployAllModules(userId, key);
             await _twins.DeployAllTwins(userId, key);
             await _connections.DeployAllConnections(userId, key);

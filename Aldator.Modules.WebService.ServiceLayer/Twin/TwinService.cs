@@ -75,14 +75,15 @@ namespace Aldator.Modules.WebService.ServiceLayer.Twin
             var deployment = _context.GetDeployment(userId, deploymentKey);
             if (_context.Modules.Any(m => m.DeploymentId == deployment.DeploymentId && m.Name == twinDetails.ModelName))
                 throw new DuplicateNameException($"A model or module named {twinDetails.ModelName} already exists.");
-            Validate(model.FileContents, twinDetails.ModelName);
+            var definition = Validate(model.FileContents, twinDetails.ModelName);
 
             var config = new ModuleConfig
             {
                 AlertProviderName = string.IsNullOrEmpty(alertProviderName) ? null : alertProviderName,
                 PersistenceProviderName = string.IsNullOrEmpty(persistenceProviderName) ? null : persistenceProviderName,
                 BackingStorePolicy = (BackingStorePolicy)backingStorePolicy,
-                WriteBehindIntervalSecs = writeBehindIntervalSecs
+                WriteBehindIntervalSecs = writeBehindIntervalSecs,
+                AzureDigitalTwinModelIdentifier = string.IsNullOrEmpty(definition.AzureDigitalTwinModelName) ? null : definition.AzureDigitalTwinModelName
             };
             var module = new ModuleEntity
             {
@@ -161,8 +162,8 @@ namespace Aldator.Modules.WebService.ServiceLayer.Twin
                 .SingleOrDefault(m => m.DeploymentId == deployment.DeploymentId && m.Name == name && m.ModuleType == ModuleKinds.DigitalTwin)
             ?? throw new KeyNotFoundException($"There is no digital twin model named {name}.");
 
-        /// <summary>A model whose definition is missing or whose rules do not parse is refused before anything is stored.</summary>
-        private static void Validate(byte[] zip, string modelName)
+        /// <summary>A model whose definition is missing or whose rules do not parse is refused before anything is stored; returns the definition.</summary>
+        private static Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel.RuleBasedModelDefinition Validate(byte[] zip, string modelName)
         {
             string json;
             try
@@ -177,10 +178,11 @@ namespace Aldator.Modules.WebService.ServiceLayer.Twin
             {
                 throw new ApplicationException("The model file is not a zip archive.", ex);
             }
+            Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel.RuleBasedModelDefinition definition;
             List<Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.ValidationError> errors;
             try
             {
-                errors = DeploymentManager.DeserializeAndValidateModel(json).Errors;
+                (definition, errors) = DeploymentManager.DeserializeAndValidateModel(json);
             }
             catch (Exception ex) when (ex is Newtonsoft.Json.JsonException || ex is NullReferenceException)
             {
@@ -188,6 +190,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Twin
             }
             if (errors.Count > 0)
                 throw new ApplicationException("The model is not valid: " + string.Join(". ", errors.Select(e => string.IsNullOrEmpty(e.RuleName) ? e.ErrorMessage : e.RuleName + ": " + e.ErrorMessage)));
+            return definition;
         }
 
         private async Task StartModelAsync(GridConnection grid, ModuleEntity module, bool loadInstances)

@@ -80,14 +80,19 @@ public sealed class TwinEndToEndTests : IDisposable
         var c1 = await web.GetFromJsonAsync<JsonElement>($"{twins}/Counter/instances/c1");
         Assert.Equal(11, c1.GetProperty("Count").GetDouble());
 
-        // The grid restarts empty (here a new one, which the deployment and the messaging API are pointed at): resync deploys the
-        // model again, its worker joins, and a message creates a twin.
+        // The grid restarts empty (here a new one, which the deployment and the messaging API are pointed at): resync writes the
+        // providers back and deploys the model again, its worker joins, and a message creates a twin.
         var deployment = twins.Replace("/Twins/", "/Deployments/");
+        Assert.Equal(HttpStatusCode.Created, (await web.PostAsync(twins.Replace("/Twins/", "/Connections/"), new MultipartFormDataContent {
+            { new StringContent("store"), "ConnectionName" }, { new StringContent("SQLite"), "Type" }, { new StringContent("Deployed"), "Status" },
+            { new StringContent("Data Source=" + Path.Combine(_folder, "store.db")), "parameters[connectionString]" } })).StatusCode);
         _grid.Dispose();
         _grid = StateServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "IgBootstrapper.dll"));
         var moved = await web.PutAsJsonAsync($"{deployment}/ConnectionString", new { IpAddresses = new[] { "127.0.0.1" }, Port = _grid.Port });
         Assert.Equal(HttpStatusCode.Accepted, moved.StatusCode);
         Assert.Equal(HttpStatusCode.NoContent, (await web.PostAsync($"{deployment}/resync", null)).StatusCode);
+        var providers = Aldator.Modules.Common.ProviderDirectory.GetCache(Aldator.Client.GridConnection.Connect($"bootstrapGateways=127.0.0.1:{_grid.Port}"));
+        Assert.Equal("store", Assert.Single((await providers.ReadAsync(Aldator.Modules.Common.Constants.PersistenceProviderDirectoryKey)).Value).Name);
         bool Joined() { lock (_grid.Grid.Sync) return _grid.Grid.ServiceLog.Any(l => l.Contains("joined IG '__aldator_module_IG_Counter'")); }
         for (var deadline = DateTime.UtcNow.AddSeconds(60); !Joined(); await Task.Delay(250))
             Assert.True(DateTime.UtcNow < deadline, "The model's worker did not join the restarted grid.");

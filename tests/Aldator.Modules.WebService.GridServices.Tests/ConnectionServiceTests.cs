@@ -38,6 +38,16 @@ public class ConnectionServiceTests
         Assert.Equal("Data Source=x.db", definition.ConnectionString);
         Assert.True(definition.CreateTableIfMissing);
 
+        // Each setting as its definition declares it, read as the module host reads a definition (no enum names); the type as spelled there.
+        await providers.AddProviderAsync(u, f.Key, new ConnectionDetails { ConnectionName = "table", Type = "dynamo db",
+            Parameters = { ["tableName"] = "2024", ["billingMode"] = "Provisioned" } });
+        directory = (await ProviderDirectory.GetCache(f.Grid).ReadAsync(Constants.PersistenceProviderDirectoryKey)).Value;
+        Assert.Equal("Dynamo DB", Assert.Single(directory, p => p.Name == "table").Type);
+        var dynamo = System.Text.Json.JsonSerializer.Deserialize<Aldator.Modules.Common.PersistenceProviderDefinitions.DynamoDbPersistenceProviderDefinition>(
+            (await ProviderDefinitions.GetCache(f.Grid, ProviderType.Persistence).ReadAsync("table")).Value, new System.Text.Json.JsonSerializerOptions { PropertyNamingPolicy = System.Text.Json.JsonNamingPolicy.CamelCase })!;
+        Assert.Equal(("2024", Aldator.Modules.Common.PersistenceProviderDefinitions.DynamoDbBillingMode.Provisioned), (dynamo.TableName, dynamo.BillingMode));
+        await providers.DeleteProviderAsync(u, f.Key, providers.GetProviderByName(u, f.Key, "table")!);
+
         await connections.AddNewConnection(u, f.Key, new ConnectionDetails { ConnectionName = "feed", Type = "Kafka", Status = ConnectionStatus.Deployed,
             Parameters = { ["Bootstrap Servers"] = "127.0.0.1:9092" } });
         await Assert.ThrowsAsync<DuplicateNameException>(() => connections.AddNewConnection(u, f.Key, new ConnectionDetails { ConnectionName = "feed", Type = "Kafka" }));

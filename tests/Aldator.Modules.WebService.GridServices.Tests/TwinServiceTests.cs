@@ -37,8 +37,10 @@ public class TwinServiceTests
 
         var worker = f.RunRulesEngineWorkerWhenDeployedAsync("Thermostat");
         await twins.AddNewTwinModel(GridFixture.User, f.Key, new TwinDetails { ModelName = "Thermostat", Status = ModuleStatus.Added },
-            ModelZip(ThermostatModel.Json), csv, null, "", "", 0, 0);
+            ModelZip(ThermostatModel.Json.Replace("\"LanguageVersion\"", "\"AzureDigitalTwinModelName\": \"dtmi:example:Thermostat;1\", \"LanguageVersion\"")), csv, null, "", "", 0, 0);
         await worker;
+        // The module host's Azure Digital Twins provider takes the model id from the module configuration.
+        Assert.Equal("dtmi:example:Thermostat;1", (await ModuleConfigs.GetCache(f.Grid).ReadAsync("Thermostat")).Value.AzureDigitalTwinModelIdentifier);
 
         Assert.Equal(ModuleStatus.Deployed, Assert.Single(twins.GetTwinModelDetails(GridFixture.User, f.Key)).Status);
         var instances = new ModuleInstanceServiceFactory(ctx).GetService("Thermostat");

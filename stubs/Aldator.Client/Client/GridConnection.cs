@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Threading.Tasks;
 using GridWire;
@@ -86,8 +87,17 @@ namespace Aldator.Client
             WireConnection c = null;
             try
             {
-                if (!_pool.TryTake(out c)) c = new WireConnection(Host, Port);
-                string[] reply = c.Call(tokens);
+                bool pooled = _pool.TryTake(out c);
+                if (!pooled) c = new WireConnection(Host, Port);
+                string[] reply;
+                try { reply = c.Call(tokens); }
+                catch (IOException) when (pooled)
+                {
+                    // The server closed the pooled socket (it restarted): the call goes on a new one.
+                    c.Dispose();
+                    c = new WireConnection(Host, Port);
+                    reply = c.Call(tokens);
+                }
                 _pool.Add(c);
                 return CheckError(reply);
             }
@@ -103,8 +113,16 @@ namespace Aldator.Client
             WireConnection c = null;
             try
             {
-                if (!_pool.TryTake(out c)) c = new WireConnection(Host, Port);
-                string[] reply = await c.CallAsync(tokens).ConfigureAwait(false);
+                bool pooled = _pool.TryTake(out c);
+                if (!pooled) c = new WireConnection(Host, Port);
+                string[] reply;
+                try { reply = await c.CallAsync(tokens).ConfigureAwait(false); }
+                catch (IOException) when (pooled)
+                {
+                    c.Dispose();
+                    c = new WireConnection(Host, Port);
+                    reply = await c.CallAsync(tokens).ConfigureAwait(false);
+                }
                 _pool.Add(c);
                 return CheckError(reply);
             }
