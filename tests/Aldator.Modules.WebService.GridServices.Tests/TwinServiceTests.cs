@@ -41,6 +41,7 @@ public class TwinServiceTests
         model["InstancePropertyDefinitions"]!.AsArray().Add(new JsonObject { ["Name"] = "Hot", ["Type"] = "Boolean" });
         model["MessageRules"]!.AsArray().Add(new JsonObject { ["Name"] = "Predict", ["Text"] = "DO Hot = GET_ANOMALY_PREDICTION(\"Readings\")" });
         model["DataCollectionAnomalyDetectionDefinitions"] = new JsonArray(new JsonObject { ["DataCollectionName"] = "Readings", ["MachineLearningAlgorithmReferenceName"] = "HeatDetector" });
+        model["AzureDigitalTwinModelName"] = "dtmi:example:Thermostat;1";
         using var algorithm = new MemoryStream();
         using (var archive = new ZipArchive(algorithm, ZipArchiveMode.Create, true))
         {
@@ -56,6 +57,8 @@ public class TwinServiceTests
         await twins.AddNewTwinModel(GridFixture.User, f.Key, new TwinDetails { ModelName = "Thermostat", Status = ModuleStatus.Added },
             ModelZip(model.ToJsonString()), csv, ml, "", "", 0, 0);
         await worker;
+        // The module host's Azure Digital Twins provider takes the model id from the module configuration.
+        Assert.Equal("dtmi:example:Thermostat;1", (await ModuleConfigs.GetCache(f.Grid).ReadAsync("Thermostat")).Value.AzureDigitalTwinModelIdentifier);
 
         Assert.Equal(ModuleStatus.Deployed, Assert.Single(twins.GetTwinModelDetails(GridFixture.User, f.Key)).Status);
         var instances = new ModuleInstanceServiceFactory(ctx).GetService("Thermostat");
