@@ -247,7 +247,7 @@ namespace DevExpress.XtraEditors
             MinimizeBox = MaximizeBox = ShowInTaskbar = false;
             AutoSize = true;
             AutoSizeMode = AutoSizeMode.GrowAndShrink;
-            var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, Padding = new Padding(12) };
+            var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, WrapContents = false, AutoSize = true, Padding = new Padding(12) };
             panel.Controls.Add(new Label { Text = text, AutoSize = true, MaximumSize = new Size(480, 0) });
             var row = new FlowLayoutPanel { AutoSize = true, FlowDirection = FlowDirection.RightToLeft, Anchor = AnchorStyles.Right };
             DialogResult[] results;
