@@ -11,7 +11,8 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common
     /// <summary>
     /// Cache serialization of rule-based twins: the JSON of RuleBasedDigitalTwinModel.SerializeToJson
     /// (Id, Model, one member per instance property, event lists and anomaly data points). Reading
-    /// also accepts a partial object, such as the one a client sends to create a twin.
+    /// also accepts a partial object, such as the one a client sends to create a twin: the defined
+    /// properties it lacks take their initial values.
     /// </summary>
     public static class RuleBasedModuleSerialization
     {
@@ -65,6 +66,15 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common
 
             var twin = new RuleBasedDigitalTwinModel();
             twin.DeserializeFromJson(id, modelName, eventLists, dataPoints, pendingProperties);
+
+            // A defined property the JSON lacks (a twin created from a CSV row has only its columns) starts as a new twin's does.
+            foreach (var property in twin.ModelDefinition?.InstancePropertyDefinitions ?? new List<ModelPropertyDefinition>())
+            {
+                if (!twin.InstanceProperties.ContainsKey(property.Name))
+                {
+                    twin.InstanceProperties[property.Name] = property.InitialValue == null ? ModelPropertyObject.CreateNewPropertyObject(property.Type) : ModelPropertyObject.CreateNewPropertyObject(property.Type, property.InitialValue);
+                }
+            }
             if (sourceAppId.HasValue)
             {
                 twin.SourceNamespaceAppId = sourceAppId.Value;

@@ -84,7 +84,8 @@ public class RulesEngineWorkerTests
         using var server = StateServer.Server.Start(0, Path.Combine(AppContext.BaseDirectory, "no-bootstrapper"));
         var conn = await DeployThermostatAsync(server);
         var path = Path.Combine(Path.GetTempPath(), $"twins-{Guid.NewGuid()}.csv");
-        File.WriteAllLines(path, ["Id,Temperature,Alarm", "t1,21.5,false", "t2,35,true"]);
+        // Without a Temperature column the twins start from its initial value, which the model's rules read and assign.
+        File.WriteAllLines(path, ["Id,Alarm", "t1,false", "t2,true"]);
         try
         {
             Assert.Equal(0, await Streaming.DigitalTwin.LoadTwinsFromFile.Program.Main([conn.ConnectionString, "Thermostat", path]));
@@ -94,8 +95,10 @@ public class RulesEngineWorkerTests
             File.Delete(path);
         }
 
-        Assert.Equal("21.5", (await ReadTwinAsync(conn, "t1")).InstanceProperties["Temperature"].Value);
+        Assert.Equal("20", (await ReadTwinAsync(conn, "t1")).InstanceProperties["Temperature"].Value);
         Assert.Equal("True", (await ReadTwinAsync(conn, "t2")).InstanceProperties["Alarm"].Value);
+        await new DigitalTwinModelEndpoint(conn, "Thermostat").SendAsync("t1", [Message("31.5")]);
+        Assert.Equal("True", (await ReadTwinAsync(conn, "t1")).InstanceProperties["Alarm"].Value);
     }
 
     [Fact]
