@@ -39,6 +39,8 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
             _grid = grid;
             _igNames = igNames.ToList();
             Parameters = parameters;
+            // A saved run (see SimulationService) goes on from its saved status and time.
+            if (parameters is SimulationParameters saved) (Status, Current) = (saved.Status, saved.CurrentTime);
             _logger = logger;
             _merge = new CacheBuilder<string, SimulationMergeObject>(MergeNamespace, grid)
                 .SetSerialization(SimulationMergeObject.Serialize, SimulationMergeObject.Deserialize)

@@ -87,9 +87,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
                     if (run != null && run.Status != SimulationStatus.Stopped) throw new InvalidOperationException("A simulation is already running; stop it first.");
                     if (simulationParams.EndTime <= simulationParams.StartTime || simulationParams.TimeInterval <= 0)
                         throw new InvalidOperationException("The simulation needs an end time after its start time and a positive time interval.");
-                    var igNames = TwinModels(deployment.DeploymentId).Select(Constants.CreateModuleIGName).ToList();
-                    if (igNames.Count == 0) throw new InvalidOperationException("No digital twin model is deployed to simulate.");
-                    if (IsDeployed(grid, PlayerIgName)) igNames.Add(PlayerIgName);
+                    var igNames = IgNames(deployment.DeploymentId, grid);
                     // A run that ends by itself (its end time, a worker's stop flag) is saved then, outside this request.
                     var deploymentId = deployment.DeploymentId;
                     run = Runs[RunKey(deployment)] = new SimulationRun(grid, igNames, simulationParams, _logger)
@@ -107,6 +105,9 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
                     run.Resume();
                     break;
                 case SimulationCommand.Stop:
+                    // A run that an earlier 004 process saved Running or Paused still holds the deployment's workers: they are sent the stop.
+                    if (run == null && await GetSimulationParameters(userId, deploymentKey) is { Status: not SimulationStatus.Stopped } saved)
+                        run = new SimulationRun(grid, IgNames(deployment.DeploymentId, grid), saved, _logger);
                     if (run == null || run.Status == SimulationStatus.Stopped) throw new InvalidOperationException("No simulation is running.");
                     await run.StopAsync();
                     break;
@@ -120,6 +121,15 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
         private List<string> TwinModels(int deploymentId) =>
             _context.Modules.Where(m => m.DeploymentId == deploymentId && m.ModuleType == ModuleKinds.DigitalTwin && m.Status == ModuleStatus.Deployed)
                 .OrderBy(m => m.Name).Select(m => m.Name).ToList();
+
+        /// <summary>The invocation grids of a run: the deployed twin models' and, when it runs, the message recording player's.</summary>
+        private List<string> IgNames(int deploymentId, GridConnection grid)
+        {
+            var igNames = TwinModels(deploymentId).Select(Constants.CreateModuleIGName).ToList();
+            if (igNames.Count == 0) throw new InvalidOperationException("No digital twin model is deployed to simulate.");
+            if (IsDeployed(grid, PlayerIgName)) igNames.Add(PlayerIgName);
+            return igNames;
+        }
 
         private static bool IsDeployed(GridConnection grid, string igName)
         {

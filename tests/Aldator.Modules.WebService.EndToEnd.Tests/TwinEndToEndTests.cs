@@ -1,7 +1,9 @@
+using System.Collections.Concurrent;
 using System.IO.Compression;
 using System.Net;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -12,6 +14,7 @@ using Aldator.Modules.WebService.Api;
 using Aldator.Modules.WebService.DataLayer.EfClasses;
 using Aldator.Modules.WebService.DataLayer.EfCode;
 using Aldator.Modules.WebService.ServiceLayer.Auth;
+using Aldator.Modules.WebService.ServiceLayer.Simulation;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -156,6 +159,20 @@ public sealed class TwinEndToEndTests : IDisposable
         int Saved() { using var scope = _webService.Services.CreateScope(); return scope.ServiceProvider.GetRequiredService<DataContext>().Simulations.Single().Status; }
         for (int i = 0; i < 100 && Saved() != (int)SimulationStatus.Stopped; i++) await Task.Delay(100);
         Assert.Equal((int)SimulationStatus.Stopped, Saved());
+
+        // 004 stops during a run (the run it holds is let go once its round under way has ended) and starts again: one Stop frees the worker.
+        parameters = parameters with { EndTime = start.AddHours(1), TargetSpeedup = 1 };
+        await CommandAsync("Start");
+        var runs = (ConcurrentDictionary<string, SimulationRun>)typeof(SimulationService).GetField("Runs", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
+        foreach (var key in runs.Keys)
+            if (runs.TryRemove(key, out var held))
+            {
+                held.Pause();
+                await ((SemaphoreSlim)typeof(SimulationRun).GetField("_round", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(held)!).WaitAsync();
+            }
+        Assert.Equal("Running", (await ReadAsync()).GetProperty("status").GetString());
+        await CommandAsync("Stop");
+        Assert.Equal("Stopped", (await ReadAsync()).GetProperty("status").GetString());
 
         // Once the worker has stopped, it processes real messages again.
         await PostAmountsAsync();
