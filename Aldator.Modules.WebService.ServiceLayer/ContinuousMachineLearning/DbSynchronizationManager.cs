@@ -1,6 +1,9 @@
+using Aldator.Client;
+using Aldator.Modules.Common;
 using Aldator.Modules.MachineLearning;
 using Aldator.Modules.WebService.DataLayer.EfClasses;
 using Aldator.Modules.WebService.DataLayer.EfCode;
+using Aldator.Modules.WebService.ServiceLayer.Grid;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 
@@ -40,11 +43,13 @@ namespace Aldator.Modules.WebService.ServiceLayer.ContinuousMachineLearning
                 {
                     continue;
                 }
+                if ((await AnomalyDetectionManager.GetAlgoInfoCache(DeploymentGrid.Connect(deployment)).ReadAsync(storeKey)).Result != ServerResult.Retrieved) continue;
                 var current = new MemoryStream();
                 await (await new AnomalyDetectionManager(names[0], names[1], deployment.AldatorConnectionString!, _logger).GetAlgorithmFromStoreAsync()).CopyToAsync(current);
                 if (file == null)
                 {
-                    module.ResourceFiles.Add(new ResourceFile { Filename = names[1] + ".zip", ResourceFileType = ResourceFileType.MachineLearningAlgorithm, FileContents = current.ToArray() });
+                    module.ResourceFiles.Add(new ResourceFile { Filename = names[1] + ".zip", ResourceFileType = ResourceFileType.MachineLearningAlgorithm, FileContents = current.ToArray(),
+                        Parameters = CamelCaseJsonSerialization.Serialize(await _settings.GetAsync(userId, deploymentKey, storeKey)) });
                 }
                 else
                 {

@@ -111,6 +111,8 @@ public class ContinuousMachineLearningTests : IDisposable
         var module = new Aldator.Modules.WebService.DataLayer.EfClasses.Module { DeploymentId = 1, Name = "Thermostat" };
         _d.Context.Modules.Add(module);
         await _d.Context.SaveChangesAsync();
+        // Settings for an algorithm the grid lacks (a misnamed upload beside the model) are passed over.
+        await AnomalyDetectionManager.GetAlgoRetrainingSettingsCache(_d.Grid).AddOrUpdateAsync("Thermostat__ColdDetector", new MachineLearningAlgorithmRetrainingSettings { DigitalTwinModelName = "Thermostat", AlgorithmReferenceName = "ColdDetector" });
         await new DbSynchronizationManager(_d.Context, _settings, NullLogger.Instance).SyncMlAlgorithmEntriesFromStoreToDb(TestDeployment.User, _d.Key);
         var copy = Assert.Single(module.ResourceFiles);
         Assert.Equal("HeatDetector", AnomalyDetectionManager.GetAlgorithmReferenceNameFromResourceFile(new MemoryStream(copy.FileContents)).referenceName);

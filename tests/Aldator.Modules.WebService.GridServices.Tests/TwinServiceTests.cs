@@ -6,6 +6,7 @@ using Aldator.Modules.Abstractions;
 using Aldator.Modules.Common;
 using Aldator.Modules.DigitalTwin.RulesEngine.Tests;
 using Aldator.Modules.WebService.DataLayer.EfClasses;
+using Aldator.Modules.WebService.ServiceLayer.ContinuousMachineLearning;
 using Aldator.Modules.WebService.ServiceLayer.GridLogging;
 using Aldator.Modules.WebService.ServiceLayer.ModuleInstance;
 using Aldator.Modules.WebService.ServiceLayer.ModuleOrConnectionStats;
@@ -95,6 +96,30 @@ public class TwinServiceTests
         await twins.DeleteTwin(GridFixture.User, f.Key, "Thermostat", removeInstances: true);
         Assert.Empty(twins.GetTwinModelDetails(GridFixture.User, f.Key));
         Assert.Empty(await instances.GetKeysAsync(GridFixture.User, f.Key));
+    }
+
+    [Fact]
+    public async Task A_model_whose_algorithm_came_in_its_zip_is_redeployed_once_004_has_copied_the_algorithm()
+    {
+        using var f = new GridFixture();
+        using var ctx = f.NewContext();
+        var twins = new TwinService(ctx, NullLogger<TwinService>.Instance);
+        var model = JsonNode.Parse(ThermostatModel.Json)!;
+        model["MachineLearningTrainedAlgorithmInfos"] = JsonSerializer.SerializeToNode(new[] { new MachineLearningTrainedAlgorithmInfo { ReferenceName = "HeatDetector", DigitalTwinModelName = "Thermostat", AlgorithmType = BinaryClassificationAlgorithm.FastTree, ColumnMappings = ContinuousMachineLearningTests.Mappings } });
+        model["MachineLearningAlgorithmRetrainingSettings"] = JsonSerializer.SerializeToNode(new[] { new MachineLearningAlgorithmRetrainingSettings { DigitalTwinModelName = "Thermostat", AlgorithmReferenceName = "HeatDetector", AlgorithmType = BinaryClassificationAlgorithm.FastTree } });
+        var zip = new MemoryStream();
+        zip.Write(ModelZip(model.ToJsonString()).FileContents);
+        using (var archive = new ZipArchive(zip, ZipArchiveMode.Update, true))
+        using (var entry = archive.CreateEntry("Thermostat__HeatDetector.zip").Open())
+            entry.Write(await ContinuousMachineLearningTests.TrainAsync());
+        await twins.AddNewTwinModel(GridFixture.User, f.Key, new TwinDetails { ModelName = "Thermostat", Status = ModuleStatus.Added },
+            new ResourceFile { Filename = "Thermostat.zip", FileContents = zip.ToArray(), ResourceFileType = ResourceFileType.Twin }, null, null, "", "", 0, 0);
+
+        // Reading or updating the algorithm's settings has 004 copy the grid's algorithm into the database; the model still redeploys with it.
+        var settings = new ContinuousMachineLearningSettingsService(ctx, NullLogger<ContinuousMachineLearningSettingsService>.Instance);
+        await new DbSynchronizationManager(ctx, settings, NullLogger.Instance).SyncMlAlgorithmEntriesFromStoreToDb(GridFixture.User, f.Key);
+        await twins.DeployTwin(GridFixture.User, f.Key, "Thermostat");
+        Assert.Contains("HeatDetector", (await ModuleConfigs.GetCache(f.Grid).ReadAsync("Thermostat")).Value.MachineLearningAlgorithms);
     }
 
     [Fact]

@@ -166,6 +166,8 @@ public class GridServicesHttpTests
         Assert.Equal(HttpStatusCode.OK, (await admin.PutAsJsonAsync($"{url}/retrainingSettings/Boiler/Overheat", settings)).StatusCode);
         Assert.Equal(HttpStatusCode.BadRequest, (await admin.PutAsJsonAsync($"{url}/retrainingSettings/Boiler/Overheat", settings with { AlgorithmType = "TensorFlowModel" })).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await admin.PutAsJsonAsync($"{url}/retrainingSettings/Boiler/Underheat", settings with { AlgorithmReferenceName = "Underheat" })).StatusCode);
+        await Aldator.Modules.MachineLearning.AnomalyDetectionManager.GetAlgoRetrainingSettingsCache(GridConnection.Connect(conn)).AddOrUpdateAsync("BoilerRoom__Overheat",
+            new MachineLearningAlgorithmRetrainingSettings { DigitalTwinModelName = "BoilerRoom", AlgorithmReferenceName = "Overheat" });
         var listed = Assert.Single((await admin.GetFromJsonAsync<JsonElement>($"{url}/algorithms/Boiler")).EnumerateArray());
         Assert.Equal(50, listed.GetProperty("minimumNumberOfDataPointsForRetraining").GetInt32());
 

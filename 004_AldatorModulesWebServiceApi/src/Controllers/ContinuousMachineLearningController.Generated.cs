@@ -389,7 +389,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
                 {
                     foreach (var key in keys)
                     {
-                        if (key.StartsWith(modelName))
+                        if (key.StartsWith(modelName + "__"))
                         {
                             var result = await _retrainingSettingsService.GetAsync(userId, deploymentKey, key);
                             results.Add(result);
