@@ -61,15 +61,28 @@ namespace DevExpress.XtraEditors
         public void EndInit() { }
     }
 
+    /// <summary>A label that sizes itself to its text (Vertical: its height to the text wrapped at its width) unless AutoSizeMode is None.</summary>
     public class LabelControl : Label, System.ComponentModel.ISupportInitialize
     {
+        private LabelAutoSizeMode _autoSizeMode;
+        public LabelControl() { AutoSize = true; }
         void System.ComponentModel.ISupportInitialize.BeginInit() { }
         void System.ComponentModel.ISupportInitialize.EndInit() { }
         public dynamic Appearance { get; } = new OptionsBag();
         public dynamic AppearanceDisabled { get; } = new OptionsBag();
-        public LabelAutoSizeMode AutoSizeMode { get; set; }
+        public LabelAutoSizeMode AutoSizeMode
+        {
+            get { return _autoSizeMode; }
+            set { _autoSizeMode = value; AutoSize = value != LabelAutoSizeMode.None && value != LabelAutoSizeMode.Vertical; }
+        }
         public new BorderStyles BorderStyle { get; set; }
         public object StyleController { get; set; }
+
+        protected override void OnTextChanged(EventArgs e)
+        {
+            base.OnTextChanged(e);
+            if (_autoSizeMode == LabelAutoSizeMode.Vertical) Height = TextRenderer.MeasureText(Text, Font, new Size(Width, 0), TextFormatFlags.WordBreak).Height + Padding.Vertical;
+        }
     }
 
     public enum LabelAutoSizeMode { Default, None, Horizontal, Vertical }
@@ -130,7 +143,9 @@ namespace DevExpress.XtraEditors
         public object StyleController { get; set; }
         public SuperToolTip SuperTip { get; set; }
         public bool IsPopupOpen => DroppedDown;
-        public object EditValue { get { return SelectedItem ?? (object)Text; } set { SelectedItem = value; if (SelectedItem == null) Text = value?.ToString() ?? ""; } }
+        /// <summary>The selected item, or the typed text (the edit value) when it is not one of the items.</summary>
+        public new object SelectedItem { get { return base.SelectedItem ?? (Text.Length > 0 ? Text : null); } set { base.SelectedItem = value; } }
+        public object EditValue { get { return SelectedItem ?? (object)Text; } set { base.SelectedItem = value; if (base.SelectedItem == null) Text = value?.ToString() ?? ""; } }
         public event CloseUpEventHandler CloseUp;
         public event EventHandler Popup { add { DropDown += value; } remove { DropDown -= value; } }
         public event InvalidValueExceptionEventHandler InvalidValue;
