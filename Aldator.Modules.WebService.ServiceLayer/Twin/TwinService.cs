@@ -99,7 +99,9 @@ namespace Aldator.Modules.WebService.ServiceLayer.Twin
 
             if (twinDetails.Status != ModuleStatus.Stored)
             {
-                await StartModelAsync(GridAccess.Connect(deployment), module, loadInstances: true);
+                var grid = GridAccess.Connect(deployment);
+                ModuleService.StopIG(grid, Constants.CreateModuleIGName(twinDetails.ModelName));
+                await StartModelAsync(grid, module, loadInstances: true);
                 module.Status = ModuleStatus.Deployed;
                 _context.SaveChanges();
             }
