@@ -56,6 +56,8 @@ namespace Aldator.Modules.WebService.ServiceLayer.ContinuousMachineLearning
             string key = MachineLearningTrainedAlgorithmInfo.GetStoreKey(settings.DigitalTwinModelName, settings.AlgorithmReferenceName);
             var response = await AnomalyDetectionManager.GetAlgoRetrainingSettingsCache(conn).UpdateAsync(key, settings);
             if (response.Result != ServerResult.Updated) return false;
+            // The database's copy keeps the settings for the model's next deploy, restart or resync.
+            await new DbSynchronizationManager(_context, this, _logger).SyncMlAlgorithmEntriesFromStoreToDb(userId, deploymentKey);
             if (settings.AutoRetrainingLevel == RetrainingLevel.Immediate)
             {
                 MLRetrainingManager.StartAutomaticRetraining(conn, _logger);

@@ -11,8 +11,8 @@ namespace Aldator.Modules.WebService.ServiceLayer.ContinuousMachineLearning
 {
     /// <summary>
     /// Keeps the database's copy of each twin model's machine learning algorithm (its
-    /// MachineLearningAlgorithm resource file) equal to the algorithm the grid holds now, which
-    /// retraining or an upload may have replaced.
+    /// MachineLearningAlgorithm resource file) equal to the algorithm and retraining settings the
+    /// grid holds now, which retraining, an upload or a settings update may have replaced.
     /// </summary>
     public class DbSynchronizationManager
     {
@@ -48,13 +48,10 @@ namespace Aldator.Modules.WebService.ServiceLayer.ContinuousMachineLearning
                 await (await new AnomalyDetectionManager(names[0], names[1], deployment.AldatorConnectionString!, _logger).GetAlgorithmFromStoreAsync()).CopyToAsync(current);
                 if (file == null)
                 {
-                    module.ResourceFiles.Add(new ResourceFile { Filename = names[1] + ".zip", ResourceFileType = ResourceFileType.MachineLearningAlgorithm, FileContents = current.ToArray(),
-                        Parameters = CamelCaseJsonSerialization.Serialize(await _settings.GetAsync(userId, deploymentKey, storeKey)) });
+                    module.ResourceFiles.Add(file = new ResourceFile { Filename = names[1] + ".zip", ResourceFileType = ResourceFileType.MachineLearningAlgorithm });
                 }
-                else
-                {
-                    file.FileContents = current.ToArray();
-                }
+                file.FileContents = current.ToArray();
+                file.Parameters = CamelCaseJsonSerialization.Serialize(await _settings.GetAsync(userId, deploymentKey, storeKey));
                 _logger.LogInformation("The database's copy of algorithm {Key} was brought up to date with the grid.", storeKey);
             }
             await _context.SaveChangesAsync();

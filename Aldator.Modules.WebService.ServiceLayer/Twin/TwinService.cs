@@ -212,6 +212,10 @@ namespace Aldator.Modules.WebService.ServiceLayer.Twin
                 config.MachineLearningAlgorithms = algorithms;
                 await ModuleConfigs.GetCache(grid).AddOrUpdateAsync(module.Name, config);
                 await DeploymentManager.StartRulesEngineModel(grid, module.Name, hasSimulationRules, _logger);
+                // Settings asking for immediate retraining start the retraining worker (023), as a settings PUT does.
+                foreach (string name in algorithms)
+                    if ((await AnomalyDetectionManager.GetAlgoRetrainingSettingsCache(grid).ReadAsync(MachineLearningTrainedAlgorithmInfo.GetStoreKey(module.Name, name))).Value?.AutoRetrainingLevel == RetrainingLevel.Immediate)
+                        Aldator.Modules.MLRetraining.Client.MLRetrainingManager.StartAutomaticRetraining(grid, _logger);
             }
             catch (Exception ex) when (!SLHelper.AldaTorUnavailableCatchFilter(ex) && ex is not ApplicationException)
             {

@@ -2,6 +2,7 @@ using System.IO.Compression;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using Aldator.Client.GridDeployment;
 using Aldator.Modules.Abstractions;
 using Aldator.Modules.Common;
 using Aldator.Modules.DigitalTwin.RulesEngine.Tests;
@@ -118,8 +119,16 @@ public class TwinServiceTests
         // Reading or updating the algorithm's settings has 004 copy the grid's algorithm into the database; the model still redeploys with it.
         var settings = new ContinuousMachineLearningSettingsService(ctx, NullLogger<ContinuousMachineLearningSettingsService>.Instance);
         await new DbSynchronizationManager(ctx, settings, NullLogger.Instance).SyncMlAlgorithmEntriesFromStoreToDb(GridFixture.User, f.Key);
+        // Settings PUT since stay in force, and immediate retraining starts again, after a redeploy (as after a grid restart and resync).
+        var put = await settings.GetAsync(GridFixture.User, f.Key, "Thermostat__HeatDetector");
+        put.AutoRetrainingLevel = RetrainingLevel.Immediate;
+        put.MinimumNumberOfDataPointsForRetraining = 3;
+        Assert.True(await settings.UpdateAsync(GridFixture.User, f.Key, put));
+        InvocationGridManager.StopIG(f.Grid, "__ML_Retraining_IgWorker");
         await twins.DeployTwin(GridFixture.User, f.Key, "Thermostat");
         Assert.Contains("HeatDetector", (await ModuleConfigs.GetCache(f.Grid).ReadAsync("Thermostat")).Value.MachineLearningAlgorithms);
+        Assert.Equal(3, (await settings.GetAsync(GridFixture.User, f.Key, "Thermostat__HeatDetector")).MinimumNumberOfDataPointsForRetraining);
+        InvocationGridManager.RetrieveInvocationGridObject(f.Grid, "__ML_Retraining_IgWorker".ToInvocationGridId());
     }
 
     [Fact]
