@@ -5,6 +5,7 @@ using Aldator.Client;
 using Aldator.Modules.Common;
 using Aldator.Modules.DigitalTwin.RulesEngine.Client;
 using Aldator.Modules.MachineLearning;
+using Aldator.Modules.MLRetraining.Client;
 using Aldator.Modules.WebService.DataLayer.EfClasses;
 using Aldator.Modules.WebService.DataLayer.EfCode;
 using Aldator.Modules.WebService.ServiceLayer.Module;
@@ -203,11 +204,12 @@ namespace Aldator.Modules.WebService.ServiceLayer.Twin
             {
                 var config = ModuleService.ConfigOf(module);
                 var (algorithms, hasSimulationRules) = await DeploymentManager.AddRulesBasedModelToCacheAsync(model.FileContents, module.Name, grid, _logger);
+                var retrainingSettings = AnomalyDetectionManager.GetAlgoRetrainingSettingsCache(grid);
                 // An algorithm uploaded beside the model goes to the grid with its retraining settings, as the algorithm upload route's does.
                 foreach (var ml in module.ResourceFiles.Where(f => f.ResourceFileType == ResourceFileType.MachineLearningAlgorithm))
                 {
                     var settings = CamelCaseJsonSerialization.Deserialize<MachineLearningAlgorithmRetrainingSettings>(ml.Parameters!);
-                    await AnomalyDetectionManager.GetAlgoRetrainingSettingsCache(grid).AddOrUpdateAsync(MachineLearningTrainedAlgorithmInfo.GetStoreKey(module.Name, settings.AlgorithmReferenceName), settings);
+                    await retrainingSettings.AddOrUpdateAsync(MachineLearningTrainedAlgorithmInfo.GetStoreKey(module.Name, settings.AlgorithmReferenceName), settings);
                     AnomalyDetectionManager.AddCodeBasedAlgorithmFileAndMetadataToStore(module.Name, grid.ConnectionString, new MemoryStream(ml.FileContents), _logger);
                     algorithms.Add(settings.AlgorithmReferenceName);
                 }
@@ -216,8 +218,8 @@ namespace Aldator.Modules.WebService.ServiceLayer.Twin
                 await DeploymentManager.StartRulesEngineModel(grid, module.Name, hasSimulationRules, _logger);
                 // Settings asking for immediate retraining start the retraining worker (023), as a settings PUT does.
                 foreach (string name in algorithms)
-                    if ((await AnomalyDetectionManager.GetAlgoRetrainingSettingsCache(grid).ReadAsync(MachineLearningTrainedAlgorithmInfo.GetStoreKey(module.Name, name))).Value?.AutoRetrainingLevel == RetrainingLevel.Immediate)
-                        Aldator.Modules.MLRetraining.Client.MLRetrainingManager.StartAutomaticRetraining(grid, _logger);
+                    if ((await retrainingSettings.ReadAsync(MachineLearningTrainedAlgorithmInfo.GetStoreKey(module.Name, name))).Value?.AutoRetrainingLevel == RetrainingLevel.Immediate)
+                        MLRetrainingManager.StartAutomaticRetraining(grid, _logger);
             }
             catch (Exception ex) when (!SLHelper.AldaTorUnavailableCatchFilter(ex) && ex is not ApplicationException)
             {
