@@ -109,6 +109,8 @@ public class ContinuousMachineLearningTests : IDisposable
 
         // The database's copy of the model's algorithm follows the grid's.
         var module = new Aldator.Modules.WebService.DataLayer.EfClasses.Module { DeploymentId = 1, Name = "Thermostat" };
+        module.ResourceFiles.Add(new Aldator.Modules.WebService.DataLayer.EfClasses.ResourceFile { Filename = "HeatDetector.zip",
+            ResourceFileType = Aldator.Modules.WebService.DataLayer.EfClasses.ResourceFileType.MachineLearningAlgorithm, FileContents = download.ToArray() });
         _d.Context.Modules.Add(module);
         await _d.Context.SaveChangesAsync();
         // Settings for an algorithm the grid lacks (a misnamed upload beside the model) are passed over.
@@ -116,5 +118,6 @@ public class ContinuousMachineLearningTests : IDisposable
         await new DbSynchronizationManager(_d.Context, _settings, NullLogger.Instance).SyncMlAlgorithmEntriesFromStoreToDb(TestDeployment.User, _d.Key);
         var copy = Assert.Single(module.ResourceFiles);
         Assert.Equal("HeatDetector", AnomalyDetectionManager.GetAlgorithmReferenceNameFromResourceFile(new MemoryStream(copy.FileContents)).referenceName);
+        Assert.Equal("HeatDetector", CamelCaseJsonSerialization.Deserialize<MachineLearningAlgorithmRetrainingSettings>(copy.Parameters!).AlgorithmReferenceName);
     }
 }

@@ -106,28 +106,35 @@ public class TwinServiceTests
         using var ctx = f.NewContext();
         var twins = new TwinService(ctx, NullLogger<TwinService>.Instance);
         var model = JsonNode.Parse(ThermostatModel.Json)!;
-        model["MachineLearningTrainedAlgorithmInfos"] = JsonSerializer.SerializeToNode(new[] { new MachineLearningTrainedAlgorithmInfo { ReferenceName = "HeatDetector", DigitalTwinModelName = "Thermostat", AlgorithmType = BinaryClassificationAlgorithm.FastTree, ColumnMappings = ContinuousMachineLearningTests.Mappings } });
-        model["MachineLearningAlgorithmRetrainingSettings"] = JsonSerializer.SerializeToNode(new[] { new MachineLearningAlgorithmRetrainingSettings { DigitalTwinModelName = "Thermostat", AlgorithmReferenceName = "HeatDetector", AlgorithmType = BinaryClassificationAlgorithm.FastTree } });
+        string[] names = ["HeatDetector", "ColdDetector"];
+        model["MachineLearningTrainedAlgorithmInfos"] = JsonSerializer.SerializeToNode(names.Select(n => new MachineLearningTrainedAlgorithmInfo { ReferenceName = n, DigitalTwinModelName = "Thermostat", AlgorithmType = BinaryClassificationAlgorithm.FastTree, ColumnMappings = ContinuousMachineLearningTests.Mappings }));
+        model["MachineLearningAlgorithmRetrainingSettings"] = JsonSerializer.SerializeToNode(names.Select(n => new MachineLearningAlgorithmRetrainingSettings { DigitalTwinModelName = "Thermostat", AlgorithmReferenceName = n, AlgorithmType = BinaryClassificationAlgorithm.FastTree }));
         var zip = new MemoryStream();
         zip.Write(ModelZip(model.ToJsonString()).FileContents);
+        var trained = await ContinuousMachineLearningTests.TrainAsync();
         using (var archive = new ZipArchive(zip, ZipArchiveMode.Update, true))
-        using (var entry = archive.CreateEntry("Thermostat__HeatDetector.zip").Open())
-            entry.Write(await ContinuousMachineLearningTests.TrainAsync());
+            foreach (var name in names)
+                using (var entry = archive.CreateEntry("Thermostat__" + name + ".zip").Open())
+                    entry.Write(trained);
         await twins.AddNewTwinModel(GridFixture.User, f.Key, new TwinDetails { ModelName = "Thermostat", Status = ModuleStatus.Added },
             new ResourceFile { Filename = "Thermostat.zip", FileContents = zip.ToArray(), ResourceFileType = ResourceFileType.Twin }, null, null, "", "", 0, 0);
 
         // Reading or updating the algorithm's settings has 004 copy the grid's algorithm into the database; the model still redeploys with it.
         var settings = new ContinuousMachineLearningSettingsService(ctx, NullLogger<ContinuousMachineLearningSettingsService>.Instance);
         await new DbSynchronizationManager(ctx, settings, NullLogger.Instance).SyncMlAlgorithmEntriesFromStoreToDb(GridFixture.User, f.Key);
-        // Settings PUT since stay in force, and immediate retraining starts again, after a redeploy (as after a grid restart and resync).
-        var put = await settings.GetAsync(GridFixture.User, f.Key, "Thermostat__HeatDetector");
-        put.AutoRetrainingLevel = RetrainingLevel.Immediate;
-        put.MinimumNumberOfDataPointsForRetraining = 3;
-        Assert.True(await settings.UpdateAsync(GridFixture.User, f.Key, put));
+        // Settings PUT since for each of its algorithms stay in force, and immediate retraining starts again, after a redeploy (as after a grid restart and resync).
+        foreach (var (name, points) in names.Zip([3, 4]))
+        {
+            var put = await settings.GetAsync(GridFixture.User, f.Key, "Thermostat__" + name);
+            put.AutoRetrainingLevel = RetrainingLevel.Immediate;
+            put.MinimumNumberOfDataPointsForRetraining = points;
+            Assert.True(await settings.UpdateAsync(GridFixture.User, f.Key, put));
+        }
         InvocationGridManager.StopIG(f.Grid, "__ML_Retraining_IgWorker");
         await twins.DeployTwin(GridFixture.User, f.Key, "Thermostat");
         Assert.Contains("HeatDetector", (await ModuleConfigs.GetCache(f.Grid).ReadAsync("Thermostat")).Value.MachineLearningAlgorithms);
         Assert.Equal(3, (await settings.GetAsync(GridFixture.User, f.Key, "Thermostat__HeatDetector")).MinimumNumberOfDataPointsForRetraining);
+        Assert.Equal(4, (await settings.GetAsync(GridFixture.User, f.Key, "Thermostat__ColdDetector")).MinimumNumberOfDataPointsForRetraining);
         InvocationGridManager.RetrieveInvocationGridObject(f.Grid, "__ML_Retraining_IgWorker".ToInvocationGridId());
     }
 
