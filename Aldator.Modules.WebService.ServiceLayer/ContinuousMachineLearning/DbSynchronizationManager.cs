@@ -78,8 +78,8 @@ namespace Aldator.Modules.WebService.ServiceLayer.ContinuousMachineLearning
                 var entry = archive.GetEntry("ModelDefinition-" + names[0] + ".json");
                 if (entry == null) return null;
                 JObject definition;
-                using (var reader = new StreamReader(entry.Open()))
-                    definition = JObject.Parse(reader.ReadToEnd());
+                using (var reader = new Newtonsoft.Json.JsonTextReader(new StreamReader(entry.Open())) { DateParseHandling = Newtonsoft.Json.DateParseHandling.None })
+                    definition = JObject.Load(reader);
                 var infos = definition.GetValue("MachineLearningTrainedAlgorithmInfos", StringComparison.OrdinalIgnoreCase) as JArray;
                 var retraining = definition.GetValue("MachineLearningAlgorithmRetrainingSettings", StringComparison.OrdinalIgnoreCase) as JArray;
                 var info = infos?.OfType<JObject>().FirstOrDefault(a => (string?)a.GetValue("ReferenceName", StringComparison.OrdinalIgnoreCase) == names[1]);
