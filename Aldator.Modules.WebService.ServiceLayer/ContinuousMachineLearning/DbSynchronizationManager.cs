@@ -88,14 +88,20 @@ namespace Aldator.Modules.WebService.ServiceLayer.ContinuousMachineLearning
                 using (var reader = new StreamReader(fromGrid.GetEntry(names[1] + ".json")!.Open()))
                     info.Replace(JObject.Parse(reader.ReadToEnd()));
                 old.Replace(JObject.FromObject(settings));
+                // The rewritten entries keep the definition's time, so a sync that changes nothing leaves the zip's bytes (and the database) as they were.
+                var time = entry.LastWriteTime;
                 entry.Delete();
-                using (var writer = new StreamWriter(archive.CreateEntry(entry.FullName).Open()))
+                var rewritten = archive.CreateEntry(entry.FullName);
+                rewritten.LastWriteTime = time;
+                using (var writer = new StreamWriter(rewritten.Open()))
                     writer.Write(definition.ToString());
                 foreach (var stale in archive.Entries.Where(e => Path.GetFileNameWithoutExtension(e.FullName) == names[0] + "__" + names[1]).ToList())
                     stale.Delete();
                 var file = fromGrid.Entries.First(e => e.Name != names[1] + ".json");
+                var copy = archive.CreateEntry(names[0] + "__" + file.Name);
+                copy.LastWriteTime = time;
                 using var source = file.Open();
-                using var target = archive.CreateEntry(names[0] + "__" + file.Name).Open();
+                using var target = copy.Open();
                 source.CopyTo(target);
             }
             return zip.ToArray();
