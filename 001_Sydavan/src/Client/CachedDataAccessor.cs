@@ -434,7 +434,7 @@ namespace Sydavan.Client
 						// A Guid dependency is keyed by its 16-byte array form in the default
 						// application.
 						byte[] dKey = ((Guid)dependencies[i]).ToByteArray();
-						deps[i] = new StateServerKey(StateServerKey.DefaultAppId, dKey, dKey.ToString());
+						deps[i] = new StateServerKey(StateServerKey.DefaultAppId, dKey, ((Guid)dependencies[i]).ToString());
 					}
 					else if (type == typeof(byte[]))
 					{
@@ -1277,9 +1277,10 @@ namespace Sydavan.Client
 			{
 				throw new ArgumentOutOfRangeException("appId", appId, String.Format(StringResources.ERR_InvalidAppId, SOSSLIB_MAX_APP_ID));
 			}
-			// Only registers the ID for event notifications; unlike RegisterAppName, this method
-			// does not assign StateServerKey.DefaultAppId.
+			// Registers the ID for event notifications and, like RegisterAppName, assigns
+			// StateServerKey.DefaultAppId.
 			StateServerKey.RegisterForEvents(appId);
+			StateServerKey.DefaultAppId = appId;
 		}
 		
 		/// <summary>
