@@ -160,8 +160,18 @@ namespace DotNetBrowser
     Reset()
     {
       Config cfg = new Config();
-      cfg.IsoFile.DeleteFile(IsoFilename);
-      cfg.CloseIsoStorage();
+      try
+      {
+        cfg.IsoFile.DeleteFile(IsoFilename);
+      }
+      catch ( Exception e )
+      {
+        Trace.WriteLine ( "** couldn't reset DotNetBrowser.Config in isolated storage: " + e );
+      }
+      finally
+      {
+        cfg.CloseIsoStorage();
+      }
     }
     
     public void
