@@ -143,9 +143,12 @@ namespace DotNetBrowser.UserControls
                     if(!ReferenceEquals(f2.SelectedProvider, frmMain.GlobalDeserializer)){
                         // only store if it's different from global
                         frmMain.ApplicationDeserializers[app.AppId] = f2.SelectedProvider;
+                    } else {
+                        frmMain.ApplicationDeserializers.Remove(app.AppId);
                     }
                     OnDeserializerChanged(new EventArgs());
                 }
+                f2.Dispose();
             }
         }
         private void DefaultDeserializerMenuItemClicked(object sender, EventArgs e){
