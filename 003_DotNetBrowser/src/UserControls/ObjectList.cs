@@ -417,16 +417,18 @@ namespace DotNetBrowser.UserControls
             {
                 //Remove those that weren't available due to being moved or removed from their set
                 //while the list was being viewed.
-                for (int i = (this._keyList.Count - 1); i >= 0; i--)
+                List<SortableSydavanKey> sortedList = new List<SortableSydavanKey>(_keyList);
+                for (int i = (sortedList.Count - 1); i >= 0; i--)
                 {
-                    if (_keyList[i].Missing)
+                    if (sortedList[i].Missing)
                     {
-                        _keyList.RemoveAt(i);
+                        sortedList.RemoveAt(i);
                     }
                 }
 
                 SortableSydavanKeyComparer comparer = new SortableSydavanKeyComparer(sortParams);
-                _keyList.Sort(comparer);
+                sortedList.Sort(comparer);
+                e.Result = sortedList;
             }
             else
             {
@@ -614,6 +616,7 @@ namespace DotNetBrowser.UserControls
             {
                 _sortDataRetrieved = true;
                 lvObjects.VirtualListSize = 0; //Reset the features that SortHelper may have killed
+                if (e.Result != null) _keyList = (List<SortableSydavanKey>)e.Result; // an export hands back no list
                 lvObjects.VirtualListSize = _keyList.Count;//Recalculate the list based on (possibly) newly deleted items.
             }
 
