@@ -62,20 +62,22 @@ namespace DotNetBrowser.UserControls
                 txtError.Text = "Object contents cannot be viewed while the AldaTor StateServer service is offline.";
                 objectViewer.Visible = false;
                 txtError.Visible = true;
+                _retrieveObjectWorker = null;
                 return;
             }
 
             _retrieveObjectWorker = new BackgroundWorker();
             _retrieveObjectWorker.DoWork += new DoWorkEventHandler(retrieveObjectWorker_DoWork);
             _retrieveObjectWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(retrieveObjectWorker_RunWorkerCompleted);
-            _retrieveObjectWorker.RunWorkerAsync();
+            _retrieveObjectWorker.RunWorkerAsync(key);
         }
 
         void retrieveObjectWorker_DoWork(object sender, DoWorkEventArgs e)
         {
+            var key = (StateServerKey)e.Argument;
             var retVal = new AsyncRetrievalResult();
-            retVal.KeyString = _key.ToDisplayString();
-            var dataAccessor = DataAccessor.CreateDataAccessor(_key.ToManagementKey(), false);
+            retVal.KeyString = key.ToDisplayString();
+            var dataAccessor = DataAccessor.CreateDataAccessor(key.ToManagementKey(), false);
             retVal.ReadMetadataResult = dataAccessor.ReadMetadata(ReadOptions.ObjectMayBeLocked | ReadOptions.ReturnBinaryValues);
             retVal.ReadResult = dataAccessor.Read(ReadOptions.ObjectMayBeLocked | ReadOptions.ReturnBinaryValues);
             e.Result = retVal;
@@ -83,6 +85,8 @@ namespace DotNetBrowser.UserControls
 
         void retrieveObjectWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (sender != _retrieveObjectWorker)
+                return;
             if (_statusForm != null)
             {
                 _statusForm.Close();
@@ -205,6 +209,7 @@ Use the Object Browser's 'Loaded Assemblies' pane to load any missing assemblies
             bytes = new Be.Windows.Forms.DynamicByteProvider(_bytes);
             _byteViewerCtl.ByteProvider = bytes;
             toolSave.Enabled = true;
+            cboContentsView.Enabled = true;
 
             OnObjectLoaded(new EventArgs());
         }
