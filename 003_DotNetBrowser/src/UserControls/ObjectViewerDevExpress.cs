@@ -21,6 +21,7 @@ namespace DotNetBrowser.UserControls
     public class ObjectViewerDevExpress : UserControl
     {
         private TreeListNode   _lastSelectedNode;
+        private System.Drawing.Font _italicFont;
 
         #region Constructor and Initialization
 
@@ -367,7 +368,7 @@ namespace DotNetBrowser.UserControls
             if (this.treeList.Selection.Count > 0)
             {
                 TreeListNode rowID = this.treeList.Selection[0];
-                Clipboard.SetDataObject(string.Format("{0}\t{1}\t{2}", rowID[0], rowID[1], rowID[2]), true);
+                Clipboard.SetDataObject(string.Format("{0}\t{1}\t{2}\t{3}", rowID[0], rowID[1], rowID[2], rowID[3]), true);
             }
         }
 
@@ -417,7 +418,11 @@ namespace DotNetBrowser.UserControls
 
                 if ( e.Node.GetValue(e.Column)?.ToString() == "\"Unable to display value\"" )
                 {
-                    e.Appearance.Font = new System.Drawing.Font(e.Appearance.Font, System.Drawing.FontStyle.Italic);
+                    if (_italicFont == null)
+                    {
+                        _italicFont = new System.Drawing.Font(e.Appearance.Font, System.Drawing.FontStyle.Italic);
+                    }
+                    e.Appearance.Font = _italicFont;
                 }
             }
             catch
@@ -445,6 +450,11 @@ namespace DotNetBrowser.UserControls
                 if(components != null)
                 {
                     components.Dispose();
+                }
+                if(_italicFont != null)
+                {
+                    _italicFont.Dispose();
+                    _italicFont = null;
                 }
             }
             base.Dispose( disposing );
