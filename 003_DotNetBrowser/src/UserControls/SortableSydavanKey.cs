@@ -263,7 +263,7 @@ namespace DotNetBrowser.UserControls
         /// <returns>An array of bytes represented by the string from the UI.</returns>
         public static byte[] HexStringToBytes(String hexString)
         {
-            if (hexString.Substring(0, 2).ToLower() == "0x")
+            if (hexString.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
             {
                 hexString = hexString.Remove(0, 2);
             }
