@@ -45,9 +45,12 @@ namespace DotNetBrowser.UserControls
                         xInt = (Int32)x.SortingValue;
                         yInt = (Int32)y.SortingValue;
                     }
-                    catch { }
+                    catch
+                    {
+                        throw;
+                    }
                     
-                    result = xInt - yInt;
+                    result = xInt.CompareTo(yInt);
                     
                     break;
                 case SortType.BoolSort:
@@ -58,7 +61,10 @@ namespace DotNetBrowser.UserControls
                         xBool = (Boolean)x.SortingValue;
                         yBool = (Boolean)y.SortingValue;
                     }
-                    catch { }
+                    catch
+                    {
+                        throw;
+                    }
 
                     result = xBool.CompareTo(yBool);
 
@@ -71,7 +77,10 @@ namespace DotNetBrowser.UserControls
                         xDec = (decimal)x.SortingValue;
                         yDec = (decimal)y.SortingValue;
                     }
-                    catch { }
+                    catch
+                    {
+                        throw;
+                    }
 
                     decimal decDif = xDec - yDec;
                     if (decDif > 0)
