@@ -106,7 +106,12 @@ namespace DotNetBrowser.UserControls
 			valCoherencyInterval.Text = meta.CoherencyInterval.ToString();
 
 			// build the dependency UI
-			tableLayoutPanel.Controls.Clear();
+			while (tableLayoutPanel.Controls.Count > 0)
+			{
+				tableLayoutPanel.Controls[0].Dispose();
+			}
+			tableLayoutPanel.RowStyles.Clear();
+			tableLayoutPanel.RowCount = 0;
 			foreach (StateServerKey parent in meta.Parents)
 			{
 				LinkLabel label = new LinkLabel();
@@ -130,8 +135,9 @@ namespace DotNetBrowser.UserControls
 				// option for this. This will end up adding n number of rows for n number of
 				// parents that the current object has.
 				int rowIndex = tableLayoutPanel.RowCount;
+				tableLayoutPanel.RowCount = rowIndex + 1;
+				tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.AutoSize));
 				tableLayoutPanel.Controls.Add(label, 0, rowIndex);
-				tableLayoutPanel.RowStyles[rowIndex].SizeType = SizeType.AutoSize;
 			}
 		}
 		private void SetFieldsToUnknown()
