@@ -59,7 +59,12 @@ namespace DotNetBrowser
                     radJSON.Checked = true;
                     spinSkipBytes.Value = jp.SkipCount;
                     break;
-                case CustomDeserializationConfig cp:
+                case CustomDeserializationConfig original:
+                    var cp = new CustomDeserializationConfig();
+                    cp.Path = original.Path;
+                    cp.FullName = original.FullName;
+                    cp.DeserializationType = original.DeserializationType;
+                    cp.DeserializationMethod = original.DeserializationMethod;
                     try
                     {
                         txtAssembly.Text = cp.Path;
@@ -268,7 +273,11 @@ namespace DotNetBrowser
             }
             else if (radCustom.Checked)
             {
-                SelectedProvider = radCustom.Tag as CustomDeserializationConfig;
+                // Unchanged, the dialog hands back the provider it was given (the caller keeps a namespace on the default that way).
+                var cp = radCustom.Tag as CustomDeserializationConfig;
+                var current = _currentProvider as CustomDeserializationConfig;
+                SelectedProvider = current != null && cp.Path == current.Path && cp.DeserializationType == current.DeserializationType
+                    && cp.DeserializationMethod == current.DeserializationMethod ? current : cp;
             }
             else
             {
