@@ -268,7 +268,8 @@ namespace DotNetBrowser
             this.dockManager1.SaveLayoutToStream(m);
             _config.DockConfig = m.ToArray();
 
-            _config.UserAssemblyPaths.Clear();
+            if (_config.UserAssemblyPaths == null) _config.UserAssemblyPaths = new System.Collections.Specialized.StringCollection();
+            else _config.UserAssemblyPaths.Clear();
             foreach (UserAssembly ua in _userAssemblies.Values)
             {
                if (!ua.MarkedForRemoval) _config.UserAssemblyPaths.Add(ua.Path);
@@ -393,11 +394,13 @@ namespace DotNetBrowser
 
       private void defaultDeserializationToolStripMenuItem_Click(object sender, System.EventArgs e)
       {
-         DotNetBrowser.frmCustomDeserialization frm = new frmCustomDeserialization(null, "Select the default .NET method for the Object Browser to use when deserializing objects. Individual application namespaces can override this setting.");
-         if (frm.ShowDialog() == DialogResult.OK)
+         using (DotNetBrowser.frmCustomDeserialization frm = new frmCustomDeserialization(null, "Select the default .NET method for the Object Browser to use when deserializing objects. Individual application namespaces can override this setting."))
          {
-            GlobalDeserializer = frm.SelectedProvider;
-            appList_DeserializerChanged(null, null);
+            if (frm.ShowDialog() == DialogResult.OK)
+            {
+               GlobalDeserializer = frm.SelectedProvider;
+               appList_DeserializerChanged(null, null);
+            }
          }
       }
 
