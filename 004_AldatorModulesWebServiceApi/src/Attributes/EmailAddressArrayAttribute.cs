@@ -15,6 +15,10 @@ namespace Aldator.Modules.WebService.Api.Attributes
       /// <inheritdoc/>
       protected override ValidationResult IsValid(object? value, ValidationContext validationContext)
       {
+         if (value is null)
+         {
+            return ValidationResult.Success!;
+         }
          if (value is IEnumerable<string> emailArray)
          {
             if (!emailArray.Any())
