@@ -483,6 +483,11 @@ namespace Aldator.Modules.WebService.Api.Controllers
                     return BadRequest(new { error = "invalid_grant", error_description = "Invalid or expired authorization code." });
                 }
 
+                if (!string.Equals(codeInfo.ClientId, request.ClientId, StringComparison.Ordinal))
+                {
+                    return BadRequest(new { error = "invalid_grant", error_description = "client_id mismatch." });
+                }
+
                 if (!string.Equals(codeInfo.RedirectUri, request.RedirectUri, StringComparison.Ordinal))
                 {
                     return BadRequest(new { error = "invalid_request", error_description = "redirectUri mismatch." });
@@ -494,7 +499,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
                     return BadRequest(new { error = "invalid_grant", error_description = "PKCE validation failed." });
                 }
 
-                var user = await _userManager.FindByNameAsync(codeInfo.UserId);
+                var user = await _userManager.FindByNameAsync(codeInfo.UserId) ?? await _userManager.FindByEmailAsync(codeInfo.UserId);
                 if (user != null)
                 {
                     roles = (List<string>)await _userManager.GetRolesAsync(user);
@@ -554,7 +559,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
 
 
                 _logger.LogInformation("/auth/token[refresh_token](3) userId: {user}, authTimeUtc={Time:o}, Kind={Kind}", stored.UserId, stored.AuthTimeUtc, stored.AuthTimeUtc.Kind);
-                var (accessToken, expiresSec) = _jwtService.GenerateAccessToken(stored.UserId, stored.ClientId, stored.Roles, stored.Scopes, sessionId, stored.AuthTimeUtc, stored.ClientId);
+                var (accessToken, expiresSec) = _jwtService.GenerateAccessToken(stored.UserId, stored.UserId, stored.Roles, stored.Scopes, sessionId, stored.AuthTimeUtc, stored.ClientId);
 
                 int expiresInSeconds = (int)Math.Max(0, (newRt.ExpiresAtUtc - newRt.CreatedAtUtc).TotalSeconds);
                 int absoluteLifetimeSeconds = (int)Math.Max(0, (newRt.AbsoluteExpiresAtUtc - newRt.CreatedAtUtc).TotalSeconds);
