@@ -1024,6 +1024,7 @@ public class ConnectionsController : ControllerBase
 
             IEnumerable<string> connectionNames;
             var connSummary = _connectionService.GetConnectionsSummary(userId, deploymentKey);
+            if (connSummary == null) return NoContent();
             if (isPersistence)
             {
                 if (string.Equals(filterToken, "message_recording", StringComparison.OrdinalIgnoreCase))
