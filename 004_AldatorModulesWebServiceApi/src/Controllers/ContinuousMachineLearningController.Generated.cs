@@ -111,7 +111,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (ServiceLayer.SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+                return StatusCode(StatusCodes.Status503ServiceUnavailable);
             }
         }
 
@@ -209,7 +209,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (ServiceLayer.SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+                return StatusCode(StatusCodes.Status503ServiceUnavailable);
             }
         }
 
@@ -270,7 +270,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (ServiceLayer.SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+                return StatusCode(StatusCodes.Status503ServiceUnavailable);
             }
         }
         /// <summary>
@@ -315,7 +315,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (ServiceLayer.SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+                return StatusCode(StatusCodes.Status503ServiceUnavailable);
             }
         }
 
@@ -361,7 +361,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (ServiceLayer.SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+                return StatusCode(StatusCodes.Status503ServiceUnavailable);
             }
         }
 
@@ -392,7 +392,10 @@ namespace Aldator.Modules.WebService.Api.Controllers
                         if (key.StartsWith(modelName + "__"))
                         {
                             var result = await _retrainingSettingsService.GetAsync(userId, deploymentKey, key);
-                            results.Add(result);
+                            if (result?.DigitalTwinModelName == modelName)
+                            {
+                                results.Add(result);
+                            }
                         }
                     }
                 }
@@ -417,7 +420,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (ServiceLayer.SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+                return StatusCode(StatusCodes.Status503ServiceUnavailable);
             }
         }
 
@@ -475,7 +478,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (ServiceLayer.SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+                return StatusCode(StatusCodes.Status503ServiceUnavailable);
             }
         }
 
