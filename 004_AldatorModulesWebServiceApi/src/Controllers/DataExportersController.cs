@@ -91,10 +91,10 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception x) when (SLHelper.AldaTorUnavailableCatchFilter(x))
             {
                 _logger.LogCritical(x, "AldaTor data grid is unavailable");
-                return StatusCode(503, x);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
             _gridLogger.LogInformation(userId, deploymentKey, $"Data exporter added: {dataExporter.DataExporterName}");
-            return CreatedAtAction(nameof(GetDataExporterByName), new { dataExporterName = dataExporter.DataExporterName }, dataExporter);
+            return CreatedAtAction(nameof(GetDataExporterByName), new { orgExtId, deploymentExtId, dataExporterName = dataExporter.DataExporterName }, dataExporter);
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception x) when (SLHelper.AldaTorUnavailableCatchFilter(x))
             {
                 _logger.LogCritical(x, "AldaTor data grid is unavailable");
-                return StatusCode(503, x);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
             _gridLogger.LogInformation(userId, deploymentKey, $"{dataExporterName} deleted");
             return NoContent();
@@ -224,7 +224,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception x) when (SLHelper.AldaTorUnavailableCatchFilter(x))
             {
                 _logger.LogCritical(x, "AldaTor data grid is unavailable");
-                return StatusCode(503, x);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
             _gridLogger.LogInformation(userId, deploymentKey, $"Data exporter started: {dataExporterName}");
             return NoContent();
@@ -265,7 +265,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception x) when (SLHelper.AldaTorUnavailableCatchFilter(x))
             {
                 _logger.LogCritical(x, "AldaTor data grid is unavailable");
-                return StatusCode(503, x);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
             _gridLogger.LogInformation(userId, deploymentKey, $"Data exporter stopped: {dataExporterName}");
 
