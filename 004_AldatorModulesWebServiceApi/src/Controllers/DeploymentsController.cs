@@ -82,9 +82,9 @@ namespace Aldator.Modules.WebService.Api.Controllers
                 return StatusCode((int)HttpStatusCode.BadRequest, "The provided list of IP addresses cannot be null or empty.");
             }
 
-            if (updatedDeployment.Port < 0 || updatedDeployment.Port > 65536)
+            if (updatedDeployment.Port < 0 || updatedDeployment.Port > 65535)
             {
-                return StatusCode((int)HttpStatusCode.BadRequest, "The port should be a number between 0 and 65536.");
+                return StatusCode((int)HttpStatusCode.BadRequest, "The port should be a number between 0 and 65535.");
             }
 
             try
@@ -159,7 +159,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception x) when (SLHelper.AldaTorUnavailableCatchFilter(x))
             {
                 _logger.LogError(x, "AldaTor data grid is unavailable");
-                return StatusCode((int)HttpStatusCode.ServiceUnavailable, x);
+                return StatusCode((int)HttpStatusCode.ServiceUnavailable, "AldaTor data grid is unavailable");
             }
         }
     }
