@@ -150,7 +150,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception exception) when (SLHelper.AldaTorUnavailableCatchFilter(exception))
             {
                 _logger.LogError(exception, "AldaTor data grid is unavailable");
-                return StatusCode(503, exception);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
 
             if (modules != null && modules.Any())
@@ -217,7 +217,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception exception) when (SLHelper.AldaTorUnavailableCatchFilter(exception))
             {
                 _logger.LogError(exception, "AldaTor data grid is unavailable");
-                return StatusCode(503, exception);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
 
             _gridLogger.LogInformation(userId, deploymentKey, $"{moduleName} deleted");
@@ -397,7 +397,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception exception) when (SLHelper.AldaTorUnavailableCatchFilter(exception))
             {
                 _logger.LogError(exception, "AldaTor data grid is unavailable");
-                return StatusCode(503, exception);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
             
             _gridLogger.LogInformation(userId, deploymentKey, $"Module deployed: {moduleName}");
@@ -435,7 +435,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception exception) when (SLHelper.AldaTorUnavailableCatchFilter(exception))
             {
                 _logger.LogError(exception, "AldaTor data grid is unavailable");
-                return StatusCode(503, exception);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -460,7 +460,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception exception) when (SLHelper.AldaTorUnavailableCatchFilter(exception))
             {
                 _logger.LogError(exception, "AldaTor data grid is unavailable");
-                return StatusCode(503, exception);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
         
@@ -499,7 +499,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception exception) when (SLHelper.AldaTorUnavailableCatchFilter(exception))
             {
                 _logger.LogError(exception, "AldaTor data grid is unavailable");
-                return StatusCode(503, exception);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -532,7 +532,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception exception) when (SLHelper.AldaTorUnavailableCatchFilter(exception))
             {
                 _logger.LogError(exception, "AldaTor data grid is unavailable");
-                return StatusCode(503, exception);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -587,7 +587,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception exception) when (SLHelper.AldaTorUnavailableCatchFilter(exception))
             {
                 _logger.LogError(exception, "AldaTor data grid is unavailable");
-                return StatusCode(503, exception);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -617,7 +617,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception exception) when (SLHelper.AldaTorUnavailableCatchFilter(exception))
             {
                 _logger.LogError(exception, "AldaTor data grid is unavailable");
-                return StatusCode(503, exception);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -662,7 +662,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception exception) when (SLHelper.AldaTorUnavailableCatchFilter(exception))
             {
                 _logger.LogError(exception, "AldaTor data grid is unavailable");
-                return StatusCode(503, exception);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
         
@@ -728,7 +728,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception exception) when (SLHelper.AldaTorUnavailableCatchFilter(exception))
             {
                 _logger.LogError(exception, "AldaTor data grid is unavailable");
-                return StatusCode(503, exception);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -761,7 +761,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception exception) when (SLHelper.AldaTorUnavailableCatchFilter(exception))
             {
                 _logger.LogError(exception, "AldaTor data grid is unavailable");
-                return StatusCode(503, exception);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
         
@@ -899,7 +899,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception exception) when (SLHelper.AldaTorUnavailableCatchFilter(exception))
             {
                 _logger.LogError(exception, "AldaTor data grid is unavailable");
-                return StatusCode(503, exception);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
             
             _gridLogger.LogInformation(userId, deploymentKey, $"{moduleName} restarted");
