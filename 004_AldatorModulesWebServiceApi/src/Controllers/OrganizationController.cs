@@ -555,7 +555,17 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogError(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
+            }
+            catch (UnauthorizedAccessException ex)
+            {
+                _logger.LogWarning(ex, "User {0} was forbidden from adding a member to the organization: {1}", userId, orgExtId);
+                return Unauthorized(ex.Message);
+            }
+            catch (KeyNotFoundException ex)
+            {
+                _logger.LogWarning(ex, "User {0} attempted to add a member to a nonexistent organization: {1}", userId, orgExtId);
+                return BadRequest(ex.Message);
             }
             catch (Exception ex)
             {
@@ -661,6 +671,13 @@ namespace Aldator.Modules.WebService.Api.Controllers
                         }
                     }
 
+                }
+
+                if (usersToDelete.Any())
+                {
+                    string errMsg = $"The following user accounts could not be deleted: {string.Join(", ", usersToDelete)}";
+                    _logger.LogError(errMsg);
+                    return StatusCode(StatusCodes.Status500InternalServerError, errMsg);
                 }
 
                 return NoContent();
