@@ -162,7 +162,7 @@ public class QueryController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
     }
 
@@ -227,7 +227,7 @@ public class QueryController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
     }
     /// <summary>
@@ -291,7 +291,7 @@ public class QueryController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
     }
 
@@ -341,6 +341,7 @@ public class QueryController : ControllerBase
             IconName = string.IsNullOrEmpty(queryDetails.IconName) ? string.Empty : queryDetails.IconName,
             IconUrl = string.IsNullOrEmpty(queryDetails.IconUrl) ? string.Empty : queryDetails.IconUrl,
             ResultsType = string.IsNullOrEmpty(queryDetails.ResultsType) ? string.Empty : queryDetails.ResultsType,
+            AIGenerated = queryDetails.AIGenerated,
             AnomalyPropertyNames = queryDetails.AnomalyPropertyNames,
             SaveAnomalyDataIntervalSec = queryDetails.SaveAnomalyDataIntervalSec,
             MaxAnomalyDataPoints = queryDetails.MaxAnomalyDataPoints,
@@ -394,7 +395,7 @@ public class QueryController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
     }
 
@@ -470,7 +471,7 @@ public class QueryController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
     }
 
@@ -521,7 +522,7 @@ public class QueryController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
     }
 
@@ -562,7 +563,7 @@ public class QueryController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
     }
 
@@ -611,7 +612,7 @@ public class QueryController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
     }
 
@@ -679,6 +680,7 @@ public class QueryController : ControllerBase
                     ResultsType = q.ResultsType,
                     RowLimit = q.RowLimit,
                     Where = q.Where,
+                    AIGenerated = q.AIGenerated,
                     AnomalyPropertyNames = q.AnomalyPropertyNames,
                     SaveAnomalyDataIntervalSec = q.SaveAnomalyDataIntervalSec,
                     MaxAnomalyDataPoints = q.MaxAnomalyDataPoints,
