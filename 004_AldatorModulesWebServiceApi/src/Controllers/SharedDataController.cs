@@ -67,7 +67,7 @@ public class SharedDataController : ControllerBase
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
             _sharedDataService.InvalidateCache(orgExtId, deploymentExtId, "__global");
-            return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+            return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
         }
         catch (Exception ex)
         {
@@ -111,7 +111,7 @@ public class SharedDataController : ControllerBase
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
             _sharedDataService.InvalidateCache(orgExtId, deploymentExtId, moduleName);
-            return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+            return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
         }
         catch (Exception ex)
         {
@@ -154,7 +154,7 @@ public class SharedDataController : ControllerBase
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
             _sharedDataService.InvalidateCache(orgExtId, deploymentExtId, modelName);
-            return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+            return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
         }
         catch (Exception ex)
         {
@@ -198,7 +198,7 @@ public class SharedDataController : ControllerBase
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
             _sharedDataService.InvalidateCache(orgExtId, deploymentExtId, moduleName);
-            return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+            return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
         }
         catch (Exception ex)
         {
@@ -237,7 +237,7 @@ public class SharedDataController : ControllerBase
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
             _sharedDataService.InvalidateCache(orgExtId, deploymentExtId, moduleName);
-            return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+            return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
         }
         catch (Exception ex)
         {
@@ -275,7 +275,7 @@ public class SharedDataController : ControllerBase
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
             _sharedDataService.InvalidateCache(orgExtId, deploymentExtId, "__global");
-            return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+            return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
         }
         catch (Exception ex)
         {
@@ -328,7 +328,7 @@ public class SharedDataController : ControllerBase
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
             _sharedDataService.InvalidateCache(orgExtId, deploymentExtId, moduleName);
-            return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+            return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
         }
         catch (Exception ex)
         {
@@ -376,7 +376,7 @@ public class SharedDataController : ControllerBase
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
             _sharedDataService.InvalidateCache(orgExtId, deploymentExtId, moduleName);
-            return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+            return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
         }
         catch (Exception ex)
         {
