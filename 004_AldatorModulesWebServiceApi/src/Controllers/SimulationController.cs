@@ -57,7 +57,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception e) when (ServiceLayer.SLHelper.AldaTorUnavailableCatchFilter(e))
             {
                 _logger.LogCritical(e, "AldaTor data grid is unavailable");
-                return StatusCode(StatusCodes.Status503ServiceUnavailable, e);
+                return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
             }
         }
 
@@ -96,7 +96,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception e) when (ServiceLayer.SLHelper.AldaTorUnavailableCatchFilter(e))
             {
                 _logger.LogCritical(e, "AldaTor data grid is unavailable");
-                return StatusCode(StatusCodes.Status503ServiceUnavailable, e);
+                return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
             }
 
             _gridLogger.LogInformation(userId, deploymentKey, JournalMessage);
