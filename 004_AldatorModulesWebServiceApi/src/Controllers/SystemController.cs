@@ -70,7 +70,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception e) when (ServiceLayer.SLHelper.AldaTorUnavailableCatchFilter(e))
             {
                 _logger.LogError(e, "AldaTor data grid is unavailable");
-                return StatusCode(StatusCodes.Status503ServiceUnavailable, e);
+                return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
             }
         }
 
@@ -110,12 +110,12 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (InvalidOperationException e)
             {
                 _logger.LogError(e, "AldaTor data grid is unavailable");
-                return StatusCode(StatusCodes.Status503ServiceUnavailable, e);
+                return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
             }
             catch (Exception e) when (ServiceLayer.SLHelper.AldaTorUnavailableCatchFilter(e))
             {
                 _logger.LogError(e, "AldaTor data grid is unavailable");
-                return StatusCode(StatusCodes.Status503ServiceUnavailable, e);
+                return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
             }
         }
 
@@ -164,7 +164,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception e) when (ServiceLayer.SLHelper.AldaTorUnavailableCatchFilter(e))
             {
                 _logger.LogError(e, "AldaTor data grid is unavailable");
-                return StatusCode(StatusCodes.Status503ServiceUnavailable, e);
+                return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
             }
         }
     }
