@@ -813,7 +813,8 @@ namespace Aldator.Modules.WebService.Api.Controllers
                 var instances = new List<ModuleInstance>();
                 foreach (var each in keys)
                 {
-                    instances.Add(await twinInstanceService.GetAsync(userId, deploymentKey, each));
+                    var instance = await twinInstanceService.GetAsync(userId, deploymentKey, each);
+                    if (instance != null) instances.Add(instance);
                 }
                 return Ok(instances.Select(i => i.Module));
             }
