@@ -100,12 +100,12 @@ public class WidgetsController : ControllerBase
 		catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
 		{
 			_logger.LogError(ex, "AldaTor data grid is unavailable");
-			return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+			return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
 		}
 
 		_gridLogger.LogInformation(userId, deploymentKey, $"Chart added: {widget.WidgetName}");
 
-		return CreatedAtAction(nameof(GetWidgetByName), new { widgetName = widget.WidgetName }, widget);
+		return CreatedAtAction(nameof(GetWidgetByName), new { orgExtId, deploymentExtId, widgetName = widget.WidgetName }, widget);
 	}
 
 	/// <summary>
@@ -151,7 +151,7 @@ public class WidgetsController : ControllerBase
 		catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
 		{
 			_logger.LogError(ex, "AldaTor data grid is unavailable");
-			return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+			return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
 		}
 
 		_gridLogger.LogInformation(userId, deploymentKey, $"Chart removed: {widgetName}");
@@ -194,7 +194,7 @@ public class WidgetsController : ControllerBase
 		catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
 		{
 			_logger.LogError(ex, "AldaTor data grid is unavailable");
-			return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+			return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
 		}
 	}
 
@@ -234,11 +234,11 @@ public class WidgetsController : ControllerBase
 
 		var deploymentKey = new ExternalDeploymentKey(orgExtId, deploymentExtId);
 
-		var widget = _widgetService.GetWidget(userId, deploymentKey, widgetName);
-		if (widget is null) return NotFound();
-
 		try
 		{
+			var widget = _widgetService.GetWidget(userId, deploymentKey, widgetName);
+			if (widget is null) return NotFound();
+
 			var widgetData = await _widgetDataService.GetAsync(userId, deploymentKey, widgetName);
 			if (widgetData is null)
 				return NoContent();
@@ -312,7 +312,7 @@ public class WidgetsController : ControllerBase
 		catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
 		{
 			_logger.LogError(ex, "AldaTor data grid is unavailable");
-			return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+			return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
 		}
 	}
 
@@ -332,11 +332,11 @@ public class WidgetsController : ControllerBase
 
 		var deploymentKey = new ExternalDeploymentKey(orgExtId, deploymentExtId);
 
-		var widget = _widgetService.GetWidget(userId, deploymentKey, widgetName);
-		if (widget is null) return NotFound();
-
 		try
 		{
+			var widget = _widgetService.GetWidget(userId, deploymentKey, widgetName);
+			if (widget is null) return NotFound();
+
 			var historicalWidgetData = await _widgetHistoricalDataService.GetAsync(userId, deploymentKey, widgetName);
 			if (historicalWidgetData is null)
 				return NoContent();
@@ -355,7 +355,7 @@ public class WidgetsController : ControllerBase
 		catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
 		{
 			_logger.LogError(ex, "AldaTor data grid is unavailable");
-			return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+			return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
 		}
 	}
 
@@ -405,7 +405,7 @@ public class WidgetsController : ControllerBase
 		catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
 		{
 			_logger.LogError(ex, "AldaTor data grid is unavailable");
-			return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+			return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
 		}
 	}
 
@@ -456,7 +456,7 @@ public class WidgetsController : ControllerBase
 		catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
 		{
 			_logger.LogError(ex, "AldaTor data grid is unavailable");
-			return StatusCode(StatusCodes.Status503ServiceUnavailable, ex);
+			return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
 		}
 
 		_gridLogger.LogInformation(userId, deploymentKey, $"Chart updated: {widgetName}");
