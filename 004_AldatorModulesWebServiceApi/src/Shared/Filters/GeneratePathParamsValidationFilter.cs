@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.OpenApi;
 using Swashbuckle.AspNetCore.SwaggerGen;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Reflection;
 
 namespace Aldator.Modules.WebService.Api.Shared.Filters
@@ -89,8 +90,8 @@ namespace Aldator.Modules.WebService.Api.Shared.Filters
                     var minObj = rangeAttr.ConstructorArguments[0].Value;
                     var maxObj = rangeAttr.ConstructorArguments[1].Value;
 
-                    if (minObj != null) schema.Minimum = Convert.ToString(minObj);
-                    if (maxObj != null) schema.Maximum = Convert.ToString(maxObj);
+                    if (minObj != null) schema.Minimum = Convert.ToString(minObj, CultureInfo.InvariantCulture);
+                    if (maxObj != null) schema.Maximum = Convert.ToString(maxObj, CultureInfo.InvariantCulture);
                 }
             }
         }
