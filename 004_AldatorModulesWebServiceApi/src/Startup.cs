@@ -217,6 +217,9 @@ namespace Aldator.Modules.WebService.Api
                 // add DataContext as a EF Core service with in-memory store
                 services.AddDbContext<DataContext>(
                     options => options.UseInMemoryDatabase(connString), ServiceLifetime.Scoped, ServiceLifetime.Scoped);
+                // add AldatorIdentityDbContext as a EF Core service with in-memory store
+                services.AddDbContext<AldatorIdentityDbContext>(
+                    options => options.UseInMemoryDatabase(identityDBConnString ?? connString), ServiceLifetime.Scoped, ServiceLifetime.Scoped);
             } else {
                 throw new System.NotSupportedException("Unknown DatabaseType " + databaseType + " in config file.");
             }
@@ -276,7 +279,8 @@ namespace Aldator.Modules.WebService.Api
             services.TryAddTransient<IUserResolverService, UserResolverService>();
             services.TryAddTransient<IDeploymentAdministrationService, DeploymentAdministrationService>();
             try {
-                CacheFactoryOptions.ConnectTimeoutMs = Configuration.GetValue<Int32>("AldatorConnectTimeoutMs");
+                CacheFactoryOptions.ConnectTimeoutMs = Configuration.GetValue<Int32?>("AldatorConnectTimeoutMs")
+                    ?? throw new InvalidOperationException("AldatorConnectTimeoutMs not set.");
             }
             catch{
                Console.WriteLine("Bad/missing AldatorConnectTimeoutMs value in config.");
@@ -358,7 +362,8 @@ namespace Aldator.Modules.WebService.Api
                 jwtOptions.Audience = Configuration["Security:Authentication:ClientId"];
                 SLHelper.SupportDestination = "AldaTor Software";
                 jwtOptions.TokenValidationParameters = new TokenValidationParameters {
-                    ValidateAudience = false
+                    ValidateAudience = true,
+                    ValidAudience = Configuration["Security:Authentication:ClientId"]
                 };
             } else if (identityProvider == IdentityServiceProviderType.Built) {
                 jwtOptions.Authority = Configuration["Security:Authentication:ValidIssuer"];
@@ -633,6 +638,7 @@ namespace Aldator.Modules.WebService.Api
 
                        if ( !string.Equals(orgName, org.OrgName, StringComparison.OrdinalIgnoreCase) ) {
                            org.OrgName = orgName;
+                           ctx.SaveChanges();
                        }
                        // done, we have a user already
                    }
