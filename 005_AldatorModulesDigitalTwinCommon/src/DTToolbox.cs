@@ -81,7 +81,7 @@ namespace Aldator.Modules.DigitalTwin.Common
             // exist yet.
             dirInfo?.Create();
 
-            var sw = File.AppendText(logFilePath);
+            using var sw = File.AppendText(logFilePath);
             if (sw != null)
             {
                 sw.WriteLine(logMessage);
