@@ -2,9 +2,10 @@
  * Turns a timer handler delegate into one JSON string and back. Write records the handler's
  * declaring type, its method name and the twin type, joined by '^'. Read splits that string and
  * first checks that the twin type is this converter's TDigitalTwin. It then rebinds the method,
- * trying a public static method first. Failing that, it binds an instance method on a newly
- * created handler object. The target object of an instance delegate is never written, so Read
- * always binds to a fresh instance built by its parameterless constructor.
+ * trying a public static method first. Failing that, it binds a non-public static method as is,
+ * or an instance method on a newly created handler object. The target object of an instance
+ * delegate is never written, so Read always binds to a fresh instance built by its parameterless
+ * constructor.
  */
 using Aldator.Modules.DigitalTwin.Abstractions;
 using System.Reflection;
@@ -85,7 +86,13 @@ namespace Aldator.Modules.DigitalTwin.Common
                     methodInfo = methodInfo.MakeGenericMethod(typeof(TDigitalTwin));
                 }
 
-                if (methodInfo != null && timerEventHandlerType != null)
+                if (methodInfo != null && methodInfo.IsStatic)
+                {
+                    eventHandlerDelegate = (TimerAsyncHandler<TDigitalTwin>?)Delegate.CreateDelegate(typeof(TimerAsyncHandler<TDigitalTwin>),
+                                                                                                        methodInfo,
+                                                                                                        throwOnBindFailure: false);
+                }
+                else if (methodInfo != null && timerEventHandlerType != null)
                 {
                     // The handler type needs a parameterless constructor. Activator.CreateInstance
                     // throws if it has none.
