@@ -172,7 +172,7 @@ public class AnomalyDetector
                     dataPoint.AdjustedTimeStamp -= removedTimeRampInMilliseconds;
                 }
 
-                int slopePoints = Math.Min(40, DataPointsCount);
+                int slopePoints = Math.Min(40, DataPointsCount - 1);
 
                 if (_movingAverages.Items.Where(a => (DateTimeOffset)a.TimeStamp != DateTimeOffset.MinValue).Count() > slopePoints)
                 {
@@ -335,19 +335,13 @@ public class AnomalyDetector
         double denom1 = n * sumXx;
         double denom2 = (sumX * sumX);
 
-        if (denom1 == 0 && denom2 == 0)
+        if (denom1 == denom2)
         {
             m = 0;
             b = 0;
         }
         else
         {
-
-            if (denom1 == denom2)
-            {
-                throw new Exception("Unexpected error in slope computation");
-            }
-
             m = (n * sumXy - sumX * sumY) / (n * sumXx - sumX * sumX);
             b = (sumXy * sumX - sumY * sumXx) / (sumX * sumX - n * sumXx);
         }
