@@ -316,7 +316,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
                 if(NegativeModifier) {
                     ApplyNegativeModifier(resolution);
                 }
-                resolution.ResolutionCompletedSuccessfully = true;
+                resolution.ResolutionCompletedSuccessfully = parameters.All(p => p.ResolutionCompletedSuccessfully);
             }
             catch (Exception ex)
             {
@@ -1035,10 +1035,15 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
 
                 case ResolutionType.DateTimeString:
                 {
-                    resolution.ResolutionCompletedSuccessfully = true;
-                    resolution.Type = ResolutionType.DateTimeString;
-                    resolution.DateTimeResolution = leftLiteralValue;
-                    return resolution;
+                    if (DateTimeOffset.TryParse(leftLiteralValue, out DateTimeOffset dateRes))
+                    {
+                        resolution.ResolutionCompletedSuccessfully = true;
+                        resolution.Type = ResolutionType.DateTimeString;
+                        resolution.DateTimeResolution = leftLiteralValue;
+                        return resolution;
+                    }
+
+                    break;
                 }
             }
 
