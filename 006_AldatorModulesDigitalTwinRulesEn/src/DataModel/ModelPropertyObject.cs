@@ -51,7 +51,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
             switch (type)
             {
                 case ModelPropertyType.NotDefined:
-                    result.Value = value.ToString();
+                    result.Value = value?.ToString();
                     break;
 
                 case ModelPropertyType.Number:
@@ -80,7 +80,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
             switch (this.Type)
             {
                 case ModelPropertyType.NotDefined:
-                    this.Value = value.ToString();
+                    this.Value = value?.ToString();
                     success = true;
                     break;
 
@@ -162,8 +162,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
 
                 case ModelPropertyType.DateTimeString:
                     DateTimeOffset thisDateTimeOffset = DateTimeOffset.Parse(this.Value);
-                    DateTimeOffset otherDateTimeOffset = DateTimeOffset.Parse(other.Value);
-                    return thisDateTimeOffset == otherDateTimeOffset;
+                    return DateTimeOffset.TryParse(other.Value, out DateTimeOffset otherDateTimeOffset) && thisDateTimeOffset == otherDateTimeOffset;
             }
 
             return true;
