@@ -51,6 +51,11 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
 
         public static Dictionary<string, string> GetRulesEngineMessageProperties(string jsonModel)
         {
+            if (string.IsNullOrEmpty(jsonModel))
+            {
+                return new Dictionary<string, string>();
+            }
+
             var ruleModel = JsonConvert.DeserializeObject<RuleBasedModelDefinition>(jsonModel);
             if (ruleModel != null
                 && ruleModel.MessagePropertiesDefinition != null)
