@@ -140,6 +140,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common
 
         private bool SkipInit { get; set; }
 
+        private readonly object dataCollectionAnomaliesLock = new object();
+
+        private readonly List<Timer> dataCollectionAnomalyTimers = new List<Timer>();
+
         public List<AnomalyDetails> GetChangePoints()
         {
             List<AnomalyDetails> changePoints = new List<AnomalyDetails>();
@@ -187,12 +191,15 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common
                     }
                     else
                     {
-                        if (!AllDataCollectionAnomalies.ContainsKey(dataCollectionName))
+                        lock (dataCollectionAnomaliesLock)
                         {
-                            AllDataCollectionAnomalies[anomaly.PropertyName] = new ConcurrentBag<AnomalyDetails>();
-                        }
+                            if (!AllDataCollectionAnomalies.ContainsKey(dataCollectionName))
+                            {
+                                AllDataCollectionAnomalies[anomaly.PropertyName] = new ConcurrentBag<AnomalyDetails>();
+                            }
 
-                        AllDataCollectionAnomalies[anomaly.PropertyName].Add(anomaly);
+                            AllDataCollectionAnomalies[anomaly.PropertyName].Add(anomaly);
+                        }
                     }
                 }
             }
@@ -212,7 +219,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common
                 if (timeInMsec > 0)
                 {
                     // Set a timer for publishing latest anomalies.
-                    new Timer(ReportLatestDataCollectionAnomalies, modelName, timeInMsec, timeInMsec);
+                    dataCollectionAnomalyTimers.Add(new Timer(ReportLatestDataCollectionAnomalies, modelName, timeInMsec, timeInMsec));
                 }
             }
         }
@@ -220,11 +227,14 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common
         private void ReportLatestDataCollectionAnomalies(object dataCollectionNameAsObject)
         {
             var dataCollectionName = dataCollectionNameAsObject.ToString();
-            if (dataCollectionName != null && AllDataCollectionAnomalies.ContainsKey(dataCollectionName))
+            lock (dataCollectionAnomaliesLock)
             {
-                while (AllDataCollectionAnomalies[dataCollectionName].TryTake(out AnomalyDetails anomaly))
+                if (dataCollectionName != null && AllDataCollectionAnomalies.ContainsKey(dataCollectionName))
                 {
-                    CurrentDataCollectionAnomalies.Add(anomaly);
+                    while (AllDataCollectionAnomalies[dataCollectionName].TryTake(out AnomalyDetails anomaly))
+                    {
+                        CurrentDataCollectionAnomalies.Add(anomaly);
+                    }
                 }
             }
         }
