@@ -99,8 +99,9 @@ public class GeneratePathParamsValidationFilter : IOperationFilter
             var rangeAttr = attributes.FirstOrDefault(a => a.AttributeType == typeof(System.ComponentModel.DataAnnotations.RangeAttribute));
             if (rangeAttr != null && rangeAttr.ConstructorArguments.Count >= 2)
             {
-                var min = rangeAttr.ConstructorArguments[0].Value;
-                var max = rangeAttr.ConstructorArguments[1].Value;
+                var offset = rangeAttr.ConstructorArguments.Count - 2;
+                var min = rangeAttr.ConstructorArguments[offset].Value;
+                var max = rangeAttr.ConstructorArguments[offset + 1].Value;
                 if (min != null)
                 {
                     schema.Minimum = Convert.ToString(min);
