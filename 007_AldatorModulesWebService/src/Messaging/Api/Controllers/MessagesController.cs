@@ -144,7 +144,7 @@ namespace Aldator.Modules.WebService.Messaging.Api.Controllers
 
                 var result = await _messagePosterService.AcknowledgeReceptionOfMessagesAsync( _options.DefaultAldatorConnectionString, module, instanceId );
 
-                return Ok();
+                return Ok( result );
             }
             catch ( UnauthorizedAccessException ex )
             {
