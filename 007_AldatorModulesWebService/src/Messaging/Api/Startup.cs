@@ -196,7 +196,7 @@ namespace Aldator.Modules.WebService.Messaging.Api
                         {
                             message += $"<p>Listening on the following addresses: {string.Join(", ", serverAddressesFeature.Addresses )}</p>";
                         }
-                        message += $"<p>Request URL: {Microsoft.AspNetCore.Http.Extensions.UriHelper.GetDisplayUrl(context.Request)}<p>";
+                        message += $"<p>Request URL: {System.Net.WebUtility.HtmlEncode(Microsoft.AspNetCore.Http.Extensions.UriHelper.GetDisplayUrl(context.Request))}<p>";
                         await context.Response.WriteAsync(message);
                     });
                 } );
