@@ -47,7 +47,15 @@ namespace Aldator.Modules.AlertProviders
             );
             string jsonPayload = CamelCaseJsonSerialization.Serialize(payload);
 
-            string url = GetUrl();
+            string url;
+            try
+            {
+                url = GetUrl();
+            }
+            catch (Exception)
+            {
+                url = string.Empty;
+            }
             if (string.IsNullOrEmpty(url))
             {
                 _logger.LogError($"The Splunk On-Call alert provider definition doesn't have a correct URL.");
