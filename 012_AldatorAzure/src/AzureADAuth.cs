@@ -183,7 +183,7 @@ namespace Aldator.Azure
                 {
                     return await AcquireTokenInteractiveWithAzureADAsync(handle, forceRefresh, allowUserSelection);
                 }
-                catch (MsalException)
+                catch (MsalException ex) when (ex.ErrorCode == MsalError.AuthenticationCanceledError)
                 { 
 
                 }
