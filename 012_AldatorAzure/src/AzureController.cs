@@ -662,7 +662,7 @@ namespace Aldator.Azure
             {
                 // Update the class-scope variables
                 RunningSYDAVANStores.Clear();
-                RunningSYDAVANStores = runningStoreServers;
+                RunningSYDAVANStores.AddRange(runningStoreServers);
             }
 
             return bSuccess;
@@ -906,16 +906,19 @@ namespace Aldator.Azure
         // Allows caller to cancel a task.
         private bool TaskCancelled(object userState)
         {
-            return this.userStateToLifetime[userState] == null;
+            lock (this.userStateToLifetime.SyncRoot)
+            {
+                return this.userStateToLifetime[userState] == null;
+            }
         }
 
         public void CancelAsync(object userState)
         {
-            object objAsyncLifetime = this.userStateToLifetime[userState];
-
-            if (objAsyncLifetime is AsyncOperation)
+            lock (this.userStateToLifetime.SyncRoot)
             {
-                lock (this.userStateToLifetime.SyncRoot)
+                object objAsyncLifetime = this.userStateToLifetime[userState];
+
+                if (objAsyncLifetime is AsyncOperation)
                 {
                     this.userStateToLifetime.Remove(userState);
                 }
@@ -988,12 +991,15 @@ namespace Aldator.Azure
         {
             List<string> allowedClientIPs = new List<string>();
 
-            string[] ips = strAllowedClientIPs.Split(',');
+            string[] ips = strAllowedClientIPs.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             if (ips.Length > 0)
             {
                 foreach (string ip in ips)
                 {
-                    allowedClientIPs.Add(ip);
+                    if (!string.IsNullOrWhiteSpace(ip))
+                    {
+                        allowedClientIPs.Add(ip.Trim());
+                    }
                 }
             }
 
