@@ -11,8 +11,8 @@ namespace Aldator.Azure
         public static string GetDisplayName(this Enum enumValue)
         {
             return enumValue.GetType().GetMember(enumValue.ToString()).First()
-                            .GetCustomAttribute<DisplayAttribute>()
-                            .GetName();
+                            .GetCustomAttribute<DisplayAttribute>()?
+                            .GetName() ?? enumValue.ToString();
         }
 
         public static string GetDescriptionName(this Enum enumValue)
