@@ -7,7 +7,7 @@ namespace Aldator.Azure
         private static readonly Regex UppercaseRegex = new Regex("[A-Z]");
         private static readonly Regex LowercaseRegex = new Regex("[a-z]");
         private static readonly Regex DigitRegex = new Regex("[0-9]");
-        private static readonly Regex SpecialRegex = new Regex(@"[^\w\s]", RegexOptions.Compiled);
+        private static readonly Regex SpecialRegex = new Regex(@"[^a-zA-Z0-9\s]", RegexOptions.Compiled);
         private static readonly Regex ValidCharsRegex = new Regex("^[\x20-\x7E]{8,123}$", RegexOptions.Compiled);
 
         /// <summary>
