@@ -45,7 +45,7 @@ namespace Sydavan.Powershell.Management.Dropin
   }
 
   public override int GetHashCode() {
-   return _name.GetHashCode();
+   return StringComparer.CurrentCultureIgnoreCase.GetHashCode(_name);
   }
 
   public override bool Equals(object obj) {
