@@ -7,7 +7,7 @@ namespace Sydavan.Powershell.Management.Dropin
   protected override void ProcessRecord() {
    RemoteClientParameters parameters = GetRemoteClientParameter();
    if (parameters == null) {
-    WriteError(_error);
+    WriteError(_error ?? new ErrorRecord(new ItemNotFoundException("Remote client parameters could not be retrieved."), "RemoteClientParametersNotFound", ErrorCategory.ObjectNotFound, null));
     return;
    }
    WriteObject(parameters);
