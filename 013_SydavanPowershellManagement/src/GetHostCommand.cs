@@ -74,7 +74,7 @@ namespace Sydavan.Powershell.Management
 					}
 				}
 
-				if (!found)
+				if (!found && HostAddress != null)
 				{
 					_record = new ErrorRecord(new Exception("Host " + HostAddress.ToString() + " not found in group list."), "", ErrorCategory.InvalidArgument, HostAddress);
 					return null;
@@ -83,6 +83,7 @@ namespace Sydavan.Powershell.Management
 				return infoList;
 			}
 
+			_record = new ErrorRecord(new Exception("Local store is unavailable."), "", ErrorCategory.ResourceUnavailable, null);
 			return null;
 		}
 	}
