@@ -8,7 +8,7 @@ namespace Sydavan.Powershell.Management
 	/// <summary>
 	/// Remove remote store from a server.
 	/// </summary>
-	[Cmdlet(VerbsCommon.Remove, "RemoveRemoteStore")]
+	[Cmdlet(VerbsCommon.Remove, "RemoteStore")]
 	public class RemoveRemoteStoreCommand : Cmdlet
 	{
 

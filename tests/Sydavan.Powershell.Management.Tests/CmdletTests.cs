@@ -127,7 +127,7 @@ public sealed class CmdletTests : IDisposable
         string output = _s.Run(@"
             Run { Add-RemoteStore -StoreName east -GatewayAddress 127.0.0.1 -ServerPort 721 -ManagementPort 720 }
             Run { 'stores: ' + @(Get-RemoteStoreParameters).Count }
-            Run { Remove-RemoveRemoteStore -StoreName east }
+            Run { Remove-RemoteStore -StoreName east }
             Run { Sync-AllRemoteStoreReplication; 'sync all done' }
             Run { 'licensed: ' + (New-Object Sydavan.ClientMgt.SydavanRoot).IsGeosLicensed }");
         Assert.Contains("ERROR: The client is not licensed for GeoServer.", output);
