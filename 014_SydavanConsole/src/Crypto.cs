@@ -67,15 +67,17 @@ namespace Sydavan.Console
             if (string.IsNullOrEmpty(encryptedInput))
                 return null;
             try {
-                var tDES = new TripleDESCryptoServiceProvider();
-                var mD5Cryp = new MD5CryptoServiceProvider();
-                tDES.Key = mD5Cryp.ComputeHash(Encoding.Unicode.GetBytes(key));
-                tDES.IV = _IV;
-                byte[] encryptedData = Convert.FromBase64String(encryptedInput);
-                var trans = tDES.CreateDecryptor();
-                return Encoding.Unicode.GetString(trans.TransformFinalBlock(encryptedData,
-                                                                            0,
-                                                                            encryptedData.Length));
+                using (var tDES = new TripleDESCryptoServiceProvider())
+                using (var mD5Cryp = new MD5CryptoServiceProvider()) {
+                    tDES.Key = mD5Cryp.ComputeHash(Encoding.Unicode.GetBytes(key));
+                    tDES.IV = _IV;
+                    byte[] encryptedData = Convert.FromBase64String(encryptedInput);
+                    using (var trans = tDES.CreateDecryptor()) {
+                        return Encoding.Unicode.GetString(trans.TransformFinalBlock(encryptedData,
+                                                                                    0,
+                                                                                    encryptedData.Length));
+                    }
+                }
             }
             catch (Exception ex) {
                 Trace.WriteLine(ex.Message);
