@@ -323,7 +323,7 @@ namespace Aldator.Modules.MachineLearning
                         }
                         else
                         {
-                            rowData.Add(dp.Values.ElementAt(index).ToString());
+                            rowData.Add(dp.Values.ElementAt(index).ToString(System.Globalization.CultureInfo.InvariantCulture));
                             ++index;
                         }
                     }
