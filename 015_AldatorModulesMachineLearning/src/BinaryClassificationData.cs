@@ -3,6 +3,7 @@ using Microsoft.ML.Data;
 using Aldator.Modules.Common;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -284,7 +285,7 @@ namespace Aldator.Modules.MachineLearning
                 }
                 else
                 {
-                    var value = Convert.ToSingle(tokens[mapping.ColumnPositionInFile]);
+                    var value = Convert.ToSingle(tokens[mapping.ColumnPositionInFile], CultureInfo.InvariantCulture);
                     properties[mapping.ColumnName] = value;
                 }
             }
