@@ -128,6 +128,7 @@ namespace Aldator.Modules.MachineLearning
             }
             catch (Exception ex) {
                 Console.WriteLine(ex.ToString());
+                statusHandler.Invoke($"Training of {trainer} failed: {ex.Message}", true);
                 return false;
             }
         }
