@@ -209,8 +209,9 @@ namespace IgBootstrapper
             string workerID = GenerateUniqueWorkerPath(ig);
             string workerPath = Path.Combine(igPath, workerID);
 
-            // Use a previous worker process deployment, if one already exists, rather than downloading it and re-extracting it:
-            if (Directory.Exists(workerPath)) {
+            // Use a previous worker process deployment, if one was already fully extracted, rather than downloading it and re-extracting it:
+            string completionMarkerPath = workerPath + ".complete";
+            if (Directory.Exists(workerPath) && File.Exists(completionMarkerPath)) {
                 return workerPath;
             }
 
@@ -224,6 +225,7 @@ namespace IgBootstrapper
                 foreach (DirectoryInfo subFolder in igDirectoryInfo.EnumerateDirectories()) {
                     try {
                         if (subFolder.Name != workerID) {
+                            File.Delete(subFolder.FullName + ".complete");
                             subFolder.Delete(true);
                             Sosslib.Log($"Removed old worker process deployment at {subFolder.FullName}");
                         }
@@ -238,6 +240,7 @@ namespace IgBootstrapper
             var zipStream = new MemoryStream(zipfile);
             var zip = new ZipArchive(zipStream);
             zip.ExtractToDirectory(workerPath, true);
+            File.WriteAllText(completionMarkerPath, string.Empty);
 
             return workerPath;
         }
