@@ -128,7 +128,7 @@ namespace Aldator.Aws
                     storeConfiguration.StoreName,
                     waitForCompletion: waitForCompletion,
                     progress: progress,
-                    cancellationToken: cancellationToken);
+                    cancellationToken: CancellationToken.None);
                 throw;
             }
 
@@ -206,6 +206,11 @@ namespace Aldator.Aws
         public async Task<StoreConfiguration> GetStoreConfigurationWithResourcesAsync(string storeName, IProgress<string> progress = null, CancellationToken cancellationToken = default(CancellationToken))
         {
             var configuration = await GetStoreConfigurationAsync(storeName, progress, cancellationToken);
+            if (configuration == null)
+            {
+                return null;
+            }
+
             var resourceRequest = new DescribeStackResourcesRequest
             {
                 StackName = configuration.StackId
@@ -538,7 +543,11 @@ namespace Aldator.Aws
                     if (stack.StackStatus == StackStatus.ROLLBACK_IN_PROGRESS ||
                         stack.StackStatus == StackStatus.ROLLBACK_COMPLETE ||
                         stack.StackStatus == StackStatus.UPDATE_ROLLBACK_IN_PROGRESS ||
-                        stack.StackStatus == StackStatus.UPDATE_ROLLBACK_COMPLETE)
+                        stack.StackStatus == StackStatus.UPDATE_ROLLBACK_COMPLETE ||
+                        stack.StackStatus == StackStatus.CREATE_FAILED ||
+                        stack.StackStatus == StackStatus.DELETE_FAILED ||
+                        stack.StackStatus == StackStatus.ROLLBACK_FAILED ||
+                        stack.StackStatus == StackStatus.UPDATE_ROLLBACK_FAILED)
                     {
                         throw new OperationCanceledException($"Store {storeName} encountered an error and could not complete the operation.");
                     }
@@ -567,7 +576,7 @@ namespace Aldator.Aws
                 StackName = storeName
             };
             var gateways = await this.GetGatewaysAsync(storeName, cancellationToken);
-            var numberOfAttempts = 6 / gateways.Count;
+            var numberOfAttempts = 6 / Math.Max(1, gateways.Count);
             // Check to see if we can connect to the secure management port of our gateways. If a connection is possible, then
             // we'll assume that the product has been set up properly.
             do
@@ -577,6 +586,12 @@ namespace Aldator.Aws
                 if (response.Stacks.Count != 1 || response.Stacks[0].StackName != storeName)
                 {
                     throw new InvalidOperationException($"Store {storeName} does not exist");
+                }
+
+                if (gateways.Count == 0)
+                {
+                    await Task.Delay(3000).ConfigureAwait(continueOnCapturedContext: false);
+                    gateways = await this.GetGatewaysAsync(storeName, cancellationToken);
                 }
 
                 foreach (var gateway in gateways)

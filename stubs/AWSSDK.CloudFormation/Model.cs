@@ -13,6 +13,10 @@ namespace Amazon.CloudFormation
         public static readonly StackStatus ROLLBACK_COMPLETE = new StackStatus("ROLLBACK_COMPLETE");
         public static readonly StackStatus UPDATE_ROLLBACK_IN_PROGRESS = new StackStatus("UPDATE_ROLLBACK_IN_PROGRESS");
         public static readonly StackStatus UPDATE_ROLLBACK_COMPLETE = new StackStatus("UPDATE_ROLLBACK_COMPLETE");
+        public static readonly StackStatus CREATE_FAILED = new StackStatus("CREATE_FAILED");
+        public static readonly StackStatus DELETE_FAILED = new StackStatus("DELETE_FAILED");
+        public static readonly StackStatus ROLLBACK_FAILED = new StackStatus("ROLLBACK_FAILED");
+        public static readonly StackStatus UPDATE_ROLLBACK_FAILED = new StackStatus("UPDATE_ROLLBACK_FAILED");
 
         public StackStatus(string value) : base(value) { }
 
