@@ -131,6 +131,7 @@ namespace Aldator.Aws
                         EnableCloudwatch = p.ParameterValue == "yes" ? true : false;
                         break;
                     case "VPC":
+                    case "VPCId":
                         VpcId = p.ParameterValue;
                         TemplateRequiresNetworkParams = true;
                         break;
