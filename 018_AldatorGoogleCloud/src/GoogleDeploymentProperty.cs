@@ -48,6 +48,8 @@ namespace Aldator.GoogleCloud
                         if (!regex.IsMatch(StringValue ?? string.Empty))
                             return false;
                     }
+                    if (MaxLength != null && StringValue != null && StringValue.Length > MaxLength)
+                        return false;
                     return !string.IsNullOrEmpty(StringValue);
                 case PropertyType.Boolean:
                     return Boolean.TryParse(StringValue, out bool b);
