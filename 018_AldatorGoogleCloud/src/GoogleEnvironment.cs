@@ -401,6 +401,10 @@ namespace Aldator.GoogleCloud
                     throw ex;
                 }
             }
+            finally
+            {
+                storageClient.Dispose();
+            }
             return exists;
         }
 
@@ -425,6 +429,10 @@ namespace Aldator.GoogleCloud
             catch(Exception ex)
             {
                 return ex.Message;
+            }
+            finally
+            {
+                storageClient.Dispose();
             }
             return null;
         }
@@ -569,7 +577,7 @@ namespace Aldator.GoogleCloud
             //wait until all resources are terminated
             //we need to wait until instance group has been deleted
 
-            bool waiting = true;
+            bool waiting = !string.IsNullOrEmpty(instanceGroupName);
             while (!string.IsNullOrEmpty(instanceGroupName) && waiting)
             {
                 if (cancellationToken.IsCancellationRequested)
