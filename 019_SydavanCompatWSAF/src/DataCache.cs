@@ -693,7 +693,7 @@ namespace Sydavan.Compat.WSAF
 
             DataCacheItemVersion newVer;
             object ret = Get(key, out newVer);
-            if (newVer.CompareTo(version) > 0)
+            if (newVer != null && newVer.CompareTo(version) > 0)
             {
                 version = newVer;
                 return ret;
@@ -726,7 +726,7 @@ namespace Sydavan.Compat.WSAF
 
             DataCacheItemVersion newVer;
             object ret = Get(key, out newVer, region);
-            if (newVer.CompareTo(version) > 0)
+            if (newVer != null && newVer.CompareTo(version) > 0)
             {
                 version = newVer;
                 return ret;
@@ -1359,7 +1359,7 @@ namespace Sydavan.Compat.WSAF
         public DataCacheItemVersion PutAndUnlock(string key, object value,
                                         DataCacheLockHandle lockHandle)
         {
-            return PutAndUnlock(key, value, lockHandle, TimeSpan.Zero);
+            return PutAndUnlock(key, value, lockHandle, DefaultTTL);
         }
 
         /// <summary>
