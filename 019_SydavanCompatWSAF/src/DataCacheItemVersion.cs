@@ -31,7 +31,7 @@ namespace Sydavan.Compat.WSAF
         {
             // handle null
             if (Object.Equals(other, null))
-                return -1;
+                return 1;
 
             if (Utils.SYDAVAN_OBJ_VER_LT((uint)this.InternalVersion, (uint)other.InternalVersion))
                 return -1;
