@@ -367,7 +367,7 @@ namespace Sydavan.Compat.WSAF
                             T item = default(T);
                             try
                             {
-                                item = this._eventQueue.Take();
+                                item = this._eventQueue.Take(this._ct);
 
                                 if (item != null && !item.IsProcessed)
                                 {
@@ -415,7 +415,7 @@ namespace Sydavan.Compat.WSAF
                                     item.IsProcessed = true;
                                 }
                             }
-                            catch (InvalidOperationException)
+                            catch (InvalidOperationException) when (this._eventQueue.IsAddingCompleted)
                             {
                                 // consumer was finished adding new items.
                                 break;
@@ -433,7 +433,7 @@ namespace Sydavan.Compat.WSAF
                                                 "The notification (cache={0},region={1},key={2},version={3},notifType={4}) was placed back to the queue for redelivery. Tried to deliver so far: {5} time(s).",
                                                 cacheName, regionName, key, version, eventType, item.NumberOfRetries));
                                         // requeue
-                                        this.AddTask(item);
+                                        Task.Factory.StartNew(() => this.AddTask(item));
                                     }
                                 }
                             }
@@ -533,30 +533,33 @@ namespace Sydavan.Compat.WSAF
                 byte[] objKeyBuffer = new byte[Structures.sizeof_SYDAVAN_OBJKEY];
 
                 int replyId = partitionSubscription.LastReplyId;
-                this._numberOfRegistrations = (uint)partitionSubscription.RegList.Count;
-                if (this._numberOfRegistrations > 0)
+                lock (partitionSubscription.RegList)
                 {
-                    this._buffer = new MemoryStream((int)(this._numberOfRegistrations * Structures.sizeof_SOSSLIB_EV_NOTIF + Structures.sizeof_SOSSLIB_EV_HDR));
-                    // a number of subscribed registrations must be the same as the number
-                    // of notification structures passed in the query!
-                    Structures.write_SOSSLIB_EV_HDR(this._buffer, this._numberOfRegistrations, replyId);
-                    foreach (long item in partitionSubscription.RegList)
+                    this._numberOfRegistrations = (uint)partitionSubscription.RegList.Count;
+                    if (this._numberOfRegistrations > 0)
                     {
-                        EventRegistrationItem ev = new EventRegistrationItem();
-                        EventRegistrationMap.TryGetValue(item, out ev);
-                        // the key has to be pre-allocated and have minimum 20 bytes.
-                        CustomDataAccessor.CreateSYDAVANObjectKey(ev.AppId,
-                            String.IsNullOrEmpty(ev.Key) ? "wsaf" : ev.Key).CopyTo(objKeyBuffer);
-
-                        // building requests for all partitions
-                        Structures.write_SOSSLIB_EV_NOTIF(this._buffer, (byte)ev.NotificationScope, (byte)ev.RegisteredEventTypes, 0,
-                                (uint)item, 0, 0, objKeyBuffer);
-                        // There is no right way to decide which partition will be used for subscribing notification request key
-                        // in this case. So, I've picked up the first occurrence of request handler in the loop.
-                        if (!isSet)
+                        this._buffer = new MemoryStream((int)(this._numberOfRegistrations * Structures.sizeof_SOSSLIB_EV_NOTIF + Structures.sizeof_SOSSLIB_EV_HDR));
+                        // a number of subscribed registrations must be the same as the number
+                        // of notification structures passed in the query!
+                        Structures.write_SOSSLIB_EV_HDR(this._buffer, this._numberOfRegistrations, replyId);
+                        foreach (long item in partitionSubscription.RegList)
                         {
-                            this.NotificationRequestKey = ev.GetNotificationRequestKey(this.PartitionNumber);
-                            isSet = true;
+                            EventRegistrationItem ev = new EventRegistrationItem();
+                            EventRegistrationMap.TryGetValue(item, out ev);
+                            // the key has to be pre-allocated and have minimum 20 bytes.
+                            CustomDataAccessor.CreateSYDAVANObjectKey(ev.AppId,
+                                String.IsNullOrEmpty(ev.Key) ? "wsaf" : ev.Key).CopyTo(objKeyBuffer);
+
+                            // building requests for all partitions
+                            Structures.write_SOSSLIB_EV_NOTIF(this._buffer, (byte)ev.NotificationScope, (byte)ev.RegisteredEventTypes, 0,
+                                    (uint)item, 0, 0, objKeyBuffer);
+                            // There is no right way to decide which partition will be used for subscribing notification request key
+                            // in this case. So, I've picked up the first occurrence of request handler in the loop.
+                            if (!isSet)
+                            {
+                                this.NotificationRequestKey = ev.GetNotificationRequestKey(this.PartitionNumber);
+                                isSet = true;
+                            }
                         }
                     }
                 }
@@ -567,6 +570,7 @@ namespace Sydavan.Compat.WSAF
             /// </summary>
             public void UpdateLastReplyId(int partitionReplyId)
             {
+                this._buffer.Position = 0;
                 Structures.write_SOSSLIB_EV_HDR(this._buffer, this._numberOfRegistrations, partitionReplyId);
             }
 
@@ -701,10 +705,10 @@ namespace Sydavan.Compat.WSAF
             if (EventRegistrationMap == null)
             {
                 EventRegistrationMap = new ConcurrentDictionary<long, EventRegistrationItem>(Environment.ProcessorCount * 2, 1000);
-                for (int i = 0; i < Constants.NumberOfPartitions; i++)
-                {
-                    this._partitionBuckets.TryAdd(i, new PartitionBucket());
-                }
+            }
+            for (int i = 0; i < Constants.NumberOfPartitions; i++)
+            {
+                this._partitionBuckets.TryAdd(i, new PartitionBucket());
             }
         }
 
@@ -854,15 +858,14 @@ namespace Sydavan.Compat.WSAF
             while (_parallelPollerFactor-- > 0)
             {
                 // incrementing _currentPartition
-                if (NotificationManager._currentPartition < Constants.NumberOfPartitions - 1)
+                int currentPartition, nextPartition;
+                do
                 {
-                    Interlocked.Increment(ref NotificationManager._currentPartition);
+                    currentPartition = NotificationManager._currentPartition;
+                    nextPartition = currentPartition < Constants.NumberOfPartitions - 1 ? currentPartition + 1 : 0;
                 }
-                else 
-                {
-                    NotificationManager._currentPartition = 0;
-                }
-                partition = NotificationManager._currentPartition;
+                while (Interlocked.CompareExchange(ref NotificationManager._currentPartition, nextPartition, currentPartition) != currentPartition);
+                partition = nextPartition;
                 
                 PartitionBucket partitionSubscription;
                 this._partitionBuckets.TryGetValue(partition, out partitionSubscription);
@@ -1034,7 +1037,13 @@ namespace Sydavan.Compat.WSAF
 
             if (this._cancelTokenSource != null)
             {
+                this._cancelTokenSource.Cancel();
                 this._cancelTokenSource.Dispose();
+            }
+
+            foreach (NotificationQueue<EventDescriptor> queue in this._dataCacheSubscriptionMap.Values)
+            {
+                queue.Dispose();
             }
         }
         #endregion
@@ -1078,14 +1087,14 @@ namespace Sydavan.Compat.WSAF
             PartitionBucket partRequestList;
             bool res = false;
             // generating new internal registration id:
-            Interlocked.Increment(ref NotificationManager._lastRegId);
+            long regId = Interlocked.Increment(ref NotificationManager._lastRegId);
             if (nd != null)
             {
-                nd.DelegateId = NotificationManager._lastRegId;
+                nd.DelegateId = regId;
             }
 
             EventRegistrationItem eri = new EventRegistrationItem();
-            eri = new EventRegistrationItem(NotificationManager._lastRegId,
+            eri = new EventRegistrationItem(regId,
                 notificationScope,
                 eventTypes,
                 cacheName,
@@ -1096,7 +1105,7 @@ namespace Sydavan.Compat.WSAF
                 partition,
                 nd);
 
-            res = NotificationManager.EventRegistrationMap.TryAdd(NotificationManager._lastRegId, eri);
+            res = NotificationManager.EventRegistrationMap.TryAdd(regId, eri);
             switch (notificationScope)
             {
                 case NotificationScope.CacheLevelNotification:
@@ -1105,7 +1114,10 @@ namespace Sydavan.Compat.WSAF
                     {
                         this._partitionBuckets.TryGetValue(i, out partRequestList);
                         // subscribing for this registration over a particular partition.
-                        partRequestList.RegList.Add(NotificationManager._lastRegId);
+                        lock (partRequestList.RegList)
+                        {
+                            partRequestList.RegList.Add(regId);
+                        }
                         this._partitionBuckets.AddOrUpdate(i, partRequestList, (key, oldValue) => partRequestList);
                     }
                     break;
@@ -1113,7 +1125,10 @@ namespace Sydavan.Compat.WSAF
                     // subscribing for this registration over a particular partition.
                     this._partitionBuckets.TryGetValue(partition, out partRequestList);
                     // subscribing for this registration over a particular partition.
-                    partRequestList.RegList.Add(NotificationManager._lastRegId);
+                    lock (partRequestList.RegList)
+                    {
+                        partRequestList.RegList.Add(regId);
+                    }
                     this._partitionBuckets.AddOrUpdate(partition, partRequestList, (key, oldValue) => partRequestList);
                     break;
                 case NotificationScope.ItemLevelNotification:
@@ -1123,7 +1138,10 @@ namespace Sydavan.Compat.WSAF
                     {
                         this._partitionBuckets.TryGetValue(i, out partRequestList);
                         // subscribing for this registration over a particular partition.
-                        partRequestList.RegList.Add(NotificationManager._lastRegId);
+                        lock (partRequestList.RegList)
+                        {
+                            partRequestList.RegList.Add(regId);
+                        }
                         this._partitionBuckets.AddOrUpdate(i, partRequestList, (key, oldValue) => partRequestList);
                     }
                     break;
@@ -1135,8 +1153,14 @@ namespace Sydavan.Compat.WSAF
             if (ar == null)
             {
                 ar = new NotificationQueue<EventDescriptor>(1000, this._cancelTokenSource.Token);
-                ar.ActivateQueue();
-                this._dataCacheSubscriptionMap.TryAdd(cacheName, ar);
+                if (this._dataCacheSubscriptionMap.TryAdd(cacheName, ar))
+                {
+                    ar.ActivateQueue();
+                }
+                else
+                {
+                    ar.Dispose();
+                }
             }
             return res;
         }
@@ -1158,7 +1182,10 @@ namespace Sydavan.Compat.WSAF
                 for (int i = 0; i < Constants.NumberOfPartitions; i++)
                 {
                     this._partitionBuckets.TryGetValue(i, out partRequestList);
-                    partRequestList.RegList.Remove(regId);
+                    lock (partRequestList.RegList)
+                    {
+                        partRequestList.RegList.Remove(regId);
+                    }
                     this._partitionBuckets.AddOrUpdate(i, partRequestList, (key, oldValue) => partRequestList);
                 }
 
@@ -1227,13 +1254,14 @@ namespace Sydavan.Compat.WSAF
         {
             Task<NotificationRequestHandler> noteTask = null;
             CancellationToken ct = this._cancelTokenSource.Token;
+            bool acquired = false;
             try
             {
                 // cancelation token provided directly to the task ensures that a task
                 // cancelation prior to its starts executing.
                 if (_pollerSemaphore != null)
                 {
-                    _pollerSemaphore.WaitOne(this._callFrequencyPerPartition);
+                    acquired = _pollerSemaphore.WaitOne(this._callFrequencyPerPartition);
                 }
                 noteTask = _taskFactory.StartNew(() =>
                 {
@@ -1252,7 +1280,7 @@ namespace Sydavan.Compat.WSAF
                     finally
                     {
                         Interlocked.Decrement(ref NotificationManager._operationCounter);
-                        if (_pollerSemaphore != null)
+                        if (_pollerSemaphore != null && acquired)
                         {
                             _pollerSemaphore.Release();
                         }
