@@ -164,7 +164,7 @@ namespace Sydavan.Compat.WSAF
             logExceptionMsg.Append(message);
 
             logExceptionMsg.Append(", Timestamp: ");
-            logExceptionMsg.Append(DateTime.UtcNow.ToShortDateString()).Append("\n");
+            logExceptionMsg.Append(DateTime.UtcNow.ToString("o", CultureInfo.InvariantCulture)).Append("\n");
             logExceptionMsg.Append(errorStack).Append("\n");
 
             return logExceptionMsg.ToString();
@@ -212,8 +212,8 @@ namespace Sydavan.Compat.WSAF
         {
             if (StackTrace != null)
             {
-                FormatLogMsg(source, _errorCode, Message, InnerException);
                 StringBuilder logExceptionMsg = new StringBuilder();
+                logExceptionMsg.Append(FormatLogMsg(source, _errorCode, Message, InnerException));
                 logExceptionMsg.Append("DataCacheException\n");
                 logExceptionMsg.Append(StackTrace);
                 logExceptionMsg.Append("\n");
