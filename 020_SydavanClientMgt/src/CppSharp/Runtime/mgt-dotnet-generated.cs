@@ -89,7 +89,7 @@ namespace CppSharp.Runtime
                 return null;
             var arr = new char[size];
             for (var i = 0; i < size; i++)
-                arr[i] = System.Convert.ToChar(array[i]);
+                arr[i] = (char)(byte)array[i];
             return arr;
         }
         public static unsafe global::System.IntPtr[] GetIntPtrArray(global::System.IntPtr* array, int size)
@@ -201,6 +201,7 @@ namespace Sydavan.ClientMgt
             if (iStatus == 1)
             {
                 AsyncResult.Exception = TranslateStatus(GOT_INVALID_PARAM);
+                ladmt_remstore_info.Dispose();
                 return;
             }
 
@@ -236,6 +237,8 @@ namespace Sydavan.ClientMgt
                     iStatus = PInvoke.mgt_cli.Climgt_get_remstore_info(
                         storeName,
                         remstore_info);
+                    remstore_info.Dispose();
+                    ladmt_remstore_info.Dispose();
 
                     if (iStatus == 1)
                     {
@@ -251,6 +254,10 @@ namespace Sydavan.ClientMgt
                 if (AsyncResult.Exception == null)
                 {
                     this.remstore_info = ladmt_remstore_info;
+                }
+                else
+                {
+                    ladmt_remstore_info.Dispose();
                 }
             }
         }
@@ -592,15 +599,15 @@ namespace Sydavan.ClientMgt
                 old_poll_result.in_progress_stats.dir_path != updated_poll_result.in_progress_stats.dir_path)
             {
                 Utility.FireEvent(BackRestChanged, this);
-
-                old_poll_result.Dispose();
             }
+
+            old_poll_result.Dispose();
 
             if (updated_poll_result.has_mine_completed)
             {
                 if (updated_poll_result.my_return_value == 1)
                 {
-                    string s_opType = poll_result.my_completed_stats.is_backup ? "Backup" : "Restore";
+                    string s_opType = updated_poll_result.my_completed_stats.is_backup ? "Backup" : "Restore";
                     string s_result = null;
                     switch (updated_poll_result.my_completed_stats.status)
                     {
@@ -706,6 +713,8 @@ namespace Sydavan.ClientMgt
 
                 Utility.FireEvent(BackRestComplete, this);
             }
+
+            updated_poll_result.Dispose();
         }
 
         public BackRestStatus Status
@@ -1028,7 +1037,7 @@ namespace Sydavan.ClientMgt
             this._badParameter = (BadParameterErrorValues) info.GetInt32("badParameter");
         }
 
-        public void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+        public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
         {
             info.AddValue("badParameter", (int)this._badParameter);
             base.GetObjectData(info, context);
