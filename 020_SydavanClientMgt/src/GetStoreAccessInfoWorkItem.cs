@@ -60,6 +60,10 @@ namespace Sydavan.ClientMgt
                     {
                         AsyncResult.Exception = new CantCompleteCommandException("The SYDAVAN management library was unable to complete retrieval of store access information.");
                     }
+                    else
+                    {
+                        AsyncResult.Exception = new CantCompleteCommandException("The SYDAVAN management library returned error " + status + " while retrieving store access information.");
+                    }
                 }
             }
         }
