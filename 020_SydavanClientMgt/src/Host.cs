@@ -1129,6 +1129,7 @@ namespace Sydavan.ClientMgt
 			}
 			set
 			{
+				EnsureWritable();
                 if (value != null && value.Length > mgt_info_Literals.MGTI_DEF_MAX_REM_NAMELEN)
                     throw new ArgumentException(string.Format("Local store name may not be longer than {0} characters.", mgt_info_Literals.MGTI_DEF_MAX_REM_NAMELEN));
 
