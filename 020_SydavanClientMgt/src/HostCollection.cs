@@ -19,31 +19,36 @@ namespace Sydavan.ClientMgt
         /// <remarks>This method correctly fires added and removed events.</remarks>
         private void Refresh(HostDescription[] hosts)
         {
-            // Refresh the items
-            for (int i = 0; i < hosts.Length; i++)
+            lock (_refreshLock)
             {
-                IHost existingHost = this[hosts[i].mgti_wrapper.host_id];
-                if (existingHost == null)
-                    Add(new Host(ref hosts[i]));
-                else
-                    ((Host)existingHost).SetStatus((HostStatus)hosts[i].mgti_wrapper.status);
-            }
-
-            // Remove hosts that are no longer reported
-            for (int i = _hostList.Count - 1; i >= 0; i--)
-            {
-                IHost existingHost = (Host)_hostList[i];
-                bool contains = false;
-                for (int j = 0; j < hosts.Length; j++)
+                // Refresh the items
+                for (int i = 0; i < hosts.Length; i++)
                 {
-                    if (((Host)existingHost).HostID == hosts[j].mgti_wrapper.host_id)
-                    {
-                        contains = true;
-                        break;
-                    }
+                    IHost existingHost = this[hosts[i].mgti_wrapper.host_id];
+                    if (existingHost == null)
+                        Add(new Host(ref hosts[i]));
+                    else
+                        ((Host)existingHost).SetStatus((HostStatus)hosts[i].mgti_wrapper.status);
                 }
-                if (!contains)
-                    Remove(existingHost);
+
+                // Remove hosts that are no longer reported
+                IHost[] current;
+                lock (this) current = (IHost[])_hostList.ToArray(typeof(IHost));
+                for (int i = current.Length - 1; i >= 0; i--)
+                {
+                    IHost existingHost = current[i];
+                    bool contains = false;
+                    for (int j = 0; j < hosts.Length; j++)
+                    {
+                        if (((Host)existingHost).HostID == hosts[j].mgti_wrapper.host_id)
+                        {
+                            contains = true;
+                            break;
+                        }
+                    }
+                    if (!contains)
+                        Remove(existingHost);
+                }
             }
         }
 
@@ -237,5 +242,8 @@ namespace Sydavan.ClientMgt
 
         /// <summary>A Hashtable with IP addresses as keys, IHost objects as values</summary>
         private Hashtable _hostMap;
+
+        /// <summary>Serializes refreshes of the collection</summary>
+        private readonly object _refreshLock = new object();
     }
 }
