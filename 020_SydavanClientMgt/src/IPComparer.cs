@@ -19,7 +19,17 @@ namespace Sydavan.ClientMgt {
                 throw new ArgumentException("null Ip address passed in");
             }
 
-            return xip.Address.CompareTo(yip.Address);
+            byte[] xb = xip.GetAddressBytes();
+            byte[] yb = yip.GetAddressBytes();
+            if (xb.Length != yb.Length) {
+                return xb.Length.CompareTo(yb.Length);
+            }
+            for (int i = 0; i < xb.Length; i++) {
+                if (xb[i] != yb[i]) {
+                    return xb[i].CompareTo(yb[i]);
+                }
+            }
+            return 0;
         }
 
         #endregion
