@@ -30,6 +30,7 @@ namespace Sydavan.ClientMgt.PInvoke
         public ArrayAccessor(int arrayLength, IntPtr interiorNativeArray, Func<IntPtr, bool, bool, C> instanceFactory)
         {
             var arrayStride = Marshal.SizeOf<S>();
+            nativeArray = interiorNativeArray;
             managedArray = new C[arrayLength];
             ownsNativeArray = false;
 
