@@ -741,7 +741,7 @@ namespace Sydavan.ClientMgt.PInvoke
         public static int Climgt_get_hdsk(SYDAVAN_KEY_LIST pkeylist)
         {
             var __pkeylist0 = pkeylist is null ? global::System.IntPtr.Zero : pkeylist.__Instance;
-            var __ret = __Internal.Climgt_get_hdsk((IntPtr) (&__pkeylist0));
+            var __ret = __Internal.Climgt_get_hdsk(__pkeylist0);
             return __ret;
         }
         
