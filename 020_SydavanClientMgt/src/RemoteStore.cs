@@ -340,9 +340,7 @@ namespace Sydavan.ClientMgt
 			{
 				get
 				{
-					RemoteStoreDescription remote_info = ManagementServices.Instance.EndGetRemoteStoreInfo(ManagementServices.Instance.BeginGetRemoteStoreInfo(this.Name, null, null));
-
-					if (remote_info.store_info.auto_start)
+					if (this._autoStart)
 					{
 						return true;
 					}
@@ -365,9 +363,7 @@ namespace Sydavan.ClientMgt
 			{
 				get
 				{
-					RemoteStoreDescription remote_info = ManagementServices.Instance.EndGetRemoteStoreInfo(ManagementServices.Instance.BeginGetRemoteStoreInfo(this.Name, null, null));
-
-					if(remote_info.store_info.use_ssl)
+					if(this._useSSL)
 					{
 						return true;
 					}
