@@ -368,7 +368,10 @@ namespace Sydavan.ClientMgt
 				_remoteStores.Remove(storeName);
 			}
 			Debug.WriteLine("CliMgt.RemoteStoreCollection.Remove sending Removed Event");
-			Utility.FireEvent(RemoteStoreRemoved, removedStore);
+			if (removedStore != null)
+			{
+				Utility.FireEvent(RemoteStoreRemoved, removedStore);
+			}
 			Debug.WriteLine("Exit CliMgt.RemoteStoreCollection.Remove");
 		}
 		/// <summary>
