@@ -378,7 +378,7 @@ namespace Sydavan.ClientMgt
 
         public uint ObjectMemoryMegabytes
         {
-            get { return (uint)Math.Ceiling(this.ObjectMemoryKBytes / (1024.0 * 1024.0)); }
+            get { return (uint)Math.Ceiling(this.ObjectMemoryKBytes / 1024.0); }
         }
 
         public uint PartitionCount
@@ -734,7 +734,7 @@ namespace Sydavan.ClientMgt
                 }
                 else
                 {
-                    this.Items.Add(new StoreAccess(thisStoreName, storeAccessDescriptions[i]));
+                    base.InsertItem(this.Count, new StoreAccess(thisStoreName, storeAccessDescriptions[i]));
                 }
             }
 
@@ -746,7 +746,7 @@ namespace Sydavan.ClientMgt
 
                 if (!containedInReturned)
                 {
-                    this.Items.RemoveAt(i);
+                    base.RemoveItem(i);
                 }
             }
         }
@@ -777,13 +777,13 @@ namespace Sydavan.ClientMgt
             base.InsertItem(index, item);
 
             // if an error occurs create the store, remove from collection
-            // and supress warning as we cannot reply on SYDAVAN exceptions alone
+            // and rethrow, checking the count as we cannot reply on SYDAVAN exceptions alone
             // to tell us if we have gone over the max number of stores.
             try
             {
                 if (item.IsNew)
                 {
-                    if (this.Items.Count >= mgt_info_Literals.MGTI_MAX_STORE_ACC_DESCR)
+                    if (this.Items.Count > mgt_info_Literals.MGTI_MAX_STORE_ACC_DESCR)
                     {
                         throw new ArgumentOutOfRangeException(
                             String.Format("A maximum of {0} stores may be accessed.",
@@ -795,8 +795,8 @@ namespace Sydavan.ClientMgt
             }
             catch (Exception)
             {
-                this.Items.RemoveAt(index);
-
+                base.RemoveItem(index);
+                throw;
             }
         }
 
