@@ -197,6 +197,8 @@ namespace Sydavan.Client
 
 				slotNumber ++;
 				context.slotNumber = slotNumber;
+				if(j == null)
+					continue;
 
 				// Check using uint
 				uint bvLength = (uint)j.ValueLength;
@@ -236,6 +238,8 @@ namespace Sydavan.Client
 			foreach(IBlobValueWriter j in values)
 			{
 				slotCountTemp ++;
+				if(j == null)
+					continue;
 				uint bvLength = (uint)j.ValueLength;
 				uint tempOffset = valuesSize + bvLength + 8;
 				tempOffset = (uint)unchecked(-(int)(tempOffset & 3) & 3) + tempOffset;
