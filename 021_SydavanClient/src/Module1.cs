@@ -2040,7 +2040,7 @@ internal partial class Module1
 				}
 				while (index < *(int*)((byte*)self + new IntPtr(8)));
 			}
-			delete((void*)strings, 4u);
+			DeleteArray((void*)strings);
 			break;
 		}
 		default:
@@ -2928,7 +2928,7 @@ internal partial class Module1
 							IntPtr newBlock = Marshal.ReAllocHGlobal(new IntPtr((void*)begin), minimalSize);
 							end = (delegate*<void>*)((byte*)end + ((byte*)newBlock.ToPointer() - (byte*)begin));
 							begin = (delegate*<void>*)newBlock.ToPointer();
-							*(int*)__pexit_list_size = *(int*)__pexit_list_size + 4;
+							*(int*)__pexit_list_size = *(int*)__pexit_list_size + 2;
 						}
 					}
 					*(int*)end = (int)func;
