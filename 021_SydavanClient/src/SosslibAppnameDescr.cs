@@ -57,8 +57,14 @@ namespace Sydavan.Client
             set
             {
                 var p0Ptr = Marshal.StringToHGlobalAnsi(value);
-                Sydavan.Client.Module1.strncpy_s(((SOSSLIB_APPNAME_DESCR*)NativeStruct)->app_name, 281, (sbyte*)p0Ptr.ToPointer(), uint.MaxValue);
-                Marshal.FreeHGlobal(p0Ptr);
+                try
+                {
+                    Sydavan.Client.Module1.strncpy_s(((SOSSLIB_APPNAME_DESCR*)NativeStruct)->app_name, 281, (sbyte*)p0Ptr.ToPointer(), uint.MaxValue);
+                }
+                finally
+                {
+                    Marshal.FreeHGlobal(p0Ptr);
+                }
             }
 
         }
