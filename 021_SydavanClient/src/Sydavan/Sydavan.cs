@@ -435,7 +435,7 @@ namespace Sydavan
                     if
                         (_spec == null)
                     {
-                        uint allocation_size = (GetAllocatedSize () - 104u) / 40u;
+                        uint allocation_size = GetAllocatedSize () > 104u ? (GetAllocatedSize () - 104u) / 40u : 0u;
                         _spec = new SydavanIndexSpecView (this, (SYDAVAN_INDEX_SPEC*) ((byte*) NativeStruct + 104), (int) allocation_size);
                     }
                     
