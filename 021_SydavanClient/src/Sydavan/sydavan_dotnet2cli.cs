@@ -181,6 +181,7 @@ namespace Sydavan
 			private bool _requiresExtData;
 			private int _keyStringByteLength;
 			private IntPtr _keyStringBytes;
+			private uint _keyStringBlockIndex;
 			private BlobValueCollection _propertySpec;
 
 			private unsafe void ReleaseResources()
@@ -288,6 +289,17 @@ namespace Sydavan
 					Marshal.FreeHGlobal(_keyStringBytes);
 					_keyStringBytes = IntPtr.Zero;
 					_keyStringByteLength = 0;
+					SosslibExtdataDescr keyExtData = ExtData;
+					uint lastIndex = keyExtData.num_blocks - 1u;
+					for (uint i = _keyStringBlockIndex; i < lastIndex; i++)
+					{
+						SosslibBlockDescr destBlock = keyExtData.block_list[(int)i];
+						SosslibBlockDescr srcBlock = keyExtData.block_list[(int)(i + 1u)];
+						destBlock.pdata = srcBlock.pdata;
+						destBlock.data_len = srcBlock.data_len;
+						destBlock.data_type = srcBlock.data_type;
+					}
+					keyExtData.num_blocks = lastIndex;
 				}
 				if (keyString != null && keyString.Length > 0)
 				{
@@ -298,6 +310,7 @@ namespace Sydavan
 					uint blockIndex = extData.num_blocks;
 					extData.num_blocks = blockIndex + 1u;
 					SosslibBlockDescr block = ExtData.block_list[(int)blockIndex];
+					_keyStringBlockIndex = blockIndex;
 					block.pdata = _keyStringBytes.ToPointer();
 					block.data_len = (uint)_keyStringByteLength;
 					block.data_type = 1u;
