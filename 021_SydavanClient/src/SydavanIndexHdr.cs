@@ -222,7 +222,7 @@ namespace Sydavan.Client
         {
             get
             {
-                if (SydavanObjKey.op_Implicit(_params_key) == null)
+                if ((SYDAVAN_OBJKEY*)_params_key == null)
                 {
                     this._params_key = new SydavanObjKey(this, (SYDAVAN_OBJKEY*) ((nint)NativeStruct + (nint)0x30L));
                 }
