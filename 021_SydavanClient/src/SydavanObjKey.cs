@@ -46,7 +46,7 @@ namespace Sydavan.Client
                     {
                         ((byte*)nativeStruct)[num11 - 8] = keyBytes[num11];
                     }
-                    for (num8 = 0; num8 < 0x10; num8++)
+                    for (num8 = 0; num8 < 0x10 && num8 < keyBytes.Length; num8++)
                     {
                         ((byte*)nativeStruct)[0x18 + num8] = keyBytes[num8];
                     }
