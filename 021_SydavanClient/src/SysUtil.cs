@@ -154,7 +154,7 @@ namespace Sydavan.Client
         /// <returns>a Boolean indicating whether a precedes b</returns>
         public static bool SeqNoLt(int a, int b, int max, int win)
         {
-            return ((((a) < (b)) && ((b) - (a) <= ((int)(win)))) ||
+            return ((((a) < (b)) && ((b) - (a) < ((int)(win)))) ||
                     (((b) < (a)) && ((b) - (a) + ((int)(max)) < ((int)(win)))));
 
         }
