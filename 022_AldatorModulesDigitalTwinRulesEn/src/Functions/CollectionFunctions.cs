@@ -487,7 +487,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
 
             if (!eventLists.ContainsKey(collectionName))
             {
-                throw new Exception("Cannot do an average on this property as it's not captured by the collection.");
+                return 0;
             }
 
             if (!eventListDefinitions.ContainsKey(collectionName))
