@@ -519,7 +519,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
                 }
                 if (token.Value.Length > 2)
                 {
-                    var func = _functions.Keys.FirstOrDefault(n => n.StartsWith(token.Value));
+                    var func = _functions.Keys.FirstOrDefault(n => n.StartsWith(token.Value.ToUpper()));
 
                     if (func != null)
                     {
