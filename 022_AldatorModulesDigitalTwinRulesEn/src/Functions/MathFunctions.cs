@@ -276,10 +276,9 @@ public class MathFunctions
 
         double evenNumber = Convert.ToDouble(parameters[0]);
 
-        // Turning the double into text and parsing it as an int filters out fractions: 12.2
-        // becomes "12.2", fails the parse and returns false. Magnitudes beyond the int range also
-        // fail the parse and return false.
-        if (!Int32.TryParse(evenNumber.ToString(), out _))
+        // A non-zero remainder after dividing by 1 filters out fractions: 12.2 % 1 is 0.2, so
+        // false is returned. Infinity and NaN give a NaN remainder and also return false.
+        if (evenNumber % 1 != 0)
         {
             return false;
         }
