@@ -57,11 +57,21 @@ public class MiscFunctions
     {
         int numberOfParameters = 1;
 
-        // The argument is later read through ToString, so a date passed either as text or as a
-        // date object is parsed from its string form.
+        // A date object is converted directly, keeping its zone; any other argument is parsed
+        // from its string form.
         if (parameters.Length != numberOfParameters)
         {
             throw new ArgumentException($"The function takes {numberOfParameters} parameters");
+        }
+
+        if (parameters[0] is DateTimeOffset offsetValue)
+        {
+            return (double)offsetValue.ToUnixTimeMilliseconds();
+        }
+
+        if (parameters[0] is DateTime dateValue)
+        {
+            return (double)new DateTimeOffset(dateValue).ToUnixTimeMilliseconds();
         }
 
         // An empty string does not fail: it maps to DateTimeOffset.MinValue, which converts to
