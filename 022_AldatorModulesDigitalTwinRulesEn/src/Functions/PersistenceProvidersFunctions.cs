@@ -305,6 +305,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
                     var utcDate = dateValue.UtcDateTime;
                     await provider.UpdatePropertyAsync<DateTime>(modelId, instanceId, propertyName, utcDate);
                 }
+                else
+                {
+                    throw new Exception("The new value is expected to be a date but does not have a valid date format.");
+                }
             }
             else if (expectedPropertyType == typeof(bool))
             {
@@ -312,12 +316,20 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
                 {
                     await provider.UpdatePropertyAsync<bool>(modelId, instanceId, propertyName, boolValue);
                 }
+                else
+                {
+                    throw new Exception("The new value is expected to be a boolean but could not be parsed as one.");
+                }
             }
             else if (expectedPropertyType == typeof(double))
             {
                 if (double.TryParse(newPropertyValue.ToString(), out var doubleVal))
                 {
                     await provider.UpdatePropertyAsync<double>(modelId, instanceId, propertyName, doubleVal);
+                }
+                else
+                {
+                    throw new Exception("The new value is expected to be a number but could not be parsed as one.");
                 }
             }
             else
