@@ -88,9 +88,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
                 Key = key
             };
 
-            await PutPayloadAsync(processingContext, payload);
-
-            return true;
+            return await PutPayloadAsync(processingContext, payload);
         }
 
         [Name("PUT_GLOBAL")]
@@ -165,9 +163,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
                 Key = key
             };
 
-            await PutPayloadAsync(processingContext, payload);
-
-            return true;
+            return await PutPayloadAsync(processingContext, payload);
         }
 
         [Name("GET_GLOBAL")]
@@ -471,7 +467,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
             return true;
         }
 
-        private static async Task PutPayloadAsync(ProcessingContext<RuleBasedDigitalTwinModel> processingContext, SharedDataPayload payload)
+        private static async Task<bool> PutPayloadAsync(ProcessingContext<RuleBasedDigitalTwinModel> processingContext, SharedDataPayload payload)
         {
             if (payload != null)
             {
@@ -484,6 +480,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
                     if (value.Status != CacheOperationStatus.ObjectPut)
                     {
                         await processingContext.LogMessageAsync(LogSeverity.Warning, $"The data for key {payload.Key} could not be added to the global shared data.");
+                        return false;
                     }
                 }
                 else if (payload.Type == SharedDataType.Model)
@@ -492,9 +489,12 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
                     if (value.Status != CacheOperationStatus.ObjectPut)
                     {
                         await processingContext.LogMessageAsync(LogSeverity.Warning, $"The data for key {payload.Key} could not be added to the global shared data.");
+                        return false;
                     }
                 }
             }
+
+            return true;
         }
     }
 }
