@@ -1,8 +1,8 @@
 /*
  * Wraps a SessionExpiredEventArgs so that its session dictionary is unpacked only when a property
  * is first read. Each getter checks its own sentinel, which is null, or -1 for the timeout, and
- * calls Deserialize. Deserialize copies all three values at once from the dictionary, cast to
- * SessionStateStoreData.
+ * calls Deserialize. Deserialize copies the values at once from the dictionary, cast to
+ * SessionStateStoreData, keeping any timeout already set.
  */
 using System.Web.SessionState;
 using System.Web;
@@ -74,10 +74,13 @@ namespace Sydavan.Web
         private void Deserialize()
         {
             var sessionData = (SessionStateStoreData)eventArgs.SessionDictionary;
-            // Assigning Timeout here replaces any value set earlier through the setter. If the
-            // stored Items or StaticObjects is null, every later read of that property unpacks the
-            // data again.
-            Timeout = sessionData.Timeout;
+            // Timeout is taken from the stored data only if no value was set earlier through the
+            // setter. If the stored Items or StaticObjects is null, every later read of that property
+            // unpacks the data again.
+            if (_timeout == -1)
+            {
+                Timeout = sessionData.Timeout;
+            }
             _items = sessionData.Items;
             _staticObjects = sessionData.StaticObjects;
         }
