@@ -142,7 +142,7 @@ namespace Sydavan.Web
                 }
                 catch (CryptographicException e)
                 {
-                    if (traceLevel.TraceWarning)
+                    if (traceLevel.TraceWarning && !traceLevel.TraceVerbose)
                     {
                         Log("Error decrypting session: " + e.Message);
                     }
