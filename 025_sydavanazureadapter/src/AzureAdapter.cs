@@ -169,11 +169,15 @@ namespace sydavan_azure_adapter
 				else
 				{
 					System.Console.Out.WriteLine(Resources.ERR_UNABLE_TO_AUTHENTICATE, strErrorMsg.Replace("\r", "").Replace("\n", " "));
+
+					return ReturnCodes.AuthorizationError;
 				}
 			}
 			catch(TypeInitializationException ex)
 			{
 				System.Console.Out.WriteLine(Resources.ERR_UNEXPECTED_ERR_READING_GW, ex.InnerException.Message.Replace("\r", "").Replace("\n", " "));
+
+				return ReturnCodes.ServiceError;
 			}
 			catch ( Exception ex)
 			{
