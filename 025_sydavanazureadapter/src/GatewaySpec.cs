@@ -54,6 +54,10 @@ namespace sydavan_azure_adapter
 					throw new AdapterException(string.Format(Properties.Resources.ERR_STORE_IS_MISSING_METADATA, host.DeploymentName), ReturnCodes.ServiceError);
 				}
 			}
+			catch (AdapterException)
+			{
+				throw;
+			}
 			catch
 			{
 				throw new AdapterException(string.Format(Properties.Resources.ERR_INVALID_PORT_VALUE, uniqueID), ReturnCodes.ServiceError);
