@@ -145,6 +145,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                     _logger.LogWarning("Initialize: maximum request rate limit reached. Number of requests since the last retry related logging: {num}.",
                                         TooManyRetriesStats.GetAndResetNumberOfRetries());
                 }
+                throw;
             }
         }
 
@@ -252,7 +253,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
 
                 // is the twin existing?
 
-                // if so, then try to update and if fails, try to create
+                // if so, then try to update and if it is not found, try to create
                 try
                 {
                     await _dtClient.UpdateDigitalTwinAsync(rtdtComponent.TwinId, updateTwinData);
@@ -276,6 +277,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                     {
                         _logger.LogWarning("SaveAsync: maximum request rate limit reached. Number of requests since the last retry related logging: {num}.", TooManyRetriesStats.GetAndResetNumberOfRetries());
                     }
+                    _unprocessedUpdates[rtdtComponent.TwinId] = rtdtComponent;
                 }
                 catch (RequestFailedException rfe) when (rfe.Status == 404)
                 {
@@ -287,7 +289,6 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                 }
                 catch (RequestFailedException rfe)
                 {
-                    twinExists = false;
                     string formattedMessage = $"Error {rfe.Status} ({rfe.ErrorCode}) {LocalToolbox.WriteExMsgsTo(rfe)}";
                     _logger.LogWarning("SaveAsync: UpdateDigitalTwinAsync failed during the AldaTor component patching operation {patch}.\n\nExtra details: {formattedMessage}", updateTwinData.ToString(), formattedMessage);
                 }
@@ -331,6 +332,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                     {
                         _logger.LogWarning("SaveAsync: maximum request rate limit reached. Number of requests since the last retry related logging: {num}.", TooManyRetriesStats.GetAndResetNumberOfRetries());
                     }
+                    _unprocessedUpdates[rtdtComponent.TwinId] = rtdtComponent;
                 }
                 catch (RequestFailedException rfe)
                 {
@@ -381,6 +383,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                     _logger.LogWarning("InitializeDirect: maximum request rate limit reached. Number of requests since the last retry related logging: {num}.", 
                                         TooManyRetriesStats.GetAndResetNumberOfRetries());
                 }
+                throw;
             }
             catch (RequestFailedException rfe) when (rfe.Status == 404)
             {
@@ -391,6 +394,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                 StringBuilder? sbe = new StringBuilder();
                 ExceptionExtensions.WriteTo(ex, sbe);
                 _logger.LogError("Unexpected error occurred while establishing connection to the '{adtEndpoint}' Azure Digital Twins service endpoint: {error}", adtEndpoint, sbe.ToString());
+                throw;
             }
         }
 
@@ -764,6 +768,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                     else
                     {
                         string type = JsonSerializer.Deserialize<JsonElement>(schema2.ToString()).GetProperty("@id").GetString();
+                        schemaProperties.Add((contentsObject.GetProperty("name").GetString(), type));
                     }
                 }
             }
@@ -873,7 +878,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
             else if (propType.IsArray)
             {
                 var serializableType = SerializationHandler.SerializeArrayType(propertyValue as ICollection, propType);
-                updateTwinData.AppendReplace($"{propertyName}", serializableType as IDictionary<string, T>);
+                updateTwinData.AppendReplace($"{propertyName}", serializableType);
             }
             else
             {
