@@ -75,7 +75,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                 {
                     case ModelDefinitionSource.ModelJson:
                         backlash = pathToRtdtModelInputJsonFile.LastIndexOf("\\");
-                        modelDefintionFile = pathToRtdtModelInputJsonFile[..backlash];
+                        modelDefintionFile = Path.GetDirectoryName(Path.GetFullPath(pathToRtdtModelInputJsonFile));
 
                         inputJson = File.ReadAllText(pathToRtdtModelInputJsonFile); ;
 
@@ -156,7 +156,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
 
                                     if (zSource == ModelDefinitionSource.ModelZip)
                                     {
-                                        var doc = JsonDocument.Parse(File.ReadAllText(pathToRtdtModelInputJsonFile));
+                                        using var doc = JsonDocument.Parse(File.ReadAllText(pathToRtdtModelInputJsonFile));
 
                                         if (doc.RootElement.TryGetProperty("ModelType", out var dt))
                                         {
@@ -220,7 +220,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
 
                     dtDefRbModelProperties = propDefTree;
                     dtDefRbMsgProperties = eventsDefTree;
-                    dtDefType = loadedAssembly.GetType(dtModelName, true, true);
+                    dtDefType = Type.GetType(dtModelName, false, true);
                 }
                 else
                 {
@@ -264,7 +264,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                 }
 
                 string modelPreamble = ProduceADTModelImpl(ADTModelIdentifier, ADTModelDisplayName, addTestProperties);
-                string modelTemperature = ProduceAldaTorRTDTModel(ADTModelIdentifier, dtDefType.Name + " AldaTor RTDT component", dtDefProperties, dtDefMsgProperties, dtDefRbModelProperties, dtDefRbMsgProperties, inlineScheme);
+                string modelTemperature = ProduceAldaTorRTDTModel(ADTModelIdentifier, (dtDefType?.Name ?? dtModelName) + " AldaTor RTDT component", dtDefProperties, dtDefMsgProperties, dtDefRbModelProperties, dtDefRbMsgProperties, inlineScheme);
                 string modelTotal = $"[{modelPreamble},\r{modelTemperature}]";
 
                 if (File.Exists(pathToADTModelFile) && overwrite == false)
@@ -654,6 +654,10 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                     ComplexCommonSchema foundSchema = schemas.Find(x => x.Id == result.schemaName);
                     if (foundSchema != null)
                     {
+                        if (foundSchema is ObjectSchema openSchema && openSchema.Fields == null)
+                        {
+                            throw new NotSupportedException($"The type {propertyType.Name} contains itself, which a digital twin model cannot describe.");
+                        }
                         result.formatType = foundSchema.SchemaType;
                         if (inlineScheme)
                         {
@@ -677,7 +681,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                             FieldInfo info = infos[i];
                             if (info.FieldType.IsEnum)
                             {
-                                enumValues.Add(new EnumValueInt { Name = info.Name, DisplayName = info.Name, EnumValue = (int)info.GetRawConstantValue() });
+                                enumValues.Add(new EnumValueInt { Name = info.Name, DisplayName = info.Name, EnumValue = Convert.ToInt32(info.GetRawConstantValue()) });
                             }
                         }
 
@@ -763,6 +767,8 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                             Id = result.schemaName
                         };
 
+                        schemas.Add(objectCommon);
+
                         List<ObjectField> fields = new();
                         foreach (MemberInfo fieldInfo in propertyType.GetMembers(BindingFlags.Public | BindingFlags.Instance | BindingFlags.FlattenHierarchy))
                         {
@@ -801,7 +807,6 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
 
                         result.formatType = Schema.Object;
                         result.schema = inlineScheme ? objectCommon : result.schemaName;
-                        schemas.Add(objectCommon);
                     }
                     break;
             }
