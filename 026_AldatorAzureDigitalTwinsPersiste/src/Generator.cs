@@ -561,7 +561,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
 
                     // We need to update the model .zip file as well since those (valid) values might be pointed
                     // by the zip file description (to be sent to the docker).
-                    File.Move(pathToRtdtModelInputZipFile, pathToRtdtModelInputZipFile + ".bak");
+                    File.Move(pathToRtdtModelInputZipFile, pathToRtdtModelInputZipFile + ".bak", true);
                     // The original zip is moved aside first because CreateFromDirectory throws if
                     // the target already exists. Passing includeBaseDirectory as false keeps
                     // entries at the archive root, as in the extracted layout. If zipping throws,
@@ -1084,6 +1084,11 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                         if (searchedSchema != null)
                         {
                             result.cSchema = searchedSchema.SchemaType;
+                            // An object schema whose fields are still being built means the type contains itself.
+                            if (searchedSchema is ObjectSchema openSchema && openSchema.Fields == null)
+                            {
+                                throw new NotSupportedException("The type " + propertyType.Name + " contains itself, which a digital twin model cannot describe.");
+                            }
                             // In inline mode the repeat gets the counter appended to its type
                             // part, e.g. iteration 7 turns list_1 into list_17, and a fresh schema
                             // is then built under that ID. In referenced mode the existing ID is
@@ -1215,8 +1220,11 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                             // recursive call that uses the member's own name.
                             ObjectSchema oSchema = new ObjectSchema
                             {
-                                Id = result.itemSchemaName
+                                Id = result.itemSchemaName,
+                                Fields = null
                             };
+                            // In referenced mode this list becomes the component's schemas array.
+                            schemas.Add(oSchema);
 
                             List<ObjectField> objectFields = new List<ObjectField>();
 
@@ -1250,7 +1258,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                                 }
 
                                 // Child schemas are added to the list during these recursive
-                                // calls, so nested definitions end up before the object that uses
+                                // calls, so nested definitions end up after the object that uses
                                 // them.
                                 oField = new ObjectField
                                 {
@@ -1264,8 +1272,6 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
 
                             result.cSchema = Schema.Object;
                             result.cSchemaValue = inlineScheme ? oSchema : result.itemSchemaName;
-                            // In referenced mode this list becomes the component's schemas array.
-                            schemas.Add(oSchema);
                         }
                     }
                     break;
