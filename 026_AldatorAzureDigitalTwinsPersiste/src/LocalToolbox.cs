@@ -67,8 +67,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
         /// </summary>
         public long GetAndResetNumberOfRetries()
         {
-            long ret = Interlocked.Read(ref _numberOfRetriesSinceLastLogging);
-            Interlocked.Exchange(ref _numberOfRetriesSinceLastLogging, 0);
+            long ret = Interlocked.Exchange(ref _numberOfRetriesSinceLastLogging, 0);
             LastTimeLogged = DateTime.UtcNow;
 
             return ret;
@@ -93,6 +92,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
         /// </summary>
         public AzureDigitalTwinDTO(AzureDigitalTwinDTO rtdtComp)
         {
+            ModelId = rtdtComp.ModelId;
             TwinId = rtdtComp.TwinId;
             ComponentName = rtdtComp.ComponentName;
             foreach (KeyValuePair<string, object> k in rtdtComp.PropertyValues)
