@@ -86,6 +86,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
         /// Type of the element
         /// </summary>
         [JsonProperty("elementSchema")]
+        [JsonConverter(typeof(StringEnumConverter), typeof(Newtonsoft.Json.Serialization.CamelCaseNamingStrategy))]
         public Schema ElementSchema {get;set;}
 
         [JsonIgnore]
