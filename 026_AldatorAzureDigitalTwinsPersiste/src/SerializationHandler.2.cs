@@ -48,7 +48,7 @@ public static class SerializationHandler
                     continue;
                 }
 
-                if (prop.PropertyType.IsGenericType)
+                if (prop.PropertyType.IsGenericType && Nullable.GetUnderlyingType(prop.PropertyType) == null)
                 {
                     IDictionary genericType = SerializeGenericParametersType(rtdt, prop);
                     retObj.PropertyValues.Add(prop.Name, genericType);
@@ -165,6 +165,11 @@ public static class SerializationHandler
                     {
                         Array arrayTypeVal = DeserializeArrayType(prop.PropertyType, dto.PropertyValues[prop.Name]);
                         prop.SetValue(rtdt, arrayTypeVal);
+                    }
+                    else if (Nullable.GetUnderlyingType(prop.PropertyType) != null)
+                    {
+                        object? storedValue = dto.PropertyValues[prop.Name];
+                        prop.SetValue(rtdt, storedValue == null ? null : DeserializeFromPrimitiveType(Nullable.GetUnderlyingType(prop.PropertyType)!, storedValue.ToString()!));
                     }
                     else if (prop.PropertyType.IsGenericType)
                     {
@@ -478,7 +483,16 @@ public static class SerializationHandler
         genericList = (IEnumerable)Activator.CreateInstance(genericType!.MakeGenericType(genericListTypeArg))!;
         ICollection dictValues = dynObject.GetType().GetProperty("Values")!.GetValue(dynObject, null) as ICollection;
 
-        foreach (var val in dictValues!)
+        IEnumerable orderedValues = dictValues!;
+        if (type.Name == "Stack`1" || type.Name == "ConcurrentStack`1")
+        {
+            // Stacks enumerate top-first, so push the stored values bottom-first
+            ArrayList reversedValues = new ArrayList(dictValues!);
+            reversedValues.Reverse();
+            orderedValues = reversedValues;
+        }
+
+        foreach (var val in orderedValues)
         {
             object convertedValue = Convert.ChangeType(val, elementType);
             addMethod!.Invoke(genericList, new object[] { convertedValue! });
