@@ -508,7 +508,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
             else if (type.Name == "LinkedList`1")
             {
                 serializedGenericDictionaryType = typeof(LinkedList<>);
-                insertMethod = type.GetMethod("AddFirst", new Type[] { containedType });
+                insertMethod = type.GetMethod("AddLast", new Type[] { containedType });
             }
             else if (type.Name == "Queue`1")
             {
@@ -557,6 +557,11 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                 // Items are inserted in the order Values yields them: {"0":1,"1":2} into a
                 // Queue<int> enqueues 1 and then 2.
                 insertMethod.Invoke(deserializedGenericProp, new object[] { item });
+            }
+            // A stack was stored top first, so rebuilding it from itself restores the original order.
+            if (type.Name == "Stack`1" || type.Name == "ConcurrentStack`1")
+            {
+                deserializedGenericProp = (IEnumerable)Activator.CreateInstance(type, deserializedGenericProp);
             }
 
             return deserializedGenericProp;
