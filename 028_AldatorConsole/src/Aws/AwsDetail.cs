@@ -141,6 +141,7 @@ namespace Aldator.Console.Aws
             {
                 ServiceURL = "https://" + _currentConnection.Endpoint.EndpointUrl
             };
+            _ec2client?.Dispose();
             _ec2client = new AmazonEC2Client(_currentConnection.AccessKey, _currentConnection.SecretKey, ec2config);
             _awsController = new AwsController(_currentConnection.AccessKey, _currentConnection.SecretKey, RegionEndpoint.GetBySystemName(_currentConnection.Endpoint.EndpointName));
 
@@ -258,7 +259,7 @@ namespace Aldator.Console.Aws
                     .Where(instance => instance.State.Name == InstanceStateName.Running)
                     .Where(instance =>
                     {
-                        var nameTag = instance.Tags.Single(t => t.Key == "__sydavan_store_name");
+                        var nameTag = instance.Tags.FirstOrDefault(t => t.Key == "__sydavan_store_name");
                         return nameTag?.Value == cbExistingStoreNames.Text;
                     })
                     .Count();
@@ -805,6 +806,10 @@ namespace Aldator.Console.Aws
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                _ec2client?.Dispose();
             }
             base.Dispose(disposing);
         }
