@@ -44,6 +44,7 @@ namespace Aldator.Console.Aws
         public void Refresh(Instance instance)
         {           
             var name = string.Empty;
+            string storeName = null;
 
             if(instance.Tags != null)
             {
@@ -53,10 +54,11 @@ namespace Aldator.Console.Aws
                         name = tag.Value;
 
                     if (tag.Key == "__sydavan_store_name")
-                        this.StoreName = tag.Value;
+                        storeName = tag.Value;
                 }
             }
             this.Name = name;
+            this.StoreName = storeName;
             this.InstanceId = instance.InstanceId;
             this.PrivateIp = instance.PrivateIpAddress;
             this.InstanceType = instance.InstanceType;
@@ -123,7 +125,7 @@ namespace Aldator.Console.Aws
         public string StoreName
         {
             get { return _storeName; }
-            set { this._storeName = value; }
+            set { this.SetField(ref _storeName, value); }
         }
 
     }
