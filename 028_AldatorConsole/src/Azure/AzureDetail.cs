@@ -68,6 +68,9 @@ namespace Aldator.Console.Azure
         {
             _gridItems.Clear();
             pnlLaunchAndScale.Enabled = false;
+            refreshTimer.Stop();
+            _connectionEstablished = false;
+            _azureDirectoryInfo = null;
 
             string strErrorMessages = string.Empty;
             errorCounter = 0;
@@ -229,8 +232,15 @@ namespace Aldator.Console.Azure
             {
                 if (_currentConnection.AccessTokenExpiresOn < DateTimeOffset.UtcNow)
                 {
-                    await _azureController.AuthenticateAsync(interactive: true, control: AzureDetailControl);
-                    refreshTimer.Start();
+                    try
+                    {
+                        await _azureController.AuthenticateAsync(interactive: true, control: AzureDetailControl);
+                        refreshTimer.Start();
+                    }
+                    catch (Exception ex)
+                    {
+                        HandleBadConnection(ex);
+                    }
                 }
                 else
                 {
@@ -439,12 +449,20 @@ namespace Aldator.Console.Azure
 
                     string vmSize = firstRunningInstance.VMSize;
                     var vmInstanceSizeInfo = _azureController.GetVirtualMachineSizes(firstRunningInstance.Location, out string errMsg);
-                    var currentlySelectedVMInstanceSize = vmInstanceSizeInfo.Find(vm => string.Equals(vm.Name, vmSize, StringComparison.OrdinalIgnoreCase));
+                    if (vmInstanceSizeInfo == null || !string.IsNullOrEmpty(errMsg))
+                    {
+                        XtraMessageBox.Show(ParentForm, "Unable to retrieve the virtual machine sizes.\r\n\r\n" + errMsg,
+                            "AldaTor Management Console", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    }
+                    else
+                    {
+                        var currentlySelectedVMInstanceSize = vmInstanceSizeInfo.Find(vm => string.Equals(vm.Name, vmSize, StringComparison.OrdinalIgnoreCase));
 
-                    cbVMInstanceSize.Properties.Items.Clear();
-                    cbVMInstanceSize.Properties.Items.AddRange(vmInstanceSizeInfo.Select(vm => vm.ToString()).ToList());
+                        cbVMInstanceSize.Properties.Items.Clear();
+                        cbVMInstanceSize.Properties.Items.AddRange(vmInstanceSizeInfo.Select(vm => vm.ToString()).ToList());
 
-                    cbVMInstanceSize.SelectedItem = currentlySelectedVMInstanceSize.ToString();
+                        cbVMInstanceSize.SelectedItem = currentlySelectedVMInstanceSize?.ToString();
+                    }
 
                 }
                 else
@@ -545,6 +563,7 @@ namespace Aldator.Console.Azure
         private async void btnReboot_Click(object sender, EventArgs e)
         {
             var selectedInstances = new List<string>();
+            var instancesByScaleSet = new Dictionary<(string, string), List<string>>();
 
             var view = lvInstances.MainView as GridView;
             string resourceGroup = string.Empty;
@@ -552,15 +571,15 @@ namespace Aldator.Console.Azure
             foreach (int i in view.GetSelectedRows())
             {
                 var instance = view.GetRow(i) as AzureInstanceGridItem;
-                if (string.IsNullOrEmpty(resourceGroup))
+                resourceGroup = instance.ResourceGroup;
+                vmssName = instance.StoreName + "-AldaTorSet";
+                if (!instancesByScaleSet.TryGetValue((resourceGroup, vmssName), out var scaleSetInstances))
                 {
-                    resourceGroup = instance.ResourceGroup;
-                }
-                if (string.IsNullOrEmpty(vmssName))
-                {
-                    vmssName = instance.StoreName + "-AldaTorSet";
+                    scaleSetInstances = new List<string>();
+                    instancesByScaleSet.Add((resourceGroup, vmssName), scaleSetInstances);
                 }
 
+                scaleSetInstances.Add(AzureVMInstance.UniqueInstanceIdToShortInstanceId(instance.InstanceId));
                 selectedInstances.Add(AzureVMInstance.UniqueInstanceIdToShortInstanceId(instance.InstanceId));
             }
 
@@ -572,7 +591,10 @@ namespace Aldator.Console.Azure
                     return;
                 }
 
-                await _azureController.RebootScaleSetInstanceAsync(resourceGroup, vmssName, selectedInstances);
+                foreach (var scaleSetEntry in instancesByScaleSet)
+                {
+                    await _azureController.RebootScaleSetInstanceAsync(scaleSetEntry.Key.Item1, scaleSetEntry.Key.Item2, scaleSetEntry.Value);
+                }
             }
 
             // Refresh instance list
@@ -583,9 +605,11 @@ namespace Aldator.Console.Azure
         {
             try
             {
-                var frm = new frmLaunchNewAzureGroupWizard(_azureDirectoryInfo, _azureController);
-                frm.wizardControl.SelectedPage = frm.wizardControl.Pages[1];
-                frm.ShowDialog();
+                using (var frm = new frmLaunchNewAzureGroupWizard(_azureDirectoryInfo, _azureController))
+                {
+                    frm.wizardControl.SelectedPage = frm.wizardControl.Pages[1];
+                    frm.ShowDialog();
+                }
             }
             catch (Exception exception)
             {
@@ -744,7 +768,7 @@ namespace Aldator.Console.Azure
                         int idx = vmSize.IndexOf("(");
                         string showStr = vmSize.Substring(0, idx - 1);
 
-                        if (existingStoreInfo.ScaleSetInstances[0] != null)
+                        if (existingStoreInfo.ScaleSetInstances.FirstOrDefault() != null)
                         {
                             existingVMSize = existingStoreInfo.ScaleSetInstances.FirstOrDefault().VMSize;
                         }
