@@ -71,6 +71,7 @@ namespace Aldator.Console.GoogleCloud {
 					});
 				}
 				catch(Exception ex) {
+					_googleEnvironment = null;
 					XtraMessageBox.Show(this, "An error was encountered while retrieving environment information operation.\r\n\r\n" + ex.Message, Properties.Resources.PRODUCT_NAME, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				}
 				finally {
@@ -287,7 +288,9 @@ namespace Aldator.Console.GoogleCloud {
 			// The most that can be selected is the number of instances shown in the grid view, selecting all the instances.
 			foreach(int rowIndex in view.GetSelectedRows()) {
 				GoogleInstanceGridItem item = view.GetRow(rowIndex) as GoogleInstanceGridItem;
-				instancesToReboot.Add(item.Name);
+				if(item != null) {
+					instancesToReboot.Add(item.Name);
+				}
 			}
 
 			if(instancesToReboot.Count > 0) {
@@ -441,6 +444,11 @@ namespace Aldator.Console.GoogleCloud {
 
 			_statusForm.CancelClicked += _statusForm_CancelClicked;
 			_statusForm.ShowDialog();
+			try {
+				PopulateInstanceView(_googleEnvironment.GetInstanceDTOs());
+			}
+			catch(Exception) {
+			}
 			PopulateStoreNameDropdown();
 		}
 
