@@ -206,6 +206,7 @@ namespace Aldator.Console.NavItems
                 // Remove and dispose the remote store items
                 foreach (RemoteStoreNavItem node in NavItems.Where(ni => ni.ParentNavId == NavId).Cast<RemoteStoreNavItem>().ToList())
                 {
+                    node.RemoteStore.RemoteStoreStatusChanged -= remoteStore_RemoteStoreStatusChanged;
                     NavItems.Remove(node);
                     node.Dispose();
                 }
