@@ -42,9 +42,9 @@ namespace Aldator.Console.UserControls
           try
           {
             if (x != null)
-              x1 = long.Parse(((ListViewItem)x).SubItems[_col].Text);
+              long.TryParse(((ListViewItem)x).SubItems[_col].Text, out x1);
             if (y != null)
-              y1 = long.Parse(((ListViewItem)y).SubItems[_col].Text);
+              long.TryParse(((ListViewItem)y).SubItems[_col].Text, out y1);
           }
           catch
           {
@@ -60,9 +60,9 @@ namespace Aldator.Console.UserControls
           try
           {
             if (x != null)
-              x2 = decimal.Parse(((ListViewItem)x).SubItems[_col].Text);
+              decimal.TryParse(((ListViewItem)x).SubItems[_col].Text, out x2);
             if (y != null)
-              y2 = decimal.Parse(((ListViewItem)y).SubItems[_col].Text);
+              decimal.TryParse(((ListViewItem)y).SubItems[_col].Text, out y2);
           }
           catch
           {
@@ -84,9 +84,9 @@ namespace Aldator.Console.UserControls
           System.TimeSpan y3 = System.TimeSpan.MinValue;
           try
           {
-            if (x != null)
+            if (x != null && ((ListViewItem)x).SubItems[_col].Tag is System.TimeSpan)
               x3 = (System.TimeSpan)((ListViewItem)x).SubItems[_col].Tag;
-            if (y != null)
+            if (y != null && ((ListViewItem)y).SubItems[_col].Tag is System.TimeSpan)
               y3 = (System.TimeSpan)((ListViewItem)y).SubItems[_col].Tag;
           }
           catch
