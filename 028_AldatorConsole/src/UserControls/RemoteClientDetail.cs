@@ -70,6 +70,7 @@ namespace Aldator.Console.UserControls
         /// on an old instance.
         /// </summary>
         private BackgroundWorker _storeRetrievalWorker;
+        private Font _boldFont;
 
         private IContainer components = null;
         private LayoutControl layoutControl1;
@@ -212,6 +213,12 @@ namespace Aldator.Console.UserControls
                 }
 
                 _remClientConfig.RemoteStoreStatusChanged -= Refresh;
+
+                if (_boldFont != null)
+                {
+                    _boldFont.Dispose();
+                    _boldFont = null;
+                }
             }
 
             base.Dispose(disposing);
@@ -1118,6 +1125,11 @@ namespace Aldator.Console.UserControls
         /// </summary>
         private void btnSelectStoreAccess_Click(object sender, EventArgs e)
         {
+            if (lvStoreConfigs.SelectedItems.Count == 0)
+            {
+                return;
+            }
+
             StoreAccess storeAccess = lvStoreConfigs.SelectedItems[0] as StoreAccess;
             try
             {
@@ -1289,6 +1301,7 @@ namespace Aldator.Console.UserControls
                         sa.Select();
 
                         _storeAccessColl.Refresh();
+                        RefreshStoreAccessList();
                         lvStoreConfigs.Refresh();
                     }
                     else if(storeAccessInfo is AwsStoreTerminatedEventArgs)
@@ -1303,6 +1316,7 @@ namespace Aldator.Console.UserControls
                         if (sa.IsSelected) sa.Deselect();
 
                         _storeAccessColl.Remove(deleted.StoreName);
+                        RefreshStoreAccessList();
                     }
                     else if (storeAccessInfo is GoogleStoreCreatedEventArgs)
                     {
@@ -1347,6 +1361,7 @@ namespace Aldator.Console.UserControls
                             sa.Select();
 
                             _storeAccessColl.Refresh();
+                            RefreshStoreAccessList();
                             lvStoreConfigs.Refresh();
                         }
                         finally
@@ -1373,6 +1388,7 @@ namespace Aldator.Console.UserControls
                         if (sa.IsSelected) sa.Deselect();
 
                         _storeAccessColl.Remove(deleted.StoreName);
+                        RefreshStoreAccessList();
                     }
                 }
             }
@@ -1446,15 +1462,15 @@ namespace Aldator.Console.UserControls
         }
 
         /// <summary>
-        /// Draws the active entry in bold; a new Font is created from the current appearance each
-        /// time an active item is drawn.
+        /// Draws the active entry in bold; the bold Font is created once from the current
+        /// appearance and reused for later draws.
         /// </summary>
         void lvStoreConfigs_DrawItem(object sender, ListBoxDrawItemEventArgs e)
         {
             if ((e.Item as StoreAccess).IsSelected)
             {
-                Font f = new Font(e.Appearance.Font, FontStyle.Bold);
-                e.Appearance.Font = f;
+                if (_boldFont == null) _boldFont = new Font(e.Appearance.Font, FontStyle.Bold);
+                e.Appearance.Font = _boldFont;
             }
         }
 
