@@ -102,6 +102,10 @@ namespace Aldator.Console.UserControls
                 // Detaches from the collection so it no longer calls back into a disposed control.
                 _remStoreColl.RemoteStoreAdded -= new RemoteStoreChangedEventHandler(remStoreColl_RemoteStoreAdded);
                 _remStoreColl.RemoteStoreRemoved -= new RemoteStoreChangedEventHandler(remStoreColl_RemoteStoreRemoved);
+                foreach (IRemoteStore remoteStore in _remStoreColl) {
+                    remoteStore.RemoteStoreStatisticsChanged -= new RemoteStoreChangedEventHandler(remoteStore_RemoteStoreStatisticsChanged);
+                    remoteStore.RemoteStoreStatusChanged -= new RemoteStoreChangedEventHandler(remoteStore_RemoteStoreStatusChanged);
+                }
             }
             base.Dispose( disposing );
         }
