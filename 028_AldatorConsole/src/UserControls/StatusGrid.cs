@@ -208,6 +208,7 @@ namespace Aldator.Console.UserControls
             {
                 Graphics gc = CreateGraphics();
                 float scalingFactor = CalculateScalingFactor(gc.DpiX);
+                gc.Dispose();
                 Size adjustedCellSize = new Size(
                     (int)(_cellSize.Width * scalingFactor),
                     (int)(_cellSize.Height * scalingFactor));
