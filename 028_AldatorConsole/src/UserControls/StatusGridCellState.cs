@@ -54,7 +54,7 @@ namespace Aldator.Console.UserControls
         public System.Drawing.Color BackgroundColor
         {
             get { return _backgroundColor; }
-            set { _backgroundColor = value; }
+            set { _backgroundColor = value; _backgroundPen = null; }
         }
 
         public string Symbol
@@ -73,7 +73,7 @@ namespace Aldator.Console.UserControls
         public Color SymbolColor
         {
             get { return _symbolColor; }
-            set { _symbolColor = value; }
+            set { _symbolColor = value; _symbolPen = null; }
         }
 
         public Point SymbolPosition
