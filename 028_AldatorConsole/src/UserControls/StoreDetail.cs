@@ -128,6 +128,13 @@ namespace Aldator.Console.UserControls
             _store.HeatMap.HeatMapChanged -= HeatMap_HeatMapChanged;
             _store.RemoteClients.RemoteClientListChanged -= RemoteClients_RemoteClientListChanged;
 
+            foreach (IHost h in _gridSource)
+            {
+                h.HostStatisticsChanged -= host_HostStatisticsChanged;
+            }
+
+            _gridSource.Clear();
+
             base.OnHandleDestroyed(e);
         }
 
@@ -437,6 +444,7 @@ namespace Aldator.Console.UserControls
             {
                 if (h.Address == host.Address)
                 {
+                    h.HostStatisticsChanged -= host_HostStatisticsChanged;
                     _gridSource.Remove(h);
                     return;
                 }
@@ -483,7 +491,7 @@ namespace Aldator.Console.UserControls
 
                 perfChart.UpdateHistory();
 
-                if (!layoutControlItem15.Visible)
+                if (layoutControlItem15.Visible)
                 {
                     if (!PaintChart)
                     {
@@ -517,12 +525,14 @@ namespace Aldator.Console.UserControls
 
             frmBackup backUp = new frmBackup(_store.BackRest, appNames, _isRemClientMode);
             backUp.ShowDialog();
+            backUp.Dispose();
         }
 
         private void btnRestore_Click(object sender, EventArgs e)
         {
             frmRestore restoreStore = new frmRestore(_store.BackRest, _isRemClientMode);
             restoreStore.ShowDialog();
+            restoreStore.Dispose();
         }
 
         private void btnCancelBackRest_Click(object sender, EventArgs e)
