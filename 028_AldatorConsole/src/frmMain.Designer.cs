@@ -729,7 +729,7 @@ namespace Aldator.Console
             // 
             this.mnuHostPopup.DrawMenuSideStrip = DevExpress.Utils.DefaultBoolean.False;
             this.mnuHostPopup.LinksPersistInfo.AddRange(new DevExpress.XtraBars.LinkPersistInfo[] {
-            new DevExpress.XtraBars.LinkPersistInfo(this.mnuRefreshHostList),
+            new DevExpress.XtraBars.LinkPersistInfo(this.mnuRefreshHostInfo),
             new DevExpress.XtraBars.LinkPersistInfo(this.mnuJoinLeaveStore),
             new DevExpress.XtraBars.LinkPersistInfo(this.mnuRestartService)});
             this.mnuHostPopup.Manager = this.barManager1;
