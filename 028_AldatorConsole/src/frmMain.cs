@@ -433,6 +433,7 @@ namespace Aldator.Console
             {
                 store.LocalHostAvailabilityChanged -= new LocalHostAvailabilityChangedHandler(store_LocalHostAvailabilityChanged);
                 store.BackRest.BackRestChanged -= new BackRestChangedEventHandler(BackRest_BackRestChanged);
+                store.BackRest.BackRestComplete -= new BackRestCompleteEventHandler(BackRest_BackRestComplete);
             }
 
             if (_localStoreNode != null)
@@ -518,6 +519,14 @@ namespace Aldator.Console
                 // retry
                 store.Hosts.Refresh();
             }
+
+            string nodeTextStart = (string)ar.AsyncState;
+            this.Invoke((MethodInvoker)delegate
+            {
+                NavItems.NavItem item = FindNode(nodeTextStart);
+                if (item != null)
+                    treeNav.SelectedNavItem = item;
+            });
         }
          
         private NavItems.NavItem FindNode(string nodeTextStart)
@@ -612,7 +621,10 @@ namespace Aldator.Console
             }
             else
             {
-                barStatus.Text = String.Empty;
+                if (this.InvokeRequired)
+                    this.Invoke((MethodInvoker)delegate { barStatus.Text = String.Empty; });
+                else
+                    barStatus.Text = String.Empty;
             }
         }
 
@@ -756,6 +768,7 @@ namespace Aldator.Console
             if (node != null)
             {
                 NavItems.NavItem navItem = _navItems[node.Id];
+                treeNav.SelectedNavItem = navItem;
                 if (navItem is NavItems.HostNavItem)
                     mnuHostPopup.ShowPopup(treeNav.PointToScreen(e.Point));
                 else if (navItem is NavItems.StoreNavItem)
