@@ -139,20 +139,34 @@ namespace Aldator.Console
             switch (result.VersionStatus)
             {
                 case ProductVersionStatus.UpToDate:
-                    Invoke((MethodInvoker)(() => UpdateText("The check completed successfully. You are currently running the latest release.")));
+                    InvokeIfAlive(() => UpdateText("The check completed successfully. You are currently running the latest release."));
                     break;
 
                 case ProductVersionStatus.UpdateAvailable:
-                    Invoke((MethodInvoker)(() => UpdateHtml(result.UpdateInfoHtml)));
+                    InvokeIfAlive(() => UpdateHtml(result.UpdateInfoHtml));
                     break;
 
                 case ProductVersionStatus.ErrorDuringCheck:
-                    Invoke((MethodInvoker)(() => UpdateText("Unable to download version information. Please try again later.")));
+                    InvokeIfAlive(() => UpdateText("Unable to download version information. Please try again later."));
                     break;
             }
 
             _checker = null;
-            Invoke((MethodInvoker)(() => btnCheck.Enabled = true));
+            InvokeIfAlive(() => btnCheck.Enabled = true);
+        }
+
+        private void InvokeIfAlive(MethodInvoker action)
+        {
+            try
+            {
+                Invoke(action);
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
 
         private void cbCheckFrequency_SelectedIndexChanged(object sender, EventArgs e)
