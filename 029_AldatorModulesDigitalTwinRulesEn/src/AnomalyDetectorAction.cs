@@ -31,12 +31,12 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                 // detect spike on property Data
                 var predictions = _mlContext.Data.CreateEnumerable<SpikePrediction>(transformedData, reuseRowObject: false);
 
-                if (predictions.Count() != ad.DataPointsCount)
+                if (predictions.Count() != datapoints.Count)
                 {
-                    throw new Exception($"Something went wrong: we obtained {predictions.Count()} predictions and have {ad.DataPointsCount} data points.");
+                    throw new Exception($"Something went wrong: we obtained {predictions.Count()} predictions and have {datapoints.Count} data points.");
                 }
 
-                if (predictions.ElementAt(ad.DataPointsCount - 1).Prediction[0] == 1)
+                if (predictions.ElementAt(datapoints.Count - 1).Prediction[0] == 1)
                 {
                     return new AnomalyDetails() {PropertyName = ad.PropertyName, Value = datapoints[datapoints.Count - 1].Data, Timestamp = (DateTimeOffset)datapoints[datapoints.Count - 1].TimeStamp, Details = $"Last {datapoints.Count} values: {String.Join(',', datapoints.Select(d => d.Data))}", Type = AnomalyType.Spike };
                 }
