@@ -72,6 +72,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                         // Save the rules engine model definition locally
                         RulesEngineEnvironmentStatics.RulesEngineModelDefinition = (RuleBasedModelDefinition)DefaultModuleSerialization.Deserialize<RuleBasedModelDefinition>(result.Value as string);
                     }
+                    else
+                    {
+                        throw new Exception($"Unexpected result reading rules engine model definition '{RulesEngineEnvironmentStatics.ModelName}' from AldaTor service: {result.Result}");
+                    }
 
                     break;
                 }
@@ -420,12 +424,15 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                     _currentRuleIndex = 0;
                 }
 
-                var rule = _rules[_currentRuleIndex];
-                result = await ExecuteRuleAsync(rule, digitalTwin, context, newMessage);
-                if (result.Status != RuleExecutionStatus.ActionFailed &&
-                    result.Status != RuleExecutionStatus.ConditionNotEvaluated)
+                if (_currentRuleIndex < _rules.Count)
                 {
-                    _currentRuleIndex++;
+                    var rule = _rules[_currentRuleIndex];
+                    result = await ExecuteRuleAsync(rule, digitalTwin, context, newMessage);
+                    if (result.Status != RuleExecutionStatus.ActionFailed &&
+                        result.Status != RuleExecutionStatus.ConditionNotEvaluated)
+                    {
+                        _currentRuleIndex++;
+                    }
                 }
             }
             else
