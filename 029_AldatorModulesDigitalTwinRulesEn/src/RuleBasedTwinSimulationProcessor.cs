@@ -45,6 +45,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                         if (result.Status == RuleExecutionStatus.ActionFailed || result.Status == RuleExecutionStatus.ConditionNotEvaluated)
                         {
                             result.Messages.Insert(0, $"Execution of rule {rule.Name} failed while running Simulation.");
+                            await context.LogMessageAsync(LogSeverity.Error, string.Join(" ", result.Messages));
                             return ProcessingResult.NoUpdate;                            
                         }
                     }                   
