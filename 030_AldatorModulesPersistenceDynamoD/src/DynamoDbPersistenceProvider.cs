@@ -124,7 +124,7 @@ public class DynamoDbPersistenceProvider<TSydavanObject>
                         "Unable to create the persistence table in DynamoDB: {HttpStatusCode}.",
                         createResponse.HttpStatusCode
                     );
-                    return;
+                    throw new Exception("Unable to create the persistence table in DynamoDB.");
                 }
 
                 var counter = 60;
@@ -162,6 +162,7 @@ public class DynamoDbPersistenceProvider<TSydavanObject>
                     "An exception was thrown while attempting to create a DynamoDB table: {Message}",
                     e.Message
                 );
+                 throw;
              }
         }
     }
@@ -196,6 +197,7 @@ public class DynamoDbPersistenceProvider<TSydavanObject>
                 this.ModuleName,
                 e.Message
             );
+            throw;
         }
     }
 
@@ -310,6 +312,7 @@ public class DynamoDbPersistenceProvider<TSydavanObject>
                 this.ModuleName,
                 e.Message
             );
+            throw;
         }
     }
 
