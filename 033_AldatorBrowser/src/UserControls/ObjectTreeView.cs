@@ -250,13 +250,18 @@ namespace Aldator.Browser.UserControls
         private void treeList_BeforeExpand(object sender, DevExpress.XtraTreeList.BeforeExpandEventArgs e)
         {
             treeList.BeginUnboundLoad();
-            foreach (TreeListNode node in e.Node.Nodes)
+            try
             {
-                if (node.Nodes.Count == 0 && node.Tag != null)
-                    ShowChildMembers(node, false, null);
+                foreach (TreeListNode node in e.Node.Nodes)
+                {
+                    if (node.Nodes.Count == 0 && node.Tag != null)
+                        ShowChildMembers(node, false, null);
+                }
             }
-
-            treeList.EndUnboundLoad();
+            finally
+            {
+                treeList.EndUnboundLoad();
+            }
         }
 
         private void copyToolStripMenuItem_Click(object sender, EventArgs e)
@@ -302,7 +307,7 @@ namespace Aldator.Browser.UserControls
             {
                 if (e.Column.FieldName != "Value")
                     return;
-                if (e.Node.Tag?.ToString() == "\"Unable to display value\"")
+                if (e.Node.Tag?.ToString() == "Unable to display value")
                     e.Appearance.Font = new System.Drawing.Font(e.Appearance.Font, System.Drawing.FontStyle.Italic);
             }
             catch
