@@ -122,6 +122,13 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
                 _logger.LogError(ex, $"Error processing the {msgPlayerParameter.CommandId} operation in the MessageRecording Player's InvokeOnce event handler: {ex.Message}");
 
             }
+            finally
+            {
+                if (operationHandler != null)
+                {
+                    _operationAnchor.TryAdd(Guid.NewGuid().ToString(), operationHandler);
+                }
+            }
             //Return list of ope results
             var result = new InvokeOnceEvalHostResult(success, strMsg, Toolbox.GetLocalIPAddress(), DateTimeOffset.UtcNow);
             var res = new List<InvokeOnceEvalHostResult>() { result };
