@@ -260,6 +260,7 @@ namespace Aldator.MessageRecording.Player
                     var sb = new StringBuilder();
                     ex.WriteTo(sb);
                     _logger.LogError("(Exception) Unexpected error occurred during the message processing phase: {ex}", sb.ToString());
+                    bc.CompleteAdding();
                     break;
                 }
             }
@@ -278,7 +279,7 @@ namespace Aldator.MessageRecording.Player
             if (!string.IsNullOrEmpty(recMessages))
             {
                 _messageSender.SendToDigitalTwinModelAsync(modelName, twinId, string.Empty,
-                                                                            new List<byte[]> { Encoding.UTF8.GetBytes(recMessages) }, simulationTime);
+                                                                            new List<byte[]> { Encoding.UTF8.GetBytes(recMessages) }, simulationTime).GetAwaiter().GetResult();
             }
             else
             {
@@ -332,13 +333,17 @@ namespace Aldator.MessageRecording.Player
                             case MessageProcessorStatus.NoMessageSource:
                             case MessageProcessorStatus.WaitingForSimulationStep:
                                 add = bc.TryAdd(ch, MSEC_TO_WAIT, ct); // wait 5ms for bc to become not full
+                                if (!add)
+                                    break;
                                 bc.CompleteAdding();
                                 // an empty message source with zero messages - that is a valid state (a valid recording or out of bounds twin) - so continue
                                 // without throwing an exception
                                 continue;
                             case MessageProcessorStatus.DeserializationFailure:
+                                bc.CompleteAdding();
                                 throw new Exception($"The message deserialization failed while reading messages from the {fileName} file.");
                             case MessageProcessorStatus.ExceptionLoggedAtIGLevel:
+                                bc.CompleteAdding();
                                 throw new Exception($"The exception was thrown while reading messages from the {fileName} file. See the message player IG log file for details.");
                             default:
                                 break;
