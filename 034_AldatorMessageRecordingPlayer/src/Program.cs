@@ -50,7 +50,7 @@ namespace Aldator.MessageRecording.Player
 			}
 			
 			// Exceptions from registering services, building or running the host are logged as
-			// fatal and then swallowed, so Main returns normally.
+			// fatal, and the process exit code is set to signal failure.
 			try
 			{
 				Log.Information("Starting IG worker.");
@@ -74,6 +74,7 @@ namespace Aldator.MessageRecording.Player
 			catch (Exception ex)
 			{
 				Log.Fatal(ex, "IG worker process terminated unexpectedly");
+				Environment.ExitCode = 1;
 			}
 		}
     }
