@@ -55,7 +55,6 @@ namespace Aldator.MessageRecording.Player.SMIHandlers
                     break;
                 case MessagePlayerCommand.DelPersistedMsgRecording:
                     bSuccess = await operationHandler.DeletePersistedMessageRecordingAsync(messagePlayerParameter, _conn, _logger);
-                    bSuccess = true;
                     break;
                 case MessagePlayerCommand.DelAllPersistedMsgRecordings:
                     bSuccess = await operationHandler.DeleteAllPersistedMessageRecordingsAsync(messagePlayerParameter, _conn, _logger);
