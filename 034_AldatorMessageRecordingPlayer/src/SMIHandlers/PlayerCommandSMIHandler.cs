@@ -60,9 +60,9 @@ namespace Aldator.MessageRecording.Player.SMIHandlers
         /// <returns>A Task that resolves to the Task serialized result.</returns>
         public async Task<byte[]> SMIOperationHandler(Guid key, SingleObjectInvokeArgs invokeArgs)
         {
-            // Starts as true, so an unrecognized command id returns success true together with the
+            // Starts as false, so an unrecognized command id returns success false together with the
             // "Unknown action" message.
-            bool returnValue = true;
+            bool returnValue = false;
             string strMsg = String.Empty;
             OperationHandler? operationHandler = null;
             MessagePlayerCommandParameter? msgPlayerParameter = null;
