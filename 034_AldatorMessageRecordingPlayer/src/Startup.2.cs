@@ -115,6 +115,7 @@ namespace Aldator.MessageRecording.Player
             catch (Exception e)
             {
                 _logger.LogError(e, $"The Aldator.MessageRecording.Player initialization failure.");
+                throw;
             }
 
         }
