@@ -4,7 +4,7 @@
  * checks that the grid name maps to the player's id. It then binds an invoke-once handler to that
  * id and a single-object-invoke handler to the persisted-recordings cache. Finally it initializes
  * the static simulation processor and registers the tracking object. Any failure along the way is
- * logged and swallowed, so the host keeps running without a complete setup. Dispose releases the
+ * logged and rethrown, so the grid does not run with an incomplete setup. Dispose releases the
  * injected logger factory.
  */
 using Microsoft.Extensions.Configuration;
@@ -116,6 +116,7 @@ namespace Aldator.MessageRecording.Player
             catch (Exception ex)
             {
                 _logger.LogError(ex, "The Aldator.MessageRecording.Player initialization failure.");
+                throw;
             }
         }
 
