@@ -35,6 +35,11 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
         {
             lock (_parentStateObject._pqLock)
             {
+                if (_isDisposed)
+                {
+                    return;
+                }
+
                 if (_parentStateObject.PendingMessages.Count > 0)
                 {
                     if (_delaySequence == null)
@@ -71,6 +76,7 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
             ConcurrentDictionary<string, long> lMaxOffsetDict = new ConcurrentDictionary<string, long>();
             List<(MessageBatchWrapper, long)> lMoveMsgBatches = new List<(MessageBatchWrapper, long)>();
             ConcurrentDictionary<string, bool> successSendTargetModels = new ConcurrentDictionary<string, bool>();
+            ConcurrentDictionary<string, bool> lFailedPartitions = new ConcurrentDictionary<string, bool>();
             int numberOfSuccessfullySentMessages = 0;
             int numberOfMessagesAttemptedToSend = 0;
 
@@ -145,9 +151,13 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
                         // Check if we can advance the read-ahead offset for this partition after distirbuting msgs 
                         long maxOffsetForMsgBatchInt = long.Parse(nextMsgWarpper.OffsetString, CultureInfo.InvariantCulture);
                         lMoveMsgBatches.Add((nextMsgWarpper, maxOffsetForMsgBatchInt));
-                        if (processedMessageSuccessfully)
+                        if (processedMessageSuccessfully && !lFailedPartitions.ContainsKey(nextMsgWarpper.PartitionId))
                         {
                             _ = lMaxOffsetDict.AddOrUpdate(nextMsgWarpper.PartitionId, maxOffsetForMsgBatchInt, (key, oldValue) => maxOffsetForMsgBatchInt <= oldValue ? oldValue : maxOffsetForMsgBatchInt);
+                        }
+                        else
+                        {
+                            _ = lFailedPartitions.TryAdd(nextMsgWarpper.PartitionId, true);
                         }
                     }
                     else
@@ -251,8 +261,9 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
             }
             finally
             {
-                if (((beginProcessingTs - parentStateObject.MsgDeliveryLastTimeNotification) > parentStateObject.MsgDeliveryFailureNotificationFrequency) ||
-                     (((beginProcessingTs - parentStateObject.MsgDeliveryLastTimeNotification) > TimeSpan.FromSeconds(10)) && parentStateObject.FirstTimeRetryNotification))
+                if ((((beginProcessingTs - parentStateObject.MsgDeliveryLastTimeNotification) > parentStateObject.MsgDeliveryFailureNotificationFrequency) ||
+                     (((beginProcessingTs - parentStateObject.MsgDeliveryLastTimeNotification) > TimeSpan.FromSeconds(10)) && parentStateObject.FirstTimeRetryNotification)) &&
+                    _modelNamesFailedToDeliverTo.Count > 0)
                 {
                     parentStateObject.FirstTimeRetryNotification = false;
                     parentStateObject.MsgDeliveryLastTimeNotification = DateTimeOffset.Now;
@@ -328,11 +339,14 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
                 return;
             }
 
-            _isDisposed = true;
-
-            if (disposing)
+            lock (_parentStateObject._pqLock)
             {
-                _timer?.Dispose();
+                _isDisposed = true;
+
+                if (disposing)
+                {
+                    _timer?.Dispose();
+                }
             }
         }
 
