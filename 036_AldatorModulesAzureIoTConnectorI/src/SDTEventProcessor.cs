@@ -237,6 +237,7 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
                     }
                     else
                     {
+                        targetNamespace = "__aldator_default"; // Default target namespace
                         _logger.LogWarning("Message received on partition '{partitionId}' from device '{deviceId}' did not have either '{ModuleNameProperty}' or '{DTModelNameProperty}' property.",
                             partition.PartitionId, deviceId, EventListener.ModuleNameProperty, EventListener.DTModelNameProperty);
                         Aldatorlogger?.Log(UIAlertSeverity.Warning, $"[{EventListener.GridLoggerCategory}] The received message from device '{deviceId}' did not have required '{EventListener.ModuleNameProperty}' or '{EventListener.DTModelNameProperty}' application property specified");
