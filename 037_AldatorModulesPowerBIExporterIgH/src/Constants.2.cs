@@ -7,7 +7,7 @@ namespace Aldator.Modules.PowerBIExporter.IgHost
 	{
 		internal static string ResourceUri = "https://analysis.windows.net/powerbi/api";
 
-		internal static string AuthorityCommonUri = "https://login.microsoftonline.com/common/";
+		internal static string AuthorityCommonUri = "https://login.microsoftonline.com/";
 
 		internal static string PowerBIApiUri = "https://api.powerbi.com/";
 
