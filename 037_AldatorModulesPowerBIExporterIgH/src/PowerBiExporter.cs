@@ -1,6 +1,7 @@
 /*
  * Turns chart data events into rows in streaming datasets of one reporting workspace. The
- * constructor signs in once with the app's client secret and keeps the resulting client. Each
+ * constructor signs in with the app's client secret and keeps the resulting client, which is
+ * rebuilt when the token is renewed. Each
  * Export call asks the workspace for a dataset named after the widget, creates one with a schema
  * taken from the current work item when none exists, and posts that item as a single row. The map
  * of widget names to dataset ids is shared by the lookup, creation and push steps. Sign-in,
@@ -25,6 +26,10 @@ internal class PowerBiExporter : Exporter
     private PowerBIClient? _client;
     private string? _workspaceId;
     private ILogger? _logger;
+    private IConfidentialClientApplication? _confidentialApp;
+    private string[]? _scopes;
+    private string? _accessToken;
+    private Guid? _servicePrincipalProfile;
     /// <summary>
     /// Maps a widget name to the id of its dataset in the workspace; both the lookup and the
     /// creation path fill it, and Export reads it.
@@ -43,6 +48,12 @@ internal class PowerBiExporter : Exporter
     /// </summary>
     public override void Export(string widgetName, ExporterWorkItem workItem)
     {
+        RefreshClient();
+        if (_client == null)
+        {
+            return;
+        }
+
         if (!GetDatasetByName(widgetName))
         {
             CreateDatasetFromWidget(widgetName, workItem);
@@ -50,7 +61,37 @@ internal class PowerBiExporter : Exporter
 
         // The id comes from the map that one of the two calls above filled; the widget name is
         // also the table name, because creation names the table after the widget.
-        PushWidgetDataToPowerBi(widgetName, _createdDataSets![widgetName], workItem);
+        if (_createdDataSets!.TryGetValue(widgetName, out var datasetId))
+        {
+            PushWidgetDataToPowerBi(widgetName, datasetId, workItem);
+        }
+    }
+
+    private void RefreshClient()
+    {
+        if (_confidentialApp == null || _scopes == null)
+        {
+            return;
+        }
+
+        try
+        {
+            var tokenResult = _confidentialApp.AcquireTokenForClient(_scopes)
+                .ExecuteAsync().GetAwaiter().GetResult();
+            if (_client == null || tokenResult.AccessToken != _accessToken)
+            {
+                var uri = string.IsNullOrWhiteSpace(Constants.PowerBIApiUri) ? null : new Uri(Constants.PowerBIApiUri);
+                _client?.Dispose();
+                _client = new PowerBIClient(tokenResult.AccessToken, uri, _servicePrincipalProfile);
+                _accessToken = tokenResult.AccessToken;
+            }
+        }
+        catch (Exception e)
+        {
+            var sb = new StringBuilder();
+            e.WriteTo(sb);
+            _logger!.LogError("Exception occurred while renewing the PowerBI access token: " + sb.ToString());
+        }
     }
 
     /// <summary>
@@ -108,10 +149,14 @@ internal class PowerBiExporter : Exporter
         // granted to the app.
         var baseScope = Constants.ResourceUri.TrimEnd('/');
         var scopes = new[] { $"{baseScope}/.default" };
+        _confidentialApp = confidentialApp;
+        _scopes = scopes;
+        _servicePrincipalProfile = servicePrincipalProfile;
         // The async token request is blocked on, so construction waits for sign-in; the token
-        // string is read only here, and nothing in this class requests another.
+        // is renewed by RefreshClient before each export.
         var tokenResult = confidentialApp.AcquireTokenForClient(scopes)
             .ExecuteAsync().GetAwaiter().GetResult();
+        _accessToken = tokenResult.AccessToken;
         var uri = string.IsNullOrWhiteSpace(Constants.PowerBIApiUri) ? null : new Uri(Constants.PowerBIApiUri);
         var powerBiClient = new PowerBIClient(tokenResult.AccessToken, uri, servicePrincipalProfile);
         return powerBiClient;
@@ -151,6 +196,7 @@ internal class PowerBiExporter : Exporter
             }
         }
 
+        _createdDataSets!.Remove(widgetName);
         return false;
     }
 
