@@ -109,7 +109,7 @@ namespace Aldator.MessageRecording.Client
                (x) => new Lazy<FileStream>(() =>
                {
                    var filestream = new FileStream(BuildPathToFile(partition), FileMode.Create, FileAccess.Write, FileShare.ReadWrite, this.BufferSize, this.UseAsync);
-                   filestream.WriteAsync(_leftBracketSymbol, 0, _leftBracketSymbol.Length);
+                   filestream.Write(_leftBracketSymbol, 0, _leftBracketSymbol.Length);
 
                    return filestream;
                }));
@@ -158,11 +158,17 @@ namespace Aldator.MessageRecording.Client
                 }));
 
             FileStream writerToUse = streamWriter.Value;
-            lock (writerToUse)
+            SemaphoreSlim partSlimSem = _partSemaphores.GetOrAdd(partition, (x) => new SemaphoreSlim(1, 1));
+            partSlimSem.Wait();
+            try
             {
                 byte[] msgBytes = Encoding.UTF8.GetBytes(msgEnvelope);
                 streamWriter.Value.Write(msgBytes.AsSpan());
                 streamWriter.Value.Write(_commaDelimiter.AsSpan());
+            }
+            finally
+            {
+                partSlimSem.Release();
             }
         }
 
