@@ -126,7 +126,7 @@ namespace Aldator.MessageRecording.Client
                 {
                     command = ConnectorControlCommand.StartDisabled;
                 }
-                await UpdateConnectorStateObject(Helper.CreateConnectorStateObjectKey(CONNECTOR_TYPE), connectorId, command, aldatorGridConnection,
+                await UpdateConnectorStateObject(Helper.CreateConnectorStateObjectKey(CONNECTOR_TYPE), connectorIdChecked, command, aldatorGridConnection,
                     (int)recordingDuration.TotalSeconds, maxMsgRecSize);
 
                 // Error message (if any), which will help a caller to troubleshoot issues with the IG
@@ -1002,7 +1002,7 @@ namespace Aldator.MessageRecording.Client
                     var returnedBytes = response.ResultObject;
                     var result = CamelCaseJsonSerialization.Deserialize<SMIOperationResult>(new MemoryStream(returnedBytes));
                     // Process only error result
-                    if (!string.IsNullOrEmpty(result.ResultMessage) && !result.Result)
+                    if (!result.Result)
                     {
                         errorMessage += $"Host {result.HostIP} - {result.ResultMessage}. ";
                     }
