@@ -590,6 +590,7 @@ ORDER BY e.Timestamp;";
                 StartTime = row.StartTime,
                 StopTime = row.StopTime,
                 Name = row.Name ?? string.Empty,
+                MaxRecordingSize = row.MaxRecordingSize,
                 Status = MdtMessageRecordingStatus.Stopped
             };
         }
