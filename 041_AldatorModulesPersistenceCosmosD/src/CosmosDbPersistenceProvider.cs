@@ -53,6 +53,7 @@ public class CosmosDbPersistenceProvider<TSydavanObject>(string moduleName, Cosm
         catch (CosmosException e)
         {
             _logger.LogError("Unable to initialize the connection to Azure Cosmos Db. {Message}", e.Message);
+            throw;
         }
     }
 #pragma warning restore S6967
@@ -123,6 +124,7 @@ public class CosmosDbPersistenceProvider<TSydavanObject>(string moduleName, Cosm
         catch (CosmosException e)
         {
             _logger.LogError("Failed to save instance {InstanceId} for module {ModuleName}: {Message}", instanceId, ModuleName, e.Message);
+            throw;
         }
     }
 
