@@ -96,7 +96,19 @@ namespace Aldator.Modules.Hosting
                 context.Cache);
             // The processor works on the object it was given. On SuccessObjectUpdated that same
             // instance is written back, so changes must be made to it in place.
-            var processResult = _parallelApiProcessor.Evaluate(processContext, readResponse.Value, param);
+            ProcessingResult processResult;
+            try
+            {
+                processResult = _parallelApiProcessor.Evaluate(processContext, readResponse.Value, param);
+            }
+            catch
+            {
+                if (_lockingMode == ApiProcessorLockingMode.Exclusive)
+                {
+                    context.Cache.ReleaseExclusiveLock(key, readResponse.LockToken);
+                }
+                throw;
+            }
             switch (processResult)
             {
                 case ProcessingResult.DeleteObjectAndAbortProcessing:
@@ -132,6 +144,10 @@ namespace Aldator.Modules.Hosting
                     }
                     break;
                 default:
+                    if (_lockingMode == ApiProcessorLockingMode.Exclusive)
+                    {
+                        context.Cache.ReleaseExclusiveLock(key, readResponse.LockToken);
+                    }
                     throw new NotSupportedException("Unknown ProcessingResult: " + processResult);
             }
         }
