@@ -491,7 +491,9 @@ where TMessageProcessor : Aldator.Modules.DigitalTwin.Abstractions.MessageProces
     {
         using var _ = await _keyedLocks.LockAsync(instanceId);
 
-        CacheResponse<string, TDigitalTwinModel> resp = await Cache.ReadAsync(instanceId);
+        CacheResponse<string, TDigitalTwinModel> resp = _moduleOptions.LockMode == LockMode.Exclusive
+            ? await Cache.ReadExclusiveAsync(instanceId)
+            : await Cache.ReadAsync(instanceId);
         if (resp.Result != ServerResult.Retrieved)
         {
             if (resp.Result == ServerResult.NotFound)
@@ -544,6 +546,7 @@ where TMessageProcessor : Aldator.Modules.DigitalTwin.Abstractions.MessageProces
                     break;
                 default:
                     Logger.LogError("ProcessingResult '{ProcessingResult}' is not supported in Exclusive lock mode.", processingResult);
+                    await Cache.ReleaseExclusiveLockAsync(instanceId, resp.LockToken);
                     break;
             }
         }
