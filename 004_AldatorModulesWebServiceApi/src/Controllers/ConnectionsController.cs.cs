@@ -303,7 +303,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
 
         if (connection.Status == ConnectionStatus.Disabled)
@@ -380,7 +380,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
 
         _gridLogger.LogInformation(userId, deploymentKey, connectionName + " deleted");
@@ -492,7 +492,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
 
         _gridLogger.LogInformation(userId, deploymentKey, "Connection deployed: " + connectionName);
@@ -603,7 +603,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
 
         _gridLogger.LogInformation(userId, deploymentKey, connectionName + " disabled.");
@@ -714,7 +714,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
 
         _gridLogger.LogInformation(userId, deploymentKey, connectionName + " enabled.");
@@ -760,7 +760,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
     }
 
@@ -850,7 +850,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
     }
 
@@ -988,7 +988,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
 
         _gridLogger.LogInformation(userId, deploymentKey, "Connection restarted: " + connectionName);
@@ -1061,7 +1061,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
     }
     private async Task AddMessageRecordingConnector(string userId, ConnectionDetails connection, ExternalDeploymentKey deploymentKey)
