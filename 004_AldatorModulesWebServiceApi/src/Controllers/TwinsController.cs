@@ -214,7 +214,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
                 {
                     // No point in continuing!  The AldaTor grid is down or unreachable!
                     _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                    return StatusCode(503, ex);
+                    return StatusCode(503, "AldaTor data grid is unavailable");
                 }
                 if (twin.TwinDetails.Status == ModuleStatus.Stored)
                 {
@@ -281,7 +281,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             {
                 // No point in continuing!  The AldaTor grid is down or unreachable!
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
             _gridLogger.LogInformation(userId, deploymentKey, modelName + " deleted");
             return NoContent();
@@ -472,7 +472,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             {
                 // No point in continuing!  The AldaTor grid is down or unreachable!
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
             _gridLogger.LogInformation(userId, deploymentKey, "Digital Twin deployed: " + modelName);
             _gridLogger.LogInformation(userId, deploymentKey, "Digital Twin deployed: " + modelName, modelName);
@@ -516,7 +516,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             {
                 // No point in continuing!  The AldaTor grid is down or unreachable!
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -548,7 +548,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             {
                 // No point in continuing!  The AldaTor grid is down or unreachable!
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -594,7 +594,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             {
                 // No point in continuing!  The AldaTor grid is down or unreachable!
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -638,7 +638,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             {
                 // No point in continuing!  The AldaTor grid is down or unreachable!
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -709,7 +709,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             {
                 // No point in continuing!  The AldaTor grid is down or unreachable!
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -743,7 +743,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             {
                 // No point in continuing!  The AldaTor grid is down or unreachable!
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -780,7 +780,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             {
                 // No point in continuing!  The AldaTor grid is down or unreachable!
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -822,7 +822,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             {
                 // No point in continuing!  The AldaTor grid is down or unreachable!
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -869,7 +869,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             {
                 // No point in continuing!  The AldaTor grid is down or unreachable!
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -943,7 +943,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             {
                 // No point in continuing!  The AldaTor grid is down or unreachable!
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -981,7 +981,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             {
                 // No point in continuing!  The AldaTor grid is down or unreachable!
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -1135,7 +1135,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             {
                 // No point in continuing!  The AldaTor grid is down or unreachable!
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
             _gridLogger.LogInformation(userId, deploymentKey, modelName + " restarted");
             _gridLogger.LogInformation(userId, deploymentKey, modelName + " restarted", modelName);
