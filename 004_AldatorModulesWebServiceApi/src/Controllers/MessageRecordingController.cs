@@ -111,7 +111,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
             catch (Exception ex)
             {
@@ -170,7 +170,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
             catch (Exception e)
             {
@@ -224,7 +224,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
 
             _gridLogger.LogInformation(userId, deploymentKey, $"{recordingId} deleted");
@@ -265,7 +265,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
 
             _gridLogger.LogInformation(userId, deploymentKey, "All staged message recording deleted");
@@ -371,7 +371,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
 
             _gridLogger.LogInformation(userId, deploymentKey, $"{recordingId} stopped");
@@ -453,7 +453,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
         }
 
@@ -505,7 +505,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
 
             _gridLogger.LogInformation(userId, deploymentKey, $"Message recording action '{actionName}' is processed for the recording {recordingId}");
@@ -559,7 +559,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
 
             _gridLogger.LogInformation(userId, deploymentKey, $"Message recording action '{actionName}' is processed for all recordings.");
@@ -646,7 +646,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
 
             _gridLogger.LogInformation(userId, deploymentKey, $"{recordingId} deleted");
@@ -690,7 +690,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
             {
                 _logger.LogCritical(ex, "AldaTor data grid is unavailable");
-                return StatusCode(503, ex);
+                return StatusCode(503, "AldaTor data grid is unavailable");
             }
 
             _gridLogger.LogInformation(userId, deploymentKey, $"All message recording were deleted from {persistenceProviderName} storage");
