@@ -66,7 +66,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             }            
 
             _gridLogger.LogInformation(userId, extDeplKey, $"API key added: {key?.Description} ({key?.Id})");           
-            return CreatedAtAction("GetApiKey", new { apiKeyId = key!.Id }, key);
+            return CreatedAtAction("GetApiKey", new { orgExtId, deploymentExtId, apiKeyId = key!.Id }, key);
 
         }
 
