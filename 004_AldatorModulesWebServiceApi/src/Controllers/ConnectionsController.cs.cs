@@ -316,7 +316,7 @@ public class ConnectionsController : ControllerBase
             _gridLogger.LogInformation(userId, deploymentKey,
                 "Connection added and deployed: " + connection.ConnectionName);
         }
-        return CreatedAtAction("GetConnectionByName", new { connectionName = connection.ConnectionName },
+        return CreatedAtAction("GetConnectionByName", new { orgExtId, deploymentExtId, connectionName = connection.ConnectionName },
             connection);
     }
 
