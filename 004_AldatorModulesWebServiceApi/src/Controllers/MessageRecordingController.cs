@@ -120,7 +120,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
             }
 
             _gridLogger.LogInformation(userId, deploymentKey, $"Message recording added: {recordingId}");
-            return CreatedAtAction(nameof(GetMessageRecordingById), new { recordingId }, messageRecording);
+            return CreatedAtAction(nameof(GetMessageRecordingById), new { orgExtId, deploymentExtId, recordingId }, messageRecording);
         }
 
         /// <summary>
