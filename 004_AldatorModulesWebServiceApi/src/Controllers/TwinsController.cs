@@ -224,7 +224,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
                 {
                     _gridLogger.LogInformation(userId, deploymentKey, "Digital Twin added and deployed: " + twin.TwinDetails.ModelName);
                 }
-                return CreatedAtAction(nameof(GetTwinByName), new { modelName = twin.TwinDetails.ModelName }, twin.TwinDetails);
+                return CreatedAtAction(nameof(GetTwinByName), new { orgExtId, deploymentExtId, modelName = twin.TwinDetails.ModelName }, twin.TwinDetails);
             }
         }
 
