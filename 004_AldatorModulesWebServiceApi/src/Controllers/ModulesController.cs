@@ -654,7 +654,8 @@ namespace Aldator.Modules.WebService.Api.Controllers
                 List<ModuleInstance> instances = new List<ModuleInstance>();
                 foreach (var id in instanceIds)
                 {
-                    instances.Add(await moduleInstanceService.GetAsync(userId, deploymentKey, id));
+                    var instance = await moduleInstanceService.GetAsync(userId, deploymentKey, id);
+                    if (instance != null) instances.Add(instance);
                 }
 
                 return Ok(instances.Select(i => i.Module));
