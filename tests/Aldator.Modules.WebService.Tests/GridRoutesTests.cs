@@ -114,5 +114,6 @@ public class GridRoutesTests
         Assert.Equal(HttpStatusCode.NoContent, (await admin.DeleteAsync($"/api/v1/Connections/{org}/{dep}/kafka")).StatusCode);
         Assert.Equal(HttpStatusCode.NoContent, (await admin.DeleteAsync($"/api/v1/Connections/{org}/{dep}/alerts")).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await admin.DeleteAsync($"/api/v1/Connections/{org}/{dep}/alerts")).StatusCode);
+        Assert.Equal(HttpStatusCode.NoContent, (await admin.GetAsync($"/api/v1/Connections/{org}/{dep}/Persistence/active")).StatusCode);
     }
 }
