@@ -80,7 +80,10 @@ public class AuthTests
         var refreshed = await client.PostAsync("/auth/token", new FormUrlEncodedContent(new Dictionary<string, string> {
             ["grant_type"] = "refresh_token", ["refresh_token"] = refresh1 }));
         Assert.Equal(HttpStatusCode.OK, refreshed.StatusCode);
-        var refresh2 = (await refreshed.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("refresh_token").GetString()!;
+        var refreshedTokens = await refreshed.Content.ReadFromJsonAsync<JsonElement>();
+        var refresh2 = refreshedTokens.GetProperty("refresh_token").GetString()!;
+        Assert.Equal(WebServiceFixture.Admin, new System.IdentityModel.Tokens.Jwt.JwtSecurityTokenHandler()
+            .ReadJwtToken(refreshedTokens.GetProperty("access_token").GetString()).Claims.Single(c => c.Type == "name").Value);
         Assert.NotEqual(refresh1, refresh2);
         var again = await client.PostAsync("/auth/token", new FormUrlEncodedContent(new Dictionary<string, string> {
             ["grant_type"] = "refresh_token", ["refresh_token"] = refresh1 }));
