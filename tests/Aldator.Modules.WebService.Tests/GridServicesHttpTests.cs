@@ -118,6 +118,8 @@ public class GridServicesHttpTests
         Assert.False(Assert.Single((await admin.GetFromJsonAsync<JsonElement>($"{url}/ContinuousQueryNames")).EnumerateArray()).GetProperty("isRunning").GetBoolean());
         Assert.Equal(HttpStatusCode.NoContent, (await admin.PostAsync($"{url}/ContinuousQuery/start/hot", null)).StatusCode);
         Assert.Equal(HttpStatusCode.NoContent, (await admin.GetAsync($"{url}/historicalData/hot")).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await admin.PutAsJsonAsync($"{url}/hot", new { query.ModelName, query.QueryName, query.PropertyNames, query.Where, query.Continuous, AIGenerated = true })).StatusCode);
+        Assert.True((await admin.GetFromJsonAsync<JsonElement>($"{url}/hot")).GetProperty("querySpec").GetProperty("aiGenerated").GetBoolean());
 
         Assert.Equal(HttpStatusCode.NoContent, (await admin.DeleteAsync($"{url}/hot")).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await admin.GetAsync($"{url}/hot")).StatusCode);
