@@ -169,6 +169,27 @@ public sealed class IgBootstrapperTests : IDisposable
     }
 
     [Fact]
+    public void AVersionFolderLeftByAnUnfinishedExtractionIsUnpackedAgain()
+    {
+        string name = "zip-ig-" + Guid.NewGuid().ToString("N");
+        string igFolder = Path.Combine(CommonData, "aldator", "ig", name);
+        _cleanup.Add(igFolder);
+        // An earlier start stopped while unpacking: the version folder stands, the worker in it doesn't.
+        string workerDir = Path.Combine(igFolder, "A_k9Vv2Q8f3X_1pL");
+        Directory.CreateDirectory(workerDir);
+        var zip = new MemoryStream();
+        using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+        using (var w = new StreamWriter(archive.CreateEntry("worker.sh").Open()))
+            w.Write(RecordingWorker);
+        uint id = Deploy(name, IgDeploymentType.ZipArchive, "AAAAAAAAAAAAAAAA+k9Vv2Q8f3X/1pL==", arguments: $"x y {Output}", zip: zip.ToArray());
+
+        var (code, log) = RunBootstrapper(id.ToString(), _server.Port.ToString());
+
+        Assert.True(code == 0, log);
+        Assert.EndsWith($"x y {workerDir}", File.ReadAllText(Output).Trim());
+    }
+
+    [Fact]
     public async Task AttachRunningWorkerSendsTheIgIdAndServerPortToTheWorkersPort()
     {
         var worker = new TcpListener(IPAddress.Loopback, 0);
