@@ -241,6 +241,58 @@ namespace Aldator.Console.Tests
         }
 
         [Fact]
+        public void RebootingInstancesOfTwoStoresRestartsEachInItsOwnScaleSet()
+        {
+            OnConnectedPage((page, idle) =>
+            {
+                var stores = ConsoleFixture.Field<ComboBoxEdit>(page, "cbExistingStoreNames");
+                var rows = ConsoleFixture.Field<BindingList<AzureInstanceGridItem>>(page, "_gridItems");
+                foreach (var name in new[] { "storeA", "storeB" })
+                {
+                    Wait(idle, "ready to launch " + name);
+                    _c.Begin(() => ConsoleFixture.InvokePrivate(page, "btnLaunchNew_Click", null, EventArgs.Empty));
+                    var wizard = _c.WaitForForm<frmLaunchNewAzureGroupWizard>();
+                    _c.Ui(() =>
+                    {
+                        wizard.txtStoreName.Text = name;
+                        wizard.txtResourceGroup.Text = Constants.DefaultResourceGroup.resourceGroupName;
+                        wizard.txtAdminPassword.Text = "Secret-123";
+                        wizard.wizardControl.Next();
+                    });
+                    Wait(() => wizard.lblResult.Text == "The store " + name + " was launched.", name + " launched");
+                    _c.Ui(() => wizard.wizardControl.Next());
+                    Wait(() => wizard.IsDisposed || !wizard.Visible, "wizard closed");
+                }
+                Wait(() => rows.Count == 4, "both stores' instances listed");
+
+                // Instance 1 of storeA and instance 0 of storeB, picked together in the grid.
+                Wait(idle, "the launches done");
+                var view = (GridView)ConsoleFixture.Field<GridControl>(page, "lvInstances").MainView;
+                _c.Begin(() =>
+                {
+                    view.ClearSelection();
+                    view.SelectRow(rows.IndexOf(rows.First(r => r.StoreName == "storeA" && r.InstanceId.EndsWith("_1"))));
+                    view.SelectRow(rows.IndexOf(rows.First(r => r.StoreName == "storeB" && r.InstanceId.EndsWith("_0"))));
+                    ConsoleFixture.InvokePrivate(page, "btnReboot_Click", null, EventArgs.Empty);
+                });
+                Assert.Equal("Reboot 2 instance(s)?", _c.Answer(DialogResult.Yes));
+                string sets = "subscriptions/" + Subscription + "/resourceGroups/SYDAVAN-RG-TEST/providers/Microsoft.Compute/virtualMachineScaleSets/";
+                Wait(() => _arm.Get(sets + "storeA-AldaTorSet/virtualMachines/1").Contains("\"restartCount\":1")
+                    && _arm.Get(sets + "storeB-AldaTorSet/virtualMachines/0").Contains("\"restartCount\":1"), "both instances restarted");
+                Assert.DoesNotContain("restartCount", _arm.Get(sets + "storeA-AldaTorSet/virtualMachines/0"));
+
+                foreach (var name in new[] { "storeA", "storeB" })
+                {
+                    Wait(idle, "ready to delete " + name);
+                    _c.Ui(() => { stores.EditValue = name; });
+                    _c.Begin(() => ConsoleFixture.InvokePrivate(page, "btnDelete_Click", null, EventArgs.Empty));
+                    Assert.Contains("delete the " + name + " store", _c.Answer(DialogResult.Yes));
+                    Wait(() => rows.All(r => r.StoreName != name), name + " gone from the page");
+                }
+            });
+        }
+
+        [Fact]
         public void ALaunchIntoAMissingResourceGroupShowsItsErrorAndKeepsTheWizardOnTheStorePage()
         {
             OnConnectedPage((page, idle) =>
