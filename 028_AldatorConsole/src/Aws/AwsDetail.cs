@@ -721,7 +721,7 @@ namespace Aldator.Console.Aws
             EstablishConnection();
         }
 
-        private void btnDelete_Click(object sender, EventArgs e)
+        private async void btnDelete_Click(object sender, EventArgs e)
         {
             //Store name is required to delete an instance
             if (string.IsNullOrEmpty(cbExistingStoreNames.Text))
@@ -773,6 +773,13 @@ namespace Aldator.Console.Aws
             _statusForm.ShowDialog();
 
             // Remove stack from the DropDown list after successful deletion of instances
+            try
+            {
+                PopulateInstanceView(await _awsController.GetInstancesAsync());
+            }
+            catch (Exception)
+            {
+            }
             PopulateStoreNameDropdown();
         }
 
