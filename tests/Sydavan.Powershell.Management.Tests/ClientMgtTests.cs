@@ -20,6 +20,19 @@ public sealed class ClientMgtTests : IDisposable
     }
 
     [Fact]
+    public void TheLocalStoreGivesItsObjectMemoryInMegabytes()
+    {
+        using (var c = new GridWire.WireConnection("127.0.0.1", _s.Server.Port))
+        {
+            Assert.Equal("OK", c.Call("NS", "1001", GridWire.Wire.B64("big"))[0]);
+            Assert.Equal("Added", c.Call("PUT", "1001", GridWire.Wire.B64("k"), GridWire.Wire.B64(new string('v', 1536 * 1024)), "0", "Absolute", "None", "0")[0]);
+        }
+        string output = _s.Run(@"
+            Run { $s = (New-Object Sydavan.ClientMgt.SydavanRoot).LocalStore; 'kb=' + $s.ObjectMemoryKBytes + ' mb=' + $s.ObjectMemoryMegabytes }");
+        Assert.Contains("kb=1536 mb=2", output);
+    }
+
+    [Fact]
     public void AutoRefreshTellsOfAHostThatLeavesTheStore()
     {
         string output = _s.Run(@"
