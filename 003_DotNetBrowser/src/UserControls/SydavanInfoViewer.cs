@@ -156,7 +156,10 @@ namespace DotNetBrowser.UserControls
 			valIsProxy.Text = "<Unknown>";
 			valCreateTime.Text = "<Unknown>";
 			valUpdateTime.Text = "<Unknown>";
-			tableLayoutPanel.Controls.Clear();
+			while (tableLayoutPanel.Controls.Count > 0)
+			{
+				tableLayoutPanel.Controls[0].Dispose();
+			}
 		}
 
 		private void linkParent_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
