@@ -45,8 +45,8 @@ namespace Sydavan.Console
                 return null;
             try {
                 byte[] dataToProcess = Encoding.Unicode.GetBytes(plaintext);
-                using (var tDES = new TripleDESCryptoServiceProvider()) {
-                    var mD5Cryp = new MD5CryptoServiceProvider();
+                using (var tDES = new TripleDESCryptoServiceProvider())
+                using (var mD5Cryp = new MD5CryptoServiceProvider()) {
                     tDES.Key = mD5Cryp.ComputeHash(Encoding.Unicode.GetBytes(key));
                     tDES.IV = _IV;
                     using (var trans = tDES.CreateEncryptor()) {
