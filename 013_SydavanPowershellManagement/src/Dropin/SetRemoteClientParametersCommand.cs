@@ -31,7 +31,7 @@ namespace Sydavan.Powershell.Management.Dropin
 
   protected override void ProcessRecord() {
    if (!SetRemoteClientParameter()) {
-    WriteError(_error);
+    WriteError(_error ?? new ErrorRecord(new System.InvalidOperationException("Remote client parameters could not be set."), "RemoteClientParametersNotSet", ErrorCategory.InvalidOperation, null));
    }
   }
 
