@@ -115,6 +115,10 @@ namespace Sydavan.Tests
             Assert.Equal(new[] { "x", "y" }, inA.Select(k => k.GetKeyString()).OrderBy(k => k).ToArray());
             Assert.Single(CachedDataAccessor.Query(appB, null));
 
+            CachedDataAccessor.RegisterAppId(appA);
+            new CachedDataAccessor("w").Add(4, 5, false);
+            Assert.Equal(3, CachedDataAccessor.QueryEx(a, null).Count());
+
             CachedDataAccessor.ClearObjects(a);
             Assert.Empty(CachedDataAccessor.QueryEx(a, null));
             Assert.Single(CachedDataAccessor.QueryEx(b, null));
