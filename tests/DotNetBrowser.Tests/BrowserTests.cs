@@ -290,6 +290,10 @@ namespace DotNetBrowser.Tests
             Ui.Run(() => main.Invoke(null, new object[] { new[] { "/reset", "/singlethreaded" } }), answer);
             Assert.Equal(1024, Config.Load().WindowWidth);
             Assert.Equal(ThreadingMode.ForceSingle, Program.ThreadingMode);
+
+            Config.Reset();
+            Ui.Run(() => main.Invoke(null, new object[] { new[] { "/reset" } }), answer);
+            Assert.Equal(3, messages.Count);
         }
 
         [Fact]
