@@ -82,12 +82,14 @@ public class RuleExecutionTests
         Assert.Contains("'Temperature'", spike.Message);
     }
 
-    [Fact]
-    public async Task RisingValuesAfterAFlatPeriodAreReportedAsATrendChange()
+    [Theory]
+    [InlineData(50)]
+    [InlineData(20)]
+    public async Task RisingValuesAfterAFlatPeriodAreReportedAsATrendChange(int size)
     {
         var json = ThermostatModel.Json.Replace(
             "{ \"PropertyName\": \"Temperature\", \"SpikeDetectionEnabled\": true, \"SpikeSeverity\": \"warning\", \"Size\": 20 }",
-            "{ \"PropertyName\": \"Temperature\", \"TrendDetectionEnabled\": true, \"TrendSeverity\": \"info\", \"TrendDetectionThreshold\": 10, \"TrendDetectionTimeFrameInSeconds\": 60, \"Size\": 50 }");
+            "{ \"PropertyName\": \"Temperature\", \"TrendDetectionEnabled\": true, \"TrendSeverity\": \"info\", \"TrendDetectionThreshold\": 10, \"TrendDetectionTimeFrameInSeconds\": 60, \"Size\": " + size + " }");
         var (twin, processor) = CreateTwin("t1", json);
         var context = new TestProcessingContext();
 
