@@ -24,6 +24,12 @@ public class PumpTimers
         instance.Ticks += 10;
         return Task.FromResult(ProcessingResult.NoUpdate);
     }
+
+    internal static Task<ProcessingResult> OnTickInternal(string timerName, Pump instance, ProcessingContext<Pump> context)
+    {
+        instance.Ticks += 100;
+        return Task.FromResult(ProcessingResult.Success);
+    }
 }
 
 public class Valve : DigitalTwinBase<Valve>
@@ -44,13 +50,13 @@ public class DigitalTwinCommonTests
     public async Task TimerHandlers_SurviveAJsonRoundTrip()
     {
         var pump = new Pump();
-        foreach (TimerAsyncHandler<Pump> handler in new TimerAsyncHandler<Pump>[] { PumpTimers.OnTickStatic, new PumpTimers().OnTick })
+        foreach (TimerAsyncHandler<Pump> handler in new TimerAsyncHandler<Pump>[] { PumpTimers.OnTickStatic, new PumpTimers().OnTick, PumpTimers.OnTickInternal })
         {
             var json = JsonSerializer.Serialize(new TimerHolder<Pump> { Handler = handler }, Options<Pump>());
             var back = JsonSerializer.Deserialize<TimerHolder<Pump>>(json, Options<Pump>())!;
             await back.Handler!("t", pump, null!);
         }
-        Assert.Equal(11, pump.Ticks);
+        Assert.Equal(111, pump.Ticks);
     }
 
     [Fact]
