@@ -104,6 +104,7 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
                         // Parameter is converted with ToString, so a null Parameter throws and is
                         // reported as a failure.
                         var operationHandler1 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
+                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), operationHandler1);
                         operationHandler1.Initialize(msgPlayerParameter, _conn);
 
                         await operationHandler1.PersistMessagesAsync(msgPlayerParameter.Parameter.ToString());
@@ -113,6 +114,7 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
                     case MessagePlayerCommand.StageMessages:
 
                         var operationHandler2 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
+                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), operationHandler2);
                         operationHandler2.Initialize(msgPlayerParameter, _conn);
 
                         await operationHandler2.StageMessagesAsync(msgPlayerParameter.Parameter.ToString());
@@ -122,6 +124,7 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
                     case MessagePlayerCommand.GetRecordingContent:
 
                         var operationHandler3 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
+                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), operationHandler3);
                         operationHandler3.Initialize(msgPlayerParameter, _conn);
 
                         // The deletion calls are synchronous, unlike the awaited staging and
@@ -133,6 +136,7 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
                     case MessagePlayerCommand.DeleteMultipleRecordings:
 
                         var operationHandler4 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
+                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), operationHandler4);
                         operationHandler4.Initialize(msgPlayerParameter, _conn);
 
                         operationHandler4.DeleteSpecifiedMessageRecordingArtifacts();
@@ -142,6 +146,7 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
                     case MessagePlayerCommand.StageMultipleRecordings:
 
                         var operationHandler5 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
+                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), operationHandler5);
                         operationHandler5.Initialize(msgPlayerParameter, _conn);
 
                         // Unlike the single-recording stage and persist cases, this call is not
@@ -153,6 +158,7 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
                     case MessagePlayerCommand.PersistMultipleRecordings:
 
                         var operationHandler6 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
+                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), operationHandler6);
                         operationHandler6.Initialize(msgPlayerParameter, _conn);
 
                         operationHandler6.PersistMessagesForAllRecordingsAsync(msgPlayerParameter.CommandId, msgPlayerParameter.Parameter.ToString());
