@@ -298,6 +298,7 @@ namespace Aldator.MessageRecording.Player
                var messageBuilder = new StringBuilder();
                ex.WriteTo(messageBuilder);
                _logger.LogError("(Exception) Unexpected error occurred during the message processing phase: {ex}", messageBuilder.ToString());
+               bc.CompleteAdding();
                break;
             }
 
