@@ -59,6 +59,7 @@ namespace Aldator.MessageRecording.Player
             catch (Exception e)
             {
                 Log.Fatal(e, "IG worker process terminated unexpectedly");
+                Environment.ExitCode = 1;
             }
         }
     }
