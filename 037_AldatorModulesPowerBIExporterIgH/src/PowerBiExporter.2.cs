@@ -109,6 +109,7 @@ namespace Aldator.Modules.PowerBIExporter.IgHost
                 }
             }
 
+            _createdDataSets.Remove(widgetName);
             return false;
         }
 
