@@ -109,8 +109,8 @@ namespace Aldator.MessageRecording.Client
         {
             var recordingNameDecoded = HttpUtility.UrlDecode(recordingName);
 
-            // Whitespace is stripped only to build the worker group name; the raw connectorId is
-            // still what goes into the state object and the error text.
+            // Whitespace is stripped to build the worker group name and the state object's id; the
+            // raw connectorId is still what goes into the error text.
             var connectorIdChecked = Helper.RemoveWhitespaces(connectorId);
             // Stop, Enable and Disable rebuild this same name, so they reach this group only when
             // given the same connector id after whitespace removal.
@@ -154,7 +154,7 @@ namespace Aldator.MessageRecording.Client
                 // The state object is written before the worker starts. Its key is built from the
                 // connector type alone, so every connector of this type shares one state object.
                 // Duration is truncated to whole seconds, so 90.7 s becomes 90.
-                await UpdateConnectorStateObject(Helper.CreateConnectorStateObjectKey(CONNECTOR_TYPE), connectorId, enumSyncCommand, aldatorGridConnection,
+                await UpdateConnectorStateObject(Helper.CreateConnectorStateObjectKey(CONNECTOR_TYPE), connectorIdChecked, enumSyncCommand, aldatorGridConnection,
                     (int)recordingDuration.TotalSeconds, maxMsgRecSize);
 
                 // No command-line arguments are passed; the configuration travels only in
@@ -1222,9 +1222,8 @@ namespace Aldator.MessageRecording.Client
                     {
                         var evalResult = CamelCaseJsonSerialization.Deserialize<SMIOperationResult>(new System.IO.MemoryStream(resp.ResultObject));
 
-                        // Only a false result with a non-empty message raises; a false result with
-                        // an empty message returns normally.
-                        if (!evalResult.Result && !string.IsNullOrEmpty(evalResult.ResultMessage))
+                        // A false result raises, with or without a message.
+                        if (!evalResult.Result)
                         {
                             strLog += $"Host {evalResult.HostIP} - {evalResult.ResultMessage}. ";
                         }
