@@ -182,6 +182,7 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
                         await _cache.RemoveLockedAsync(smiRequestPayload.StringKey, cacheResponse.LockToken);
                         break;
                     default:
+                        await _cache.ReleaseExclusiveLockAsync(smiRequestPayload.StringKey, cacheResponse.LockToken);
                         throw new NotSupportedException($"ProcessingResult '{invokeResult.ProcessingResult}' is not supported in Exclusive lock mode.");
                 }
             }
