@@ -40,6 +40,10 @@ public class AccountApi : ApiProcessor<Account>
         return Task.FromResult(new InvokeResult { ProcessingResult = ProcessingResult.Success, ResultBytes = [(byte)account.Balance] });
     }
 
+    [SydavanApiMethod(OperationId = "audit", LockingMode = ApiProcessorLockingMode.Exclusive)]
+    public Task<InvokeResult> AuditAsync(ApiProcessingContext<Account> context, Account account, byte[] payload) =>
+        Task.FromResult(new InvokeResult { ProcessingResult = ProcessingResult.Failure });
+
     [SydavanApiMethod]
     public Task<InvokeResult> BalanceAsync(ApiProcessingContext<Account> context, Account account, byte[] payload) =>
         Task.FromResult(new InvokeResult { ProcessingResult = ProcessingResult.NoChanges, ResultBytes = [(byte)account.Balance] });
@@ -70,6 +74,10 @@ public class ModuleDispatchTests
         Assert.Equal(new byte[] { 8 }, (await InvokeAsync(cache, "a1", "Balance")).Payload);
         Assert.Equal(8, (await cache.ReadAsync("a1")).Value.Balance);
         Assert.Equal(SmiResponseStatus.UnknownOperation, (await InvokeAsync(cache, "a1", "withdraw", [1])).ResponseStatus);
+
+        // An exclusive operation whose result the lock mode does not support fails, and leaves the account unlocked.
+        Assert.NotEqual(ServerResult.InvokeCompleted, (await cache.SingleObjectInvokeAsync("a1", "audit", new SmiRequestPayload { StringKey = "a1" }.ToBytes())).Result);
+        Assert.Equal(new byte[] { 9 }, (await InvokeAsync(cache, "a1", "deposit", [1])).Payload);
     }
 
     [Fact]
