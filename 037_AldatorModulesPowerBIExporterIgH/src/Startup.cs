@@ -2,7 +2,8 @@
  * Wires the exporter to the grid when the module starts. It reads the exporter settings from the
  * startup bytes and builds one PowerBiExporter. It then opens the export cache, whose name is
  * derived from the exporter name, and registers a handler that exports each stored object under
- * its key. Any failure during this setup is logged and not rethrown.
+ * its key. Any failure during this setup is logged and rethrown, so the grid does not run the
+ * worker with an incomplete setup.
  */
 using System.Text.Json;
 using Microsoft.Extensions.Logging;
@@ -66,6 +67,7 @@ internal class Startup : IInvocationGridStartup
         catch (Exception exc)
         {
             logger.LogError(exc, "The Aldator.Modules.PowerBIExporter initialization failure.");
+            throw;
         }
     }
 }
