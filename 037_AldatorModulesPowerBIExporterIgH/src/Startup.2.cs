@@ -47,6 +47,7 @@ namespace Aldator.Modules.PowerBIExporter.IgHost
 			catch (Exception ex)
 			{
 				logger.LogError(ex, "The AldaTor.AzureIoTConnector.IgWorker initialization failure.");
+				throw;
 			}
 		}
 	}
