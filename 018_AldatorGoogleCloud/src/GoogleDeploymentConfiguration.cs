@@ -232,19 +232,21 @@ namespace Aldator.GoogleCloud
                 outStream.Position = 0;
 
                 //Upload zipped terraform scripts to Storage
-                var storageClient = new StorageClientBuilder { Credential = GetConfigClientCredential(serviceAccountCreds), BaseUri = GoogleCloudSettings.StorageUrl }.Build();
-                try
+                using (var storageClient = new StorageClientBuilder { Credential = GetConfigClientCredential(serviceAccountCreds), BaseUri = GoogleCloudSettings.StorageUrl }.Build())
                 {
-                    storageClient.GetBucket(GoogleCloudStorageTerraformBucket);
-                }
-                catch (GoogleApiException e)
-                {
-                    if (e.HttpStatusCode == HttpStatusCode.NotFound)
+                    try
                     {
-                        throw new GooglePermissionException("The Cloud Storage bucket to host Terraform files is not configured.");
+                        storageClient.GetBucket(GoogleCloudStorageTerraformBucket);
                     }
+                    catch (GoogleApiException e)
+                    {
+                        if (e.HttpStatusCode == HttpStatusCode.NotFound)
+                        {
+                            throw new GooglePermissionException("The Cloud Storage bucket to host Terraform files is not configured.");
+                        }
+                    }
+                    storageClient.UploadObject(GoogleCloudStorageTerraformBucket, $"runs/{ConfigId}/terraform.zip", "application/zip", outStream);
                 }
-                storageClient.UploadObject(GoogleCloudStorageTerraformBucket, $"runs/{ConfigId}/terraform.zip", "application/zip", outStream);
             }
 
             return new Deployment()
