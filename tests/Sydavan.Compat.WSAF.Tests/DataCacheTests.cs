@@ -40,6 +40,7 @@ namespace Sydavan.Compat.WSAF.Tests
             Assert.Equal("c", _cache.Get("k"));
             Assert.False(_cache.Remove("k", v2));
             Assert.True(_cache.Remove("k"));
+            Assert.Null(_cache.GetIfNewer("k", ref v1));
         }
 
         [Fact]
