@@ -125,5 +125,9 @@ public class AlertProviderTests
         await provider.SendAlertAsync("Pump 7", "Warning", "pressure rising", null!);
 
         Assert.Single(receiver.Received);
+
+        // A Splunk On-Call definition without a URL is logged too.
+        await new SplunkAlertProvider(new SplunkAlertProviderDefinition(), HttpClientFactory, NullLogger.Instance)
+            .SendAlertAsync("Pump 7", "WARNING", "pressure rising", Props);
     }
 }
