@@ -141,6 +141,12 @@ namespace SydavanAzureAdapter.Tests
         }
 
         [Fact]
+        public void ACertificateThatIsNotInstalledIsAnAuthorizationError()
+        {
+            Assert.Equal(3, azure.Adapter("read_gateways", "tenant1", "app1", "0000", "store1").Code);
+        }
+
+        [Fact]
         public void ABadCommandLineIsAnArgumentError()
         {
             Assert.Equal((2, "Bad command issued to the adapter: list_everything."), azure.Adapter("list_everything"));
