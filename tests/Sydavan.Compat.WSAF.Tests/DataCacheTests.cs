@@ -129,6 +129,40 @@ namespace Sydavan.Compat.WSAF.Tests
             }
         }
 
+        [Fact]
+        public void ACallbackThatFailsGetsItsNotificationAgain()
+        {
+            var seen = new List<string>();
+            var failed = false;
+            DataCacheNotificationCallback record = (cache, region, key, version, op, nd) =>
+            {
+                lock (seen)
+                {
+                    if (!failed)
+                    {
+                        failed = true;
+                        throw new InvalidOperationException("not ready");
+                    }
+                    seen.Add(op + " " + key);
+                }
+            };
+            _cache.PollInterval = 1;
+            _cache.NotificationsEnabled = true;
+            try
+            {
+                _cache.AddItemLevelCallback("k", DataCacheOperations.AddItem, record);
+                _cache.Put("k", 1);
+
+                var until = DateTime.UtcNow.AddSeconds(20);
+                while (DateTime.UtcNow < until && Seen(seen).Count == 0) Thread.Sleep(100);
+                Assert.Equal(new[] { "AddItem k" }, Seen(seen).Distinct());
+            }
+            finally
+            {
+                _cache.NotificationsEnabled = false;
+            }
+        }
+
         [Serializable]
         public class Item
         {
