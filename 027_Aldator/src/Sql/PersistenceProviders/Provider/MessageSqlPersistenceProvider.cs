@@ -430,6 +430,7 @@ ORDER BY e.Timestamp;";
             StartTime = row.StartTime,
             StopTime = row.StopTime,
             Name = row.Name ?? string.Empty,
+            MaxRecordingSize = row.MaxRecordingSize,
             Status = MessageRecordingStatus.Stopped
         };
 
