@@ -285,7 +285,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                                     // without the checks below.
                                     if (definitionSource == ModelDefinitionSource.ModelZip)
                                     {
-                                        JsonDocument appConfigJsonDoc = JsonDocument.Parse(File.ReadAllText(pathToRtdtModelInputJsonFile));
+                                        using JsonDocument appConfigJsonDoc = JsonDocument.Parse(File.ReadAllText(pathToRtdtModelInputJsonFile));
                                         // TryGetProperty matches the top-level name exactly, so a
                                         // ModelType key with different casing counts as missing
                                         // and leads to -4.
@@ -1117,10 +1117,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                                 var field = values[i];
                                 if (field.FieldType.IsEnum)  // datatype + "value__"
                                 {
-                                    // The unboxing cast requires an int-backed enum; a raw value
-                                    // of any other underlying type throws InvalidCastException,
-                                    // which ends the run with -8.
-                                    enumValues.Add(new EnumValueInt { Name = field.Name, DisplayName = field.Name, EnumValue = (int)field.GetRawConstantValue() });
+                                    enumValues.Add(new EnumValueInt { Name = field.Name, DisplayName = field.Name, EnumValue = Convert.ToInt32(field.GetRawConstantValue()) });
                                 }
                             }
 
