@@ -65,10 +65,10 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                         continue;
                     }
 
-                    // Checked before IsArray: every constructed generic type goes through
-                    // SerializeGenericParametersType, which returns null for generic types it does
-                    // not recognise.
-                    if (prop.PropertyType.IsGenericType)
+                    // Checked before IsArray: every constructed generic type but a nullable value
+                    // goes through SerializeGenericParametersType, which returns null for generic
+                    // types it does not recognise.
+                    if (prop.PropertyType.IsGenericType && Nullable.GetUnderlyingType(prop.PropertyType) == null)
                     {
                         // Serialize List, Dictionary, Queue etc of RTDT to ADT-supported Map type.
                         IDictionary serializedType = SerializeGenericParametersType(rtdt, prop);
@@ -112,8 +112,15 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
             {
                 if (prop.GetIndexParameters().Length == 0 && dto.PropertyValues.ContainsKey(prop.Name))
                 {
+                    // A nullable value takes the case of its underlying type; a stored null stays null.
+                    Type propType = Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType;
+                    if (propType != prop.PropertyType && dto.PropertyValues[prop.Name] == null)
+                    {
+                        prop.SetValue(rtdt, null);
+                        continue;
+                    }
                     // Resolve possible data types of ADT to .Net data types of primitive types.
-                    switch (prop.PropertyType.Name)
+                    switch (propType.Name)
                     {
                         // The case is picked from the CLR type name alone, so a stored double goes
                         // through Convert's rounding for integer targets: 2.5 becomes Int32 2 and
@@ -174,11 +181,11 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                         default:
                             // Enums, arrays, collections and custom classes all land here because
                             // their type names match none of the cases above.
-                            if (prop.PropertyType.IsEnum)
+                            if (propType.IsEnum)
                             {
                                 // Enum.Parse accepts the member name that ToString() produces and
                                 // also a numeric string; it throws for text that is neither.
-                                prop.SetValue(rtdt, Enum.Parse(prop.PropertyType, dto.PropertyValues[prop.Name].ToString()));
+                                prop.SetValue(rtdt, Enum.Parse(propType, dto.PropertyValues[prop.Name].ToString()));
                             }
                             else if (prop.PropertyType.IsArray)
                             {
