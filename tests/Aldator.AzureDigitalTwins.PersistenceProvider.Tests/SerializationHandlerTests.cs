@@ -13,6 +13,9 @@ public class Boiler
     public DateTime Serviced { get; set; }
     public List<int> Readings { get; set; } = new();
     public Dictionary<string, double> Limits { get; set; } = new();
+    public Stack<int> Steps { get; set; } = new();
+    public LinkedList<string> Route { get; set; } = new();
+    public double? Setpoint { get; set; }
 }
 
 /// <summary>
@@ -29,7 +32,8 @@ public class SerializationHandlerTests
         {
             Level = 3, Temperature = 71.25, Running = true, Site = "north",
             Serviced = new DateTime(2026, 5, 1, 12, 30, 0, DateTimeKind.Utc),
-            Readings = new() { 4, 5, 6 }, Limits = new() { ["max"] = 90.5 }
+            Readings = new() { 4, 5, 6 }, Limits = new() { ["max"] = 90.5 },
+            Steps = new(new[] { 1, 2, 3 }), Route = new(new[] { "pump", "valve", "tank" }), Setpoint = 62.5
         };
 
         var dto = SerializationHandler.SerializeToPersistenceDTO(original, "dtmi:boiler;1", "b1", props);
