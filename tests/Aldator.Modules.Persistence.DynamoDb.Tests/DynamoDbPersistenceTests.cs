@@ -55,6 +55,17 @@ public class DynamoDbPersistenceTests : IClassFixture<MotoEndpoint>
     }
 
     [Fact]
+    public async Task Save_ToATableThatIsGone_Throws()
+    {
+        using var pumps = NewProvider("Pumps", "GoneState");
+        await pumps.InitializeAsync();
+        using var client = new Amazon.DynamoDBv2.AmazonDynamoDBClient("test", "test", Amazon.RegionEndpoint.USEast1);
+        await client.DeleteTableAsync("GoneState");
+
+        await Assert.ThrowsAnyAsync<Exception>(() => pumps.SaveAsync("p1", new Pump { Name = "north" }));
+    }
+
+    [Fact]
     public async Task Operations_BeforeInitialize_Throw()
     {
         using var pumps = NewProvider("Pumps", "AldatorState");
