@@ -83,6 +83,7 @@ public class SqlitePersistenceTests : IDisposable
 
         var start = new DateTimeOffset(2026, 3, 1, 8, 0, 0, TimeSpan.Zero);
         await store.SaveMessageRecordingMetadataAsync(new MessageRecordingMetadata { Id = "rec1", Name = "first", StartTime = start, MaxRecordingSize = 10 });
+        Assert.Equal(10, (await store.GetMessageRecordingMetadataAsync("rec1"))!.MaxRecordingSize);
         await store.SaveMessageRecordingMetadataAsync(new MessageRecordingMetadata { Id = "rec1", Name = "renamed", StartTime = start, StopTime = start.AddMinutes(5) });
         Assert.True(await store.DoesMessageRecordingExist("rec1"));
         Assert.False(await store.DoesMessageRecordingExist("rec2"));
