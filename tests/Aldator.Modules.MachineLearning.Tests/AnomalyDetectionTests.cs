@@ -32,6 +32,25 @@ public class AnomalyDetectionTests
     }
 
     [Fact]
+    public void TrainingData_IsReadAlikeUnderACommaDecimalCulture()
+    {
+        var path = Path.Combine(Path.GetTempPath(), $"training-{Guid.NewGuid()}.csv");
+        File.WriteAllLines(path, new[] { "Temperature,Pressure,Anomaly", "2.5,1.25,False" });
+        var culture = CultureInfo.CurrentCulture;
+        try
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            var point = (BinaryClassificationData2)Assert.Single(BinaryClassificationData.GetDataPointsFromCsv(path, 3, Mappings));
+            Assert.Equal(2.5f, point.Prop1);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
     public async Task TrainedAlgorithmIsSavedLoadedAndDetectsAnomalies()
     {
         var path = WriteTrainingFile();
