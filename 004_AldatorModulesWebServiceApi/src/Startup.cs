@@ -611,7 +611,7 @@ namespace Aldator.Modules.WebService.Api
                     if (serverAddressesFeature != null) {
                         machineInfo += ($"<p>Listening on the following addresses: {String.Join(", ", serverAddressesFeature.Addresses)}</p>");
                     }
-                    machineInfo += ($"<p>Request URL: {context.Request.GetDisplayUrl()}<p>");
+                    machineInfo += ($"<p>Request URL: {System.Net.WebUtility.HtmlEncode(context.Request.GetDisplayUrl())}<p>");
                     await context.Response.WriteAsync(machineInfo);
                 });
             });
