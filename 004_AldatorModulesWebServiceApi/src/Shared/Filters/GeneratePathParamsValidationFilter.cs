@@ -87,8 +87,9 @@ namespace Aldator.Modules.WebService.Api.Shared.Filters
                 CustomAttributeData? rangeAttr = attributes.FirstOrDefault(a => a.AttributeType == typeof(RangeAttribute));
                 if (rangeAttr != null && rangeAttr.ConstructorArguments.Count >= 2)
                 {
-                    var minObj = rangeAttr.ConstructorArguments[0].Value;
-                    var maxObj = rangeAttr.ConstructorArguments[1].Value;
+                    var offset = rangeAttr.ConstructorArguments.Count - 2;
+                    var minObj = rangeAttr.ConstructorArguments[offset].Value;
+                    var maxObj = rangeAttr.ConstructorArguments[offset + 1].Value;
 
                     if (minObj != null) schema.Minimum = Convert.ToString(minObj, CultureInfo.InvariantCulture);
                     if (maxObj != null) schema.Maximum = Convert.ToString(maxObj, CultureInfo.InvariantCulture);
