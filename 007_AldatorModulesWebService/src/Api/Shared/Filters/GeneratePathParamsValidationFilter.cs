@@ -104,12 +104,12 @@ public class GeneratePathParamsValidationFilter : IOperationFilter
                 var max = rangeAttr.ConstructorArguments[offset + 1].Value;
                 if (min != null)
                 {
-                    schema.Minimum = Convert.ToString(min);
+                    schema.Minimum = Convert.ToString(min, System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 if (max != null)
                 {
-                    schema.Maximum = Convert.ToString(max);
+                    schema.Maximum = Convert.ToString(max, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
         }
