@@ -352,14 +352,20 @@ namespace DotNetBrowser.UserControls
         private void treeList_BeforeExpand(object sender, BeforeExpandEventArgs e)
         {
             this.treeList.BeginUnboundLoad();
-            foreach (TreeListNode node in e.Node.Nodes)
+            try
             {
-                if (node.Nodes.Count == 0 && node.Tag != null)
+                foreach (TreeListNode node in e.Node.Nodes)
                 {
-                    ShowChildMembers(node, false, null);
+                    if (node.Nodes.Count == 0 && node.Tag != null)
+                    {
+                        ShowChildMembers(node, false, null);
+                    }
                 }
             }
-            this.treeList.EndUnboundLoad();
+            finally
+            {
+                this.treeList.EndUnboundLoad();
+            }
         }
 
         //---------------------------------------------------------------
