@@ -269,7 +269,7 @@ namespace Aldator.Browser.UserControls
             if (treeList.Selection.Count > 0)
             {
                 var node = treeList.Selection[0];
-                System.Windows.Forms.Clipboard.SetDataObject(String.Format("{0}\t{1}\t{2}", node[0], node[1], node[2]),
+                System.Windows.Forms.Clipboard.SetDataObject(String.Format("{0}\t{1}\t{2}\t{3}", node[0], node[1], node[2], node[3]),
                     true);
             }
         }
