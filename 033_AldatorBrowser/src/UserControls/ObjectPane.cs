@@ -65,8 +65,10 @@ namespace Aldator.Browser.UserControls
             MgtAccessor ma = new MgtAccessor(this.GridConnection);
             try
             {
-                byte[] data = await ma.ReadObjectAsync(_objItem.ObjectKey);
-                ObjectMetadata md = await ma.ReadObjectMetadataAsync(_objItem.ObjectKey);
+                byte[] data = await ma.ReadObjectAsync(objectListItem.ObjectKey);
+                ObjectMetadata md = await ma.ReadObjectMetadataAsync(objectListItem.ObjectKey);
+                if (_objItem != objectListItem)
+                    return;
 
                 // If the object has been removed since the list was last refreshed, alert user
                 if ((data == null) || (md == null))
@@ -94,6 +96,8 @@ namespace Aldator.Browser.UserControls
             }
             catch (Exception ex)
             {
+                if (_objItem != objectListItem)
+                    return;
                 if (ex is AldatorServiceUnavailableException)
                     this.txtError.Text = "Object contents cannot be viewed while the AldaTor StateServer service is offline.";
                 else
