@@ -164,6 +164,7 @@ namespace Aldator.Console.Aws
                     }
                     catch (Exception e)
                     {
+                        _awsEnvironment = null;
                         XtraMessageBox.Show(this, ("An error was encountered while retrieving AWS environment information operation.\r\n\r\n" + e.Message), Properties.Resources.PRODUCT_NAME, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     }
                     finally
