@@ -515,7 +515,8 @@ namespace Aldator.Console.Aws
             foreach(int idx in indices)
             {
                 EC2InstanceGridItem item = gridView.GetRow(idx) as EC2InstanceGridItem;
-                instanceIds.Add(item.InstanceId);
+                if (item != null)
+                    instanceIds.Add(item.InstanceId);
             }
 
             if (instanceIds.Count > 0)
