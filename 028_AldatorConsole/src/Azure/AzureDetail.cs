@@ -571,6 +571,11 @@ namespace Aldator.Console.Azure
             foreach (int i in view.GetSelectedRows())
             {
                 var instance = view.GetRow(i) as AzureInstanceGridItem;
+                if (instance == null)
+                {
+                    continue;
+                }
+
                 resourceGroup = instance.ResourceGroup;
                 vmssName = instance.StoreName + "-AldaTorSet";
                 if (!instancesByScaleSet.TryGetValue((resourceGroup, vmssName), out var scaleSetInstances))
