@@ -40,6 +40,7 @@ namespace Sydavan.Compat.WSAF.Tests
             Assert.Equal("c", _cache.Get("k"));
             Assert.False(_cache.Remove("k", v2));
             Assert.True(_cache.Remove("k"));
+            Assert.Null(_cache.GetIfNewer("k", ref v1));
         }
 
         [Fact]
@@ -121,6 +122,40 @@ namespace Sydavan.Compat.WSAF.Tests
                 var until = DateTime.UtcNow.AddSeconds(20);
                 while (DateTime.UtcNow < until && !expected.All(x => Seen(seen).Contains(x))) Thread.Sleep(100);
                 Assert.Equal(expected.OrderBy(x => x), Seen(seen).Distinct().OrderBy(x => x));
+            }
+            finally
+            {
+                _cache.NotificationsEnabled = false;
+            }
+        }
+
+        [Fact]
+        public void ACallbackThatFailsGetsItsNotificationAgain()
+        {
+            var seen = new List<string>();
+            var failed = false;
+            DataCacheNotificationCallback record = (cache, region, key, version, op, nd) =>
+            {
+                lock (seen)
+                {
+                    if (!failed)
+                    {
+                        failed = true;
+                        throw new InvalidOperationException("not ready");
+                    }
+                    seen.Add(op + " " + key);
+                }
+            };
+            _cache.PollInterval = 1;
+            _cache.NotificationsEnabled = true;
+            try
+            {
+                _cache.AddItemLevelCallback("k", DataCacheOperations.AddItem, record);
+                _cache.Put("k", 1);
+
+                var until = DateTime.UtcNow.AddSeconds(20);
+                while (DateTime.UtcNow < until && Seen(seen).Count == 0) Thread.Sleep(100);
+                Assert.Equal(new[] { "AddItem k" }, Seen(seen).Distinct());
             }
             finally
             {

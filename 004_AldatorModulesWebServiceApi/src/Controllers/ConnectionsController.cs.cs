@@ -303,7 +303,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
 
         if (connection.Status == ConnectionStatus.Disabled)
@@ -316,7 +316,7 @@ public class ConnectionsController : ControllerBase
             _gridLogger.LogInformation(userId, deploymentKey,
                 "Connection added and deployed: " + connection.ConnectionName);
         }
-        return CreatedAtAction("GetConnectionByName", new { connectionName = connection.ConnectionName },
+        return CreatedAtAction("GetConnectionByName", new { orgExtId, deploymentExtId, connectionName = connection.ConnectionName },
             connection);
     }
 
@@ -380,7 +380,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
 
         _gridLogger.LogInformation(userId, deploymentKey, connectionName + " deleted");
@@ -492,7 +492,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
 
         _gridLogger.LogInformation(userId, deploymentKey, "Connection deployed: " + connectionName);
@@ -603,7 +603,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
 
         _gridLogger.LogInformation(userId, deploymentKey, connectionName + " disabled.");
@@ -714,7 +714,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
 
         _gridLogger.LogInformation(userId, deploymentKey, connectionName + " enabled.");
@@ -760,7 +760,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
     }
 
@@ -850,7 +850,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
     }
 
@@ -988,7 +988,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
 
         _gridLogger.LogInformation(userId, deploymentKey, "Connection restarted: " + connectionName);
@@ -1024,6 +1024,7 @@ public class ConnectionsController : ControllerBase
 
             IEnumerable<string> connectionNames;
             var connSummary = _connectionService.GetConnectionsSummary(userId, deploymentKey);
+            if (connSummary == null) return NoContent();
             if (isPersistence)
             {
                 if (string.Equals(filterToken, "message_recording", StringComparison.OrdinalIgnoreCase))
@@ -1060,7 +1061,7 @@ public class ConnectionsController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            return StatusCode(503, ex);
+            return StatusCode(503, "AldaTor data grid is unavailable");
         }
     }
     private async Task AddMessageRecordingConnector(string userId, ConnectionDetails connection, ExternalDeploymentKey deploymentKey)

@@ -141,6 +141,7 @@ namespace Aldator.Console.Aws
             {
                 ServiceURL = "https://" + _currentConnection.Endpoint.EndpointUrl
             };
+            _ec2client?.Dispose();
             _ec2client = new AmazonEC2Client(_currentConnection.AccessKey, _currentConnection.SecretKey, ec2config);
             _awsController = new AwsController(_currentConnection.AccessKey, _currentConnection.SecretKey, RegionEndpoint.GetBySystemName(_currentConnection.Endpoint.EndpointName));
 
@@ -163,6 +164,7 @@ namespace Aldator.Console.Aws
                     }
                     catch (Exception e)
                     {
+                        _awsEnvironment = null;
                         XtraMessageBox.Show(this, ("An error was encountered while retrieving AWS environment information operation.\r\n\r\n" + e.Message), Properties.Resources.PRODUCT_NAME, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     }
                     finally
@@ -258,7 +260,7 @@ namespace Aldator.Console.Aws
                     .Where(instance => instance.State.Name == InstanceStateName.Running)
                     .Where(instance =>
                     {
-                        var nameTag = instance.Tags.Single(t => t.Key == "__sydavan_store_name");
+                        var nameTag = instance.Tags.FirstOrDefault(t => t.Key == "__sydavan_store_name");
                         return nameTag?.Value == cbExistingStoreNames.Text;
                     })
                     .Count();
@@ -513,7 +515,8 @@ namespace Aldator.Console.Aws
             foreach(int idx in indices)
             {
                 EC2InstanceGridItem item = gridView.GetRow(idx) as EC2InstanceGridItem;
-                instanceIds.Add(item.InstanceId);
+                if (item != null)
+                    instanceIds.Add(item.InstanceId);
             }
 
             if (instanceIds.Count > 0)
@@ -720,7 +723,7 @@ namespace Aldator.Console.Aws
             EstablishConnection();
         }
 
-        private void btnDelete_Click(object sender, EventArgs e)
+        private async void btnDelete_Click(object sender, EventArgs e)
         {
             //Store name is required to delete an instance
             if (string.IsNullOrEmpty(cbExistingStoreNames.Text))
@@ -772,6 +775,13 @@ namespace Aldator.Console.Aws
             _statusForm.ShowDialog();
 
             // Remove stack from the DropDown list after successful deletion of instances
+            try
+            {
+                PopulateInstanceView(await _awsController.GetInstancesAsync());
+            }
+            catch (Exception)
+            {
+            }
             PopulateStoreNameDropdown();
         }
 
@@ -805,6 +815,10 @@ namespace Aldator.Console.Aws
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                _ec2client?.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -250,13 +250,18 @@ namespace Aldator.Browser.UserControls
         private void treeList_BeforeExpand(object sender, DevExpress.XtraTreeList.BeforeExpandEventArgs e)
         {
             treeList.BeginUnboundLoad();
-            foreach (TreeListNode node in e.Node.Nodes)
+            try
             {
-                if (node.Nodes.Count == 0 && node.Tag != null)
-                    ShowChildMembers(node, false, null);
+                foreach (TreeListNode node in e.Node.Nodes)
+                {
+                    if (node.Nodes.Count == 0 && node.Tag != null)
+                        ShowChildMembers(node, false, null);
+                }
             }
-
-            treeList.EndUnboundLoad();
+            finally
+            {
+                treeList.EndUnboundLoad();
+            }
         }
 
         private void copyToolStripMenuItem_Click(object sender, EventArgs e)
@@ -264,7 +269,7 @@ namespace Aldator.Browser.UserControls
             if (treeList.Selection.Count > 0)
             {
                 var node = treeList.Selection[0];
-                System.Windows.Forms.Clipboard.SetDataObject(String.Format("{0}\t{1}\t{2}", node[0], node[1], node[2]),
+                System.Windows.Forms.Clipboard.SetDataObject(String.Format("{0}\t{1}\t{2}\t{3}", node[0], node[1], node[2], node[3]),
                     true);
             }
         }
@@ -302,7 +307,7 @@ namespace Aldator.Browser.UserControls
             {
                 if (e.Column.FieldName != "Value")
                     return;
-                if (e.Node.Tag?.ToString() == "\"Unable to display value\"")
+                if (e.Node.Tag?.ToString() == "Unable to display value")
                     e.Appearance.Font = new System.Drawing.Font(e.Appearance.Font, System.Drawing.FontStyle.Italic);
             }
             catch
