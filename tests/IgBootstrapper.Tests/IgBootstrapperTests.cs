@@ -144,14 +144,20 @@ public sealed class IgBootstrapperTests : IDisposable
         Assert.Contains(message, log);
     }
 
-    [Fact]
-    public void ZipArchiveIsUnpackedIntoItsVersionFolderAndOlderVersionsAreRemoved()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ZipArchiveIsUnpackedIntoItsVersionFolderAndOlderVersionsAreRemoved(bool anUnfinishedExtractionLeftTheVersionFolder)
     {
         string name = "zip-ig-" + Guid.NewGuid().ToString("N");
         string igFolder = Path.Combine(CommonData, "aldator", "ig", name);
         _cleanup.Add(igFolder);
         string oldVersion = Path.Combine(igFolder, "older-version-folder");
         Directory.CreateDirectory(oldVersion);
+        string workerDir = Path.Combine(igFolder, "A_k9Vv2Q8f3X_1pL");
+        // An earlier start stopped while unpacking: the version folder stands, the worker in it doesn't.
+        if (anUnfinishedExtractionLeftTheVersionFolder)
+            Directory.CreateDirectory(workerDir);
         var zip = new MemoryStream();
         using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
         using (var w = new StreamWriter(archive.CreateEntry("worker.sh").Open()))
@@ -162,30 +168,8 @@ public sealed class IgBootstrapperTests : IDisposable
         var (code, log) = RunBootstrapper(id.ToString(), _server.Port.ToString());
 
         Assert.True(code == 0, log);
-        string workerDir = Path.Combine(igFolder, "A_k9Vv2Q8f3X_1pL");
         Assert.True(File.Exists(Path.Combine(workerDir, "worker.sh")));
         Assert.False(Directory.Exists(oldVersion));
-        Assert.EndsWith($"x y {workerDir}", File.ReadAllText(Output).Trim());
-    }
-
-    [Fact]
-    public void AVersionFolderLeftByAnUnfinishedExtractionIsUnpackedAgain()
-    {
-        string name = "zip-ig-" + Guid.NewGuid().ToString("N");
-        string igFolder = Path.Combine(CommonData, "aldator", "ig", name);
-        _cleanup.Add(igFolder);
-        // An earlier start stopped while unpacking: the version folder stands, the worker in it doesn't.
-        string workerDir = Path.Combine(igFolder, "A_k9Vv2Q8f3X_1pL");
-        Directory.CreateDirectory(workerDir);
-        var zip = new MemoryStream();
-        using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
-        using (var w = new StreamWriter(archive.CreateEntry("worker.sh").Open()))
-            w.Write(RecordingWorker);
-        uint id = Deploy(name, IgDeploymentType.ZipArchive, "AAAAAAAAAAAAAAAA+k9Vv2Q8f3X/1pL==", arguments: $"x y {Output}", zip: zip.ToArray());
-
-        var (code, log) = RunBootstrapper(id.ToString(), _server.Port.ToString());
-
-        Assert.True(code == 0, log);
         Assert.EndsWith($"x y {workerDir}", File.ReadAllText(Output).Trim());
     }
 
