@@ -208,9 +208,35 @@ namespace Aldator.Modules.Hosting
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Failed to add a timer object {key} to the namespace {timerNamespace}", key, timerCache.Name);
+                await RemoveTimerSlotMappingAsync(key, timerNameLC);
                 return TimerActionResult.InternalError;
             }
             return TimerActionResult.Success;
+        }
+
+        private async Task RemoveTimerSlotMappingAsync(string key, string timerNameLC)
+        {
+            try
+            {
+                CacheResponse<string, Dictionary<string, int>> resp = await _timerSlotMappingCache.ReadExclusiveAsync(key);
+                if (resp.Result != ServerResult.Ok)
+                {
+                    return;
+                }
+                resp.Value.Remove(timerNameLC);
+                if (resp.Value.Count > 0)
+                {
+                    await _timerSlotMappingCache.UpdateAndReleaseExclusiveAsync(key, resp.Value, resp.LockToken);
+                }
+                else
+                {
+                    await _timerSlotMappingCache.RemoveLockedAsync(key, resp.LockToken);
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Failed to remove timer {timerName} from the timer slot mapping for twin {twinId}", timerNameLC, key);
+            }
         }
 
         public async Task<TimerActionResult> StopTimerAsync(TDigitalTwin instance, string timerName)
@@ -226,6 +252,12 @@ namespace Aldator.Modules.Hosting
             if (slotResp.Result == ServerResult.NotFound)
             {
                 return TimerActionResult.NotActive;
+            }
+            if (slotResp.Result != ServerResult.Ok)
+            {
+                _logger.LogError("Unexpected response accessing timer slot mapping for twin {twinId}. Cache result: {result}",
+                    key, slotResp.Result);
+                return TimerActionResult.InternalError;
             }
             Dictionary<string, int> timerSlotDictionary = slotResp.Value;
             if (timerSlotDictionary.TryGetValue(timerNameLC, out int slotNum))
@@ -339,6 +371,12 @@ namespace Aldator.Modules.Hosting
                     _logger.LogWarning("Timer slot metadata for twin {twinId} not found while processing expiration of a one-time timer. "
                         + "This may indicate that the timer was already stopped or that the twin instance was deleted. Timer key: {timerKey}",
                         instanceId, instanceId);
+                    return ObjectDisposition.Delete;
+                }
+                if (slotResp.Result != ServerResult.Ok)
+                {
+                    _logger.LogError("Unexpected response accessing timer slot mapping for twin {twinId}. Cache result: {result}",
+                        instanceId, slotResp.Result);
                     return ObjectDisposition.Delete;
                 }
                 Dictionary<string, int> timerSlotDictionary = slotResp.Value;
