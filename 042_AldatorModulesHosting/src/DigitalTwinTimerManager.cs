@@ -284,8 +284,36 @@ namespace Aldator.Modules.Hosting
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Failed to add a timer object {key} to the namespace {timerNamespace}", key, timerCache.Name);
+                try
+                {
+                    await RemoveTimerNameFromMappingAsync(key, timerNameLC);
+                }
+                catch (Exception rollbackEx)
+                {
+                    _logger.LogError(rollbackEx, "Failed to remove timer {timerName} from the slot mapping for twin {twinId}", timerName, key);
+                }
                 return TimerActionResult.Error;
             }
+        }
+
+        /// <summary>
+        /// Removes one timer name from a twin's slot mapping under the exclusive lock, deleting the
+        /// mapping when no timers remain.
+        /// </summary>
+        private async Task RemoveTimerNameFromMappingAsync(string key, string timerNameLC)
+        {
+            var slotResp = await _timerSlotMappingCache.ReadExclusiveAsync(key);
+            if (slotResp.Result != ServerResult.Retrieved)
+            {
+                _logger.LogError("Unable to read timer slot mapping for twin {twinId}. Cache result: {result}", key, slotResp.Result);
+                return;
+            }
+            var dict = slotResp.Value!;
+            dict.Remove(timerNameLC);
+            if (dict.Count > 0)
+                await _timerSlotMappingCache.UpdateAndReleaseExclusiveAsync(key, dict, slotResp.LockToken);
+            else
+                await _timerSlotMappingCache.RemoveLockedAsync(key, slotResp.LockToken);
         }
 
         /// <summary>
@@ -341,6 +369,11 @@ namespace Aldator.Modules.Hosting
             if (slotResp.Result == ServerResult.NotFound)
             {
                 return TimerActionResult.TimerNotFound;
+            }
+            if (slotResp.Result != ServerResult.Retrieved)
+            {
+                _logger.LogError("Unexpected response accessing timer slot mapping for twin {twinId}. Cache result: {result}", key, slotResp.Result);
+                return TimerActionResult.Error;
             }
             Dictionary<string, int> timerSlotDictionary = slotResp.Value!;
             if (timerSlotDictionary.TryGetValue(timerNameLC, out int slotNum))
@@ -481,6 +514,11 @@ namespace Aldator.Modules.Hosting
                         if (slotResp.Result == ServerResult.NotFound)
                         {
                             _logger.LogWarning("Timer slot metadata for twin {twinId} not found while processing expiration of a one-time timer. This may indicate that the timer was already stopped or that the twin instance was deleted. Timer key: {timerKey}", instanceId, instanceId);
+                            return ObjectDisposition.Remove;
+                        }
+                        if (slotResp.Result != ServerResult.Retrieved)
+                        {
+                            _logger.LogError("Unexpected response accessing timer slot mapping for twin {twinId} while processing expiration of a one-time timer. Cache result: {result}", instanceId, slotResp.Result);
                             return ObjectDisposition.Remove;
                         }
                         Dictionary<string, int> timerSlotDictionary = slotResp.Value!;
