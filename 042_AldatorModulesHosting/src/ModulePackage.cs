@@ -878,17 +878,18 @@ public class ModulePackage
                 SimRuntime = null;
             }
 
-            SimRuntime = new SimulationRuntime(this, simLogger);
+            var runtime = new SimulationRuntime(this, simLogger);
+            SimRuntime = runtime;
             Logger.LogInformation("Starting new simulation with start time {SimStartTime}, SimRunId {SimRunId}.", eventArgs.SimulationTime, SimRuntime.SimRunId);
             // Start runs on the thread pool, so the signal handler returns at once. A failure
             // appears only as an error logged by the continuation and is not reported to the
             // sender.
-            Task.Run(() => SimRuntime.StartNewSimulationAsync(eventArgs.SimulationTime))
+            Task.Run(() => runtime.StartNewSimulationAsync(eventArgs.SimulationTime))
                 .ContinueWith(t =>
                 {
                     if (t.IsFaulted)
                     {
-                        Logger.LogError(t.Exception, "Error occurred while starting simulation with SimRunId {SimRunId}.", SimRuntime?.SimRunId);
+                        Logger.LogError(t.Exception, "Error occurred while starting simulation with SimRunId {SimRunId}.", runtime.SimRunId);
                     }
                 });
         }
@@ -921,12 +922,13 @@ public class ModulePackage
 
             // The step receives the simulation time, the iteration size in milliseconds and the
             // commit decision. Like start, it runs in the background and faults are only logged.
-            Task.Run(() => SimRuntime.RunSimulationStepAsync(eventArgs.SimulationTime, eventArgs.SimulationIterationSizeMS, commitChanges))
+            var stepRuntime = SimRuntime;
+            Task.Run(() => stepRuntime.RunSimulationStepAsync(eventArgs.SimulationTime, eventArgs.SimulationIterationSizeMS, commitChanges))
                 .ContinueWith(t =>
                 {
                     if (t.IsFaulted)
                     {
-                        Logger.LogError(t.Exception, "Error occurred while running simulation step for SimRunId {SimRunId}.", SimRuntime?.SimRunId);
+                        Logger.LogError(t.Exception, "Error occurred while running simulation step for SimRunId {SimRunId}.", stepRuntime.SimRunId);
                     }
                 });
         }
