@@ -447,7 +447,7 @@ namespace Aldator.Modules.Hosting.Simulation
 
                         // Once the object is out of the dictionary and marked Removed, any
                         // timestep item or queue entry still holding it skips it. Returning here
-                        // still runs the finally, so the delete counts as received.
+                        // still runs the finally, so a delete not sent in-process counts as received.
                         if (_localhostCachedObjects.TryRemove(workItem.InstanceKey, out var removededCachedInstance))
                         {
                             removededCachedInstance.State = SimulationItemState.Removed;
@@ -530,24 +530,27 @@ namespace Aldator.Modules.Hosting.Simulation
             {
                 // Message received counter adjustment in case of early return
                 // due to a stop requested.
-                if (workItem.SimTimestep == _currentSimTime)
+                if (!workItem.IsInproc)
                 {
-                    // Counts one inbound for each verb item, including items that returned early,
-                    // routed like messages: a stamp equal to the current time goes to the current
-                    // set, a later stamp to the future set, and an earlier stamp raises the stop
-                    // flag and throws.
-                    _currentMsgCounters.IncrementInbound();
-                }
-                else if (workItem.SimTimestep > _currentSimTime)
-                {
-                    _futureMsgCounters.IncrementInbound();
-                }
-                else
-                {
-                    _logger.LogError("Processed verb for past timestep. SimRunId {SimRunId}, CurrentSimTime {CurrentSimTime}, MessageSimTime {MessageSimTime}, Model {ModelName}, InstanceId {InstanceId}",
-                        SimRunId, _currentSimTime, workItem.SimTimestep, workItem.ModelRegistration.ModelName, workItem.InstanceKey.InstanceId);
-                    _stopRequested = true;
-                    throw new Exception("Received verb work item for past timestep.");
+                    if (workItem.SimTimestep == _currentSimTime)
+                    {
+                        // Counts one inbound for each verb item not sent in-process, including items that returned early,
+                        // routed like messages: a stamp equal to the current time goes to the current
+                        // set, a later stamp to the future set, and an earlier stamp raises the stop
+                        // flag and throws.
+                        _currentMsgCounters.IncrementInbound();
+                    }
+                    else if (workItem.SimTimestep > _currentSimTime)
+                    {
+                        _futureMsgCounters.IncrementInbound();
+                    }
+                    else
+                    {
+                        _logger.LogError("Processed verb for past timestep. SimRunId {SimRunId}, CurrentSimTime {CurrentSimTime}, MessageSimTime {MessageSimTime}, Model {ModelName}, InstanceId {InstanceId}",
+                            SimRunId, _currentSimTime, workItem.SimTimestep, workItem.ModelRegistration.ModelName, workItem.InstanceKey.InstanceId);
+                        _stopRequested = true;
+                        throw new Exception("Received verb work item for past timestep.");
+                    }
                 }
             }
         }
@@ -1070,15 +1073,17 @@ namespace Aldator.Modules.Hosting.Simulation
             {
                 if (simRuntimeItem.State == SimulationItemState.Dirty)
                 {
-                    tasks.Add(simRuntimeItem.CheckpointAsync().ContinueWith(_ =>
+                    tasks.Add(simRuntimeItem.CheckpointAsync().ContinueWith(t =>
                     {
+                        t.GetAwaiter().GetResult();
                         simRuntimeItem.State = SimulationItemState.Retrieved;
                     }));
                 }
                 else if (simRuntimeItem.State == SimulationItemState.Removed)
                 {
-                    tasks.Add(simRuntimeItem.CheckpointAsync().ContinueWith(_ =>
+                    tasks.Add(simRuntimeItem.CheckpointAsync().ContinueWith(t =>
                     {
+                        t.GetAwaiter().GetResult();
                         // Remove the instance from the local registry if it was removed.
                         keysToRemoveFromCache.Add(new InstanceKey(simRuntimeItem.ModelRegistration.AppId, simRuntimeItem.InstanceId));
                     }));
