@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -15,7 +16,7 @@ namespace PrivaVex.BusinessLogic.Enumerators
         private readonly MachineTypeService _typeService;
 
         private readonly IDictionary<(string zone, string machineType), Google.Cloud.Compute.V1.MachineType> _machineTypes 
-            = new Dictionary<(string zone, string machineType), Google.Cloud.Compute.V1.MachineType>();
+            = new ConcurrentDictionary<(string zone, string machineType), Google.Cloud.Compute.V1.MachineType>();
 
         public VmEnumerator(ConnectionProperties connectionProperties) : base(connectionProperties)
         {
@@ -27,7 +28,7 @@ namespace PrivaVex.BusinessLogic.Enumerators
         {
             var jsonWebToken = new JsonWebToken();
             
-            var cts = new CancellationTokenSource();
+            using var cts = new CancellationTokenSource();
             cts.CancelAfter(timeout*1000);
             var instances = await _instanceService.GetInstances(cts.Token);
 
