@@ -37,9 +37,11 @@ namespace PrivaVex.BusinessLogic.Queries
 
             try
             {
-                CancellationTokenSource cts = new CancellationTokenSource();
-                cts.CancelAfter(TimeSpan.FromSeconds(timeout));
-                return await paramQueriesDictionary[query](connectionProperties).Execute(vmName, cts.Token);
+                using (CancellationTokenSource cts = new CancellationTokenSource())
+                {
+                    cts.CancelAfter(TimeSpan.FromSeconds(timeout));
+                    return await paramQueriesDictionary[query](connectionProperties).Execute(vmName, cts.Token);
+                }
             }
             catch (TaskCanceledException)
             {
