@@ -46,7 +46,7 @@ namespace Google.Cloud.Compute.V1
 
         public virtual Instance Get(GetInstanceRequest request) => StandInCloud.Use(request.Project, s => StandInCloud.Find(s, request.Project, request.Zone, request.Instance));
 
-        public virtual Task<Instance> GetAsync(GetInstanceRequest request) => Task.FromResult(Get(request));
+        public virtual Task<Instance> GetAsync(GetInstanceRequest request, CancellationToken cancellationToken = default) => Task.FromResult(Get(request));
 
         public virtual Task<Operation> StopAsync(StopInstanceRequest request) =>
             Task.FromResult(SetStatus(request.Project, request.Zone, request.Instance, "TERMINATED", "stop"));

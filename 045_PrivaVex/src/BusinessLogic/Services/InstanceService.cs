@@ -66,6 +66,6 @@ namespace PrivaVex.BusinessLogic.Services
                                  Project = Project
                                  , Zone  = Zone
                                  , Instance = instance
-                               });
+                               }, ctsToken);
   }
 }
