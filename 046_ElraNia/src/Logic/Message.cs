@@ -52,7 +52,7 @@ namespace ElraNia.Logic
             if (XPriority >= 0)
             {
                 message.Priority = GetMessagePriority();
-                message.XPriority = (XPriority <= 5) ? (MimeKit.XMessagePriority)XPriority : MimeKit.XMessagePriority.Normal;
+                message.XPriority = (XPriority >= 1 && XPriority <= 5) ? (MimeKit.XMessagePriority)XPriority : MimeKit.XMessagePriority.Normal;
                 message.Headers["X-MSMail-Priority"] = XPriority.ToString();
             }
             if (!string.IsNullOrWhiteSpace(XMailer))
