@@ -267,7 +267,7 @@ where TMessageProcessor : Aldator.Modules.DigitalTwin.Abstractions.MessageProces
         var msgProc = ActivatorUtilities.CreateInstance<TMessageProcessor>(diScope.ServiceProvider);
 
         var resp = await GetOrCreateObjectAsync(eventInfo.TargetId, eventInfo.SenderAppId, msgProc);
-        if (resp.Result > ServerResult.Added)
+        if (resp.Result != ServerResult.Retrieved && resp.Result != ServerResult.Added)
         {
             Logger.LogError("Unexpected ServerResult '{ServerResult}' returned from GetOrCreateObjectAsync for objectId '{ObjectId}' in module '{ModelName}'.",
                 resp.Result, eventInfo.TargetId, ModelName);
