@@ -73,6 +73,16 @@ public class WalkerSimulation : SimulationProcessor<Walker>
     }
 }
 
+/// <summary>Deletes its own twin at its first step.</summary>
+public class LeaverSimulation : SimulationProcessor<Walker>
+{
+    public override async Task<ProcessingResult> ProcessModelAsync(ProcessingContext<Walker> context, Walker walker, DateTimeOffset epoch)
+    {
+        await context.SimulationController!.DeleteThisInstanceAsync();
+        return ProcessingResult.NoUpdate;
+    }
+}
+
 public class WalkerMessages : MessageProcessor<Walker>
 {
     public override Task<ProcessingResult> ProcessMessageAsync(ProcessingContext<Walker> context, Walker walker, byte[] message)
@@ -139,7 +149,11 @@ public class DigitalTwinTests
         Environment.SetEnvironmentVariable("SYDAVAN_IG_ID", igId.ToString());
         try
         {
-            var startup = new SimulationStartup(p => p.AddSimulationModule<Walker, WalkerSimulation, WalkerMessages>("Walkers"));
+            var startup = new SimulationStartup(p =>
+            {
+                p.AddSimulationModule<Walker, WalkerSimulation, WalkerMessages>("Walkers");
+                p.AddSimulationModule<Walker, LeaverSimulation, WalkerMessages>("Leavers");
+            });
             await new InvocationGridService(grid.Connection, startup, NullLogger<InvocationGridService>.Instance).StartAsync(default);
             var sender = new MessageSender(grid.Connection);
             var walkers = new CacheBuilder<string, Walker>("Walkers", grid.Connection)
@@ -149,6 +163,10 @@ public class DigitalTwinTests
             // Outside a run, the create verb adds the instance.
             await sender.SendDTVerbAsync("Walkers", "w1", "create", JsonSerializer.SerializeToUtf8Bytes(new Walker()), 0);
             Assert.Equal(0, (await ReadAsync()).Steps);
+            // A twin that deletes itself during a step leaves the step's message counts balanced, so the run goes on.
+            var leavers = grid.Cache<Walker>("Leavers");
+            await sender.SendDTVerbAsync("Leavers", "l1", "create", JsonSerializer.SerializeToUtf8Bytes(new Walker()), 0);
+            Assert.Equal(ServerResult.Retrieved, (await leavers.ReadAsync("l1")).Result);
 
             // 004's controller runs the simulation from 1000 to 7000 in steps of 1000 ms as fast as the worker reports, each
             // step at the soonest time an instance is due: 1000 (walks, next due at 2000), 2000 (walks, asks for 1500 ms),
@@ -163,6 +181,7 @@ public class DigitalTwinTests
             Assert.Equal(6500, run.Current.ToUnixTimeMilliseconds());
             Assert.Equal(3, (await ReadAsync()).Steps);
             Assert.Equal(3500, (await ReadAsync()).LastStep);
+            Assert.Equal(ServerResult.NotFound, (await leavers.ReadAsync("l1")).Result);
 
             // Once stopped, the worker handles the twin's messages outside a simulation again.
             await sender.SendToDigitalTwinModelAsync("Walkers", "w1", null, [Encoding.UTF8.GetBytes("hello")], 0);
