@@ -27,7 +27,7 @@ namespace PrivaVex.BusinessLogic.Enumerators
 
         public async Task<Array> Enumerate(int timeout)
         {
-            CancellationTokenSource cts = new CancellationTokenSource();
+            using CancellationTokenSource cts = new CancellationTokenSource();
             cts.CancelAfter(timeout*1000);
             RegionsClient client = await new RegionsClientBuilder
             {
