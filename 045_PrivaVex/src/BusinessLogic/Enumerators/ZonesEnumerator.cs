@@ -18,7 +18,7 @@ namespace PrivaVex.BusinessLogic.Enumerators
 
         public async Task<Array> Enumerate(int timeout)
         {
-            CancellationTokenSource cts = new CancellationTokenSource();
+            using CancellationTokenSource cts = new CancellationTokenSource();
             cts.CancelAfter(timeout*1000);
             ZonesClient client = await new ZonesClientBuilder
             {
