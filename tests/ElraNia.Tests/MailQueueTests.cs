@@ -31,6 +31,8 @@ namespace ElraNia.Tests
             using (var smtp = NewSmtp(server.Port, server.Port))
             {
                 smtp.PrimaryMultiAsMultiMail = true;
+                // Priority 0 is sent with MimeKit's Normal, which writes no X-Priority header.
+                smtp.PrimaryXPriority = 0;
                 smtp.AddMail("a@example.test, b@example.test", "Status report", "All hosts up.", primary: true);
                 smtp.AddMail("not an address", "Bad", "body", primary: true);
                 WaitFor(() => smtp.Primary_mail_send_count == 2 && smtp.Primary_failed_count == 1);
@@ -40,6 +42,7 @@ namespace ElraNia.Tests
                 Assert.Contains("Subject: Status report", mail);
                 Assert.Contains("X-Mailer: ElraNia test", mail);
                 Assert.Contains("All hosts up.", mail);
+                Assert.DoesNotContain("X-Priority:", mail);
             }
         }
 
