@@ -138,6 +138,9 @@ namespace Aldator.Console.Tests
         public void Dispose()
         {
             try { _moto.Kill(); } catch (InvalidOperationException) { }
+            // Mono's output readers must reach the end of moto's pipes before they are closed: a reader still
+            // running would read from the next pipe given the same descriptor (the ARM stand-in's first line).
+            _moto.WaitForExit();
             _moto.Dispose();
             Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL", null);
             Environment.SetEnvironmentVariable("AWS_CA_BUNDLE", null);
