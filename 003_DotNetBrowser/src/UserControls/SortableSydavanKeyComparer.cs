@@ -40,15 +40,8 @@ namespace DotNetBrowser.UserControls
                 case SortType.IntSort:
                     Int32 xInt = 0;
                     Int32 yInt = 0;
-                    try
-                    {
-                        xInt = (Int32)x.SortingValue;
-                        yInt = (Int32)y.SortingValue;
-                    }
-                    catch
-                    {
-                        throw;
-                    }
+                    xInt = (Int32)x.SortingValue;
+                    yInt = (Int32)y.SortingValue;
                     
                     result = xInt.CompareTo(yInt);
                     
@@ -56,15 +49,8 @@ namespace DotNetBrowser.UserControls
                 case SortType.BoolSort:
                     Boolean xBool = false;
                     Boolean yBool = false;
-                    try
-                    {
-                        xBool = (Boolean)x.SortingValue;
-                        yBool = (Boolean)y.SortingValue;
-                    }
-                    catch
-                    {
-                        throw;
-                    }
+                    xBool = (Boolean)x.SortingValue;
+                    yBool = (Boolean)y.SortingValue;
 
                     result = xBool.CompareTo(yBool);
 
@@ -72,15 +58,8 @@ namespace DotNetBrowser.UserControls
                 case SortType.DecimalSort:
                     decimal xDec = 0.0M;
                     decimal yDec = 0.0M;
-                    try
-                    {
-                        xDec = (decimal)x.SortingValue;
-                        yDec = (decimal)y.SortingValue;
-                    }
-                    catch
-                    {
-                        throw;
-                    }
+                    xDec = (decimal)x.SortingValue;
+                    yDec = (decimal)y.SortingValue;
 
                     decimal decDif = xDec - yDec;
                     if (decDif > 0)
@@ -100,15 +79,8 @@ namespace DotNetBrowser.UserControls
                 case SortType.TimespanSort:
                     TimeSpan xTimeSpan = TimeSpan.MinValue;
                     TimeSpan yTimeSpan = TimeSpan.MinValue;
-                    try
-                    {
-                        xTimeSpan = (TimeSpan)x.SortingValue;
-                        yTimeSpan = (TimeSpan)y.SortingValue;
-                    }
-                    catch
-                    {
-                        throw;
-                    }
+                    xTimeSpan = (TimeSpan)x.SortingValue;
+                    yTimeSpan = (TimeSpan)y.SortingValue;
 
                     if (xTimeSpan > yTimeSpan)
                     {
@@ -129,15 +101,8 @@ namespace DotNetBrowser.UserControls
                 case SortType.DatetimeSort:
                     DateTime xDateTime = DateTime.MinValue;
                     DateTime yDateTime = DateTime.MinValue;
-                    try
-                    {
-                        xDateTime = (DateTime)x.SortingValue;
-                        yDateTime = (DateTime)y.SortingValue;
-                    }
-                    catch
-                    {
-                        throw;
-                    }
+                    xDateTime = (DateTime)x.SortingValue;
+                    yDateTime = (DateTime)y.SortingValue;
 
                     if (xDateTime > yDateTime)
                     {

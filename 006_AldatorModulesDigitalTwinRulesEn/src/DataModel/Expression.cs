@@ -1035,7 +1035,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
 
                 case ResolutionType.DateTimeString:
                 {
-                    if (DateTimeOffset.TryParse(leftLiteralValue, out DateTimeOffset dateRes))
+                    if (DateTimeOffset.TryParse(leftLiteralValue, out _))
                     {
                         resolution.ResolutionCompletedSuccessfully = true;
                         resolution.Type = ResolutionType.DateTimeString;
