@@ -106,10 +106,7 @@ namespace DotNetBrowser.UserControls
 			valCoherencyInterval.Text = meta.CoherencyInterval.ToString();
 
 			// build the dependency UI
-			while (tableLayoutPanel.Controls.Count > 0)
-			{
-				tableLayoutPanel.Controls[0].Dispose();
-			}
+			DisposeDependencyLinks();
 			tableLayoutPanel.RowStyles.Clear();
 			tableLayoutPanel.RowCount = 0;
 			foreach (StateServerKey parent in meta.Parents)
@@ -156,6 +153,12 @@ namespace DotNetBrowser.UserControls
 			valIsProxy.Text = "<Unknown>";
 			valCreateTime.Text = "<Unknown>";
 			valUpdateTime.Text = "<Unknown>";
+			DisposeDependencyLinks();
+		}
+
+		// Removing a link from the panel leaves it undisposed, so each one is disposed instead.
+		private void DisposeDependencyLinks()
+		{
 			while (tableLayoutPanel.Controls.Count > 0)
 			{
 				tableLayoutPanel.Controls[0].Dispose();
