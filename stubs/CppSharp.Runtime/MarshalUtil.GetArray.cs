@@ -1,5 +1,5 @@
 // Stand-in for the member of the CppSharp runtime (CppSharp.Runtime.MarshalUtil) that
-// 020_SydavanClientMgt calls and its partial copy of that class lacks; the package isn't served.
+// Sydavan.ClientMgt calls and its partial copy of that class lacks; the package isn't served.
 namespace CppSharp.Runtime
 {
     public static partial class MarshalUtil

@@ -1,5 +1,5 @@
 /* Stand-in for the grid's native management client library (libsydavan_mgtcli.so): the Climgt_* calls
-   that 020_SydavanClientMgt reaches, answered by the StateServer stand-in (MGT_* commands,
+   that Sydavan.ClientMgt reaches, answered by the StateServer stand-in (MGT_* commands,
    stubs/StateServer/Commands/MgtCommands.cs). The structs follow 020's __Internal layouts (x64, ULONG
    as 32 bits). This machine is the one host. GeoServer (remote stores, store access, client
    configuration) is licence-gated: the licence server always refuses it. */
