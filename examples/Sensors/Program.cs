@@ -1,5 +1,5 @@
 /*
- * An example module package: a worker program built on the module hosting library (042). The grid runs it from the
+ * An example module package: a worker program built on the module hosting library (Aldator.Modules.Hosting). The grid runs it from the
  * package's zip in the invocation grid named after the zip. Its message module Readings counts the readings posted
  * to each sensor; its API module Limits keeps a limit per sensor, set and read through single-object invokes.
  * Started as "Sensors invoke <connection string> <module> <object id> <operation> [payload]", it makes one such invoke.

@@ -1,4 +1,4 @@
-// Uses the 019 compatibility library as a cache client would: a factory and a cache, add/get/put
+// Uses the Sydavan.Compat.WSAF compatibility library as a cache client would: a factory and a cache, add/get/put
 // with versions and tags, a region and a lock. Needs the StateServer stand-in; SYDAVAN_SERVER gives
 // its address (host:port).
 using System;

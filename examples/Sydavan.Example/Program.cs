@@ -1,4 +1,4 @@
-// Uses the 001 caching library as an application would: registers its namespace, adds an object,
+// Uses the Sydavan caching library as an application would: registers its namespace, adds an object,
 // reads it, locks and updates it, and lets a second object expire. Needs the StateServer stand-in;
 // SYDAVAN_SERVER gives its address (host:port).
 using System;

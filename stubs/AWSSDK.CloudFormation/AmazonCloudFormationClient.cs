@@ -1,4 +1,4 @@
-// Stand-in for AWSSDK.CloudFormation (not served): the client calls 017 makes, sent as signed
+// Stand-in for AWSSDK.CloudFormation (not served): the client calls Aldator.Aws makes, sent as signed
 // CloudFormation query-API requests to the endpoint named by AWS_ENDPOINT_URL_CLOUDFORMATION or
 // AWS_ENDPOINT_URL (the same settings the served AWS SDK reads), else the region's public endpoint.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for AWSSDK.CloudFormation (not served): the request, response and model types that 017 uses.
+// Stand-in for AWSSDK.CloudFormation (not served): the request, response and model types that Aldator.Aws uses.
 using System.Collections.Generic;
 using Amazon.Runtime;
 

@@ -1,4 +1,4 @@
-// Stand-in for Azure.ResourceManager.Network (not served): the data types 012 reads and writes,
+// Stand-in for Azure.ResourceManager.Network (not served): the data types Aldator.Azure reads and writes,
 // with their ARM JSON form.
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
 // Stand-in for Azure.ResourceManager.Network (not served): the collections, resources and extension
-// methods 012 calls, sent as ARM REST requests through the ArmClient's own pipeline and endpoint.
+// methods Aldator.Azure calls, sent as ARM REST requests through the ArmClient's own pipeline and endpoint.
 using System;
 using System.Collections;
 using System.Collections.Generic;

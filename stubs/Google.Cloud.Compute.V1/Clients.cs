@@ -1,4 +1,4 @@
-// Stand-in for Google.Cloud.Compute.V1 (not served): the clients and builders 002, 018 and 045 call,
+// Stand-in for Google.Cloud.Compute.V1 (not served): the clients and builders SydavanGcpAdapter, Aldator.GoogleCloud and PrivaVex call,
 // answering from the in-memory projects of Project.cs.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for Google.Cloud.Compute.V1 (not served): the messages 002, 018 and 045 read and write.
+// Stand-in for Google.Cloud.Compute.V1 (not served): the messages SydavanGcpAdapter, Aldator.GoogleCloud and PrivaVex read and write.
 using System.Collections.Generic;
 using Newtonsoft.Json;
 

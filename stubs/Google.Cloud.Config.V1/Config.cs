@@ -1,4 +1,4 @@
-// Stand-in for Google Cloud Infra Manager (Google.Cloud.Config.V1, not served): the members 018 calls.
+// Stand-in for Google Cloud Infra Manager (Google.Cloud.Config.V1, not served): the members Aldator.GoogleCloud calls.
 // It can't run Terraform: "applying" a deployment reads the blueprint's terraform.tfvars from the zip in
 // Cloud Storage (the endpoint named by GOOGLE_STORAGE_URL) with the deployment's input values over them,
 // and keeps the store that main.tf describes in the Compute stand-in's project: an instance group named

@@ -1,4 +1,4 @@
-// Stand-in for Google Cloud Monitoring (Google.Cloud.Monitoring.V3, not served): the members 045 calls.
+// Stand-in for Google Cloud Monitoring (Google.Cloud.Monitoring.V3, not served): the members PrivaVex calls.
 // Each project's time series are kept in memory: CreateTimeSeries writes points (as the monitoring
 // agent on a VM would), ListTimeSeries reads the series that match a filter of
 // `field = "value"` terms joined by AND (metric.type, metric.labels.*, resource.type, resource.labels.*)

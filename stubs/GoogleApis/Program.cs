@@ -1,4 +1,4 @@
-// Stand-in for the Google endpoints that 018 reaches through served packages, on 127.0.0.1 over HTTP:
+// Stand-in for the Google endpoints that Aldator.GoogleCloud reaches through served packages, on 127.0.0.1 over HTTP:
 // - the OAuth token endpoint (sign-in is Google's; this one hands every service account a token),
 // - Cloud Storage's JSON API: buckets, resumable and multipart object uploads, downloads, kept in memory,
 // - Secret Manager's REST API: reading a secret version always answers PERMISSION_DENIED, as the licence

@@ -1,5 +1,5 @@
 // Stand-in for the language-model chat-completions service that the web service's AI assistant
-// (004) calls. The real service can't be had here. This one listens on 127.0.0.1, keeps every
+// (Aldator.Modules.WebService.Api) calls. The real service can't be had here. This one listens on 127.0.0.1, keeps every
 // request it is sent, and answers a chat completion with the text of the last user message, so the
 // caller gets back what it sent. A request without a bearer key is refused (401).
 using System.Net;

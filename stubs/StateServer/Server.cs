@@ -39,7 +39,7 @@ namespace StateServer
 
         public int Port { get; }
         public Grid Grid { get; }
-        /// <summary>The IG bootstrapper program (016) the server runs when an invocation grid is deployed.</summary>
+        /// <summary>The IG bootstrapper program the server runs when an invocation grid is deployed.</summary>
         public string BootstrapperPath { get; }
 
         Server(int port, string bootstrapperPath)

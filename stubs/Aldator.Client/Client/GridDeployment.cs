@@ -1,5 +1,5 @@
 // Stand-in for the data grid client SDK's invocation-grid deployment API: the IG object is stored in
-// the StateServer stand-in, which then has the IG bootstrapper (016) start the IG's worker.
+// the StateServer stand-in, which then has the IG bootstrapper start the IG's worker.
 using System;
 using System.Text;
 using Aldator.Client.KeyEncoding;

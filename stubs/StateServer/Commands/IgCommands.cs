@@ -1,5 +1,5 @@
 // Stand-in for the in-memory data grid server: invocation grids. A deployed IG is stored, and the server
-// runs the IG bootstrapper (016) with the IG id and its own port, as the grid's host service does;
+// runs the IG bootstrapper with the IG id and its own port, as the grid's host service does;
 // the bootstrapper starts (or attaches) the worker, which then joins the IG (IG_JOIN).
 using System;
 using System.Diagnostics;

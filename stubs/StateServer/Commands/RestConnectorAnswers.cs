@@ -1,7 +1,7 @@
 // Stand-in for the in-memory data grid server: the REST connector's part, whose worker is not in the tree.
-// A twin whose messages came through the messaging API (007) sends its answers back to the REST connector's
+// A twin whose messages came through the messaging API (Aldator.Modules.WebService.Messaging.Api) sends its answers back to the REST connector's
 // namespace; with no worker listening there, the server keeps them per twin under "{model}__{twin id}" as one
-// camel-case JSON array of {timestamp, message}, which 007 reads with the server invoke Get and acknowledges
+// camel-case JSON array of {timestamp, message}, which Aldator.Modules.WebService.Messaging.Api reads with the server invoke Get and acknowledges
 // with Increment (see PROTOCOL.md).
 using System;
 using System.IO;

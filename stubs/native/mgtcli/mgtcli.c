@@ -1,6 +1,6 @@
 /* Stand-in for the grid's native management client library (libsydavan_mgtcli.so): the Climgt_* calls
    that Sydavan.ClientMgt reaches, answered by the StateServer stand-in (MGT_* commands,
-   stubs/StateServer/Commands/MgtCommands.cs). The structs follow 020's __Internal layouts (x64, ULONG
+   stubs/StateServer/Commands/MgtCommands.cs). The structs follow Sydavan.ClientMgt's __Internal layouts (x64, ULONG
    as 32 bits). This machine is the one host. GeoServer (remote stores, store access, client
    configuration) is licence-gated: the licence server always refuses it. */
 #include "wire.h"
@@ -462,7 +462,7 @@ int Climgt_flush_read_data(void) { return STAT_GOOD; }
 static void put_text(char *out, const char *s)
 {
     char tmp[1024];
-    size_t n = s ? strnlen(s, 300) : 0; /* app name, directory and file id are shorter (020 checks them) */
+    size_t n = s ? strnlen(s, 300) : 0; /* app name, directory and file id are shorter (Sydavan.ClientMgt checks them) */
     sprintf(out + strlen(out), " %s", wire_b64((const unsigned char *)(s ? s : ""), n, tmp));
 }
 

@@ -1,5 +1,5 @@
 /* Stand-in for the grid's native service client library (libsydavan_svccli.so): the Sosslib_* calls of
-   the IG bootstrapper (016) and the PowerShell cmdlets (013), answered by the StateServer stand-in. */
+   the IG bootstrapper and the PowerShell cmdlets (Sydavan.Powershell.Management), answered by the StateServer stand-in. */
 #include "wire.h"
 #include <stdio.h>
 #include <stdlib.h>
