@@ -501,7 +501,7 @@ namespace Sydavan.ClientMgt
         /// <returns>IAsyncResult corresponding to this call</returns>
         public virtual IAsyncResult BeginStart(AsyncCallback callback, object asyncState)
         {
-            return ManagementServices.Instance.BeginDoCommand(HostID, 1u, callback, asyncState);
+            return ManagementServices.Instance.BeginDoCommand(HostID, (uint)Commands.HOST_START, callback, asyncState);
         }
 
         /// <summary>
@@ -528,7 +528,7 @@ namespace Sydavan.ClientMgt
         /// <returns>IAsyncResult corresponding to this call</returns>
         public virtual IAsyncResult BeginStop(AsyncCallback callback, object asyncState)
         {
-            return ManagementServices.Instance.BeginDoCommand(HostID, 2u, callback, asyncState);
+            return ManagementServices.Instance.BeginDoCommand(HostID, (uint)Commands.HOST_STOP, callback, asyncState);
         }
 
         /// <summary>
@@ -562,7 +562,7 @@ namespace Sydavan.ClientMgt
         /// <returns>IAsyncResult corresponding to this call</returns>
         public virtual IAsyncResult BeginRestartService(AsyncCallback callback, object asyncState)
         {
-            return ManagementServices.Instance.BeginDoCommand(HostID, 3u, callback, asyncState);
+            return ManagementServices.Instance.BeginDoCommand(HostID, (uint)Commands.HOST_RESTART, callback, asyncState);
         }
 
         /// <summary>
@@ -595,7 +595,7 @@ namespace Sydavan.ClientMgt
             if (!IsLocal)
                 throw new InvalidOperationException(StringResources.ERR_GROUP_COMMAND_LOCAL_ONLY);
 
-			return ManagementServices.Instance.BeginDoCommand(mgt_info_Literals.MGTI_THIS_HOST, 7u, callback, asyncState);
+			return ManagementServices.Instance.BeginDoCommand(mgt_info_Literals.MGTI_THIS_HOST, (uint)Commands.HOST_CONN_ONLY, callback, asyncState);
         }
 
         /// <summary>
@@ -626,7 +626,7 @@ namespace Sydavan.ClientMgt
             if (!IsLocal)
                 throw new InvalidOperationException(StringResources.ERR_GROUP_COMMAND_LOCAL_ONLY);
 
-            return ManagementServices.Instance.BeginDoCommand(mgt_info_Literals.MGTI_THIS_HOST, 8u, callback, asyncState);
+            return ManagementServices.Instance.BeginDoCommand(mgt_info_Literals.MGTI_THIS_HOST, (uint)Commands.HOST_CREATE_ONLY, callback, asyncState);
         }
 
         /// <summary>
@@ -657,7 +657,7 @@ namespace Sydavan.ClientMgt
             if (!IsLocal)
                 throw new InvalidOperationException(StringResources.ERR_GROUP_COMMAND_LOCAL_ONLY);
 
-            return ManagementServices.Instance.BeginDoCommand(mgt_info_Literals.MGTI_THIS_HOST, 9u, callback, asyncState);
+            return ManagementServices.Instance.BeginDoCommand(mgt_info_Literals.MGTI_THIS_HOST, (uint)Commands.HOST_DISCONNECT, callback, asyncState);
         }
 
         /// <summary>

@@ -274,7 +274,7 @@ namespace Sydavan.ClientMgt
         }
         public IAsyncResult BeginStopAllHosts(AsyncCallback callback, object asyncState)
         {
-            return ManagementServices.Instance.BeginDoCommand(mgt_info_Literals.MGTI_ALL_HOSTS, 2u, callback, asyncState);
+            return ManagementServices.Instance.BeginDoCommand(mgt_info_Literals.MGTI_ALL_HOSTS, (uint)Commands.HOST_STOP, callback, asyncState);
         }
         public void EndStopAllHosts(IAsyncResult asyncResult)
         {
@@ -287,7 +287,7 @@ namespace Sydavan.ClientMgt
         }
         public IAsyncResult BeginStartAllHosts(AsyncCallback callback, object asyncState)
         {
-            return ManagementServices.Instance.BeginDoCommand(mgt_info_Literals.MGTI_ALL_HOSTS, 1u, callback, asyncState);
+            return ManagementServices.Instance.BeginDoCommand(mgt_info_Literals.MGTI_ALL_HOSTS, (uint)Commands.HOST_START, callback, asyncState);
         }
         public void EndStartAllHosts(IAsyncResult asyncResult)
         {
@@ -300,7 +300,7 @@ namespace Sydavan.ClientMgt
         }
         public IAsyncResult BeginRestartAllHosts(AsyncCallback callback, object asyncState)
         {
-            return ManagementServices.Instance.BeginDoCommand(mgt_info_Literals.MGTI_ALL_HOSTS, 4u, callback, asyncState);
+            return ManagementServices.Instance.BeginDoCommand(mgt_info_Literals.MGTI_ALL_HOSTS, (uint)Commands.HOST_RESTART_IMMED, callback, asyncState);
         }
         public void EndRestartAllHosts(IAsyncResult asyncResult)
         {
