@@ -571,8 +571,6 @@ namespace Sydavan.ClientMgt
         /// <param name="asyncResult">The IAsyncResult returned from the call to BeginRestartService().</param>
         public virtual void EndRestartService(IAsyncResult asyncResult)
         {
-            HostStatus currentStatus = this.Status;
-
             ManagementServices.Instance.EndDoCommand(asyncResult);
         }
 

@@ -73,13 +73,13 @@ namespace Sydavan.ClientMgt
 				storeStats.status = remStore.store_info.status;
 				storeStats.request_rate = remStore.store_info.request_rate;
 				storeStats.num_active_gw = remStore.store_info.num_active_gw;
-				storeStats.sync_all = (bool) remStore.store_info.sync_all;
+				storeStats.sync_all = remStore.store_info.sync_all;
 
 				_managementPort = (int) remStore.store_info.mgt_port;
-				_autoStart = (bool) remStore.store_info.auto_start;
-				_useSSL = (bool) remStore.store_info.use_ssl;
+				_autoStart = remStore.store_info.auto_start;
+				_useSSL = remStore.store_info.use_ssl;
 				_accessMode = (RemoteStoreAccessMode) remStore.store_info.access_mode;
-				_useStoreAccess = (bool) remStore.store_info.use_store_access;
+				_useStoreAccess = remStore.store_info.use_store_access;
 				_gateways = new GatewayCollection(this, ref remStore);
 				_storeAccess = new StoreAccess(storeName, remStore.store_acc_desc);
 			}

@@ -425,13 +425,13 @@ namespace Sydavan.ClientMgt
         {
             get
             {
-                string csharpStoreName = storeInfo.geos_local_name;
-                if (csharpStoreName == mgt_info_Literals.MGTI_NULL_GEOS_LOCALNM_STR)
+                string localStoreName = storeInfo.geos_local_name;
+                if (localStoreName == mgt_info_Literals.MGTI_NULL_GEOS_LOCALNM_STR)
                 {
                     return null;
                 }
 
-                return csharpStoreName;
+                return localStoreName;
             }
         }
 

@@ -179,7 +179,7 @@ namespace Sydavan.ClientMgt
 			}
 			
 			int status = mgt_cli.Climgt_set_retry_params(numTries, secondsBetweenTries);
-			if (status != 1)
+			if (status != (int)mgt_cli_StatusReturns.MGTI_STAT_GOOD)
 			{
 				throw new ClientManagementException(status.ToString() + " returned from Climgt_set_retry_params");
 			}

@@ -658,7 +658,7 @@ namespace Sydavan.ClientMgt {
                 ret = mgt_cli.Climgt_get_last_errval();
             }
             this.AsyncResult.Exception = this.TranslateStatus(ret);
-            bool load_all_cape = (ret == (int)mgt_cli_StatusReturns.MGTI_STAT_GOOD);
+            bool hasStats = (ret == (int)mgt_cli_StatusReturns.MGTI_STAT_GOOD);
             // now proceed to process namespaces if the return status is ok
             if (ret == (int)mgt_cli_StatusReturns.MGTI_STAT_GOOD || ret == (int)mgt_cli_StatusReturns.MGTI_STAT_READDATA) {
                 if (size > 0) {
@@ -667,7 +667,7 @@ namespace Sydavan.ClientMgt {
                         if (ret == (int)mgt_cli_StatusReturns.MGTI_STAT_GOOD) {
                             for (int i = 0; i < size; i++) {
                                 if (descriptors[i].app_id <= mgt_info_Literals.MGTI_MAX_USER_APP_ID) {
-                                    NamespaceInfo nsi = new NamespaceInfo(descriptors[i], load_all_cape);
+                                    NamespaceInfo nsi = new NamespaceInfo(descriptors[i], hasStats);
                                     this.namespaces.Add(nsi);
                                 }
                             }

@@ -193,41 +193,41 @@ namespace Sydavan.ClientMgt
 
             const Sydavan.ClientMgt.PInvoke.MGTI_ERR GOT_INVALID_PARAM = Sydavan.ClientMgt.PInvoke.MGTI_ERR.VAL_INVALID_PARAM;
 
-            Sydavan.ClientMgt.PInvoke.MGTI_REM_STORE_INFO ladmt_remstore_info = new Sydavan.ClientMgt.PInvoke.MGTI_REM_STORE_INFO();
+            Sydavan.ClientMgt.PInvoke.MGTI_REM_STORE_INFO new_remstore_info = new Sydavan.ClientMgt.PInvoke.MGTI_REM_STORE_INFO();
             int iStatus = PInvoke.mgt_cli.Climgt_get_remstore_info(
                 storeName,
-                ladmt_remstore_info);
+                new_remstore_info);
 
-            if (iStatus == 1)
+            if (iStatus == (int)PInvoke.mgt_cli_StatusReturns.MGTI_STAT_GOOD)
             {
                 AsyncResult.Exception = TranslateStatus(GOT_INVALID_PARAM);
-                ladmt_remstore_info.Dispose();
+                new_remstore_info.Dispose();
                 return;
             }
 
-            ladmt_remstore_info.name = storeName;
-            ladmt_remstore_info.mgt_port = (uint)managementPort;
-            ladmt_remstore_info.num_gateways = 1;
-            ladmt_remstore_info.reserved = 0;
-            ladmt_remstore_info.sync_all = false;
-            ladmt_remstore_info.auto_start = false;
-            ladmt_remstore_info.local_store = false;
-            ladmt_remstore_info.conn_timeout = (byte)Sydavan.ClientMgt.PInvoke.mgt_info_Literals.MGTI_DEF_CONN_TIMEOUT;
-            ladmt_remstore_info.gateway_list[0].status = 1;
-            ladmt_remstore_info.gateway_list[0].gw_IP_addr =
+            new_remstore_info.name = storeName;
+            new_remstore_info.mgt_port = (uint)managementPort;
+            new_remstore_info.num_gateways = 1;
+            new_remstore_info.reserved = 0;
+            new_remstore_info.sync_all = false;
+            new_remstore_info.auto_start = false;
+            new_remstore_info.local_store = false;
+            new_remstore_info.conn_timeout = (byte)Sydavan.ClientMgt.PInvoke.mgt_info_Literals.MGTI_DEF_CONN_TIMEOUT;
+            new_remstore_info.gateway_list[0].status = 1;
+            new_remstore_info.gateway_list[0].gw_IP_addr =
                 Utility.IPAddressToUInt(gatewayIp);
-            ladmt_remstore_info.gateway_list[0].gw_svr_port =
+            new_remstore_info.gateway_list[0].gw_svr_port =
                 (uint)gatewayPort;
-            ladmt_remstore_info.access_mode = (byte)accessMode;
-            ladmt_remstore_info.use_store_access =
+            new_remstore_info.access_mode = (byte)accessMode;
+            new_remstore_info.use_store_access =
                 connectionType != RemoteStoreConnectionType.Request;
-            ladmt_remstore_info.use_ssl = useEncryption;
+            new_remstore_info.use_ssl = useEncryption;
 
             using (Sydavan.ClientMgt.PInvoke.MGTI_STORE_ACC_INFO clonedStoreAccInfo = new Sydavan.ClientMgt.PInvoke.MGTI_STORE_ACC_INFO(store_acc_info))
             {
                 iStatus = PInvoke.mgt_cli.Climgt_set_remstore_info_ex(
                     storeName,
-                    ladmt_remstore_info,
+                    new_remstore_info,
                     clonedStoreAccInfo,
                     false);
 
@@ -238,9 +238,9 @@ namespace Sydavan.ClientMgt
                         storeName,
                         remstore_info);
                     remstore_info.Dispose();
-                    ladmt_remstore_info.Dispose();
+                    new_remstore_info.Dispose();
 
-                    if (iStatus == 1)
+                    if (iStatus == (int)PInvoke.mgt_cli_StatusReturns.MGTI_STAT_GOOD)
                     {
                         AsyncResult.Exception = TranslateStatus(GOT_INVALID_PARAM);
                         return;
@@ -253,11 +253,11 @@ namespace Sydavan.ClientMgt
                 AsyncResult.Exception = TranslateStatus(iStatus);
                 if (AsyncResult.Exception == null)
                 {
-                    this.remstore_info = ladmt_remstore_info;
+                    this.remstore_info = new_remstore_info;
                 }
                 else
                 {
-                    ladmt_remstore_info.Dispose();
+                    new_remstore_info.Dispose();
                 }
             }
         }
@@ -605,7 +605,7 @@ namespace Sydavan.ClientMgt
 
             if (updated_poll_result.has_mine_completed)
             {
-                if (updated_poll_result.my_return_value == 1)
+                if (updated_poll_result.my_return_value == (int)Sydavan.ClientMgt.PInvoke.mgt_cli_StatusReturns.MGTI_STAT_GOOD)
                 {
                     string s_opType = updated_poll_result.my_completed_stats.is_backup ? "Backup" : "Restore";
                     string s_result = null;
@@ -793,9 +793,7 @@ namespace Sydavan.ClientMgt
         {
             get
             {
-                bool rval;
-                rval = this.poll_result.is_operation_in_progress && this.poll_result.is_operation_in_progress_mine;
-                return rval;
+                return this.poll_result.is_operation_in_progress && this.poll_result.is_operation_in_progress_mine;
             }
         }
 
@@ -803,9 +801,7 @@ namespace Sydavan.ClientMgt
         {
             get
             {
-                string rval;
-                rval = lastRunSummary;
-                return rval;
+                return lastRunSummary;
             }
         }
 
