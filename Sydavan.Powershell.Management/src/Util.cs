@@ -46,7 +46,7 @@ namespace Sydavan.Powershell.Management
             int start = Util.REGION_NAMESPACE_PREFIX.Length;
             int length = regionPrefixIndex - start;
             string cacheName = cacheAndRegion.Substring(start, length);
-            start = regionPrefixIndex + Util.REGION_PREFIX.Length -1 + 1;
+            start = regionPrefixIndex + Util.REGION_PREFIX.Length;
             length = cacheAndRegion.Length - start;
             string regionName = cacheAndRegion.Substring(start, length);
 

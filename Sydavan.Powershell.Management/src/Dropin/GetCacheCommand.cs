@@ -76,9 +76,9 @@ namespace Sydavan.Powershell.Management.Dropin
    if (appNames.Count == 0) {
     return;
    }
-   int hostCount = ((ICollection)store.Hosts).Count;
+   int hostCount = store.Hosts.Count;
    foreach (string rawName in appNames) {
-    if (rawName.Contains("__WSAF_R_NC:")) {
+    if (rawName.Contains(Util.REGION_NAMESPACE_PREFIX)) {
      Util.SlimCacheInfo slim = Util.ParseAppName(rawName);
      string cacheName = slim.CacheName;
      string regionName = slim.RegionName;
@@ -98,7 +98,7 @@ namespace Sydavan.Powershell.Management.Dropin
      } else {
       IDictionary<string, string[]> mapping = new Dictionary<string, string[]>(hostCount);
       string defaultRegion = string.Format("Default_Region_{0}", cacheName);
-      foreach (IHost host in (IEnumerable)store.Hosts) {
+      foreach (IHost host in store.Hosts) {
        if (host.Address.ToString().Equals(hostKey)) {
         mapping.Add(hostKey, new string[] { defaultRegion, regionName });
        } else {
@@ -113,7 +113,7 @@ namespace Sydavan.Powershell.Management.Dropin
      CacheInfo cache = caches.Find(x => x.CacheName.Equals(cacheName));
      if (cache == null) {
       IDictionary<string, string[]> mapping = new Dictionary<string, string[]>(hostCount);
-      foreach (IHost host in (IEnumerable)store.Hosts) {
+      foreach (IHost host in store.Hosts) {
        mapping.Add(host.Address.ToString(), new string[] { string.Format("Default_Region_{0}", cacheName) });
       }
       caches.Add(new CacheInfo(appId, cacheName, mapping));

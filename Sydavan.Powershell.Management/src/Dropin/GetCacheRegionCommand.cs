@@ -25,13 +25,13 @@ namespace Sydavan.Powershell.Management.Dropin
     return;
    }
    foreach (string rawName in appNames) {
-    if (rawName.Contains("__WSAF_R_NC:")) {
+    if (rawName.Contains(Util.REGION_NAMESPACE_PREFIX)) {
      Util.SlimCacheInfo slim = Util.ParseAppName(rawName);
      regions.Add(new RegionInfo(slim.HostAddress, slim.CacheName, slim.RegionName));
     } else {
      string cacheName = rawName;
      _ = ApplicationNamespace.GetNamespaceFor(cacheName, false).AppId;
-     foreach (IHost host in (IEnumerable)store.Hosts) {
+     foreach (IHost host in store.Hosts) {
       regions.Add(new RegionInfo(host.Address, cacheName, string.Format("Default_Region_{0}", cacheName)));
      }
     }
