@@ -332,11 +332,11 @@ where TMessageProcessor : Aldator.Modules.DigitalTwin.Abstractions.MessageProces
 
                         // Stop timers before completing all processing for this message; we can't do it after
                         // the lock gets released.
-                        var oldWrappedObj = instance;
+                        var previousInstance = instance;
                         await TimerManager.StopAllTimersForInstanceAsync(eventInfo.TargetId);
 
                         instance = new();
-                        instance.SourceNamespaceAppId = oldWrappedObj.SourceNamespaceAppId;
+                        instance.SourceNamespaceAppId = previousInstance.SourceNamespaceAppId;
 
                         var initCtx = new DigitalTwinInitContext<TDigitalTwinModel>(TimerManager, instance,
                             eventInfo.TargetId, ModulePackage.GlobalSharedData, ModelSharedData);
@@ -406,11 +406,11 @@ where TMessageProcessor : Aldator.Modules.DigitalTwin.Abstractions.MessageProces
         {
             case LockMode.None:
                 resp = await Cache.ReadOrAddAsync(
-                    async _ => await CreateNewObjectAsync(_, sourceAppId, msgProc), objectId);
+                    async key => await CreateNewObjectAsync(key, sourceAppId, msgProc), objectId);
                 break;
             case LockMode.Exclusive:
                 resp = await Cache.ReadExclusiveOrAddAsync(
-                    async _ => await CreateNewObjectAsync(_, sourceAppId, msgProc), objectId);
+                    async key => await CreateNewObjectAsync(key, sourceAppId, msgProc), objectId);
                 break;
             default:
                 throw new NotSupportedException(
@@ -785,8 +785,7 @@ where TMessageProcessor : Aldator.Modules.DigitalTwin.Abstractions.MessageProces
         {
             // use the method on the type directly so every caller who needs a definition from this cache shares the
             // same logic:
-            var schemaProps = RuleBasedModelDefinition.GetProperties(response.Value!.InstancePropertyDefinitions, isForCsv);
-            return schemaProps;
+            return RuleBasedModelDefinition.GetProperties(response.Value!.InstancePropertyDefinitions, isForCsv);
         }
 
         return null;

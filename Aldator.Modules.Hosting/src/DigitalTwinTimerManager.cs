@@ -119,8 +119,8 @@ namespace Aldator.Modules.Hosting
 
             // Metadata uses the stock Web serializer options rather than _timerJsonOptions, since
             // it holds only names and integers.
-            var mb = new CacheBuilder<string, Dictionary<string, int>>($"__aldator_timer_{modelName}_metadata", _modulePackage.GridConnection);
-            mb.SetSerialization((obj, stream) =>
+            var mappingBuilder = new CacheBuilder<string, Dictionary<string, int>>($"__aldator_timer_{modelName}_metadata", _modulePackage.GridConnection);
+            mappingBuilder.SetSerialization((obj, stream) =>
             {
                 JsonSerializer.Serialize(stream, obj, JsonSerializerOptions.Web);
             },
@@ -131,7 +131,7 @@ namespace Aldator.Modules.Hosting
                 return JsonSerializer.Deserialize<Dictionary<string, int>>(stream, JsonSerializerOptions.Web) ?? throw new InvalidOperationException("Deserialization returned null.");
             });
 
-            _timerSlotMappingCache = mb.Build();
+            _timerSlotMappingCache = mappingBuilder.Build();
         }
 
         /// <summary>
@@ -168,11 +168,10 @@ namespace Aldator.Modules.Hosting
                 () =>
                 {
                     int initialSlot = 0;
-                    var d = new Dictionary<string, int>
+                    return new Dictionary<string, int>
                     {
                         { timerNameLC, initialSlot }
                     };
-                    return d;
                 });
 
             int slotNum;
@@ -435,22 +434,22 @@ namespace Aldator.Modules.Hosting
         internal async Task<TimerActionResult> StopAllTimersForInstanceAsync(string instanceId)
         {
             // Capacity is one removal per slot namespace plus one for the mapping.
-            var t = new List<Task>(Constants.MAX_NUMBER_OF_TIMERS + 1);
+            var removals = new List<Task>(Constants.MAX_NUMBER_OF_TIMERS + 1);
             for (int i = 0; i < Constants.MAX_NUMBER_OF_TIMERS; i++)
             {
                 var timerCache = GetCacheForSlot(i);
                 // Removes this id from every slot whether or not it holds a timer there;
                 // individual results are ignored.
-                t.Add(timerCache.RemoveAsync(instanceId));
+                removals.Add(timerCache.RemoveAsync(instanceId));
             }
 
             // Deletes the mapping without taking its exclusive lock, running in parallel with the
             // slot removals.
-            t.Add(_timerSlotMappingCache.RemoveAsync(instanceId));
+            removals.Add(_timerSlotMappingCache.RemoveAsync(instanceId));
 
             // Success is returned whatever each removal reported; only an exception from one of
             // the tasks escapes through WhenAll.
-            await Task.WhenAll(t);
+            await Task.WhenAll(removals);
 
             return TimerActionResult.Success;
         }

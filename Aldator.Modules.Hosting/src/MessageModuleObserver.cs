@@ -220,8 +220,8 @@ internal class MessageModuleObserver<TSydavanObject, TMessageProcessor>
     {
         var response = _moduleOptions.LockMode switch
         {
-            LockMode.None => await _cache.ReadOrAddAsync(_ => CreateNewObjectAsync(_, msgProc), objectId),
-            LockMode.Exclusive => await _cache.ReadExclusiveOrAddAsync(_ => CreateNewObjectAsync(_, msgProc), objectId),
+            LockMode.None => await _cache.ReadOrAddAsync(key => CreateNewObjectAsync(key, msgProc), objectId),
+            LockMode.Exclusive => await _cache.ReadExclusiveOrAddAsync(key => CreateNewObjectAsync(key, msgProc), objectId),
             _ => throw new NotSupportedException($"Lock mode '{_moduleOptions.LockMode}' is not supported.")
         };
 

@@ -535,7 +535,7 @@ public class ModulePackage
         // field or non-indexed property to "string", "number" or "boolean". Members of any other
         // type are left out: int Count and double Temp both map to "number", while int?, DateTime
         // or List<T> members produce no entry.
-        var ignoredType = typeof(TSydavanObject);
+        var objectType = typeof(TSydavanObject);
 
         var properties = new Dictionary<string, string>();        
         // These two member names are excluded from every schema and metadata object built in this
@@ -543,7 +543,7 @@ public class ModulePackage
         var ignoredMemberNames = new List<string>() { "SourceNamespaceAppId", "NextSimulationTimeUnixMsec" };
         // GetMembers also returns methods, events, constructors and nested types, and the
         // member-type checks below skip them.
-        var fieldsAndPropertyInfos = ignoredType.GetMembers(BindingFlags.Public | BindingFlags.Instance | BindingFlags.FlattenHierarchy);
+        var fieldsAndPropertyInfos = objectType.GetMembers(BindingFlags.Public | BindingFlags.Instance | BindingFlags.FlattenHierarchy);
         
         foreach(var info in fieldsAndPropertyInfos)
         {

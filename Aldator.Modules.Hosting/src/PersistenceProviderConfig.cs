@@ -43,13 +43,13 @@ internal class PersistenceProviderConfig<TSydavanObject>
 	public BackingStorePolicy BackingStorePolicy { get; }
 
 	private PersistenceProviderConfig(
-		PersistenceProvider<TSydavanObject> pp,
+		PersistenceProvider<TSydavanObject> persistenceProvider,
 		TimeSpan writeBehindInterval,
 		BackingStorePolicy backingStorePolicy)
 	{
 		// A null provider is rejected here, which is why the fallback uses
 		// NullPersistenceProvider.Instance rather than null.
-		PersistenceProvider = pp ?? throw new ArgumentNullException(nameof(pp));
+		PersistenceProvider = persistenceProvider ?? throw new ArgumentNullException(nameof(persistenceProvider));
 		WriteBehindInterval = writeBehindInterval;
 		BackingStorePolicy = backingStorePolicy;
 	}
