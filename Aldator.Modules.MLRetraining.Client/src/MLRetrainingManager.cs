@@ -26,7 +26,7 @@ namespace Aldator.Modules.MLRetraining.Client
 			try
 			{
 				uint igId = retrainingIGName.ToInvocationGridId();
-				var ig = Aldator.Client.GridDeployment.InvocationGridManager.RetrieveInvocationGridObject(conn, igId);
+				Aldator.Client.GridDeployment.InvocationGridManager.RetrieveInvocationGridObject(conn, igId);
 			}
 			catch(Aldator.Client.ObjectNotFoundException)
 			{

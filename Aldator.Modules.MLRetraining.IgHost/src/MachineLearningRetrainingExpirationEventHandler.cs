@@ -26,9 +26,9 @@ namespace Aldator.Modules.MLRetraining
 
         private Cache<Guid, object?>? _cacheSync;
 
-        public MachineLearningRetrainingExpirationEventHandler(GridConnection connection, ILogger reporting)
+        public MachineLearningRetrainingExpirationEventHandler(GridConnection connection, ILogger logger)
         {
-            _logger = reporting;
+            _logger = logger;
             _connection = connection;
 
             _cacheSync = new CacheBuilder<Guid, dynamic?>(
@@ -46,7 +46,7 @@ namespace Aldator.Modules.MLRetraining
 
         private async Task<ObjectDisposition> MachineLearningRetrainingObjectExpiredAsync(Guid expiringKey, ExpirationType expirationType)
         {
-            var storedIgNames = new List<string>();
+            var retrainedAlgoKeys = new List<string>();
 
             try
             {
@@ -118,17 +118,17 @@ namespace Aldator.Modules.MLRetraining
                                         }
 
                                         // Create an an ML algorithm instance and Retrain it with the new datapoints:
-                                        var aManager = new AnomalyDetectionManager(digitalTwinName, algoReferenceName, _connection.ConnectionString, _logger);
+                                        var anomalyDetectionManager = new AnomalyDetectionManager(digitalTwinName, algoReferenceName, _connection.ConnectionString, _logger);
 
-                                        if (aManager != null && aManager.AlgorithmInfo?.ColumnMappings?.Count > 0)
+                                        if (anomalyDetectionManager != null && anomalyDetectionManager.AlgorithmInfo?.ColumnMappings?.Count > 0)
                                         {
                                             _logger.LogInformation("Retraining algorithm with new data points...");
 
-                                            bool result = await aManager.RetrainBinaryClassificationModelAsync(newTrainingData.ToList(), aManager.AlgorithmInfo.ColumnMappings);
+                                            bool result = await anomalyDetectionManager.RetrainBinaryClassificationModelAsync(newTrainingData.ToList(), anomalyDetectionManager.AlgorithmInfo.ColumnMappings);
                                             if (result)
                                             {
                                                 // Successful (re)training, remember the algorithm so it gets reloaded.
-                                                storedIgNames.Add(algoKey);
+                                                retrainedAlgoKeys.Add(algoKey);
                                             }
                                         }
                                         else
@@ -153,9 +153,9 @@ namespace Aldator.Modules.MLRetraining
                 }
 
                 // Then request a reload of the algorithms that were successfully retrained and stored, each from its own model:
-                if (storedIgNames.Count() > 0)
+                if (retrainedAlgoKeys.Count() > 0)
                 {
-                    foreach (var model in storedIgNames.GroupBy(k => k.Split("__")[0]))
+                    foreach (var model in retrainedAlgoKeys.GroupBy(k => k.Split("__")[0]))
                         MLRetrainingManager.SendMachineLearningAlgorithmReloadRequest(_connection, model.Key, model.ToList(), _logger);
                 }
                 else
@@ -205,11 +205,11 @@ namespace Aldator.Modules.MLRetraining
 
                     if (_isObjExpirationEventRegistered && _cacheSync != null)
                     {
-                        var mealRetrainingPolicy = _cacheSync.GetPolicyBuilder();
-                        mealRetrainingPolicy.Timeout = TimeSpan.FromSeconds(60);
-                        mealRetrainingPolicy.TimeoutType = TimeoutType.Absolute;
+                        var retrainingPolicyBuilder = _cacheSync.GetPolicyBuilder();
+                        retrainingPolicyBuilder.Timeout = TimeSpan.FromSeconds(60);
+                        retrainingPolicyBuilder.TimeoutType = TimeoutType.Absolute;
 
-                        var response = await _cacheSync.AddAsync(_timerObjectKey, "MLRetrainingSyncObject", mealRetrainingPolicy.Build());
+                        var response = await _cacheSync.AddAsync(_timerObjectKey, "MLRetrainingSyncObject", retrainingPolicyBuilder.Build());
                         if (response.Result == ServerResult.Added)
                         {
                             _logger.LogTrace($"Machine Learning Retraining - EnsureTimerObjectExistsAsync: a new object with the key {_timerObjectKey} was added to the store.");
