@@ -43,13 +43,13 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
                 return false;
             }
 
-            MessageBatchWrapper lMsgBatchWrp = obj as MessageBatchWrapper;
-            if (lMsgBatchWrp == null)
+            MessageBatchWrapper other = obj as MessageBatchWrapper;
+            if (other == null)
             {
                 return false;
             }
 
-            return Compare(this, lMsgBatchWrp);
+            return Compare(this, other);
         }
 
         public bool Equals(MessageBatchWrapper msgWrp)
@@ -64,11 +64,10 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
 
         private static bool Compare(MessageBatchWrapper msgWrp1, MessageBatchWrapper msgWrp2)
         {
-            bool isEqual = (msgWrp1.PartitionId == msgWrp2.PartitionId) &&
-                           (msgWrp1.OffsetString == msgWrp2.OffsetString) &&
-                           (msgWrp1.SequenceNumber == msgWrp2.SequenceNumber) &&
-                           (msgWrp1.Messages.Equals(msgWrp2.Messages));
-            return isEqual;
+            return (msgWrp1.PartitionId == msgWrp2.PartitionId) &&
+                   (msgWrp1.OffsetString == msgWrp2.OffsetString) &&
+                   (msgWrp1.SequenceNumber == msgWrp2.SequenceNumber) &&
+                   (msgWrp1.Messages.Equals(msgWrp2.Messages));
         }
     }
 

@@ -85,17 +85,17 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
                 do
                 {
                     long priority = 0;
-                    MessageBatchWrapper nextMsgWarpper = null;
+                    MessageBatchWrapper nextMsgWrapper = null;
 
                     lock (parentStateObject._pqLock)
                     {
                         if (parentStateObject.PendingMessages.Count > 0)
                         {
-                            parentStateObject.PendingMessages.TryDequeue(out nextMsgWarpper, out priority);
+                            parentStateObject.PendingMessages.TryDequeue(out nextMsgWrapper, out priority);
                         }
                     }
 
-                    if (nextMsgWarpper !=null)
+                    if (nextMsgWrapper !=null)
                     {
                         if (s_suppressTraceMsgOnIdleRun)
                         {
@@ -103,16 +103,16 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
                         }
 
                         bool processedMessageSuccessfully = true;
-                        ConcurrentDictionary<string, List<MessageEnvelope>> lMsgs = nextMsgWarpper.Messages;
+                        ConcurrentDictionary<string, List<MessageEnvelope>> lMsgs = nextMsgWrapper.Messages;
 
-                        int actualLocalMsgCount = nextMsgWarpper.Messages.Sum(list => list.Value.Count());
-                        _logger.LogDebug("Thread: {ThreadId}, Retrieved the msg batch of {num} messages for partition {part}...", Thread.CurrentThread.ManagedThreadId, actualLocalMsgCount, nextMsgWarpper.PartitionId);
+                        int actualLocalMsgCount = nextMsgWrapper.Messages.Sum(list => list.Value.Count());
+                        _logger.LogDebug("Thread: {ThreadId}, Retrieved the msg batch of {num} messages for partition {part}...", Thread.CurrentThread.ManagedThreadId, actualLocalMsgCount, nextMsgWrapper.PartitionId);
                         if (lMsgs != null && actualLocalMsgCount > 0)
                         {
                             numberOfMessagesAttemptedToSend += actualLocalMsgCount;
-                            Parallel.ForEach(lMsgs.Keys, (string dId, ParallelLoopState state) =>
+                            Parallel.ForEach(lMsgs.Keys, (string deviceId, ParallelLoopState state) =>
                             {
-                                List<MessageEnvelope> lMsgListForDeviceId = lMsgs[dId];
+                                List<MessageEnvelope> lMsgListForDeviceId = lMsgs[deviceId];
 
                                 foreach (MessageEnvelope lMsgEnv in lMsgListForDeviceId)
                                 {
@@ -120,7 +120,7 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
                                     {
                                         try
                                         {
-                                            parentStateObject.MessageSender.SendToMessageModuleAsync(lMsgEnv.TargetNamespace, dId, new List<byte[]>() { lMsgEnv.MsgBytes }).GetAwaiter().GetResult();
+                                            parentStateObject.MessageSender.SendToMessageModuleAsync(lMsgEnv.TargetNamespace, deviceId, new List<byte[]>() { lMsgEnv.MsgBytes }).GetAwaiter().GetResult();
                                             lMsgEnv.SendResult = AzureIotConnectorSendResult.Handled;
                                         }
                                         catch (AldatorModuleException)
@@ -149,15 +149,15 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
                         }
 
                         // Check if we can advance the read-ahead offset for this partition after distirbuting msgs 
-                        long maxOffsetForMsgBatchInt = long.Parse(nextMsgWarpper.OffsetString, CultureInfo.InvariantCulture);
-                        lMoveMsgBatches.Add((nextMsgWarpper, maxOffsetForMsgBatchInt));
-                        if (processedMessageSuccessfully && !lFailedPartitions.ContainsKey(nextMsgWarpper.PartitionId))
+                        long maxOffsetForMsgBatchInt = long.Parse(nextMsgWrapper.OffsetString, CultureInfo.InvariantCulture);
+                        lMoveMsgBatches.Add((nextMsgWrapper, maxOffsetForMsgBatchInt));
+                        if (processedMessageSuccessfully && !lFailedPartitions.ContainsKey(nextMsgWrapper.PartitionId))
                         {
-                            _ = lMaxOffsetDict.AddOrUpdate(nextMsgWarpper.PartitionId, maxOffsetForMsgBatchInt, (key, oldValue) => maxOffsetForMsgBatchInt <= oldValue ? oldValue : maxOffsetForMsgBatchInt);
+                            _ = lMaxOffsetDict.AddOrUpdate(nextMsgWrapper.PartitionId, maxOffsetForMsgBatchInt, (key, oldValue) => maxOffsetForMsgBatchInt <= oldValue ? oldValue : maxOffsetForMsgBatchInt);
                         }
                         else
                         {
-                            _ = lFailedPartitions.TryAdd(nextMsgWarpper.PartitionId, true);
+                            _ = lFailedPartitions.TryAdd(nextMsgWrapper.PartitionId, true);
                         }
                     }
                     else
@@ -284,13 +284,13 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
 
                     var modelnamesList = _modelNamesFailedToDeliverTo.Keys.ToList();
                     string modelnames = string.Join(", ", modelnamesList);
-                    string modelsModel = "are";
+                    string isOrAre = "are";
                     string pluralMessage = "s";
                     int targetCnt = _modelNamesFailedToDeliverTo.Keys.Count;
                     int pendingMessages = _modelNamesFailedToDeliverTo.Values.Sum();
                     if (pendingMessages == 1)
                     {
-                        modelsModel = "is";
+                        isOrAre = "is";
                         pluralMessage = "";
                     }
 
@@ -302,22 +302,22 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
                         string localDeviceIp = parentStateObject._aldatorGridConnection.LocalHostIp.ToString();
                         if (targetCnt == 1)
                         {
-                            notificationMsg = $"There {modelsModel} {pendingMessages} message{pluralMessage} pending delivery by the Azure IoT Hub connector on host {localDeviceIp} due to a failure sending them to the {modelnames} target {Program.ModelOrModule}. Make sure the {Program.ModelOrModule} is deployed. Message delivery will be retried.";
+                            notificationMsg = $"There {isOrAre} {pendingMessages} message{pluralMessage} pending delivery by the Azure IoT Hub connector on host {localDeviceIp} due to a failure sending them to the {modelnames} target {Program.ModelOrModule}. Make sure the {Program.ModelOrModule} is deployed. Message delivery will be retried.";
                         }
                         else
                         {
-                            notificationMsg = $"There {modelsModel} {pendingMessages} message{pluralMessage} pending delivery by the Azure IoT Hub connector on host {localDeviceIp} due to a failure sending them to the following target {Program.ModelOrModule}s: {targetModelTimeoutNames}. Make sure all these {Program.ModelOrModule}s are deployed. Message delivery will be retried.";
+                            notificationMsg = $"There {isOrAre} {pendingMessages} message{pluralMessage} pending delivery by the Azure IoT Hub connector on host {localDeviceIp} due to a failure sending them to the following target {Program.ModelOrModule}s: {targetModelTimeoutNames}. Make sure all these {Program.ModelOrModule}s are deployed. Message delivery will be retried.";
                         }
                     }
                     else  // single catalog gateway host
                     {
                         if (targetCnt == 1)
                         {
-                            notificationMsg = $"There {modelsModel} {pendingMessages} message{pluralMessage} total pending delivery due to a failure sending them to the {modelnames} target {Program.ModelOrModule}. Make sure the {Program.ModelOrModule} is deployed. The message delivery will be retried.";
+                            notificationMsg = $"There {isOrAre} {pendingMessages} message{pluralMessage} total pending delivery due to a failure sending them to the {modelnames} target {Program.ModelOrModule}. Make sure the {Program.ModelOrModule} is deployed. The message delivery will be retried.";
                         }
                         else
                         {
-                            notificationMsg = $"There {modelsModel} {pendingMessages} message{pluralMessage} total pending delivery due to a failure sending them to the following target {Program.ModelOrModule}s: {targetModelTimeoutNames}. Make sure all these {Program.ModelOrModule}s are deployed. The message delivery will be retried.";
+                            notificationMsg = $"There {isOrAre} {pendingMessages} message{pluralMessage} total pending delivery due to a failure sending them to the following target {Program.ModelOrModule}s: {targetModelTimeoutNames}. Make sure all these {Program.ModelOrModule}s are deployed. The message delivery will be retried.";
                         }
                     }
 

@@ -147,16 +147,16 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
         {
             try
             {
-                string query = string.Empty;
+                string errorMessage = string.Empty;
                 if (partition != null)
                 {
-                    query = "Exception on partition " + partition.PartitionId + " while performing " + operationDescription;
+                    errorMessage = "Exception on partition " + partition.PartitionId + " while performing " + operationDescription;
                 }
                 else
                 {
-                    query = "Exception while performing " + operationDescription;
+                    errorMessage = "Exception while performing " + operationDescription;
                 }
-                _logger.LogError(GridLogger.MessageBuilder(query, exception));
+                _logger.LogError(GridLogger.MessageBuilder(errorMessage, exception));
                 Aldatorlogger?.Log(UIAlertSeverity.Error, $"[{EventListener.GridLoggerCategory}] Azure IoT Hub error while processing incoming messages", exception);
             }
             catch
@@ -256,7 +256,7 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
                         highestSeqNum = eventData.SequenceNumber;
                     }
 
-                    MessageEnvelope me = new MessageEnvelope
+                    MessageEnvelope envelope = new MessageEnvelope
                     {
                         TargetNamespace = targetNamespace,
                         MsgBytes = messageBody,
@@ -266,11 +266,11 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
                     _logger.LogDebug("Message received on partition '{partitionId}'\n\tdevice Id: '{deviceId}'\n", partition.PartitionId, deviceId);
                     if (!msgToSend.ContainsKey(deviceId))
                     {
-                        msgToSend.TryAdd(deviceId, new List<MessageEnvelope>() { me });
+                        msgToSend.TryAdd(deviceId, new List<MessageEnvelope>() { envelope });
                     }
                     else
                     {
-                        msgToSend[deviceId].Add(me);
+                        msgToSend[deviceId].Add(envelope);
                     }
                     msgCount++;
                 }
@@ -285,16 +285,16 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
                 }
 
                 bool failedToDeliver = false;
-                Parallel.ForEach(msgToSend.Keys, (dId, state) =>
+                Parallel.ForEach(msgToSend.Keys, (deviceId, state) =>
                 {
-                    List<MessageEnvelope> messagesForDeviceId = msgToSend[dId];
+                    List<MessageEnvelope> messagesForDeviceId = msgToSend[deviceId];
                     string errMsg = String.Empty;
 
                     foreach (MessageEnvelope message in messagesForDeviceId)
                     {
                         try
                         {
-                            MessageSender.SendMessagesFromConnectorAsync(message.TargetNamespace, dId, new List<byte[]>{ message.MsgBytes }, _connectorAppId).GetAwaiter().GetResult();
+                            MessageSender.SendMessagesFromConnectorAsync(message.TargetNamespace, deviceId, new List<byte[]>{ message.MsgBytes }, _connectorAppId).GetAwaiter().GetResult();
                             _metrics.ReportMessageProcessed(message.MsgBytes.Length);
                             message.SendResult = AzureIotConnectorSendResult.Handled;
                         }
@@ -316,7 +316,7 @@ namespace Aldator.Modules.AzureIoTConnector.IgWorker.Connector
                                 failedToDeliver = true;
                             }
                             _logger.LogTrace("[Partition: {part}] Failed to send message originated by device id '{deviceId}', target {model_or_module}: {model}. {error}",
-                                partition.PartitionId, dId, Program.ModelOrModule, message.TargetNamespace, errMsg);
+                                partition.PartitionId, deviceId, Program.ModelOrModule, message.TargetNamespace, errMsg);
                         }
                     }
 
