@@ -158,8 +158,7 @@ internal class PowerBiExporter : Exporter
             .ExecuteAsync().GetAwaiter().GetResult();
         _accessToken = tokenResult.AccessToken;
         var uri = string.IsNullOrWhiteSpace(Constants.PowerBIApiUri) ? null : new Uri(Constants.PowerBIApiUri);
-        var powerBiClient = new PowerBIClient(tokenResult.AccessToken, uri, servicePrincipalProfile);
-        return powerBiClient;
+        return new PowerBIClient(tokenResult.AccessToken, uri, servicePrincipalProfile);
     }
 
     /// <summary>

@@ -47,10 +47,9 @@ internal class Startup : IInvocationGridStartup
                 .SetSerialization(CamelCaseJsonSerialization.Serialize<object>,
                     CamelCaseJsonSerialization.Deserialize<object>).Build();
 
-            var writeBehindLogger = logger;
             ServiceEvents.SetStoreObjectHandler<string, object>(store, (id, jsonObj) =>
             {
-                writeBehindLogger.LogDebug("Event received for key: {Key}", id);
+                logger.LogDebug("Event received for key: {Key}", id);
 
                 // The key serves as the widget name, and the cast expects the store's deserializer
                 // to yield a JsonElement for the stored object.
@@ -61,7 +60,7 @@ internal class Startup : IInvocationGridStartup
                 // are not caught by this method.
                 powerBiExporter.Export(id, workItem);
 
-                writeBehindLogger.LogDebug("Event handled.");
+                logger.LogDebug("Event handled.");
             });
         }
         catch (Exception exc)
