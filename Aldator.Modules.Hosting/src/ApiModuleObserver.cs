@@ -75,7 +75,7 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
         var scope = ModulePackage.ServiceProvider.CreateAsyncScope();
 
         CacheResponse<string, TSydavanObject>? cacheResponse = default;
-        TSydavanObject? ossObject = default;
+        TSydavanObject? sydavanObject = default;
 
         try
         {
@@ -135,7 +135,7 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
                     throw new AldatorModuleException($"Unexpected ServerResult '{cacheResponse.Result}' returned from GetOrCreateObjectAsync for objectId '{smiRequestPayload.StringKey}' in module '{ModuleName}'.");
             }
 
-            ossObject = cacheResponse!.Value!;
+            sydavanObject = cacheResponse!.Value!;
 
             var context = new ApiProcessContextImpl<TSydavanObject>(this.ModuleName, smiRequestPayload.StringKey, this.ModulePackage, _cache);
 
@@ -143,7 +143,7 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
 
             try
             {
-                invokeResult = await operationHandlerRegistration.Handler(apiProc, context, ossObject, smiRequestPayload.Payload);
+                invokeResult = await operationHandlerRegistration.Handler(apiProc, context, sydavanObject, smiRequestPayload.Payload);
                 var opPayloadSize = smiRequestPayload.Payload == null ? 0 : smiRequestPayload.Payload.Length;
 
                 _metrics.ReportMessageProcessed(opPayloadSize);
@@ -173,7 +173,7 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
                 switch (invokeResult.ProcessingResult)
                 {
                     case ProcessingResult.Success:
-                        await _cache.UpdateAndReleaseExclusiveAsync(smiRequestPayload.StringKey, ossObject, cacheResponse.LockToken);
+                        await _cache.UpdateAndReleaseExclusiveAsync(smiRequestPayload.StringKey, sydavanObject, cacheResponse.LockToken);
                         break;
                     case ProcessingResult.NoChanges:
                         await _cache.ReleaseExclusiveLockAsync(smiRequestPayload.StringKey, cacheResponse.LockToken);
@@ -191,7 +191,7 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
                 switch (invokeResult.ProcessingResult)
                 {
                     case ProcessingResult.Success:
-                        await _cache.UpdateAsync(smiRequestPayload.StringKey, ossObject);
+                        await _cache.UpdateAsync(smiRequestPayload.StringKey, sydavanObject);
                         break;
                     case ProcessingResult.DeleteObjectAndAbortProcessing:
                         await _cache.RemoveAsync(smiRequestPayload.StringKey);
@@ -274,14 +274,14 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
     /// </returns>
     public async Task<ValueFactoryResult<TSydavanObject>?> CreateNewObjectAsync(string objectId, TApiProcessor apiProc)
     {
-        TSydavanObject? ossObject = default;
+        TSydavanObject? sydavanObject = default;
 
         if (_persistenceProviderConfig.BackingStorePolicy.HasFlag(BackingStorePolicy.LoadThrough))
         {
             // We are able to load.
-            ossObject = await _persistenceProviderConfig.PersistenceProvider.LoadAsync(objectId);
+            sydavanObject = await _persistenceProviderConfig.PersistenceProvider.LoadAsync(objectId);
 
-            if (ossObject != null)
+            if (sydavanObject != null)
             {
                 Logger.LogDebug("Loaded object '{ObjectId}' from backing store for module '{ModuleName}'.", objectId, ModuleName);
             }
@@ -291,17 +291,17 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
             }
         }
 
-        if (ossObject == null)
+        if (sydavanObject == null)
         {
-            ossObject = apiProc.CreateObject(ModuleName, objectId);
-            if (ossObject == null)
+            sydavanObject = apiProc.CreateObject(ModuleName, objectId);
+            if (sydavanObject == null)
             {
                 Logger.LogWarning("CreateObject returned null for objectId '{ObjectId}' in module '{ModuleName}'. No object will be created.", objectId, ModuleName);
                 return null;
             }
         }
 
-        var newObjectPolicy = apiProc.GetNewObjectPolicy(ModuleName, objectId, ossObject);
+        var newObjectPolicy = apiProc.GetNewObjectPolicy(ModuleName, objectId, sydavanObject);
 
         // Use an explicit policy to include write-behind configuration.
         var createOptionsBuilder = _cache.GetPolicyBuilder();
@@ -327,7 +327,7 @@ internal class ApiModuleObserver<TSydavanObject, TApiProcessor> where TApiProces
         }
 
         return new ValueFactoryResult<TSydavanObject>(
-            ossObject,
+            sydavanObject,
             createOptionsBuilder.Build());
     }
 

@@ -244,11 +244,11 @@ class RealtimeModelRegistration<TDigitalTwin, TMessageProcessor> : ModelRegistra
                         // receives the remaining messages. The result becomes Success so the
                         // replacement gets checkpointed; for example, Success, NewInstance,
                         // NoUpdate ends as Success with the fresh object marked Dirty.
-                        var oldWrappedObj = typedCachedInstance.Instance;
+                        var previousInstance = typedCachedInstance.Instance;
                         await this.TimerManager.StopAllTimersForInstanceAsync(eventInfo.TargetId);
                         typedCachedInstance.Instance = new TDigitalTwin()
                         {
-                            SourceNamespaceAppId = oldWrappedObj.SourceNamespaceAppId
+                            SourceNamespaceAppId = previousInstance.SourceNamespaceAppId
                         };
                         var initContext = new DigitalTwinInitContext<TDigitalTwin>(this.TimerManager,
                                                                                    typedCachedInstance.Instance,

@@ -39,19 +39,19 @@ class SimulationController : ISimulationController
     {
         get
         {
-            var simRTinfo = this._modulePackage.SimRuntime
+            var simRuntime = this._modulePackage.SimRuntime
                                         ?? throw new InvalidOperationException("Simulation has been stopped.");
             // StartTime holds Unix milliseconds; for example, 1500 gives one and a half seconds
             // after the Unix epoch.
-            return DateTimeOffset.FromUnixTimeMilliseconds((long)simRTinfo.StartTime);
+            return DateTimeOffset.FromUnixTimeMilliseconds((long)simRuntime.StartTime);
         }
     }
 
     public TimeSpan GetSimulationTimeIncrement()
     {
-        var simRTinfo = this._modulePackage.SimRuntime
+        var simRuntime = this._modulePackage.SimRuntime
                                         ?? throw new InvalidOperationException("Simulation has been stopped.");
-        return TimeSpan.FromMilliseconds(simRTinfo.CurrentTimeIntervalMS);
+        return TimeSpan.FromMilliseconds(simRuntime.CurrentTimeIntervalMS);
     }
 
     public void Delay(TimeSpan delay)
@@ -80,12 +80,12 @@ class SimulationController : ISimulationController
 
     public Task EmitTelemetryAsync(string modelName, byte[] message)
     {
-		var simRTinfo = this._modulePackage.SimRuntime; 
-        if (simRTinfo == null)
+		var simRuntime = this._modulePackage.SimRuntime; 
+        if (simRuntime == null)
         {
             return Task.CompletedTask;
         }
-        simRTinfo.SendToDigitalTwinModel(modelName.ToAppId(), this._simItem.InstanceId,
+        simRuntime.SendToDigitalTwinModel(modelName.ToAppId(), this._simItem.InstanceId,
                          null, new List<byte[]>() { message }, this._currentSimulationTimestep,
                          this._simItem.ModelRegistration.AppId);
         return Task.CompletedTask;
@@ -93,26 +93,26 @@ class SimulationController : ISimulationController
 
     public Task CreateInstanceAsync(string modelName, string twinId, object newInstance) // json serializer uses JsonSerializerOptions.Web
     {
-        var simRTinfo = this._modulePackage.SimRuntime;
-        if (simRTinfo == null)
+        var simRuntime = this._modulePackage.SimRuntime;
+        if (simRuntime == null)
         {
             return Task.CompletedTask;
         }
         // The web options write camelCase property names, so the target model receives the new
         // instance in that shape.
         var messageBytes = JsonSerializer.SerializeToUtf8Bytes(newInstance, JsonSerializerOptions.Web);
-        simRTinfo.SendDTVerb(modelName, twinId, "create", messageBytes, this._currentSimulationTimestep);
+        simRuntime.SendDTVerb(modelName, twinId, "create", messageBytes, this._currentSimulationTimestep);
         return Task.CompletedTask;
     }
 
     public Task DeleteInstanceAsync(string modelName, string twinId)
     {
-        var simRTinfo = this._modulePackage.SimRuntime;
-        if (simRTinfo == null)
+        var simRuntime = this._modulePackage.SimRuntime;
+        if (simRuntime == null)
         {
             return Task.FromResult(DeleteResult.NotFound);
         }
-        simRTinfo.SendDTVerb(modelName, twinId, "delete", null, this._currentSimulationTimestep);
+        simRuntime.SendDTVerb(modelName, twinId, "delete", null, this._currentSimulationTimestep);
         return Task.CompletedTask;
     }
 
@@ -123,8 +123,8 @@ class SimulationController : ISimulationController
 
     public void RunThisInstance()
     {
-        var simRTinfo = this._modulePackage.SimRuntime;
-        if (simRTinfo == null)
+        var simRuntime = this._modulePackage.SimRuntime;
+        if (simRuntime == null)
         {
             return;
         }
@@ -143,10 +143,10 @@ class SimulationController : ISimulationController
             InstanceKey = new InstanceKey(this._simItem.ModelRegistration.AppId, this._simItem.InstanceId),
             CachedInstance = this._simItem,
             SimTimestep = (ulong)this._currentSimulationTimestep,
-            TimestepIntervalMS = simRTinfo.CurrentTimeIntervalMS
+            TimestepIntervalMS = simRuntime.CurrentTimeIntervalMS
         };
 
-        simRTinfo.AddWorkForThisTimestep(timeStepInfo);
+        simRuntime.AddWorkForThisTimestep(timeStepInfo);
     }
 
     public void StopSimulation()
