@@ -336,7 +336,7 @@ namespace Sydavan.Client
 					catch(StateServerException smse)
 					{
 						// duplicate key status
-						if ((int)smse.StatusCode == -108)
+						if (smse.StatusCode == StateServerResult.ObjectExists)
 						{
 							if (updateIfExists)
 							{
