@@ -323,13 +323,13 @@ namespace Sydavan.Compat.WSAF
             // Create the PUT options
             par.PutOptions = PutOptions.ObjReplaceIfNotExist;
             if ((timeout != TimeSpan.Zero) &&
-                (timeout.Days > 48))
+                (timeout.Days > Utils.MAX_SYDAVAN_TIMEOUT_VALUE_IN_DAYS))
             {
                 throw new ArgumentException(string.Format(
                     "Timeout parameter's value must " +
                     "be either 0 or more than 0 but " +
                     "less than {0} days.",
-                    48
+                    Utils.MAX_SYDAVAN_TIMEOUT_VALUE_IN_DAYS
                     ));
             }
 
@@ -1232,13 +1232,13 @@ namespace Sydavan.Compat.WSAF
             DataCacheItemVersion ver = null;
 
             if ((timeout != TimeSpan.Zero) &&
-                (timeout.Days > 48))
+                (timeout.Days > Utils.MAX_SYDAVAN_TIMEOUT_VALUE_IN_DAYS))
             {
                 throw new ArgumentException(string.Format(
                     "Timeout parameter's value must " +
                     "be either 0 or more than 0 but " +
                     "less than {0} days.",
-                    48
+                    Utils.MAX_SYDAVAN_TIMEOUT_VALUE_IN_DAYS
                     ));
             }
 
@@ -1633,13 +1633,13 @@ namespace Sydavan.Compat.WSAF
             par.PutOptions |= PutOptions.ReleaseObjectLock;
 
             if ((timeout != TimeSpan.Zero) &&
-                (timeout.Days > 48))
+                (timeout.Days > Utils.MAX_SYDAVAN_TIMEOUT_VALUE_IN_DAYS))
             {
                 throw new ArgumentException(string.Format(
                     "Timeout parameter's value must " +
                     "be either 0 or more than 0 but " +
                     "less than {0} days.",
-                    48
+                    Utils.MAX_SYDAVAN_TIMEOUT_VALUE_IN_DAYS
                     ));
             }
 
@@ -2519,7 +2519,7 @@ namespace Sydavan.Compat.WSAF
                 throw new NotSupportedException("Notifications are disabled for this DataCache instance. Set the DataCache.NotificationsEnabled property to true before calling this method.");
 
             DataCacheNotificationDescriptor notificationDescriptor =
-                new DataCacheNotificationDescriptor(_cacheName, -100L);
+                new DataCacheNotificationDescriptor(_cacheName, Utils.FAILURE_CALLBACK_REGID);
             _nm.RegisterFailureCallback(_cacheName, failureCallback, notificationDescriptor);
             return notificationDescriptor;
         }

@@ -228,7 +228,7 @@ namespace Sydavan.Compat.WSAF
                 this.StaleDataNotification = true;
                 this.NameCache = cacheName;
                 this.EventType = DataCacheOperations.RemoveItem;
-                this.RegistrationId = -100;
+                this.RegistrationId = Utils.FAILURE_CALLBACK_REGID;
                 this.Key = null;
                 this.ObjectVersion = null;
                 this.UserRegionName = null;
@@ -803,7 +803,7 @@ namespace Sydavan.Compat.WSAF
             CMapKVAccessor cnclt = new CMapKVAccessor(requestObject.NotificationRequestKey);
             int cmdFlags = 0;
             //// return BSON as a result payload.			
-            cmdFlags = cmdFlags | 512;
+            cmdFlags = cmdFlags | Structures.SOSSLIB_READ_EV_NOTIF;
 
             int reply = 0;
             //// process request synchronously
@@ -896,7 +896,7 @@ namespace Sydavan.Compat.WSAF
                             CMapKVAccessor cnclt = new CMapKVAccessor(requestObject.NotificationRequestKey);
                             int cmdFlags = 0;
                             //// return BSON as a result payload.			
-                            cmdFlags = cmdFlags | 512;
+                            cmdFlags = cmdFlags | Structures.SOSSLIB_READ_EV_NOTIF;
 
                             ReadResult result = cnclt.GetEventNotifications(
                                     requestObject.GetBuffer(),
@@ -936,13 +936,13 @@ namespace Sydavan.Compat.WSAF
                         {
                             int lastReplyId = response.ProcessResponse();
                             partitionSubscription.LastReplyId = lastReplyId;
-                            if ((resFlags & 8) > 0)
+                            if ((resFlags & Structures.SOSSLIB_EVENT_LIST_INCOMPLETE) > 0)
                             {
                                 requestObject.UpdateLastReplyId(lastReplyId);
                             }
                         }
                     }
-                    while (i++ < 10 && (resFlags & 8) > 0);
+                    while (i++ < Structures.NOTIF_MAX_RETRIES_AFTER_LIST_INCOMPLETE_FLAG && (resFlags & Structures.SOSSLIB_EVENT_LIST_INCOMPLETE) > 0);
                 }
                 catch (AggregateException ae)
                 {
@@ -952,12 +952,12 @@ namespace Sydavan.Compat.WSAF
                         aep = aep.InnerException;
                     }
                     throw DataCache.NewException(17016,
-                            String.Format("Unexpected exception occurred. {0}", "Look at the embedded exceptions for important details."), aep);
+                            String.Format("Unexpected exception occurred. {0}", Utils.HelpStrForAggrEx), aep);
                 }
                 catch (Exception e)
                 {
                     throw DataCache.NewException(17016,
-                            String.Format("Unexpected exception occurred. {0}", "Look at the embedded exceptions for important details."), e);
+                            String.Format("Unexpected exception occurred. {0}", Utils.HelpStrForAggrEx), e);
                 }
             }
         }
@@ -980,7 +980,7 @@ namespace Sydavan.Compat.WSAF
                 StateServerKey defKey = CustomDataAccessor.CreateSYDAVANObjectKey(appId, "wsaf");
                 byte[] bufExtKey = new byte[Structures.sizeof_SYDAVAN_OBJKEY];
                 defKey.CopyTo(bufExtKey);
-                Structures.write_SOSSLIB_EV_NOTIF(sosslbEvBuffer, 1, 1, 0, 0, 0, 0, bufExtKey);
+                Structures.write_SOSSLIB_EV_NOTIF(sosslbEvBuffer, Structures.SOSSLIB_NOT_SCOPE_NC, Structures.SOSSLIB_NOT_TYPE_CRE, 0, 0, 0, 0, bufExtKey);
                 for (int i = 0; i < Constants.NumberOfPartitions; i++)
                 {
                     CMapKVAccessor notifReqClt = new CMapKVAccessor(CustomDataAccessor.CreateNotificationRequestKey((short)i, appId));
@@ -988,7 +988,7 @@ namespace Sydavan.Compat.WSAF
                     // sending desired notificaitons mapping info
                     int cmdFlags = 0;
                     //// return BSON as a result payload.			
-                    cmdFlags = cmdFlags | 512;
+                    cmdFlags = cmdFlags | Structures.SOSSLIB_READ_EV_NOTIF;
                     int replyId = 0;
 
                     var resp = notifReqClt.GetEventNotifications(
@@ -1152,7 +1152,7 @@ namespace Sydavan.Compat.WSAF
             this._dataCacheSubscriptionMap.TryGetValue(cacheName, out ar);
             if (ar == null)
             {
-                ar = new NotificationQueue<EventDescriptor>(1000, this._cancelTokenSource.Token);
+                ar = new NotificationQueue<EventDescriptor>(Structures.NC_EVENT_QUEUE_CAPACITY, this._cancelTokenSource.Token);
                 if (this._dataCacheSubscriptionMap.TryAdd(cacheName, ar))
                 {
                     ar.ActivateQueue();
@@ -1171,7 +1171,7 @@ namespace Sydavan.Compat.WSAF
         public bool RemoveRegistration(string cacheName, long regId)
         {
             bool retVal = false;
-            if (regId == -100)
+            if (regId == Utils.FAILURE_CALLBACK_REGID)
             {
                 FailureNotificationHandler fnHandler = null;
                 NotificationManager._failureCallbackRegistrationMap.TryRemove(cacheName, out fnHandler);

@@ -55,7 +55,7 @@ namespace Sydavan.Compat.WSAF
 
         internal static string GetInternalRegionName(string cacheName, string region)
         {
-            return String.Format("{0}NC:{1}_R:{2}", "__WSAF_", cacheName, region);
+            return String.Format("{0}NC:{1}_R:{2}", DataCache.REGION_NAMESPACE_PREFIX, cacheName, region);
         }
     }
 }

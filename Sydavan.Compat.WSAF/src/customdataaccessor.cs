@@ -147,7 +147,7 @@ namespace Sydavan.Compat.WSAF
             // App id of the region and partition are used as keys
             System.Array.Copy(System.BitConverter.GetBytes(regionAppId), 0, b, 12, 4);
 
-            return new StateServerKey(805306376u, b, dummyKey, false);
+            return new StateServerKey(Structures.MGTI_APPID_SYSTEM_REGOPS, b, dummyKey, false);
         }
 
         /// <summary>
@@ -185,7 +185,7 @@ namespace Sydavan.Compat.WSAF
 
         public static short GetRegionPartition(string region)
         {
-            return (short)(Hash.GetHash(Encoding.UTF8.GetBytes(region)) % 1024u);
+            return (short)(Hash.GetHash(Encoding.UTF8.GetBytes(region)) % Utils.PART_NUM);
         }
 
         #endregion Methods
