@@ -1862,22 +1862,22 @@ namespace Sydavan.Compat.WSAF
                     accessor = CustomDataAccessor.CreateDataAccessor(_ns, _cacheName, region, key);
                 }
 
-                DeleteResult ret2;
+                DeleteResult deleteResult;
 
                 if (version != null)
                 {
                     // Version option
-                    ret2 = accessor.Delete(DeleteOptions.DeleteObject |
+                    deleteResult = accessor.Delete(DeleteOptions.DeleteObject |
                                                           DeleteOptions.ReadCompareVersionRequired,
                                                           version.InternalVersion);
                 }
                 else
                 {
-                    ret2 = accessor.Delete(DeleteOptions.DeleteObject);
+                    deleteResult = accessor.Delete(DeleteOptions.DeleteObject);
                 }
 
-                if (ret2 == Sydavan.Client.DeleteResult.Success ||
-                    ret2 == Sydavan.Client.DeleteResult.ObjectDeleted)
+                if (deleteResult == Sydavan.Client.DeleteResult.Success ||
+                    deleteResult == Sydavan.Client.DeleteResult.ObjectDeleted)
                 {
                     ret = true;
                 }

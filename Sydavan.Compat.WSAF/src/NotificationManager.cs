@@ -615,7 +615,7 @@ namespace Sydavan.Compat.WSAF
 
                         StateServerKey skey = new StateServerKey(ev_notification.key, true);
                         key = skey.GetKeyString();
-                        verno = (int)ev_notification.verno;
+                        verno = ev_notification.verno;
 
                         if (dcOp == DataCacheOperations.CreateRegion || dcOp == DataCacheOperations.ClearRegion 
                             || dcOp == DataCacheOperations.RemoveRegion)
@@ -631,7 +631,7 @@ namespace Sydavan.Compat.WSAF
                         }
 
                         NotificationManager.EventDescriptor sydavanEvent =
-                            new NotificationManager.EventDescriptor((long)ev_notification.reg_id, dcOp, key, verno, userRegionName);
+                            new NotificationManager.EventDescriptor(ev_notification.reg_id, dcOp, key, verno, userRegionName);
 
                         Logger.LogInfo(String.Format("[TID: {0}] Notify call: cacheName={1}, region={2}, notifType={3}, key={4}, lastUpdatedId={5}",
                             Thread.CurrentThread.ManagedThreadId, regionCachedName, userRegionName, dcOp, key, replyId));
@@ -640,7 +640,7 @@ namespace Sydavan.Compat.WSAF
                         if (this._staleDataFlag)
                         {
                             EventRegistrationItem ev;
-                            NotificationManager.EventRegistrationMap.TryGetValue((long)ev_notification.reg_id, out ev);
+                            NotificationManager.EventRegistrationMap.TryGetValue(ev_notification.reg_id, out ev);
                             if (ev != null)
                             {
                                 regionCachedName = ev.CacheName;
@@ -816,7 +816,7 @@ namespace Sydavan.Compat.WSAF
             {
                 // if we receive back just a header, that means
                 // no events were found.
-                if (result.Bytes.Length == (int)(Structures.sizeof_SOSSLIB_EV_HDR))
+                if (result.Bytes.Length == Structures.sizeof_SOSSLIB_EV_HDR)
                 {
                     Structures.SOSSLIB_EV_HDR sydavanEvHdr = new Structures.SOSSLIB_EV_HDR();
                     Structures.read_HSV_KVLIST_HDR(new MemoryStream(result.Bytes), sydavanEvHdr);
@@ -839,8 +839,7 @@ namespace Sydavan.Compat.WSAF
 
             if (response != null)
             {
-                int reply2 = response.ProcessResponse();
-                partitionSubscription.LastReplyId = reply2;
+                partitionSubscription.LastReplyId = response.ProcessResponse();
             }
         }
 
@@ -906,7 +905,7 @@ namespace Sydavan.Compat.WSAF
                             {
                                 // if we receive back just a header, that means
                                 // no events were found.
-                                if (result.Bytes.Length == (int)(Structures.sizeof_SOSSLIB_EV_HDR))
+                                if (result.Bytes.Length == Structures.sizeof_SOSSLIB_EV_HDR)
                                 {
                                     Structures.SOSSLIB_EV_HDR sydavanEvHdr = new Structures.SOSSLIB_EV_HDR();
                                     Structures.read_HSV_KVLIST_HDR(new MemoryStream(result.Bytes), sydavanEvHdr);

@@ -28,7 +28,7 @@ namespace Sydavan.Compat.WSAF
 
         internal static Boolean SYDAVAN_OBJ_VER_LT(UInt32 ver1, UInt32 ver2)
         {
-            return SYS_SEQNO_LT((UInt32)ver1, (UInt32)ver2, (UInt32)(0xffffffff), (UInt32)(0x7fffffff));
+            return SYS_SEQNO_LT(ver1, ver2, 0xffffffff, 0x7fffffff);
         }
 
         internal static String GetNestedExceptionList(Exception exception)
