@@ -2845,7 +2845,7 @@ namespace Sydavan.Compat.WSAF
 
                         // Kickstart polling notification at first set if
                         // polling was not postponed
-                        if (!_postponePolling && !_nm.IsPoolingActive)
+                        if (!_postponePolling && !_nm.IsPollingActive)
                         {
                             _nm.StartPolling(_pollingNotificationInterval);
                         }

@@ -87,7 +87,7 @@ namespace Sydavan.Compat.WSAF
             public FailureNotificationHandler(DataCacheFailureNotificationCallback callback, DataCacheNotificationDescriptor nd)
             {
                 this.FailureCallback = callback;
-                this.NotifDescriptior = nd;
+                this.NotificationDescriptor = nd;
             }
 
             /// <summary>
@@ -98,7 +98,7 @@ namespace Sydavan.Compat.WSAF
             /// <summary>
             /// Gets/sets the notification descriptor.
             /// </summary>
-            public DataCacheNotificationDescriptor NotifDescriptior { get; set; }
+            public DataCacheNotificationDescriptor NotificationDescriptor { get; set; }
         }
 
         /// <summary>
@@ -379,7 +379,7 @@ namespace Sydavan.Compat.WSAF
                                             NotificationManager._failureCallbackRegistrationMap.TryGetValue(item.NameCache, out fnh);
                                             if (fnh != null)
                                             {
-                                                fnh.FailureCallback(item.NameCache, fnh.NotifDescriptior);
+                                                fnh.FailureCallback(item.NameCache, fnh.NotificationDescriptor);
                                             }
                                         }
                                     }
@@ -782,7 +782,7 @@ namespace Sydavan.Compat.WSAF
             };
 
             NotificationManager._pollerTimer.Start();
-            this.IsPoolingActive = true;
+            this.IsPollingActive = true;
         }
 
         /// <summary>
@@ -1022,7 +1022,7 @@ namespace Sydavan.Compat.WSAF
                 // shutting down poller
                 NotificationManager._pollerTimer.Stop();
                 NotificationManager._pollerTimer.Close();
-                this.IsPoolingActive = false;
+                this.IsPollingActive = false;
             }
         }
 
@@ -1053,7 +1053,7 @@ namespace Sydavan.Compat.WSAF
         /// Gets/sets the polling interval.
         /// </summary>
         public int PollInterval { get; set; }
-        public bool IsPoolingActive { get; private set; }
+        public bool IsPollingActive { get; private set; }
 
         public void Dispose()
         {
