@@ -972,14 +972,14 @@ namespace Sydavan.Compat.WSAF
             try
             {
                 // adding event tracking...
-                MemoryStream sosslbEvBuffer = new MemoryStream(
+                MemoryStream sosslibEvBuffer = new MemoryStream(
                                     Structures.sizeof_SOSSLIB_EV_NOTIF
                                     + Structures.sizeof_SOSSLIB_EV_HDR);
-                Structures.write_SOSSLIB_EV_HDR(sosslbEvBuffer, 1, 0);
+                Structures.write_SOSSLIB_EV_HDR(sosslibEvBuffer, 1, 0);
                 StateServerKey defKey = CustomDataAccessor.CreateSYDAVANObjectKey(appId, "wsaf");
                 byte[] bufExtKey = new byte[Structures.sizeof_SYDAVAN_OBJKEY];
                 defKey.CopyTo(bufExtKey);
-                Structures.write_SOSSLIB_EV_NOTIF(sosslbEvBuffer, Structures.SOSSLIB_NOT_SCOPE_NC, Structures.SOSSLIB_NOT_TYPE_CRE, 0, 0, 0, 0, bufExtKey);
+                Structures.write_SOSSLIB_EV_NOTIF(sosslibEvBuffer, Structures.SOSSLIB_NOT_SCOPE_NC, Structures.SOSSLIB_NOT_TYPE_CRE, 0, 0, 0, 0, bufExtKey);
                 for (int i = 0; i < Constants.NumberOfPartitions; i++)
                 {
                     CMapKVAccessor notifReqClt = new CMapKVAccessor(CustomDataAccessor.CreateNotificationRequestKey((short)i, appId));
@@ -991,7 +991,7 @@ namespace Sydavan.Compat.WSAF
                     int replyId = 0;
 
                     var resp = notifReqClt.GetEventNotifications(
-                            sosslbEvBuffer.GetBuffer(), (int)sosslbEvBuffer.Length,
+                            sosslibEvBuffer.GetBuffer(), (int)sosslibEvBuffer.Length,
                             cmdFlags, ref replyId);
                     if (resp.Status != StateServerResult.KeyNotFound
                         && resp.Status != StateServerResult.Ok
