@@ -52,7 +52,7 @@ namespace Sydavan.Web
                 // The counter is writable (readOnly false) and has an empty instance name, so it
                 // belongs to a single-instance category.
                 _outputCacheHitCounter = new PerformanceCounter(
-                    "AldaTor Output Cache Provider", PERF_COUNTER_OC_HITS_NAME, String.Empty, false);
+                    SydavanOutputCacheProvider.PERF_CATEGORY_NAME, PERF_COUNTER_OC_HITS_NAME, String.Empty, false);
             }
             catch (Exception ex)
             {
@@ -64,7 +64,7 @@ namespace Sydavan.Web
             try
             {
                 _outputCacheMissCounter = new PerformanceCounter(
-                    "AldaTor Output Cache Provider", PERF_COUNTER_OC_MISS_NAME, String.Empty, false);
+                    SydavanOutputCacheProvider.PERF_CATEGORY_NAME, PERF_COUNTER_OC_MISS_NAME, String.Empty, false);
             }
             catch (Exception ex)
             {
@@ -76,7 +76,7 @@ namespace Sydavan.Web
             try
             {
                 _outputCacheAddCounter = new PerformanceCounter(
-                    "AldaTor Output Cache Provider", PERF_COUNTER_OC_ADD_NAME, String.Empty, false);
+                    SydavanOutputCacheProvider.PERF_CATEGORY_NAME, PERF_COUNTER_OC_ADD_NAME, String.Empty, false);
             }
             catch (Exception ex)
             {
