@@ -437,8 +437,8 @@ namespace Sydavan.Compat.WSAF
             version = null;
             DataCacheLockHandle lh;
 
-            bool ignored = false;
-            return GetImpl(key, ignored, null, out version, out lh);
+            bool lockOnRead = false;
+            return GetImpl(key, lockOnRead, null, out version, out lh);
         }
 
         /// <summary>
@@ -489,8 +489,8 @@ namespace Sydavan.Compat.WSAF
             version = null;
             DataCacheLockHandle lh;
 
-            bool ignored = false;
-            return GetImpl(key, ignored, region, out version, out lh);
+            bool lockOnRead = false;
+            return GetImpl(key, lockOnRead, region, out version, out lh);
         }
 
 
@@ -616,13 +616,13 @@ namespace Sydavan.Compat.WSAF
             if (key == null)
                 throw new ArgumentNullException("key");
 
-            DataCacheItemVersion ignored;
+            DataCacheItemVersion version;
             DataCacheLockHandle lh;
             bool lockOnRead = false;
             TimeSpan timeSpan = TimeSpan.Zero;
 
             object retObj = GetImpl(key, lockOnRead, null,
-                                                out ignored, out lh);
+                                                out version, out lh);
             ExtendedObjectMetadata mData = GetMetadataImpl(key, null);
             if (mData != null)
             {
@@ -632,7 +632,7 @@ namespace Sydavan.Compat.WSAF
             // Return it 
             return new DataCacheItem(key,
                                     retObj,
-                                    ignored != null ? ignored.InternalVersion : 0,
+                                    version != null ? version.InternalVersion : 0,
                                     _cacheName,
                                     timeSpan);
         }
