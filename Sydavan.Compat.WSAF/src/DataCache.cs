@@ -323,13 +323,13 @@ namespace Sydavan.Compat.WSAF
             // Create the PUT options
             par.PutOptions = PutOptions.ObjReplaceIfNotExist;
             if ((timeout != TimeSpan.Zero) &&
-                (timeout.Days > 48))
+                (timeout.Days > Utils.MAX_SYDAVAN_TIMEOUT_VALUE_IN_DAYS))
             {
                 throw new ArgumentException(string.Format(
                     "Timeout parameter's value must " +
                     "be either 0 or more than 0 but " +
                     "less than {0} days.",
-                    48
+                    Utils.MAX_SYDAVAN_TIMEOUT_VALUE_IN_DAYS
                     ));
             }
 
@@ -437,8 +437,8 @@ namespace Sydavan.Compat.WSAF
             version = null;
             DataCacheLockHandle lh;
 
-            bool ignored = false;
-            return GetImpl(key, ignored, null, out version, out lh);
+            bool lockOnRead = false;
+            return GetImpl(key, lockOnRead, null, out version, out lh);
         }
 
         /// <summary>
@@ -489,8 +489,8 @@ namespace Sydavan.Compat.WSAF
             version = null;
             DataCacheLockHandle lh;
 
-            bool ignored = false;
-            return GetImpl(key, ignored, region, out version, out lh);
+            bool lockOnRead = false;
+            return GetImpl(key, lockOnRead, region, out version, out lh);
         }
 
 
@@ -616,13 +616,13 @@ namespace Sydavan.Compat.WSAF
             if (key == null)
                 throw new ArgumentNullException("key");
 
-            DataCacheItemVersion ignored;
+            DataCacheItemVersion version;
             DataCacheLockHandle lh;
             bool lockOnRead = false;
             TimeSpan timeSpan = TimeSpan.Zero;
 
             object retObj = GetImpl(key, lockOnRead, null,
-                                                out ignored, out lh);
+                                                out version, out lh);
             ExtendedObjectMetadata mData = GetMetadataImpl(key, null);
             if (mData != null)
             {
@@ -632,7 +632,7 @@ namespace Sydavan.Compat.WSAF
             // Return it 
             return new DataCacheItem(key,
                                     retObj,
-                                    ignored != null ? ignored.InternalVersion : 0,
+                                    version != null ? version.InternalVersion : 0,
                                     _cacheName,
                                     timeSpan);
         }
@@ -1232,13 +1232,13 @@ namespace Sydavan.Compat.WSAF
             DataCacheItemVersion ver = null;
 
             if ((timeout != TimeSpan.Zero) &&
-                (timeout.Days > 48))
+                (timeout.Days > Utils.MAX_SYDAVAN_TIMEOUT_VALUE_IN_DAYS))
             {
                 throw new ArgumentException(string.Format(
                     "Timeout parameter's value must " +
                     "be either 0 or more than 0 but " +
                     "less than {0} days.",
-                    48
+                    Utils.MAX_SYDAVAN_TIMEOUT_VALUE_IN_DAYS
                     ));
             }
 
@@ -1633,13 +1633,13 @@ namespace Sydavan.Compat.WSAF
             par.PutOptions |= PutOptions.ReleaseObjectLock;
 
             if ((timeout != TimeSpan.Zero) &&
-                (timeout.Days > 48))
+                (timeout.Days > Utils.MAX_SYDAVAN_TIMEOUT_VALUE_IN_DAYS))
             {
                 throw new ArgumentException(string.Format(
                     "Timeout parameter's value must " +
                     "be either 0 or more than 0 but " +
                     "less than {0} days.",
-                    48
+                    Utils.MAX_SYDAVAN_TIMEOUT_VALUE_IN_DAYS
                     ));
             }
 
@@ -1862,22 +1862,22 @@ namespace Sydavan.Compat.WSAF
                     accessor = CustomDataAccessor.CreateDataAccessor(_ns, _cacheName, region, key);
                 }
 
-                DeleteResult ret2;
+                DeleteResult deleteResult;
 
                 if (version != null)
                 {
                     // Version option
-                    ret2 = accessor.Delete(DeleteOptions.DeleteObject |
+                    deleteResult = accessor.Delete(DeleteOptions.DeleteObject |
                                                           DeleteOptions.ReadCompareVersionRequired,
                                                           version.InternalVersion);
                 }
                 else
                 {
-                    ret2 = accessor.Delete(DeleteOptions.DeleteObject);
+                    deleteResult = accessor.Delete(DeleteOptions.DeleteObject);
                 }
 
-                if (ret2 == Sydavan.Client.DeleteResult.Success ||
-                    ret2 == Sydavan.Client.DeleteResult.ObjectDeleted)
+                if (deleteResult == Sydavan.Client.DeleteResult.Success ||
+                    deleteResult == Sydavan.Client.DeleteResult.ObjectDeleted)
                 {
                     ret = true;
                 }
@@ -2519,7 +2519,7 @@ namespace Sydavan.Compat.WSAF
                 throw new NotSupportedException("Notifications are disabled for this DataCache instance. Set the DataCache.NotificationsEnabled property to true before calling this method.");
 
             DataCacheNotificationDescriptor notificationDescriptor =
-                new DataCacheNotificationDescriptor(_cacheName, -100L);
+                new DataCacheNotificationDescriptor(_cacheName, Utils.FAILURE_CALLBACK_REGID);
             _nm.RegisterFailureCallback(_cacheName, failureCallback, notificationDescriptor);
             return notificationDescriptor;
         }
@@ -2845,7 +2845,7 @@ namespace Sydavan.Compat.WSAF
 
                         // Kickstart polling notification at first set if
                         // polling was not postponed
-                        if (!_postponePolling && !_nm.IsPoolingActive)
+                        if (!_postponePolling && !_nm.IsPollingActive)
                         {
                             _nm.StartPolling(_pollingNotificationInterval);
                         }

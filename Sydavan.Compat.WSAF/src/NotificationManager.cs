@@ -87,7 +87,7 @@ namespace Sydavan.Compat.WSAF
             public FailureNotificationHandler(DataCacheFailureNotificationCallback callback, DataCacheNotificationDescriptor nd)
             {
                 this.FailureCallback = callback;
-                this.NotifDescriptior = nd;
+                this.NotificationDescriptor = nd;
             }
 
             /// <summary>
@@ -98,7 +98,7 @@ namespace Sydavan.Compat.WSAF
             /// <summary>
             /// Gets/sets the notification descriptor.
             /// </summary>
-            public DataCacheNotificationDescriptor NotifDescriptior { get; set; }
+            public DataCacheNotificationDescriptor NotificationDescriptor { get; set; }
         }
 
         /// <summary>
@@ -228,7 +228,7 @@ namespace Sydavan.Compat.WSAF
                 this.StaleDataNotification = true;
                 this.NameCache = cacheName;
                 this.EventType = DataCacheOperations.RemoveItem;
-                this.RegistrationId = -100;
+                this.RegistrationId = Utils.FAILURE_CALLBACK_REGID;
                 this.Key = null;
                 this.ObjectVersion = null;
                 this.UserRegionName = null;
@@ -379,7 +379,7 @@ namespace Sydavan.Compat.WSAF
                                             NotificationManager._failureCallbackRegistrationMap.TryGetValue(item.NameCache, out fnh);
                                             if (fnh != null)
                                             {
-                                                fnh.FailureCallback(item.NameCache, fnh.NotifDescriptior);
+                                                fnh.FailureCallback(item.NameCache, fnh.NotificationDescriptor);
                                             }
                                         }
                                     }
@@ -615,7 +615,7 @@ namespace Sydavan.Compat.WSAF
 
                         StateServerKey skey = new StateServerKey(ev_notification.key, true);
                         key = skey.GetKeyString();
-                        verno = (int)ev_notification.verno;
+                        verno = ev_notification.verno;
 
                         if (dcOp == DataCacheOperations.CreateRegion || dcOp == DataCacheOperations.ClearRegion 
                             || dcOp == DataCacheOperations.RemoveRegion)
@@ -631,7 +631,7 @@ namespace Sydavan.Compat.WSAF
                         }
 
                         NotificationManager.EventDescriptor sydavanEvent =
-                            new NotificationManager.EventDescriptor((long)ev_notification.reg_id, dcOp, key, verno, userRegionName);
+                            new NotificationManager.EventDescriptor(ev_notification.reg_id, dcOp, key, verno, userRegionName);
 
                         Logger.LogInfo(String.Format("[TID: {0}] Notify call: cacheName={1}, region={2}, notifType={3}, key={4}, lastUpdatedId={5}",
                             Thread.CurrentThread.ManagedThreadId, regionCachedName, userRegionName, dcOp, key, replyId));
@@ -640,7 +640,7 @@ namespace Sydavan.Compat.WSAF
                         if (this._staleDataFlag)
                         {
                             EventRegistrationItem ev;
-                            NotificationManager.EventRegistrationMap.TryGetValue((long)ev_notification.reg_id, out ev);
+                            NotificationManager.EventRegistrationMap.TryGetValue(ev_notification.reg_id, out ev);
                             if (ev != null)
                             {
                                 regionCachedName = ev.CacheName;
@@ -782,7 +782,7 @@ namespace Sydavan.Compat.WSAF
             };
 
             NotificationManager._pollerTimer.Start();
-            this.IsPoolingActive = true;
+            this.IsPollingActive = true;
         }
 
         /// <summary>
@@ -803,7 +803,7 @@ namespace Sydavan.Compat.WSAF
             CMapKVAccessor cnclt = new CMapKVAccessor(requestObject.NotificationRequestKey);
             int cmdFlags = 0;
             //// return BSON as a result payload.			
-            cmdFlags = cmdFlags | 512;
+            cmdFlags = cmdFlags | Structures.SOSSLIB_READ_EV_NOTIF;
 
             int reply = 0;
             //// process request synchronously
@@ -816,7 +816,7 @@ namespace Sydavan.Compat.WSAF
             {
                 // if we receive back just a header, that means
                 // no events were found.
-                if (result.Bytes.Length == (int)(Structures.sizeof_SOSSLIB_EV_HDR))
+                if (result.Bytes.Length == Structures.sizeof_SOSSLIB_EV_HDR)
                 {
                     Structures.SOSSLIB_EV_HDR sydavanEvHdr = new Structures.SOSSLIB_EV_HDR();
                     Structures.read_HSV_KVLIST_HDR(new MemoryStream(result.Bytes), sydavanEvHdr);
@@ -839,8 +839,7 @@ namespace Sydavan.Compat.WSAF
 
             if (response != null)
             {
-                int reply2 = response.ProcessResponse();
-                partitionSubscription.LastReplyId = reply2;
+                partitionSubscription.LastReplyId = response.ProcessResponse();
             }
         }
 
@@ -896,7 +895,7 @@ namespace Sydavan.Compat.WSAF
                             CMapKVAccessor cnclt = new CMapKVAccessor(requestObject.NotificationRequestKey);
                             int cmdFlags = 0;
                             //// return BSON as a result payload.			
-                            cmdFlags = cmdFlags | 512;
+                            cmdFlags = cmdFlags | Structures.SOSSLIB_READ_EV_NOTIF;
 
                             ReadResult result = cnclt.GetEventNotifications(
                                     requestObject.GetBuffer(),
@@ -906,7 +905,7 @@ namespace Sydavan.Compat.WSAF
                             {
                                 // if we receive back just a header, that means
                                 // no events were found.
-                                if (result.Bytes.Length == (int)(Structures.sizeof_SOSSLIB_EV_HDR))
+                                if (result.Bytes.Length == Structures.sizeof_SOSSLIB_EV_HDR)
                                 {
                                     Structures.SOSSLIB_EV_HDR sydavanEvHdr = new Structures.SOSSLIB_EV_HDR();
                                     Structures.read_HSV_KVLIST_HDR(new MemoryStream(result.Bytes), sydavanEvHdr);
@@ -936,13 +935,13 @@ namespace Sydavan.Compat.WSAF
                         {
                             int lastReplyId = response.ProcessResponse();
                             partitionSubscription.LastReplyId = lastReplyId;
-                            if ((resFlags & 8) > 0)
+                            if ((resFlags & Structures.SOSSLIB_EVENT_LIST_INCOMPLETE) > 0)
                             {
                                 requestObject.UpdateLastReplyId(lastReplyId);
                             }
                         }
                     }
-                    while (i++ < 10 && (resFlags & 8) > 0);
+                    while (i++ < Structures.NOTIF_MAX_RETRIES_AFTER_LIST_INCOMPLETE_FLAG && (resFlags & Structures.SOSSLIB_EVENT_LIST_INCOMPLETE) > 0);
                 }
                 catch (AggregateException ae)
                 {
@@ -952,12 +951,12 @@ namespace Sydavan.Compat.WSAF
                         aep = aep.InnerException;
                     }
                     throw DataCache.NewException(17016,
-                            String.Format("Unexpected exception occurred. {0}", "Look at the embedded exceptions for important details."), aep);
+                            String.Format("Unexpected exception occurred. {0}", Utils.HelpStrForAggrEx), aep);
                 }
                 catch (Exception e)
                 {
                     throw DataCache.NewException(17016,
-                            String.Format("Unexpected exception occurred. {0}", "Look at the embedded exceptions for important details."), e);
+                            String.Format("Unexpected exception occurred. {0}", Utils.HelpStrForAggrEx), e);
                 }
             }
         }
@@ -973,14 +972,14 @@ namespace Sydavan.Compat.WSAF
             try
             {
                 // adding event tracking...
-                MemoryStream sosslbEvBuffer = new MemoryStream(
+                MemoryStream sosslibEvBuffer = new MemoryStream(
                                     Structures.sizeof_SOSSLIB_EV_NOTIF
                                     + Structures.sizeof_SOSSLIB_EV_HDR);
-                Structures.write_SOSSLIB_EV_HDR(sosslbEvBuffer, 1, 0);
+                Structures.write_SOSSLIB_EV_HDR(sosslibEvBuffer, 1, 0);
                 StateServerKey defKey = CustomDataAccessor.CreateSYDAVANObjectKey(appId, "wsaf");
                 byte[] bufExtKey = new byte[Structures.sizeof_SYDAVAN_OBJKEY];
                 defKey.CopyTo(bufExtKey);
-                Structures.write_SOSSLIB_EV_NOTIF(sosslbEvBuffer, 1, 1, 0, 0, 0, 0, bufExtKey);
+                Structures.write_SOSSLIB_EV_NOTIF(sosslibEvBuffer, Structures.SOSSLIB_NOT_SCOPE_NC, Structures.SOSSLIB_NOT_TYPE_CRE, 0, 0, 0, 0, bufExtKey);
                 for (int i = 0; i < Constants.NumberOfPartitions; i++)
                 {
                     CMapKVAccessor notifReqClt = new CMapKVAccessor(CustomDataAccessor.CreateNotificationRequestKey((short)i, appId));
@@ -988,11 +987,11 @@ namespace Sydavan.Compat.WSAF
                     // sending desired notificaitons mapping info
                     int cmdFlags = 0;
                     //// return BSON as a result payload.			
-                    cmdFlags = cmdFlags | 512;
+                    cmdFlags = cmdFlags | Structures.SOSSLIB_READ_EV_NOTIF;
                     int replyId = 0;
 
                     var resp = notifReqClt.GetEventNotifications(
-                            sosslbEvBuffer.GetBuffer(), (int)sosslbEvBuffer.Length,
+                            sosslibEvBuffer.GetBuffer(), (int)sosslibEvBuffer.Length,
                             cmdFlags, ref replyId);
                     if (resp.Status != StateServerResult.KeyNotFound
                         && resp.Status != StateServerResult.Ok
@@ -1023,7 +1022,7 @@ namespace Sydavan.Compat.WSAF
                 // shutting down poller
                 NotificationManager._pollerTimer.Stop();
                 NotificationManager._pollerTimer.Close();
-                this.IsPoolingActive = false;
+                this.IsPollingActive = false;
             }
         }
 
@@ -1054,7 +1053,7 @@ namespace Sydavan.Compat.WSAF
         /// Gets/sets the polling interval.
         /// </summary>
         public int PollInterval { get; set; }
-        public bool IsPoolingActive { get; private set; }
+        public bool IsPollingActive { get; private set; }
 
         public void Dispose()
         {
@@ -1152,7 +1151,7 @@ namespace Sydavan.Compat.WSAF
             this._dataCacheSubscriptionMap.TryGetValue(cacheName, out ar);
             if (ar == null)
             {
-                ar = new NotificationQueue<EventDescriptor>(1000, this._cancelTokenSource.Token);
+                ar = new NotificationQueue<EventDescriptor>(Structures.NC_EVENT_QUEUE_CAPACITY, this._cancelTokenSource.Token);
                 if (this._dataCacheSubscriptionMap.TryAdd(cacheName, ar))
                 {
                     ar.ActivateQueue();
@@ -1171,7 +1170,7 @@ namespace Sydavan.Compat.WSAF
         public bool RemoveRegistration(string cacheName, long regId)
         {
             bool retVal = false;
-            if (regId == -100)
+            if (regId == Utils.FAILURE_CALLBACK_REGID)
             {
                 FailureNotificationHandler fnHandler = null;
                 NotificationManager._failureCallbackRegistrationMap.TryRemove(cacheName, out fnHandler);
