@@ -36,8 +36,7 @@ namespace Aldator.Modules.DigitalTwin.Common
             // used.
             if (methodParts.Length < 3)
             {
-                const string logMssg = "The serialized timer runtime details format is not recognized.";
-                throw new JsonException(logMssg);
+                throw new JsonException("The serialized timer runtime details format is not recognized.");
             }
 
             // Validate twin type matches
@@ -45,8 +44,7 @@ namespace Aldator.Modules.DigitalTwin.Common
             Type expectedTwinType = typeof(TDigitalTwin);
             if (serializedTwinType == null || serializedTwinType != expectedTwinType)
             {
-                var logMssg = $"The serialized digital twin type '{methodParts[2]}' does not match the expected type '{expectedTwinType.AssemblyQualifiedName}'.";
-                throw new JsonException(logMssg);
+                throw new JsonException($"The serialized digital twin type '{methodParts[2]}' does not match the expected type '{expectedTwinType.AssemblyQualifiedName}'.");
             }
 
             TimerAsyncHandler<TDigitalTwin>? eventHandlerDelegate = null;
@@ -99,8 +97,7 @@ namespace Aldator.Modules.DigitalTwin.Common
                     var eventHandlerInstance = Activator.CreateInstance(timerEventHandlerType);
                     if (eventHandlerInstance == null)
                     {
-                        const string logMssg = "The twin deserialization failed because an instance of the timer handler could not be created.";
-                        throw new JsonException(logMssg);
+                        throw new JsonException("The twin deserialization failed because an instance of the timer handler could not be created.");
                     }
 
                     // This overload binds an instance method by name on the new object, and it
@@ -114,8 +111,7 @@ namespace Aldator.Modules.DigitalTwin.Common
                     // Failed to resolve the event handler delegate.
                     // Indicate this via throwing JsonException
                     
-                    const string logMssg = "The twin deserialization failed since one of the user timer's event handler type was not detected.";
-                    throw new JsonException(logMssg);
+                    throw new JsonException("The twin deserialization failed since one of the user timer's event handler type was not detected.");
                 }
             }
 
