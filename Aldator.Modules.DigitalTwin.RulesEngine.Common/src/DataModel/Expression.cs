@@ -339,44 +339,44 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
                 // Then, see if they are Real numbers
                 if (resLeft.Type == ResolutionType.Number)
                 {
-                    double rightReal = resLeft.NumberResolution;
-                    double leftReal = resRight.NumberResolution;
+                    double leftReal = resLeft.NumberResolution;
+                    double rightReal = resRight.NumberResolution;
 
                     switch (comparisonOperator)
                     {
                         case (DslComparisonOperator.Equals):
                         {
-                            resolution.BoolResolution = (rightReal == leftReal);
+                            resolution.BoolResolution = (leftReal == rightReal);
                             break;
                         }
 
                         case (DslComparisonOperator.NotEquals):
                         {
-                            resolution.BoolResolution = (rightReal != leftReal);
+                            resolution.BoolResolution = (leftReal != rightReal);
                             break;
                         }
 
                         case (DslComparisonOperator.GreaterThan):
                         {
-                            resolution.BoolResolution = (rightReal > leftReal);
+                            resolution.BoolResolution = (leftReal > rightReal);
                             break;
                         }
 
                         case (DslComparisonOperator.LowerThan):
                         {
-                            resolution.BoolResolution = (rightReal < leftReal);
+                            resolution.BoolResolution = (leftReal < rightReal);
                             break;
                         }
 
                         case (DslComparisonOperator.GreaterOrEqualTo):
                         {
-                            resolution.BoolResolution = (rightReal >= leftReal);
+                            resolution.BoolResolution = (leftReal >= rightReal);
                             break;
                         }
 
                         case (DslComparisonOperator.LowerOrEqualTo):
                         {
-                            resolution.BoolResolution = (rightReal <= leftReal);
+                            resolution.BoolResolution = (leftReal <= rightReal);
                             break;
                         }
 
@@ -395,45 +395,45 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
                 else if (resLeft.Type == ResolutionType.String)
                 {
                     // We're dealing with strings here
-                    String rightString = resLeft.StringResolution;
-                    String leftString = resRight.StringResolution;
+                    String leftString = resLeft.StringResolution;
+                    String rightString = resRight.StringResolution;
 
                     resolution.ResolutionCompletedSuccessfully = true;
                     switch (comparisonOperator)
                     {
                         case (DslComparisonOperator.Equals):
                         {
-                            resolution.BoolResolution = (String.Compare(rightString, leftString) == 0);
+                            resolution.BoolResolution = (String.Compare(leftString, rightString) == 0);
                             break;
                         }
 
                         case (DslComparisonOperator.NotEquals):
                         {
-                            resolution.BoolResolution = (String.Compare(rightString, leftString) != 0);
+                            resolution.BoolResolution = (String.Compare(leftString, rightString) != 0);
                             break;
                         }
 
                         case (DslComparisonOperator.GreaterThan):
                         {
-                            resolution.BoolResolution = (String.Compare(rightString, leftString) > 0);
+                            resolution.BoolResolution = (String.Compare(leftString, rightString) > 0);
                             break;
                         }
 
                         case (DslComparisonOperator.LowerThan):
                         {
-                            resolution.BoolResolution = (String.Compare(rightString, leftString) < 0);
+                            resolution.BoolResolution = (String.Compare(leftString, rightString) < 0);
                             break;
                         }
 
                         case (DslComparisonOperator.GreaterOrEqualTo):
                         {
-                            resolution.BoolResolution = (String.Compare(rightString, leftString) >= 0);
+                            resolution.BoolResolution = (String.Compare(leftString, rightString) >= 0);
                             break;
                         }
 
                         case (DslComparisonOperator.LowerOrEqualTo):
                         {
-                            resolution.BoolResolution = (String.Compare(rightString, leftString) <= 0);
+                            resolution.BoolResolution = (String.Compare(leftString, rightString) <= 0);
                             break;
                         }
 
@@ -449,21 +449,21 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
                 else if (resRight.Type == ResolutionType.Boolean)
                 {
                     // We're dealing with booleans here
-                    bool rightBool = resLeft.BoolResolution;
-                    bool leftBool = resRight.BoolResolution;
+                    bool leftBool = resLeft.BoolResolution;
+                    bool rightBool = resRight.BoolResolution;
 
                     resolution.ResolutionCompletedSuccessfully = true;
                     switch (comparisonOperator)
                     {
                         case (DslComparisonOperator.Equals):
                         {
-                            resolution.BoolResolution = (rightBool == leftBool);
+                            resolution.BoolResolution = (leftBool == rightBool);
                             break;
                         }
 
                         case (DslComparisonOperator.NotEquals):
                         {
-                            resolution.BoolResolution = (rightBool != leftBool);
+                            resolution.BoolResolution = (leftBool != rightBool);
                             break;
                         }
 
@@ -480,16 +480,16 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
                 {
                     // We're dealing with date/times here
 
-                    DateTimeOffset rightDatetime;
-                    if (!DateTimeOffset.TryParse(resLeft.DateTimeResolution, out rightDatetime))
+                    DateTimeOffset leftDatetime;
+                    if (!DateTimeOffset.TryParse(resLeft.DateTimeResolution, out leftDatetime))
                     {
                         throw new Exception("Could not parse the left date/time for comparison");
                     }
 
-                    DateTimeOffset leftDatetime;
+                    DateTimeOffset rightDatetime;
                     if (!DateTimeOffset.TryParse(
                         resRight.Type == ResolutionType.DateTimeString ? 
-                        resRight.DateTimeResolution : resRight.StringResolution, out leftDatetime))
+                        resRight.DateTimeResolution : resRight.StringResolution, out rightDatetime))
                     {
                         throw new Exception("Could not parse the right-side date/time for comparison");
                     }
@@ -499,37 +499,37 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
                     {
                         case (DslComparisonOperator.Equals):
                         {
-                            resolution.BoolResolution = (rightDatetime == leftDatetime);
+                            resolution.BoolResolution = (leftDatetime == rightDatetime);
                             break;
                         }
 
                         case (DslComparisonOperator.NotEquals):
                         {
-                            resolution.BoolResolution = (rightDatetime != leftDatetime);
+                            resolution.BoolResolution = (leftDatetime != rightDatetime);
                             break;
                         }
 
                         case (DslComparisonOperator.GreaterThan):
                         {
-                            resolution.BoolResolution = (rightDatetime > leftDatetime);
+                            resolution.BoolResolution = (leftDatetime > rightDatetime);
                             break;
                         }
 
                         case (DslComparisonOperator.LowerThan):
                         {
-                            resolution.BoolResolution = (rightDatetime < leftDatetime);
+                            resolution.BoolResolution = (leftDatetime < rightDatetime);
                             break;
                         }
 
                         case (DslComparisonOperator.GreaterOrEqualTo):
                         {
-                            resolution.BoolResolution = (rightDatetime >= leftDatetime);
+                            resolution.BoolResolution = (leftDatetime >= rightDatetime);
                             break;
                         }
 
                         case (DslComparisonOperator.LowerOrEqualTo):
                         {
-                            resolution.BoolResolution = (rightDatetime <= leftDatetime);
+                            resolution.BoolResolution = (leftDatetime <= rightDatetime);
                             break;
                         }
 
@@ -990,18 +990,18 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
             return resolution;
         }
 
-        private Resolution ResolveMessageProperty(DslOperand leftOperand, ResolutionType resolutionType, 
+        private Resolution ResolveMessageProperty(DslOperand operand, ResolutionType resolutionType, 
             ModelPropertyCollection incoming, Resolution resolution)
         {
             resolution.ResolutionCompletedSuccessfully = false;
-            string leftLiteralValue = GetObjectForMessageProperty(leftOperand, incoming);
+            string literalValue = GetObjectForMessageProperty(operand, incoming);
 
 
             switch (resolutionType)
             {
                 case ResolutionType.Boolean:
                 {
-                    if (bool.TryParse(leftLiteralValue, out bool boolRes))
+                    if (bool.TryParse(literalValue, out bool boolRes))
                     {
                         resolution.ResolutionCompletedSuccessfully = true;
                         resolution.Type = ResolutionType.Boolean;
@@ -1016,13 +1016,13 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
                 {
                     resolution.ResolutionCompletedSuccessfully = true;
                     resolution.Type = ResolutionType.String;
-                    resolution.StringResolution = leftLiteralValue;
+                    resolution.StringResolution = literalValue;
                     return resolution;
                 }
 
                 case ResolutionType.Number:
                 {
-                    if (double.TryParse(leftLiteralValue, out double numberRes))
+                    if (double.TryParse(literalValue, out double numberRes))
                     {
                         resolution.ResolutionCompletedSuccessfully = true;
                         resolution.Type = ResolutionType.Number;
@@ -1035,11 +1035,11 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
 
                 case ResolutionType.DateTimeString:
                 {
-                    if (DateTimeOffset.TryParse(leftLiteralValue, out _))
+                    if (DateTimeOffset.TryParse(literalValue, out _))
                     {
                         resolution.ResolutionCompletedSuccessfully = true;
                         resolution.Type = ResolutionType.DateTimeString;
-                        resolution.DateTimeResolution = leftLiteralValue;
+                        resolution.DateTimeResolution = literalValue;
                         return resolution;
                     }
 
@@ -1047,16 +1047,16 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
                 }
             }
 
-            resolution.ErrorMessages.Add($"Operand '{leftOperand.PropertyName}' could not be resolved.");
+            resolution.ErrorMessages.Add($"Operand '{operand.PropertyName}' could not be resolved.");
             return resolution;
         }
 
-        private string GetObjectForMessageProperty(DslOperand leftOperand, ModelPropertyCollection incoming)
+        private string GetObjectForMessageProperty(DslOperand operand, ModelPropertyCollection incoming)
         {
-            string[] parts = leftOperand.PropertyName.Split('.');
+            string[] parts = operand.PropertyName.Split('.');
             if (parts.Length != 2)
             {
-                throw new Exception($"Cannot resolve operand {leftOperand.PropertyName}. The operand is expected to be a message property.");
+                throw new Exception($"Cannot resolve operand {operand.PropertyName}. The operand is expected to be a message property.");
             }
 
             if (string.Compare(parts[0], MessageTypes.Incoming, StringComparison.InvariantCultureIgnoreCase) == 0)
@@ -1066,10 +1066,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
                     return incoming.Properties[parts[1]].Value;
                 }
 
-                throw new Exception($"Could not find property named {leftOperand.PropertyName}.");
+                throw new Exception($"Could not find property named {operand.PropertyName}.");
             }
             
-            throw new Exception($"Property '{leftOperand.PropertyName}' is supposed to be a message property but it's not a supported types (expecting Incoming only).");
+            throw new Exception($"Property '{operand.PropertyName}' is supposed to be a message property but it's not a supported types (expecting Incoming only).");
         }
     }
 }
