@@ -30,9 +30,9 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common
 
         public void SetRulesEngineModelDefinition()
         {
-            var ecap = RulesEngineEnvironmentStatics.HostEnvironment;
-            if (ecap != RulesEngineHostEnvironment.AldatorClientInvocationGrid &&
-                ecap != RulesEngineHostEnvironment.NamedCacheInvocationGrid)
+            var hostEnvironment = RulesEngineEnvironmentStatics.HostEnvironment;
+            if (hostEnvironment != RulesEngineHostEnvironment.AldatorClientInvocationGrid &&
+                hostEnvironment != RulesEngineHostEnvironment.NamedCacheInvocationGrid)
             {
                 return;
             }
@@ -43,12 +43,12 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common
                 var modelDefinitionCacheBuilder =
                     new CacheBuilder<string, RuleBasedModelDefinition>(Constants.RulesEngineModelDefinitionsNamespace, connection);
 
-                var modelDefintionCache =
+                var modelDefinitionCache =
                     modelDefinitionCacheBuilder
                         .SetSerialization(DefaultModuleSerialization.Serialize, DefaultModuleSerialization.Deserialize<RuleBasedModelDefinition>)
                         .Build();
 
-                var modelDefinitionCacheEntry = modelDefintionCache.Read(RulesEngineEnvironmentStatics.ModelName);
+                var modelDefinitionCacheEntry = modelDefinitionCache.Read(RulesEngineEnvironmentStatics.ModelName);
                 if (modelDefinitionCacheEntry.Result == ServerResult.Retrieved)
                 {
                     RulesEngineEnvironmentStatics.RulesEngineModelDefinition = modelDefinitionCacheEntry.Value;
@@ -160,16 +160,16 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common
 
         public List<AnomalyDetails> GetDataCollectionAnomalies()
         {
-            List<AnomalyDetails> changePoints = new List<AnomalyDetails>();
+            List<AnomalyDetails> anomalies = new List<AnomalyDetails>();
             while (!CurrentDataCollectionAnomalies.IsEmpty)
             {
-                AnomalyDetails changePoint;
-                if (CurrentDataCollectionAnomalies.TryTake(out changePoint))
+                AnomalyDetails anomaly;
+                if (CurrentDataCollectionAnomalies.TryTake(out anomaly))
                 {
-                    changePoints.Add(changePoint);
+                    anomalies.Add(anomaly);
                 }
             }
-            return changePoints;
+            return anomalies;
         }
 
         public void ReportAnomaly(AnomalyDetails anomaly)
@@ -209,8 +209,8 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common
         {
             foreach (var definition in DataCollectionAnomalyDetectionDefinitions)
             {
-                var modelName = definition.Key;
-                if (!RulesEngineEnvironmentStatics.DataCollectionAnomalyDetectionModelNames.Contains(modelName))
+                var dataCollectionName = definition.Key;
+                if (!RulesEngineEnvironmentStatics.DataCollectionAnomalyDetectionModelNames.Contains(dataCollectionName))
                 {
                     continue;
                 }
@@ -219,7 +219,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common
                 if (timeInMsec > 0)
                 {
                     // Set a timer for publishing latest anomalies.
-                    dataCollectionAnomalyTimers.Add(new Timer(ReportLatestDataCollectionAnomalies, modelName, timeInMsec, timeInMsec));
+                    dataCollectionAnomalyTimers.Add(new Timer(ReportLatestDataCollectionAnomalies, dataCollectionName, timeInMsec, timeInMsec));
                 }
             }
         }
