@@ -43,8 +43,8 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
             }
 
             // Get context to call service functions
-            var nsContext = parameters[0] as ContextDescriptor;
-            if (nsContext == null)
+            var contextDescriptor = parameters[0] as ContextDescriptor;
+            if (contextDescriptor == null)
             {
                 throw new Exception("Invalid parameters provided to function. Expected a context descriptor.");
             }
@@ -59,7 +59,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
             string message = parameters[2] as string;
 
 
-            var context = nsContext.ProcessingContext;
+            var context = contextDescriptor.ProcessingContext;
             if (context == null)
             {
                 throw new Exception("The processing context is not defined.");
@@ -100,16 +100,16 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
             }
 
             // Get context to call service functions
-            var nsContext = parameters[0] as ContextDescriptor;
-            if (nsContext == null)
+            var contextDescriptor = parameters[0] as ContextDescriptor;
+            if (contextDescriptor == null)
             {
                 throw new Exception("Invalid parameters provided to function. Expected a context descriptor.");
             }
 
             string logSeverity = parameters[1]?.ToString() ?? String.Empty;
-            var instanceProperties = new ModelPropertyCollection { Properties = nsContext.DigitalTwinInstance.InstanceProperties };
-            var incomingProperties = nsContext.IncomingProperties;
-            var dataCollections = nsContext.DigitalTwinInstance.DataCollectionDefinitions;
+            var instanceProperties = new ModelPropertyCollection { Properties = contextDescriptor.DigitalTwinInstance.InstanceProperties };
+            var incomingProperties = contextDescriptor.IncomingProperties;
+            var dataCollections = contextDescriptor.DigitalTwinInstance.DataCollectionDefinitions;
 
             string message = parameters[2] as string;
             string dataCollectionName = parameters[3] as string;
@@ -129,9 +129,9 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
 
             // Get override properties, if any
             ModelPropertyCollection overrideCollection = new ModelPropertyCollection();
-            if (nsContext.DigitalTwinInstance.InstancePropertyOverrides.ContainsKey(dataCollectionName))
+            if (contextDescriptor.DigitalTwinInstance.InstancePropertyOverrides.ContainsKey(dataCollectionName))
             {
-                overrideCollection = new ModelPropertyCollection { Properties = nsContext.DigitalTwinInstance.InstancePropertyOverrides[dataCollectionName] };
+                overrideCollection = new ModelPropertyCollection { Properties = contextDescriptor.DigitalTwinInstance.InstancePropertyOverrides[dataCollectionName] };
             }
 
             // Go property by property to build the final resulting collection
@@ -143,7 +143,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
                 extendedMessage += "\n - " + propertyName + " : " + propertyValue.Value;
             }
 
-            var context = nsContext.ProcessingContext;
+            var context = contextDescriptor.ProcessingContext;
             if (context == null)
             {
                 throw new Exception("The processing context is not defined.");
@@ -175,16 +175,16 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
             }
 
             // Get context to call service functions
-            var nsContext = parameters[0] as ContextDescriptor;
+            var contextDescriptor = parameters[0] as ContextDescriptor;
 
-            if (nsContext == null)
+            if (contextDescriptor == null)
             {
                 throw new Exception("Invalid parameters provided to function. Expected a context descriptor.");
             }
 
-            var instanceProperties = new ModelPropertyCollection { Properties = nsContext.DigitalTwinInstance.InstanceProperties };
-            var incomingProperties = nsContext.IncomingProperties;
-            var dataCollections = nsContext.DigitalTwinInstance.DataCollectionDefinitions;
+            var instanceProperties = new ModelPropertyCollection { Properties = contextDescriptor.DigitalTwinInstance.InstanceProperties };
+            var incomingProperties = contextDescriptor.IncomingProperties;
+            var dataCollections = contextDescriptor.DigitalTwinInstance.DataCollectionDefinitions;
 
             string dataCollectionName = parameters[1] as string;
 
@@ -203,9 +203,9 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
 
             // Get override properties, if any
             ModelPropertyCollection overrideCollection = new ModelPropertyCollection();
-            if (nsContext.DigitalTwinInstance.InstancePropertyOverrides.ContainsKey(dataCollectionName))
+            if (contextDescriptor.DigitalTwinInstance.InstancePropertyOverrides.ContainsKey(dataCollectionName))
             {
-                overrideCollection = new ModelPropertyCollection { Properties = nsContext.DigitalTwinInstance.InstancePropertyOverrides[dataCollectionName] };
+                overrideCollection = new ModelPropertyCollection { Properties = contextDescriptor.DigitalTwinInstance.InstancePropertyOverrides[dataCollectionName] };
             }
 
             // Go property by property to build the final resulting collection
@@ -217,7 +217,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
                 finalCollection.Properties.Add(propertyName, propertyValue);
             }
 
-            var context = nsContext.ProcessingContext;
+            var context = contextDescriptor.ProcessingContext;
             if (context == null)
             {
                 throw new Exception("The processing context is not configured.");
@@ -259,16 +259,16 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
             }
 
             // Get context to call service functions
-            var nsContext = parameters[0] as ContextDescriptor;
+            var contextDescriptor = parameters[0] as ContextDescriptor;
 
-            if (nsContext == null)
+            if (contextDescriptor == null)
             {
                 throw new Exception("Invalid parameters provided to function. Expected a context descriptor.");
             }
 
-            var instanceProperties = new ModelPropertyCollection { Properties = nsContext.DigitalTwinInstance.InstanceProperties };
-            var incomingProperties = nsContext.IncomingProperties;
-            var dataCollections = nsContext.DigitalTwinInstance.DataCollectionDefinitions;
+            var instanceProperties = new ModelPropertyCollection { Properties = contextDescriptor.DigitalTwinInstance.InstanceProperties };
+            var incomingProperties = contextDescriptor.IncomingProperties;
+            var dataCollections = contextDescriptor.DigitalTwinInstance.DataCollectionDefinitions;
 
             string targetModelName = parameters[1] as string;
             string targetInstanceId = parameters[2] as string;
@@ -289,12 +289,12 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
 
             // Get override properties, if any
             ModelPropertyCollection overrideCollection = new ModelPropertyCollection();
-            if (nsContext.DigitalTwinInstance.InstancePropertyOverrides.ContainsKey(dataCollectionName))
+            if (contextDescriptor.DigitalTwinInstance.InstancePropertyOverrides.ContainsKey(dataCollectionName))
             {
-                overrideCollection = new ModelPropertyCollection { Properties = nsContext.DigitalTwinInstance.InstancePropertyOverrides[dataCollectionName] };
+                overrideCollection = new ModelPropertyCollection { Properties = contextDescriptor.DigitalTwinInstance.InstancePropertyOverrides[dataCollectionName] };
             }
 
-            var context = nsContext.ProcessingContext;
+            var context = contextDescriptor.ProcessingContext;
             if (context == null)
             {
                 throw new Exception("The processing context is not configured.");

@@ -40,15 +40,15 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
             }
 
             // Get context to call service functions
-            var nsContext = parameters[0] as ContextDescriptor;
+            var contextDescriptor = parameters[0] as ContextDescriptor;
 
-            if (nsContext == null)
+            if (contextDescriptor == null)
             {
                 throw new Exception("Invalid parameters provided to function. Expected a context descriptor.");
             }
 
-            var context = nsContext.ProcessingContext;
-            var instanceProperties = new ModelPropertyCollection { Properties = nsContext.DigitalTwinInstance.InstanceProperties };
+            var context = contextDescriptor.ProcessingContext;
+            var instanceProperties = new ModelPropertyCollection { Properties = contextDescriptor.DigitalTwinInstance.InstanceProperties };
             string severity = parameters[1].ToString();
             string title = parameters[2].ToString();
             string message = parameters[3].ToString();
@@ -98,16 +98,16 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
             }
 
             // Get context to call service functions
-            var nsContext = parameters[0] as ContextDescriptor;
+            var contextDescriptor = parameters[0] as ContextDescriptor;
 
-            if (nsContext == null)
+            if (contextDescriptor == null)
             {
                 throw new Exception("Invalid parameters provided to function. Expected a context descriptor.");
             }
 
-            var instanceProperties = new ModelPropertyCollection { Properties = nsContext.DigitalTwinInstance.InstanceProperties };
-            var incomingProperties = nsContext.IncomingProperties;
-            var dataCollections = nsContext.DigitalTwinInstance.DataCollectionDefinitions;
+            var instanceProperties = new ModelPropertyCollection { Properties = contextDescriptor.DigitalTwinInstance.InstanceProperties };
+            var incomingProperties = contextDescriptor.IncomingProperties;
+            var dataCollections = contextDescriptor.DigitalTwinInstance.DataCollectionDefinitions;
 
             string severity = parameters[1].ToString();
             string title = parameters[2].ToString();
@@ -132,9 +132,9 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
 
             // Get override properties, if any
             ModelPropertyCollection overrideCollection = new ModelPropertyCollection();
-            if (nsContext.DigitalTwinInstance.InstancePropertyOverrides.ContainsKey(dataCollectionName))
+            if (contextDescriptor.DigitalTwinInstance.InstancePropertyOverrides.ContainsKey(dataCollectionName))
             {
-                overrideCollection = new ModelPropertyCollection { Properties = nsContext.DigitalTwinInstance.InstancePropertyOverrides[dataCollectionName] };
+                overrideCollection = new ModelPropertyCollection { Properties = contextDescriptor.DigitalTwinInstance.InstancePropertyOverrides[dataCollectionName] };
             }
 
             // Go property by property to build the final resulting collection
@@ -145,7 +145,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
                 alert.OptionalTwinInstanceProperties[propertyName] = propertyValue.Value;
             }
 
-            var context = nsContext.ProcessingContext;
+            var context = contextDescriptor.ProcessingContext;
             if (context != null)
             {
                 await context.SendAlertAsync(alert);
