@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Aldator.Modules.DigitalTwin.Abstractions;
 using Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel;
-using NewtonsoftContextDescriptor = Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel.ContextDescriptor;
 
 namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
 {
@@ -222,29 +221,29 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         [Example("IS_ADT_CONFIGURED()", "True")]
         public static object IsPersistenceConfigured(params object[] parameters)
         {
-            var numberOfDTVariables = 0;
-            if (parameters.Length != numberOfDTVariables + 1)
+            var numberOfParameters = 0;
+            if (parameters.Length != numberOfParameters + _numberOfDTVariables)
             {
-                throw new ArgumentException($"The function takes {numberOfDTVariables} parameters");
+                throw new ArgumentException($"The function takes {numberOfParameters} parameters");
             }
 
-            if (!(parameters[0] is NewtonsoftContextDescriptor cd))
+            if (!(parameters[0] is ContextDescriptor contextDescriptor))
             {
                 throw new Exception("Invalid parameters provided to function. Expected a context descriptor.");
             }
 
-            return (cd.ProcessingContext.AzureDigitalTwinsProvider != null);
+            return (contextDescriptor.ProcessingContext.AzureDigitalTwinsProvider != null);
         }
 
         private static async Task<object> GetPropertyAsync(Type returnType, params object[] parameters)
         {
-            var numberOfDTVariables = 3;
-            if (parameters.Length != numberOfDTVariables + 1)
+            var numberOfParameters = 3;
+            if (parameters.Length != numberOfParameters + _numberOfDTVariables)
             {
-                throw new ArgumentException($"The function takes {numberOfDTVariables} parameters");
+                throw new ArgumentException($"The function takes {numberOfParameters} parameters");
             }
 
-            if (!(parameters[0] is NewtonsoftContextDescriptor cd))
+            if (!(parameters[0] is ContextDescriptor contextDescriptor))
             {
                 throw new Exception("Invalid parameters provided to function. Expected a context descriptor.");
             }
@@ -253,7 +252,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
             var instanceId = parameters[2].ToString();
             var propertyName = parameters[3].ToString();
 
-            var provider = cd.ProcessingContext.AzureDigitalTwinsProvider;
+            var provider = contextDescriptor.ProcessingContext.AzureDigitalTwinsProvider;
 
             if (returnType == typeof(bool))
             {
@@ -280,13 +279,13 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
 
         private static async Task<object> UpdatePropertyAsync(Type expectedPropertyType, params object[] parameters)
         {
-            var numberOfDTVariables = 4;
-            if (parameters.Length != numberOfDTVariables + 1)
+            var numberOfParameters = 4;
+            if (parameters.Length != numberOfParameters + _numberOfDTVariables)
             {
-                throw new ArgumentException($"The function takes {numberOfDTVariables} parameters");
+                throw new ArgumentException($"The function takes {numberOfParameters} parameters");
             }
 
-            if (!(parameters[0] is NewtonsoftContextDescriptor cd))
+            if (!(parameters[0] is ContextDescriptor contextDescriptor))
             {
                 throw new Exception("Invalid parameters provided to function. Expected a context descriptor.");
             }
@@ -296,7 +295,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
             var propertyName = parameters[3].ToString();
             var newPropertyValue = parameters[4];
 
-            var provider = cd.ProcessingContext.AzureDigitalTwinsProvider;
+            var provider = contextDescriptor.ProcessingContext.AzureDigitalTwinsProvider;
 
             if (expectedPropertyType == typeof(DateTimeOffset))
             {
