@@ -28,11 +28,11 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         [Remarks("If the provided event list name does not exist or if the definition of the list is invalid, no event will be added.")]
         public static object AddToCollection(params object[] parameters)
         {
-            var stringArgs = 2;
+            var numberOfParameters = 2;
 
-            if (parameters.Length != stringArgs + 1)
+            if (parameters.Length != numberOfParameters + _numberOfDTVariables)
             {
-                throw new ArgumentException("The function takes " + stringArgs + " parameters");
+                throw new ArgumentException("The function takes " + numberOfParameters + " parameters");
             }
 
             ContextDescriptor context = parameters[0] as ContextDescriptor;
@@ -209,10 +209,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         [Remarks("If the provided collection name does not exist, or if no events were fired in the provided time window, the function will return 0.")]
         public static object LastAverage(params object[] parameters)
         {
-            var stringArgs = 3;
-            if (parameters.Length != stringArgs + 1)
+            var numberOfParameters = 3;
+            if (parameters.Length != numberOfParameters + _numberOfDTVariables)
             {
-                throw new ArgumentException("The function takes " + stringArgs + " parameters");
+                throw new ArgumentException("The function takes " + numberOfParameters + " parameters");
             }
 
             ContextDescriptor context = parameters[0] as ContextDescriptor;
@@ -244,10 +244,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         [Remarks("If the provided collection name does not exist, or if no events were fired in the provided time window, the function will return 0.")]
         public static object LastMin(params object[] parameters)
         {
-            var stringArgs = 3;
-            if (parameters.Length != stringArgs + 1)
+            var numberOfParameters = 3;
+            if (parameters.Length != numberOfParameters + _numberOfDTVariables)
             {
-                throw new ArgumentException("The function takes " + stringArgs + " parameters");
+                throw new ArgumentException("The function takes " + numberOfParameters + " parameters");
             }
 
             ContextDescriptor context = parameters[0] as ContextDescriptor;
@@ -279,10 +279,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         [Remarks("If the provided collection name does not exist, or if no events were fired in the provided time window, the function will return 0.")]
         public static object LastMax(params object[] parameters)
         {
-            var stringArgs = 3;
-            if (parameters.Length != stringArgs + 1)
+            var numberOfParameters = 3;
+            if (parameters.Length != numberOfParameters + _numberOfDTVariables)
             {
-                throw new ArgumentException("The function takes " + stringArgs + " parameters");
+                throw new ArgumentException("The function takes " + numberOfParameters + " parameters");
             }
 
             ContextDescriptor context = parameters[0] as ContextDescriptor;
@@ -313,10 +313,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         [Remarks("If the provided collection name does not exist, the function will return 0.")]
         public static object LastCount(params object[] parameters)
         {
-            var stringArgs = 2;
-            if (parameters.Length != stringArgs + 1)
+            var numberOfParameters = 2;
+            if (parameters.Length != numberOfParameters + _numberOfDTVariables)
             {
-                throw new ArgumentException("The function takes " + stringArgs + " parameters");
+                throw new ArgumentException("The function takes " + numberOfParameters + " parameters");
             }
 
             ContextDescriptor context = parameters[0] as ContextDescriptor;
@@ -347,10 +347,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         [Remarks("If the provided collection name does not exist, the function will return 0.")]
         public static object RangeCount(params object[] parameters)
         {
-            var stringArgs = 3;
-            if (parameters.Length != stringArgs + 1)
+            var numberOfParameters = 3;
+            if (parameters.Length != numberOfParameters + _numberOfDTVariables)
             {
-                throw new ArgumentException("The function takes " + stringArgs + " parameters");
+                throw new ArgumentException("The function takes " + numberOfParameters + " parameters");
             }
 
             DateTimeOffset startDate = DateTimeOffset.Parse(parameters[2].ToString());
@@ -376,10 +376,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         [Remarks("If the provided collection name does not exist, or if no events were fired in the provided time window, the function will return 0.")]
         public static object RangeAverage(params object[] parameters)
         {
-            var stringArgs = 4;
-            if (parameters.Length != stringArgs + 1)
+            var numberOfParameters = 4;
+            if (parameters.Length != numberOfParameters + _numberOfDTVariables)
             {
-                throw new ArgumentException("The function takes " + stringArgs + " parameters");
+                throw new ArgumentException("The function takes " + numberOfParameters + " parameters");
             }
 
             DateTimeOffset startDate = DateTimeOffset.Parse(parameters[3].ToString());
@@ -405,10 +405,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         [Remarks("If the provided collection name does not exist, or if no events were fired in the provided time window, the function will return 0.")]
         public static object RangeMax(params object[] parameters)
         {
-            var stringArgs = 4;
-            if (parameters.Length != stringArgs + 1)
+            var numberOfParameters = 4;
+            if (parameters.Length != numberOfParameters + _numberOfDTVariables)
             {
-                throw new ArgumentException("The function takes " + stringArgs + " parameters");
+                throw new ArgumentException("The function takes " + numberOfParameters + " parameters");
             }
 
             DateTimeOffset startDate = DateTimeOffset.Parse(parameters[3].ToString());
@@ -434,10 +434,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         [Remarks("If the provided collection name does not exist, or if no events were fired in the provided time window, the function will return 0.")]
         public static object RangeMin(params object[] parameters)
         {
-            var stringArgs = 4;
-            if (parameters.Length != stringArgs + 1)
+            var numberOfParameters = 4;
+            if (parameters.Length != numberOfParameters + _numberOfDTVariables)
             {
-                throw new ArgumentException("The function takes " + stringArgs + " parameters");
+                throw new ArgumentException("The function takes " + numberOfParameters + " parameters");
             }
 
             DateTimeOffset startDate = DateTimeOffset.Parse(parameters[3].ToString());

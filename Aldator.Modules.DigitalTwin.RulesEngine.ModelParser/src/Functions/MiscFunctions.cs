@@ -168,7 +168,7 @@ public class MiscFunctions
 
         // Three rule arguments plus the leading context descriptor means exactly four entries are
         // required; the message reports only the three the rule author writes.
-        if (parameters.Length != numberOfParameters + 1)
+        if (parameters.Length != numberOfParameters + _numberOfDTVariables)
         {
             throw new ArgumentException($"The function takes {numberOfParameters} parameters");
         }

@@ -45,7 +45,7 @@ public class SimulationFunctions
           // that must come first.
           int numberOfParameters = 0;
 
-          if (parameters.Length != numberOfParameters + 1)
+          if (parameters.Length != numberOfParameters + _numberOfDTVariables)
           {
                throw new System.ArgumentException($"The function takes {numberOfParameters} parameters");
           }
@@ -89,7 +89,7 @@ public class SimulationFunctions
      {
           int numberOfParameters = 1;
 
-          if (parameters.Length != numberOfParameters + 1)
+          if (parameters.Length != numberOfParameters + _numberOfDTVariables)
           {
                throw new System.ArgumentException($"The function takes {numberOfParameters} parameters");
           }
@@ -138,7 +138,7 @@ public class SimulationFunctions
      {
           int numberOfParameters = 0;
 
-          if (parameters.Length != numberOfParameters + 1)
+          if (parameters.Length != numberOfParameters + _numberOfDTVariables)
           {
                throw new System.ArgumentException($"The function takes {numberOfParameters} parameters");
           }
@@ -174,7 +174,7 @@ public class SimulationFunctions
      {
           int numberOfParameters = 0;
 
-          if (parameters.Length != numberOfParameters + 1)
+          if (parameters.Length != numberOfParameters + _numberOfDTVariables)
           {
                throw new System.ArgumentException($"The function takes {numberOfParameters} parameters");
           }
@@ -217,7 +217,7 @@ public class SimulationFunctions
      {
           int numberOfParameters = 2;
 
-          if (parameters.Length != numberOfParameters + 1)
+          if (parameters.Length != numberOfParameters + _numberOfDTVariables)
           {
                throw new System.ArgumentException($"The function takes {numberOfParameters} parameters");
           }
@@ -332,7 +332,7 @@ public class SimulationFunctions
      {
           int numberOfParameters = 3;
 
-          if (parameters.Length != numberOfParameters + 1)
+          if (parameters.Length != numberOfParameters + _numberOfDTVariables)
           {
                throw new System.ArgumentException($"The function takes {numberOfParameters} parameters");
           }
@@ -448,7 +448,7 @@ public class SimulationFunctions
      {
           int numberOfParameters = 2;
 
-          if (parameters.Length != numberOfParameters + 1)
+          if (parameters.Length != numberOfParameters + _numberOfDTVariables)
           {
                throw new System.ArgumentException($"The function takes {numberOfParameters} parameters");
           }
@@ -498,7 +498,7 @@ public class SimulationFunctions
      {
           int numberOfParameters = 0;
 
-          if (parameters.Length != numberOfParameters + 1)
+          if (parameters.Length != numberOfParameters + _numberOfDTVariables)
           {
                throw new System.ArgumentException($"The function takes {numberOfParameters} parameters");
           }

@@ -35,7 +35,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         {
             var numberOfParameters = 1;
 
-            if (parameters.Length != numberOfParameters + 1)
+            if (parameters.Length != numberOfParameters + _numberOfDTVariables)
             {
                 throw new ArgumentException($"The function takes {numberOfParameters} parameter");
             }
@@ -77,7 +77,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         public static Object StopTimer(params object[] parameters)
         {
             var numberOfParameters = 1;
-            if (parameters.Length != numberOfParameters + 1)
+            if (parameters.Length != numberOfParameters + _numberOfDTVariables)
             {
                 throw new ArgumentException($"The function takes {numberOfParameters} parameter");
             }
