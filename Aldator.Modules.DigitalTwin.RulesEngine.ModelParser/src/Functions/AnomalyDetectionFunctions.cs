@@ -79,10 +79,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
 
             foreach (var property in collection.PropertiesToTrack)
             {
-                var p = DataCollectionDefinition.GetProperty(property, collectionModelProperties, mapping);
-                if (p.Type == ModelPropertyType.Number)
+                var propertyValue = DataCollectionDefinition.GetProperty(property, collectionModelProperties, mapping);
+                if (propertyValue.Type == ModelPropertyType.Number)
                 {
-                    dataPoints[property] = Convert.ToSingle(p.Value);
+                    dataPoints[property] = Convert.ToSingle(propertyValue.Value);
                 }
             }
 
@@ -152,10 +152,10 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
 
             foreach (var property in collection.PropertiesToTrack)
             {
-                var p = DataCollectionDefinition.GetProperty(property, collectionModelProperties, mapping);
-                if (p.Type == ModelPropertyType.Number)
+                var propertyValue = DataCollectionDefinition.GetProperty(property, collectionModelProperties, mapping);
+                if (propertyValue.Type == ModelPropertyType.Number)
                 {
-                    dataPoints[property] = Convert.ToSingle(p.Value);
+                    dataPoints[property] = Convert.ToSingle(propertyValue.Value);
                 }
             }
 

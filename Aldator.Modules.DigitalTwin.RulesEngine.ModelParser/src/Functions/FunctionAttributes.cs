@@ -311,11 +311,9 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
         {
             Type enumType = typeof(FunctionCategory);
 
-            var description = ((CategoryDescriptionAttribute) enumType.GetMember(category.ToString())
+            return ((CategoryDescriptionAttribute) enumType.GetMember(category.ToString())
                 .FirstOrDefault(m => m.DeclaringType == enumType)
                 .GetCustomAttributes(typeof(CategoryDescriptionAttribute), false)[0]).Value;
-
-            return description;
         }
 
         private RulesEngineFunction GetFunctionFromMethodInfo(System.Reflection.MethodInfo methodInfo)
@@ -341,40 +339,40 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Functions
                 {
                     switch (attribute)
                     {
-                        case NameAttribute nAt:
-                            name = nAt.Value;
+                        case NameAttribute nameAttribute:
+                            name = nameAttribute.Value;
                             break;
                         case AsyncAttribute _:
                             isAsync = true;
                             break;
-                        case ExampleAttribute eAt:
+                        case ExampleAttribute exampleAttribute:
                         {
-                            examples.Add(eAt.Value);
+                            examples.Add(exampleAttribute.Value);
                             break;
                         }
-                        case ParameterAttribute pAt:
-                            parameters.Add(pAt.Value);
+                        case ParameterAttribute parameterAttribute:
+                            parameters.Add(parameterAttribute.Value);
                             break;
-                        case DescriptionAttribute dAt:
-                            desc = dAt.Value;
+                        case DescriptionAttribute descriptionAttribute:
+                            desc = descriptionAttribute.Value;
                             break;
-                        case ReturnTypeAttribute rtAt:
-                            returnType = rtAt.Value;
+                        case ReturnTypeAttribute returnTypeAttribute:
+                            returnType = returnTypeAttribute.Value;
                             break;
-                        case RequiresInstanceDetailsAttribute iAt:
-                            requiresInstanceDetails = iAt.Value;
+                        case RequiresInstanceDetailsAttribute instanceDetailsAttribute:
+                            requiresInstanceDetails = instanceDetailsAttribute.Value;
                             break;
-                        case CategoryAttribute ctAt:
-                            category = ctAt.Value;
+                        case CategoryAttribute categoryAttribute:
+                            category = categoryAttribute.Value;
                             break;
-                        case RemarksAttribute reAt:
-                            remarks.Add(reAt.Value);
+                        case RemarksAttribute remarksAttribute:
+                            remarks.Add(remarksAttribute.Value);
                             break;
-                        case ActionAttribute aAt:
-                            action = aAt.Value;
+                        case ActionAttribute actionAttribute:
+                            action = actionAttribute.Value;
                             break;
-                        case TagAttribute taAt:
-                            tags.Add(taAt.Value);
+                        case TagAttribute tagAttribute:
+                            tags.Add(tagAttribute.Value);
                             break;
                     }
                 }

@@ -824,9 +824,9 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Parser
 
             for (int i = startingIndex; i < blocks.Count; i++)
             {
-                DslToken b = blocks[i].DslToken;
+                DslToken token = blocks[i].DslToken;
 
-                if (b != null && b.IsOperator(operatorType))
+                if (token != null && token.IsOperator(operatorType))
                 {
                     return i;
                 }
