@@ -174,7 +174,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Client
         }
 
         /// <summary>
-        /// Parse a model that is smeant for the rule-based engine, and validate it.
+        /// Parse a model that is meant for the rule-based engine, and validate it.
         /// We return both the model and the errors (if any).
         /// </summary>
         /// <param name="modelAsJson">The JSON that defines the model.</param>
@@ -235,17 +235,17 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Client
 
                 foreach (KeyValuePair<List<ModelRule>, RuleType> kvp in ruleCollections)
                 {
-                    foreach (ModelRule r in kvp.Key)
+                    foreach (ModelRule modelRule in kvp.Key)
                     {
                         try
                         {
-                            ParsedRule? rule = ParserStatics.Parse(r, modelToValidate, kvp.Value);
+                            ParsedRule? rule = ParserStatics.Parse(modelRule, modelToValidate, kvp.Value);
                             if (rule == null)
                             {
                                 errors.Add(new ValidationError()
                                 {
                                     ErrorMessage = $"Rule could not be parsed correctly as {kvp.Value}.",
-                                    RuleName = r.Name,
+                                    RuleName = modelRule.Name,
                                     Position = 0
                                 });
                             }
@@ -255,7 +255,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Client
                             errors.Add(new ValidationError()
                             {
                                 ErrorMessage = ex.Message,
-                                RuleName = r.Name,
+                                RuleName = modelRule.Name,
                                 Position = ex.Position
                             });
                         }

@@ -70,7 +70,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                     if (result.Result == Aldator.Client.ServerResult.Retrieved)
                     {
                         // Save the rules engine model definition locally
-                        RulesEngineEnvironmentStatics.RulesEngineModelDefinition = (RuleBasedModelDefinition)DefaultModuleSerialization.Deserialize<RuleBasedModelDefinition>(result.Value as string);
+                        RulesEngineEnvironmentStatics.RulesEngineModelDefinition = DefaultModuleSerialization.Deserialize<RuleBasedModelDefinition>(result.Value as string);
                     }
                     else
                     {
@@ -527,11 +527,11 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                 allErrors.AppendLine("The model contains one or more invalid rules");
                 List<ParsedRule> parsedRules = new List<ParsedRule>();
 
-                foreach (var r in modelDefinition.MessageRules)
+                foreach (var rule in modelDefinition.MessageRules)
                 {
                     try
                     {
-                        parsedRules.Add(ParserStatics.Parse(r, modelDefinition, RuleType.MessageRule));
+                        parsedRules.Add(ParserStatics.Parse(rule, modelDefinition, RuleType.MessageRule));
                         parsedRulesCount++;
                     }
                     catch (ParsingException ex)

@@ -26,9 +26,9 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
         public static async Task<Dictionary<string, AnomalyDetails>> CheckForDataSpikes(this RuleBasedDigitalTwinModel model, ProcessingContext<RuleBasedDigitalTwinModel> context)
         {
             var anomalyDetails = new Dictionary<string, AnomalyDetails>();
-            foreach (var ad in model.PropertyAnomalyDetectionDefinitions.Where(d => d.Value.SpikeDetectionEnabled))
+            foreach (var definition in model.PropertyAnomalyDetectionDefinitions.Where(d => d.Value.SpikeDetectionEnabled))
             {
-                var propertyName = ad.Key;
+                var propertyName = definition.Key;
 
                 if (model.AnomalyDetectors.ContainsKey(propertyName) && model.AnomalyDetectionDataPoints.ContainsKey(propertyName))
                 {
@@ -51,9 +51,9 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
         /// <param name="model">The associated <see cref="RuleBasedDigitalTwinModel"/></param>
         public static void CheckForTrendChanges(this RuleBasedDigitalTwinModel model)
         {
-            foreach (var ad in model.PropertyAnomalyDetectionDefinitions.Where(d => d.Value.TrendDetectionEnabled))
+            foreach (var definition in model.PropertyAnomalyDetectionDefinitions.Where(d => d.Value.TrendDetectionEnabled))
             {
-                var propertyName = ad.Key;
+                var propertyName = definition.Key;
 
                 if (model.AnomalyDetectors.ContainsKey(propertyName) && model.AnomalyDetectionDataPoints.ContainsKey(propertyName))
                 {
@@ -77,21 +77,21 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
             ProcessingContext<RuleBasedDigitalTwinModel> processingContext)
         {
             var currentTime = message.OriginationTimestamp;
-            foreach (var dca in model.DataCollectionAnomalyDetectionDefinitions.Values)
+            foreach (var anomalyDefinition in model.DataCollectionAnomalyDetectionDefinitions.Values)
             {
-                if (dca.IsAutomated)
+                if (anomalyDefinition.IsAutomated)
                 {
-                    var dc = model.DataCollectionDefinitions.ContainsKey(dca.DataCollectionName) ? model.DataCollectionDefinitions[dca.DataCollectionName] : null;
-                    if (dc != null)
+                    var dataCollection = model.DataCollectionDefinitions.ContainsKey(anomalyDefinition.DataCollectionName) ? model.DataCollectionDefinitions[anomalyDefinition.DataCollectionName] : null;
+                    if (dataCollection != null)
                     {
                         // Get properties to run anomaly detection on. Acceptable names are "PropertyName" or "Incoming.PropertyName"
                         var propertyMap = new Dictionary<string, float>();
-                        foreach (var p in dc.PropertiesToTrack)
+                        foreach (var propertyName in dataCollection.PropertiesToTrack)
                         {
-                            var splitPropertyName = p.Split(new string[] { "Incoming." }, StringSplitOptions.RemoveEmptyEntries);
+                            var splitPropertyName = propertyName.Split(new string[] { "Incoming." }, StringSplitOptions.RemoveEmptyEntries);
                             float propertyValue;
 
-                            if (splitPropertyName.Length == 1 && splitPropertyName[0].Length != p.Length)
+                            if (splitPropertyName.Length == 1 && splitPropertyName[0].Length != propertyName.Length)
                             {
                                 // Which means it came in as an "Incoming.PropertyName"
                                 if (message.Properties.ContainsKey(splitPropertyName[0]))
@@ -100,39 +100,39 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                                 }
                                 else
                                 {
-                                    throw new Exception("Unable to retrieve property " + p + " in message properties");
+                                    throw new Exception("Unable to retrieve property " + propertyName + " in message properties");
                                 }
                             } else
                             {                                
-                                if (model.InstanceProperties.ContainsKey(p))
+                                if (model.InstanceProperties.ContainsKey(propertyName))
                                 {
-                                    propertyValue = Convert.ToSingle(model.InstanceProperties[p].Value);
+                                    propertyValue = Convert.ToSingle(model.InstanceProperties[propertyName].Value);
                                 }
                                 else
                                 {
-                                    throw new Exception("Unable to retrieve property " + p + " in instance properties");
+                                    throw new Exception("Unable to retrieve property " + propertyName + " in instance properties");
                                 }
                             }
-                            propertyMap.Add(p, propertyValue);
+                            propertyMap.Add(propertyName, propertyValue);
                         }
 
-                        if (propertyMap.Count == dc.PropertiesToTrack.Count)
+                        if (propertyMap.Count == dataCollection.PropertiesToTrack.Count)
                         {
-                            var detector = processingContext.AnomalyDetectionProviders.ContainsKey(dca.MachineLearningAlgorithmReferenceName) ? processingContext.AnomalyDetectionProviders[dca.MachineLearningAlgorithmReferenceName] : null;
+                            var detector = processingContext.AnomalyDetectionProviders.ContainsKey(anomalyDefinition.MachineLearningAlgorithmReferenceName) ? processingContext.AnomalyDetectionProviders[anomalyDefinition.MachineLearningAlgorithmReferenceName] : null;
                             if (detector == null)
                             {
-                                throw new Exception($"Anomaly detection manager {dca.MachineLearningAlgorithmReferenceName} not found for data collection {dca.DataCollectionName}.");
+                                throw new Exception($"Anomaly detection manager {anomalyDefinition.MachineLearningAlgorithmReferenceName} not found for data collection {anomalyDefinition.DataCollectionName}.");
                             }
                             if (detector.DetectAnomaly(propertyMap))
                             {
                                 var messageDetail = string.Join(",", propertyMap.Select(kvp => $"{kvp.Key}:{kvp.Value}"));
                                 var anomalyDetail = new AnomalyDetails()
                                 {
-                                    PropertyName = dc.Name,
+                                    PropertyName = dataCollection.Name,
                                     Type = AnomalyType.DataCollection,
                                     Timestamp = currentTime,
                                     Value = 0, // N/A for data collection anomaly
-                                    Details = $"For data collection {dc.Name}, possible anomaly detected on {currentTime.ToString("G")}: {messageDetail}"
+                                    Details = $"For data collection {dataCollection.Name}, possible anomaly detected on {currentTime.ToString("G")}: {messageDetail}"
                                 };
 
                                 model.ReportAnomaly(anomalyDetail);
@@ -189,15 +189,15 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
             if (messagePropertyDefinitions != null && messagePropertyDefinitions.Count() > 0)
             {
                 var numericProperty = messagePropertyDefinitions.Where(p => p.Type == ModelPropertyType.Number);
-                foreach (var p in numericProperty)
+                foreach (var incomingProperty in numericProperty)
                 {
                     // We expect the full message property path including "Incoming." to do the lookup.
                     // Get numeric properties and their detection preferences that are enabled for anomaly detection
-                    var propertyName = "Incoming." + p.Name;
+                    var propertyName = "Incoming." + incomingProperty.Name;
                     var detectionDefinition = model.ModelDefinition.PropertyAnomalyDetectionDefinitions.FirstOrDefault(d => String.Compare(propertyName, d.PropertyName,true) == 0);
                     if (detectionDefinition != null)
                     {
-                        var messageProperty = message.Properties.ContainsKey(p.Name) ? message.Properties[p.Name] : null;
+                        var messageProperty = message.Properties.ContainsKey(incomingProperty.Name) ? message.Properties[incomingProperty.Name] : null;
                         if (messageProperty != null)
                         {
                             var numValue = Convert.ToSingle(messageProperty.Value);

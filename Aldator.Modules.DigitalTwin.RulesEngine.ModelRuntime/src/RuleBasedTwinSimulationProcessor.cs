@@ -33,9 +33,9 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime
                 if (definition.SimulationRules != null && definition.SimulationRules.Count > 0)
                 {
                     // Process rules
-                    foreach (var r in definition.SimulationRules)
+                    foreach (var modelRule in definition.SimulationRules)
                     {
-                        var rule = ParserStatics.Parse(r, definition, RuleType.Simulation);
+                        var rule = ParserStatics.Parse(modelRule, definition, RuleType.Simulation);
                         var result = await RuleExecution.ExecuteRuleAsync(rule, instance, context, null);
 
                         // Simulation mode is not interested in providing immediate asynchronous update outcomes in the messages, 
