@@ -76,9 +76,7 @@ namespace Aldator.Streaming.DigitalTwin.LoadTwinsFromFile
                 var records = await GetColumnRecordsAsync(csv, columnTypes);
 
 
-                var nRec = await ProcessRecordsAsync(records);
-
-                return nRec;
+                return await ProcessRecordsAsync(records);
             }
         }
         async Task<(int noSuccess, int noFailure)> ProcessRecordsAsync(IEnumerable<TwinInstanceRecord> records)
@@ -181,7 +179,7 @@ namespace Aldator.Streaming.DigitalTwin.LoadTwinsFromFile
 
             if (result.Result == ServerResult.Retrieved)
             {
-                var ctorParamNames = result.Value;
+                var propertyTypes = result.Value;
 
                 string types = string.Empty;
 
@@ -189,9 +187,9 @@ namespace Aldator.Streaming.DigitalTwin.LoadTwinsFromFile
                 {
                     string? type = null;
 
-                    if (ctorParamNames.ContainsKey(col))
+                    if (propertyTypes.ContainsKey(col))
                     {
-                        type = GetTypeString(ctorParamNames[col]);
+                        type = GetTypeString(propertyTypes[col]);
                     }
                     else
                     {
@@ -313,15 +311,15 @@ namespace Aldator.Streaming.DigitalTwin.LoadTwinsFromFile
 
                 while (await csv.ReadAsync())
                 {
-                    var rec = new TwinInstanceRecord();
-                    rec.ModelName = _modelName;
-                    rec.Id = csv.GetField(0);
+                    var record = new TwinInstanceRecord();
+                    record.ModelName = _modelName;
+                    record.Id = csv.GetField(0);
 
-                    ExpandoObject obj = new ExpandoObject();
-                    IDictionary<string, object?> eobj = obj;
+                    ExpandoObject initObject = new ExpandoObject();
+                    IDictionary<string, object?> initProperties = initObject;
 
-                    eobj.Add("Model", rec.ModelName);
-                    eobj.Add("Id", rec.Id);
+                    initProperties.Add("Model", record.ModelName);
+                    initProperties.Add("Id", record.Id);
                     dynamic? fieldValue = null;
 
                     for (var headerIdx = 1; headerIdx < headers.Length; headerIdx++)
@@ -331,31 +329,31 @@ namespace Aldator.Streaming.DigitalTwin.LoadTwinsFromFile
                             case 's':
                                 {
                                     fieldValue = csv.GetField<string>(headerIdx, nullStringConverter);
-                                    eobj.Add(headers[headerIdx], fieldValue);
+                                    initProperties.Add(headers[headerIdx], fieldValue);
                                 }
                                 break;
                             case 'e':
-                                eobj.Add(headers[headerIdx], csv.GetField<string>(headerIdx));
+                                initProperties.Add(headers[headerIdx], csv.GetField<string>(headerIdx));
                                 break;
                             case 'b':
-                                eobj.Add(headers[headerIdx], csv.GetField<bool>(headerIdx));
+                                initProperties.Add(headers[headerIdx], csv.GetField<bool>(headerIdx));
                                 break;
                             case 'd':
-                                eobj.Add(headers[headerIdx], csv.GetField<double>(headerIdx));
+                                initProperties.Add(headers[headerIdx], csv.GetField<double>(headerIdx));
                                 break;
                             case 'i':
-                                eobj.Add(headers[headerIdx], csv.GetField<Int64>(headerIdx));
+                                initProperties.Add(headers[headerIdx], csv.GetField<Int64>(headerIdx));
                                 break;
                             default:
                                 throw new NotSupportedException($"Unknown colTypes character '{colTypes[headerIdx - 1]}'.");
                         }
                     }
 
-                    rec.InitObject = obj;
+                    record.InitObject = initObject;
 
-                    string serializedObj = JsonSerializer.Serialize<ExpandoObject>(obj);
+                    string serializedObj = JsonSerializer.Serialize<ExpandoObject>(initObject);
                     _logger.LogInformation("The object we are using for initialization: " + serializedObj);
-                    records.Add(rec);
+                    records.Add(record);
 
                     _logger.LogInformation($"Parsed {records.Count} valid records in the CSV file.");
                 }
