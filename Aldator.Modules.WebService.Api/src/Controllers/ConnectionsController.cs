@@ -1,4 +1,4 @@
-// ConnectionsController.cs.cs
+// ConnectionsController.cs
 
 using System;
 using System.Collections.Generic;
@@ -749,8 +749,8 @@ public class ConnectionsController : ControllerBase
             if (stats.Any())
                 foreach (var entry in stats)
                 {
-                    entry.AverageMessageSize = Math.Round((decimal)entry.AverageMessageSize, 0);
-                    entry.MessagesPerSecond = Math.Round((decimal)entry.MessagesPerSecond, 2);
+                    entry.AverageMessageSize = Math.Round(entry.AverageMessageSize, 0);
+                    entry.MessagesPerSecond = Math.Round(entry.MessagesPerSecond, 2);
                 }
             else
                 return NoContent();
@@ -835,7 +835,7 @@ public class ConnectionsController : ControllerBase
                 connectionName);
             if (stats == null) return NotFound();
 
-            stats.AverageMessageSize = Math.Round((decimal)stats.AverageMessageSize / 1024, 2);
+            stats.AverageMessageSize = Math.Round(stats.AverageMessageSize / 1024, 2);
 
             return Ok(stats);
         }
