@@ -324,7 +324,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
                 var newPrincipal = new ClaimsPrincipal(cookieIdentity);
 
                 var absoluteRefreshTokenLifetimeSec =
-                    Convert.ToDouble(RefreshTokenStore.RTOptions.AbsoluteLifetimeSec.TotalSeconds);
+                    RefreshTokenStore.RTOptions.AbsoluteLifetimeSec.TotalSeconds;
                 if (absoluteRefreshTokenLifetimeSec <= 0) absoluteRefreshTokenLifetimeSec = 86400; // default to 1 day if not set correctly
                 var props = new AuthenticationProperties
                 {
@@ -342,7 +342,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
                     await opSessionService.RemoveSessionAsync(oldSessionId);
                 }
 
-                await opSessionService.AddOrUpdateSessionAsync(newSid, user.Email!, authTimeUtc, TimeSpan.FromSeconds(Convert.ToDouble(absoluteRefreshTokenLifetimeSec)));
+                await opSessionService.AddOrUpdateSessionAsync(newSid, user.Email!, authTimeUtc, TimeSpan.FromSeconds(absoluteRefreshTokenLifetimeSec));
 
                 // revoke all refresh tokens belonging to the same user,user+client combination
                 await refreshTokenStore.RevokeAllForUserClientAsync(user.UserName!, AuthSchemes.GetAuthClientId(HttpContext, _identityClients));

@@ -513,7 +513,7 @@ namespace Aldator.Modules.WebService.Api.Controllers
                 var scopes = codeInfo.Scope.Split(' ', System.StringSplitOptions.RemoveEmptyEntries).ToList();
                 _logger.LogInformation("/auth/token[refresh_token](6a.) userId: {user}, authTimeUtc={Time:o}, Kind={Kind}", codeInfo.UserId, codeInfo.AuthTimeUtc, codeInfo.AuthTimeUtc.Kind);
                var (accessToken, expiresSec) = _jwtService.GenerateAccessToken(codeInfo.UserId, codeInfo.UserId, roles, scopes.ToArray(), sessionId, codeInfo.AuthTimeUtc, codeInfo.ClientId);
-                idToken = _jwtService.GenerateIdToken(codeInfo.UserId, codeInfo.ClientId, codeInfo.UserId, sessionId, (DateTime)codeInfo.AuthTimeUtc, codeInfo.Nonce);
+                idToken = _jwtService.GenerateIdToken(codeInfo.UserId, codeInfo.ClientId, codeInfo.UserId, sessionId, codeInfo.AuthTimeUtc, codeInfo.Nonce);
 
                 // Mint a NEW refresh token (family/lineage starts here)
                 var rt = await _refreshTokenStore.GenerateRefreshTokenAsync(user.Email, user.UserName, request.ClientId, roles, scopes.ToArray(), sessionId, codeInfo.AuthTimeUtc);
