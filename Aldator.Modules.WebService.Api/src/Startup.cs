@@ -29,6 +29,7 @@ using Newtonsoft.Json.Converters;
 using Serilog;
 using Aldator.Client;
 using Aldator.Modules.WebService.Api.Attributes;
+using Aldator.Modules.WebService.Api.Controllers;
 using Aldator.Modules.WebService.Api.Filters;
 using Aldator.Modules.WebService.Api.Services;
 using Aldator.Modules.WebService.Api.Shared.Filters;
@@ -310,7 +311,6 @@ namespace Aldator.Modules.WebService.Api
                 JwtOptionsHandler(services, SLHelper.IdentityServiceProvider, jwtOptions);
                 jwtOptions.Events = new JwtBearerEvents {
                     OnMessageReceived = context => {
-                        var accessToken = context.Token;
                         return Task.CompletedTask;
                     },
                     OnAuthenticationFailed = AuthenticationFailed,
@@ -328,8 +328,8 @@ namespace Aldator.Modules.WebService.Api
                     absoluteRefreshTokenLifetimeSec = "86400"; // 1 day
                 }
                 services.AddAuthentication()
-                    .AddCookie("ACAuthSIS", options => {
-                        options.Cookie.Name = "__AldaTor-AC-ISAuth";
+                    .AddCookie(AuthSchemes.ACAuthSchemeName, options => {
+                        options.Cookie.Name = AuthSchemes.ACAuthCookieName;
                         options.Cookie.Path = "/";
                         options.SlidingExpiration = false;
                         options.Cookie.HttpOnly = true;
@@ -339,8 +339,8 @@ namespace Aldator.Modules.WebService.Api
                         options.LogoutPath = "/auth/logout";
                         options.ExpireTimeSpan =
                            TimeSpan.FromSeconds(Convert.ToDouble(absoluteRefreshTokenLifetimeSec) - 60); // 1 min before the refresh token expires
-                    }).AddCookie("DTAuthSIS", options => {
-                        options.Cookie.Name = "__AldaTor-DT-ISAuth";
+                    }).AddCookie(AuthSchemes.DTAuthSchemeName, options => {
+                        options.Cookie.Name = AuthSchemes.DTAuthCookieName;
                         options.Cookie.Path = "/";
                         options.SlidingExpiration = false;
                         options.Cookie.HttpOnly = true;
@@ -436,8 +436,8 @@ namespace Aldator.Modules.WebService.Api
             var identity = new System.Security.Principal.GenericIdentity(devUserEmail);
             identity.AddClaim( new Claim("emails", devUserName) );   
             services.AddAuthentication(options => {
-                options.DefaultAuthenticateScheme = "Dev Scheme";
-                options.DefaultChallengeScheme = "Dev Scheme";
+                options.DefaultAuthenticateScheme = DevAuthenticationDefaults.AuthenticationScheme;
+                options.DefaultChallengeScheme = DevAuthenticationDefaults.AuthenticationScheme;
             }).AddDevAuth(o => {
                 o.Identity = identity;
             });

@@ -66,7 +66,7 @@ public class SharedDataController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            _sharedDataService.InvalidateCache(orgExtId, deploymentExtId, "__global");
+            _sharedDataService.InvalidateCache(orgExtId, deploymentExtId, SharedDataService.GlobalNamespaceName);
             return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
         }
         catch (Exception ex)
@@ -274,7 +274,7 @@ public class SharedDataController : ControllerBase
         catch (Exception ex) when (SLHelper.AldaTorUnavailableCatchFilter(ex))
         {
             _logger.LogError(ex, "AldaTor data grid is unavailable");
-            _sharedDataService.InvalidateCache(orgExtId, deploymentExtId, "__global");
+            _sharedDataService.InvalidateCache(orgExtId, deploymentExtId, SharedDataService.GlobalNamespaceName);
             return StatusCode(StatusCodes.Status503ServiceUnavailable, "AldaTor data grid is unavailable");
         }
         catch (Exception ex)
