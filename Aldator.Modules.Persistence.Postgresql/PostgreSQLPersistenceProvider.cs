@@ -55,10 +55,10 @@ INSERT INTO AldatorModuleSchemaInfo (SchemaVersion)
             await conn.ExecuteAsync(_schemaSql);
         }
 
-        var v = await conn.QuerySingleAsync<int>("SELECT SchemaVersion FROM AldatorModuleSchemaInfo;");
-        if (v != 1)
+        var schemaVersion = await conn.QuerySingleAsync<int>("SELECT SchemaVersion FROM AldatorModuleSchemaInfo;");
+        if (schemaVersion != 1)
         {
-            throw new AldatorModuleException($"Unsupported PostgreSQL persistence schema version {v}. Current supported version is 1.");
+            throw new AldatorModuleException($"Unsupported PostgreSQL persistence schema version {schemaVersion}. Current supported version is 1.");
         }
     }
 

@@ -72,7 +72,7 @@ public class CosmosDbPersistenceProvider<TSydavanObject>(string moduleName, Cosm
         }
         catch (CosmosException e)
         {
-            _logger.LogWarning("Could not delete instance {InstanceId} (module {MouleName}): {Message}", instanceId, ModuleName, e.Message);
+            _logger.LogWarning("Could not delete instance {InstanceId} (module {ModuleName}): {Message}", instanceId, ModuleName, e.Message);
             if (e.StatusCode != System.Net.HttpStatusCode.NotFound)
             {
                 throw;

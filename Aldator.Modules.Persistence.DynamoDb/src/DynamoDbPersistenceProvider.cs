@@ -237,8 +237,7 @@ public class DynamoDbPersistenceProvider<TSydavanObject>
                     if (response.Item.ContainsKey("JsonContent"))
                     {
                         var content = response.Item["JsonContent"].S;
-                        var result = this._deserializer(new System.IO.MemoryStream(Encoding.UTF8.GetBytes(content)));
-                        return result;
+                        return this._deserializer(new System.IO.MemoryStream(Encoding.UTF8.GetBytes(content)));
                     }
                     else
                     {

@@ -58,8 +58,8 @@ INSERT INTO [AldatorModuleSchemaInfo] ([SchemaVersion])
             await conn.ExecuteAsync(_schemaSql);
         }
 
-        var v = await conn.QuerySingleAsync<int>("SELECT SchemaVersion FROM AldatorModuleSchemaInfo;");
-        if (v != 1) throw new AldatorModuleException($"Unsupported MSSQL persistence schema version {v}. Current supported version is 1.");
+        var schemaVersion = await conn.QuerySingleAsync<int>("SELECT SchemaVersion FROM AldatorModuleSchemaInfo;");
+        if (schemaVersion != 1) throw new AldatorModuleException($"Unsupported MSSQL persistence schema version {schemaVersion}. Current supported version is 1.");
 
     }
 
@@ -102,10 +102,10 @@ INSERT INTO [AldatorModuleSchemaInfo] ([SchemaVersion])
 
             return value;
         }
-        catch (Exception ie)
+        catch (Exception ex)
         {
-            _logger.LogError(ie, "Failed to deserialize persisted object for {ModuleName}\\{InstanceId}", ModuleName, instanceId);
-            throw new AldatorModuleException("Failed to deserialize persisted object for " + ModuleName + "\\" + instanceId, ie);
+            _logger.LogError(ex, "Failed to deserialize persisted object for {ModuleName}\\{InstanceId}", ModuleName, instanceId);
+            throw new AldatorModuleException("Failed to deserialize persisted object for " + ModuleName + "\\" + instanceId, ex);
         }
     }
 
