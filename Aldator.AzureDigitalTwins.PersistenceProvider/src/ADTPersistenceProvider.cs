@@ -172,7 +172,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
 
                     TSydavanObject normalRTDT = Activator.CreateInstance<TSydavanObject>();
                     UpdateRTDTFromPersistenceDTO(normalRTDT, persistenceDTO, _dtTypeProperties);
-                    rtdtObject = (TSydavanObject)normalRTDT;
+                    rtdtObject = normalRTDT;
                 }
                 catch (RequestFailedException rfe) when (rfe.Status == 404)
                 {
@@ -337,13 +337,13 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                 catch (RequestFailedException rfe)
                 {
                     string formattedMessage = $"Error {rfe.Status} ({rfe.ErrorCode}) {LocalToolbox.WriteExMsgsTo(rfe)}";
-                    _logger.LogWarning("CreateOrReplaceDigitalTwinAsync call failed during the write-behind operation for twin id '{twindId}'.\n\nExtra details: {formattedMessage}", rtdtComponent.TwinId, formattedMessage);
+                    _logger.LogWarning("CreateOrReplaceDigitalTwinAsync call failed during the write-behind operation for twin id '{twinId}'.\n\nExtra details: {formattedMessage}", rtdtComponent.TwinId, formattedMessage);
                 }
                 catch (Exception ex)
                 {
                     StringBuilder? sbe = new StringBuilder();
                     ExceptionExtensions.WriteTo(ex, sbe);
-                    _logger.LogError("Unexpected error while saving the twin instance {twindId}: {error}", rtdtComponent.TwinId, sbe.ToString());
+                    _logger.LogError("Unexpected error while saving the twin instance {twinId}: {error}", rtdtComponent.TwinId, sbe.ToString());
                     return;
                 }
             }
@@ -760,14 +760,14 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                 }
                 if (contentsObject.GetProperty("@type").GetString() == "Property")
                 {
-                    var schema2 = contentsObject.GetProperty("schema");
-                    if (schema2.ValueKind == JsonValueKind.String)
+                    var schema = contentsObject.GetProperty("schema");
+                    if (schema.ValueKind == JsonValueKind.String)
                     {
                         schemaProperties.Add((contentsObject.GetProperty("name").GetString(), contentsObject.GetProperty("schema").GetString()));
                     }
                     else
                     {
-                        string type = JsonSerializer.Deserialize<JsonElement>(schema2.ToString()).GetProperty("@id").GetString();
+                        string type = JsonSerializer.Deserialize<JsonElement>(schema.ToString()).GetProperty("@id").GetString();
                         schemaProperties.Add((contentsObject.GetProperty("name").GetString(), type));
                     }
                 }

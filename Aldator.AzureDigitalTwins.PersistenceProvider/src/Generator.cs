@@ -60,9 +60,9 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
             // below.
             ModelDefinitionSource definitionSource = ModelDefinitionSource.Unspecified;
             string aldaTorModelName = string.Empty;
-            // Holds the text read from model.json or <zip name>.json, not a path. It is filled
+            // Holds the text read from model.json or <zip name>.json. It is filled
             // only when one of those files is found, and is then deserialized into appsettings.
-            string modelDotJsonPath = string.Empty;
+            string modelDotJsonText = string.Empty;
             string modelName = string.Empty;
             string modelType = string.Empty;
             // Filled only from the AssemblyName setting of model.json. When it is empty, the state
@@ -70,27 +70,27 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
             // strings instead.
             string dtTypesAssemblyPath = string.Empty;
             string messageType = string.Empty;
-            string applitionSettingsJsonPath = string.Empty;
+            string applicationSettingsJsonPath = string.Empty;
             // Folder the zip is extracted into, named after the zip without its extension and
             // placed next to it. Every config edit happens in this folder, and the zip is finally
             // rebuilt from it.
             string extractedPackageItemsPath = string.Empty;
-            // Path of the modelDefinition*.json file. It is only used when addPathToJsonSchema is
+            // Path of the modelDefinition*.json file. It is only used when ruleDefinitionDetected is
             // true, which is what selects the rule-based path.
             string ruleDefModelDotJsonPath = string.Empty;
             int lastSlashPosition = 0;
             // Raised when appsettings.json is the only config found. It selects the ExpandoObject
             // rewrite, which adds or replaces three top-level settings.
-            bool modelJsonIsApplitionSettingsJson = false;
+            bool modelJsonIsApplicationSettingsJson = false;
             // When set, this takes priority over the other two rewrite branches once the output
             // file has been written.
             bool aldatorPackageJsonDetected = false;
             // True when model.json or <zip name>.json was found. The code then deserializes that
             // file for the type names and later serializes it back with persistence enabled.
             bool modelJsonDetected = false;
-            // Despite its name, this marks that a modelDefinition*.json file exists. That makes
+            // Marks that a modelDefinition*.json file exists. That makes
             // the model rule-based and skips loading .NET types.
-            bool addPathToJsonSchema = false;
+            bool ruleDefinitionDetected = false;
 
             // Prints the runtime version and framework description before any work starts; neither
             // takes part in the result.
@@ -220,10 +220,10 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
 
                             // The config search and every later rewrite work on the extracted
                             // copies, never on files inside the zip itself.
-                            applitionSettingsJsonPath = extractedPackageItemsPath;
+                            applicationSettingsJsonPath = extractedPackageItemsPath;
 
 
-                            var directory = new DirectoryInfo(applitionSettingsJsonPath);
+                            var directory = new DirectoryInfo(applicationSettingsJsonPath);
                             // Only top-level .json files are checked, by exact case-sensitive name
                             // except for the case-insensitive modelDefinition prefix. When several
                             // files match, the path from the last one enumerated is kept, while
@@ -250,7 +250,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                                     // The rule definition file does not set the config path. A
                                     // rule-based package therefore still needs the package config
                                     // or appsettings.json beside it, or -6 is returned.
-                                    addPathToJsonSchema = true;
+                                    ruleDefinitionDetected = true;
                                     ruleDefModelDotJsonPath = file.FullName;
                                 }
                                 else if (file.Name == "aldatorPackage.json")
@@ -277,7 +277,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
 
                                     // need to set the type from appsetting.json to instruct creation of the Json model before
                                     // or after we check it within the file:
-                                    modelJsonIsApplitionSettingsJson = true;
+                                    modelJsonIsApplicationSettingsJson = true;
 
                                     // Type names are read from appsettings.json only for a plain
                                     // zip source. When dtModelType was given, the source is
@@ -324,7 +324,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                                 if (modelJsonDetected)
                                 {
                                     // Were we able to detect path to model json before
-                                    modelDotJsonPath = File.ReadAllText(pathToRtdtModelInputJsonFile);
+                                    modelDotJsonText = File.ReadAllText(pathToRtdtModelInputJsonFile);
                                 }
 
                             }
@@ -348,7 +348,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                 {
                     // Values from model.json replace any command-line or appsettings type names.
                     // Its AssemblyName decides how the .NET types are located below.
-                    appsettings = JsonConvert.DeserializeObject<DigitalTwinConfiguration>(modelDotJsonPath);
+                    appsettings = JsonConvert.DeserializeObject<DigitalTwinConfiguration>(modelDotJsonText);
                     modelType = appsettings.ModelType;
                     dtTypesAssemblyPath = appsettings.AssemblyName;
                     messageType = appsettings.MessageType;
@@ -358,11 +358,11 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                 // Rule-based packages skip reflection entirely: their properties come from the
                 // definition file and their component title from the supplied display name. Legacy
                 // packages take the title from the state type's name instead.
-                if (addPathToJsonSchema)
+                if (ruleDefinitionDetected)
                 {
                     // This is given rule-based model - let's analyze components of its model 
                     // and extract property name and type:
-                    (rbModelInstancePropertyInfo, rbModelInstanceTelemetryInfo) = BuildRulesBasedModelPropertInfo(ruleDefModelDotJsonPath);
+                    (rbModelInstancePropertyInfo, rbModelInstanceTelemetryInfo) = BuildRulesBasedModelPropertyInfo(ruleDefModelDotJsonPath);
 
                     componentModelDisplayName = ADTModelDisplayName + " AldaTor RTDT component";
                 }
@@ -492,7 +492,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                             File.WriteAllText(pathToRtdtModelInputJsonFile, updatedAldatorPackageJson);
                         }
                     }
-                    else if (modelJsonIsApplitionSettingsJson)
+                    else if (modelJsonIsApplicationSettingsJson)
                     {
                         // Note: 
                         // We will process the model config file which was a json kind of appsettings.json. We do not need to create the
@@ -606,7 +606,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
         /// Double, Bool, String and DateTimeOffset entries are kept; entries of any other type are
         /// dropped. Names are cleaned down to letters, digits and underscores.
         /// </summary>
-        public static (RulesBasedModelPropertyInfo[], RulesBasedModelPropertyInfo[]) BuildRulesBasedModelPropertInfo(string pathToRuleDefModelDotJsonFile)
+        public static (RulesBasedModelPropertyInfo[], RulesBasedModelPropertyInfo[]) BuildRulesBasedModelPropertyInfo(string pathToRuleDefModelDotJsonFile)
         {
             List<RulesBasedModelPropertyInfo> rbModelPropertyInfo = new List<RulesBasedModelPropertyInfo>();
             List<RulesBasedModelPropertyInfo> rbModelTelemetryInfo = new List<RulesBasedModelPropertyInfo>();
@@ -723,24 +723,24 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
         {
             // The last ';' splits off the version; e.g. dtmi:com:example:thermostat;2 gives
             // version 2 and prefix dtmi:com:example:thermostat.
-            int version = modelId.LastIndexOf(';');
-            if (version < 0)
+            int versionSeparator = modelId.LastIndexOf(';');
+            if (versionSeparator < 0)
             {
                 throw new ArgumentException("Azure digital twins model name must be in" +
-                    " the format dtmi:<domain>:<unique-model-identifier>;<model-version-number>.", modelId.ToString());
+                    " the format dtmi:<domain>:<unique-model-identifier>;<model-version-number>.", modelId);
             }
 
             int modelVersion;
             // A non-numeric or empty suffix falls back to version 1, e.g. ...;x is treated as
             // ...;1.
-            if (!int.TryParse(modelId.Substring(version + 1, modelId.Length - version - 1), out modelVersion))
+            if (!int.TryParse(modelId.Substring(versionSeparator + 1, modelId.Length - versionSeparator - 1), out modelVersion))
             {
                 modelVersion = 1;
             }
 
             // This is the model identifier that will be used for mapping schema of the real-time digital twin's 
             // API prototype model
-            string complexSchemaName = $"{modelId.Substring(0, version)}:rtdt;{modelVersion}";
+            string complexSchemaName = $"{modelId.Substring(0, versionSeparator)}:rtdt;{modelVersion}";
 
             List<CommonItem> model = new List<CommonItem>();
             // The test properties go ahead of the component entry and use the same display names
@@ -782,34 +782,34 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
         /// <param name="originalModelId">Modell identifier in the form dtmi:domain:modelName;version</param>
         /// <param name="componentModelDisplayName">Model display name (could have any characters) to shown in the UI.</param>
         /// <param name="propertyInfo">The list of .Net types of each of the real-time digital twin's object properties.</param>
-        /// <param name="telementryInfo">The list of .Net types of the telemetry message properties.</param>
+        /// <param name="telemetryInfo">The list of .Net types of the telemetry message properties.</param>
         /// <param name="rbModelPropertyInfo">The list of .Net types of each of the real-time digital twin's rule-based model properties.</param>
         /// <param name="rbModelTelemetryInfo">The list of .Net types of the telemetry rule-based model properties.</param>
         /// <param name="inlineScheme">If true, the model's complex properties schema (e.g. custom .Net types or enums) are produced inline, 
         /// as the part of the property declaration. If false, property types declarations are placed into the separate element of the 
         /// model json file, and only the $id of the corresponding json schema is provided with the property type declaration.</param>
-        public static string ProduceAldaTorRTDTModel(string originalModelId, string componentModelDisplayName, PropertyInfo[] propertyInfo, PropertyInfo[] telementryInfo,
+        public static string ProduceAldaTorRTDTModel(string originalModelId, string componentModelDisplayName, PropertyInfo[] propertyInfo, PropertyInfo[] telemetryInfo,
             RulesBasedModelPropertyInfo[] rbModelPropertyInfo, RulesBasedModelPropertyInfo[] rbModelTelemetryInfo,  bool inlineScheme)
         {
             // Assumes ';' is present, since ProduceADTModelImpl has already thrown otherwise. With
-            // ';' missing, version would be -1 and the Substring calls below would throw.
-            int version = originalModelId.LastIndexOf(';');
+            // ';' missing, versionSeparator would be -1 and the Substring calls below would throw.
+            int versionSeparator = originalModelId.LastIndexOf(';');
             int modelVersion;
-            if (!int.TryParse(originalModelId.Substring(version + 1, originalModelId.Length - version - 1), out modelVersion))
+            if (!int.TryParse(originalModelId.Substring(versionSeparator + 1, originalModelId.Length - versionSeparator - 1), out modelVersion))
             {
                 modelVersion = 1;
             }
 
             // Must equal the component schema the root refers to, e.g.
             // dtmi:com:example:thermostat:rtdt;2.
-            string componentId = $"{originalModelId.Substring(0, version)}:rtdt;{modelVersion}"; // fixed value
+            string componentId = $"{originalModelId.Substring(0, versionSeparator)}:rtdt;{modelVersion}"; // fixed value
 
             // Even if the complex property schema were not defined in at least one model of the model json, we can still refer to the schema's Id.
             // This is especially important since it is not known, if subsequent models in the model.json file (or in any model hierarchy) define
             // the same schema or not.
-            string complexSchemaBaseName = originalModelId.Substring(0, version) ?? "";
+            string complexSchemaBaseName = originalModelId.Substring(0, versionSeparator) ?? "";
 
-            List<CommonItem> componentComntents = new List<CommonItem>();
+            List<CommonItem> componentContents = new List<CommonItem>();
             // Collects every complex schema built while walking the types. It also serves as the
             // lookup that lets a repeated ID be reused.
             List<ComplexCommonSchema> schemas = new List<ComplexCommonSchema>();
@@ -820,11 +820,11 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
             {
                 // The code behind handles rule-based model client requests. The object data model is RBM's model, which has the same statis for all
                 // RBM objects.
-                BuildComponentForRulesBasedModel(componentComntents, schemas, complexSchemaBaseName, rbModelPropertyInfo, rbModelTelemetryInfo, modelVersion, inlineScheme);
+                BuildComponentForRulesBasedModel(componentContents, schemas, complexSchemaBaseName, rbModelPropertyInfo, rbModelTelemetryInfo, modelVersion, inlineScheme);
             }
             else  // Still handle the model to support legacy code!
             {
-                BuildComponentModel(componentComntents, schemas, complexSchemaBaseName, propertyInfo, telementryInfo, modelVersion, inlineScheme);
+                BuildComponentModel(componentContents, schemas, complexSchemaBaseName, propertyInfo, telemetryInfo, modelVersion, inlineScheme);
             }
 
             // In inline mode the schemas list is set to null and left out of the output, since
@@ -833,7 +833,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
             {
                 Id = componentId,
                 DisplayName = componentModelDisplayName,
-                Contents = componentComntents,
+                Contents = componentContents,
                 Schemas = inlineScheme ? null : schemas
             },
             Newtonsoft.Json.Formatting.Indented,
@@ -852,13 +852,13 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
         /// <param name="schemas">The list of the schema definition defined within the model's file.</param>
         /// <param name="complexSchemaBaseName">The name prefix for the model schema definition.</param>
         /// <param name="propertyInfo">The list of rule-based model's object properties and types.</param>
-        /// <param name="telementryInfo">The list of rule-based model's object telemetry message properties and their type.</param>
+        /// <param name="telemetryInfo">The list of rule-based model's object telemetry message properties and their type.</param>
         /// <param name="version">The name suffix for the model's schema definition.</param>
         /// <param name="inlineScheme">If true, the model's complex properties schema (e.g. custom .Net types or enums) are produced inline, 
         /// as the part of the property declaration. If false, property types declarations are placed into the separate element of the 
         /// model json file, and only the $id of the corresponding json schema is provided with the property type declaration.</param>
         public static void BuildComponentForRulesBasedModel(List<CommonItem> contents, List<ComplexCommonSchema> schemas,
-            string complexSchemaBaseName, RulesBasedModelPropertyInfo[] propertyInfo, RulesBasedModelPropertyInfo[] telementryInfo,
+            string complexSchemaBaseName, RulesBasedModelPropertyInfo[] propertyInfo, RulesBasedModelPropertyInfo[] telemetryInfo,
             int version, bool inlineScheme)
         {
 
@@ -871,7 +871,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
 
             // Then write the definition of the telemetry. Note that telemetry might develop different schema from the property values with
             // the same property name; so each of them gets an unique item in the component model
-            BuildProperties(ADTMetamodelClass.Telemetry, contents, schemas, complexSchemaBaseName, telementryInfo, inlineScheme, version, ref iteration);
+            BuildProperties(ADTMetamodelClass.Telemetry, contents, schemas, complexSchemaBaseName, telemetryInfo, inlineScheme, version, ref iteration);
         }
 
         /// <summary>
@@ -882,13 +882,13 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
         /// <param name="schemas">The list of the schema definition defined within the model's file.</param>
         /// <param name="complexSchemaBaseName">The name prefix for the model schema definition.</param>
         /// <param name="propertyInfo">The list of legacy C# object model's object properties and types.</param>
-        /// <param name="telementryInfo">The list of legacy C# object model's object telemetry message properties and their type.</param>
+        /// <param name="telemetryInfo">The list of legacy C# object model's object telemetry message properties and their type.</param>
         /// <param name="version">The name suffix for the model's schema definition.</param>
         /// <param name="inlineScheme">If true, the model's complex properties schema (e.g. custom .Net types or enums) are produced inline, 
         /// as the part of the property declaration. If false, property types declarations are placed into the separate element of the 
         /// model json file, and only the $id of the corresponding json schema is provided with the property type declaration.</param>
         public static void BuildComponentModel(List<CommonItem> contents, List<ComplexCommonSchema> schemas,
-            string complexSchemaBaseName, PropertyInfo[] propertyInfo, PropertyInfo[] telementryInfo,
+            string complexSchemaBaseName, PropertyInfo[] propertyInfo, PropertyInfo[] telemetryInfo,
             int version, bool inlineScheme)
         {
             // Same two-pass order and shared counter as the rule-based builder, here fed with
@@ -898,7 +898,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
 
             // Then write the definition of the telemetry. Note that telemetry might develop different schema from the property values with
             // the same property name; so each of them gets an unique item in the component model
-            BuildProperties(ADTMetamodelClass.Telemetry, contents, schemas, complexSchemaBaseName, telementryInfo, inlineScheme, version, ref iteration);
+            BuildProperties(ADTMetamodelClass.Telemetry, contents, schemas, complexSchemaBaseName, telemetryInfo, inlineScheme, version, ref iteration);
         }
 
         /// <summary>
@@ -917,7 +917,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
             Type propType = null;
             // True means the entry has no index parameters. It is recomputed only for PropertyInfo
             // entries and stays true for rule-based ones.
-            bool hasIndexerPropertyInfo = true; // unless explicitly specified  include property into the model
+            bool hasNoIndexParameters = true; // unless explicitly specified  include property into the model
 
             foreach (var prop in propertyList)
             {
@@ -926,7 +926,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
                  {
                     propName = (prop as PropertyInfo).Name;
                     propType = (prop as PropertyInfo).PropertyType;
-                    hasIndexerPropertyInfo = (prop as PropertyInfo).GetIndexParameters().Length == 0;
+                    hasNoIndexParameters = (prop as PropertyInfo).GetIndexParameters().Length == 0;
                  }
                  else if (prop is RulesBasedModelPropertyInfo)
                  {
@@ -936,7 +936,7 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
 
                 // Schema building runs before the item kind is checked. It therefore advances the
                 // counter, and may add to schemas, even for telemetry that is skipped below.
-                if (hasIndexerPropertyInfo)
+                if (hasNoIndexParameters)
                 {
                     // Parses both the model's schema for the property (and schema), and the $id (or built-in name) to be
                     //  re-used in the property model description

@@ -201,18 +201,18 @@ namespace Aldator.AzureDigitalTwins.PersistenceProvider
             // Add additional info from the exception object if one was provided.
             if (ex != null)
             {
-                Exception inerEx = null;
+                Exception innerEx = null;
 
                 // Start with the base exception message
                 msg += ": " + ex.Message;
 
-                inerEx = ex.InnerException;
+                innerEx = ex.InnerException;
 
                 // Add inner exception's message if there was one.
-                while (inerEx != null)
+                while (innerEx != null)
                 {
-                    msg = msg + ". (" + inerEx.Message + ")";
-                    inerEx = inerEx.InnerException;
+                    msg = msg + ". (" + innerEx.Message + ")";
+                    innerEx = innerEx.InnerException;
                 }
             }
             else
