@@ -118,7 +118,7 @@ namespace Aldator.MessageRecording.Client
                 _ = Parallel.ForEach(files, options, file =>
                   {
                       List<MessageRecordingEntry> thisFileMessages = ReadMsgChunkFromFile(file, DateTimeOffset.UtcNow ,out MessageProcessorStatus st).ToList();
-                      allMsgs.TryAdd(file, new MessageChunk(thisFileMessages, GetNumberRetrivedMessages(file), thisFileMessages.Count, file, st));
+                      allMsgs.TryAdd(file, new MessageChunk(thisFileMessages, GetNumberRetrievedMessages(file), thisFileMessages.Count, file, st));
                   });
                 return allMsgs;  
             });
@@ -204,7 +204,7 @@ namespace Aldator.MessageRecording.Client
             }
             else
             {
-               result = new MessageChunk(messages, GetNumberRetrivedMessages(file), messages.Count, file, st);
+               result = new MessageChunk(messages, GetNumberRetrievedMessages(file), messages.Count, file, st);
             }
             return result;
         }
@@ -359,7 +359,7 @@ namespace Aldator.MessageRecording.Client
         }
 
         // note this may not be up to date on message read progress
-        internal int GetNumberRetrivedMessages(string fileName)
+        internal int GetNumberRetrievedMessages(string fileName)
         {
             var key = NormalizeFileKey(fileName);
             if (_numberRetrievedMessages.TryGetValue(key, out var count))
@@ -441,12 +441,11 @@ namespace Aldator.MessageRecording.Client
                 useAsync: useAsync);
 
             var textReader = new StreamReader(stream, _noBomEncoding, detectEncodingFromByteOrderMarks: false, 1024, leaveOpen: false);
-            var jsonReader = new JsonTextReader(textReader)
+            return new JsonTextReader(textReader)
             {
                 SupportMultipleContent = true,
                 CloseInput = true
             };
-            return jsonReader;
         }
 
         private ReaderHolder GetOrCreateHolder(string fileName, bool useAsync)
@@ -455,8 +454,7 @@ namespace Aldator.MessageRecording.Client
 
             return _jsonStreams.GetOrAdd(key, _ =>
             {
-                var holder = new ReaderHolder(() => CreateJsonReader(fileName, useAsync)); 
-                return holder;
+                return new ReaderHolder(() => CreateJsonReader(fileName, useAsync));
             });
         }
         

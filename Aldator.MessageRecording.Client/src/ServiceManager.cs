@@ -1300,9 +1300,9 @@ namespace Aldator.MessageRecording.Client
 
             for (int i = 0; i < 1024; i++)
             {
-                var addUpdateResponse = twinCache.Remove($"{i:0000}");
+                var removeResponse = twinCache.Remove($"{i:0000}");
 
-                switch(addUpdateResponse.Result)
+                switch(removeResponse.Result)
                 {
                     case ServerResult.Removed:
                     // Absent keys are accepted, so this can run repeatedly or after a partial seed
@@ -1311,7 +1311,7 @@ namespace Aldator.MessageRecording.Client
                         break;
 
                     default:
-                        throw new NotSupportedException($"Unexpected result from adding a message player surrogate object {i:0000} to the namespace {"MessageRecordingPlayer"}: {addUpdateResponse.Result}");
+                        throw new NotSupportedException($"Unexpected result from adding a message player surrogate object {i:0000} to the namespace {"MessageRecordingPlayer"}: {removeResponse.Result}");
                 }
             }
         }
