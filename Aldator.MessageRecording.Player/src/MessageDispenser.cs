@@ -108,12 +108,10 @@ namespace Aldator.MessageRecording.Player
          // once both tasks have finished.
          await Task.WhenAll(procTask, readingTask).ConfigureAwait(false);
 
-         var processingResult = await procTask.ConfigureAwait(false); // will not block here bc of the await Task.WhenAll above
-
          // Example: with no leftover chunk and no chunk from the reader, the processor finds an
          // empty, completed collection and this returns (DateTimeOffset.MaxValue,
          // AllMessagesInChunkWereRead).
-         return processingResult;
+         return await procTask.ConfigureAwait(false); // will not block here bc of the await Task.WhenAll above
       }
 
       /// <summary>

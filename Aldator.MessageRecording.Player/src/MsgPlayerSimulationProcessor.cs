@@ -63,14 +63,14 @@ namespace Aldator.MessageRecording.Player
                return;
             }
 
-            var mrhmList = FileManagerReader.GetRecordingFolders(_pathToBaseRecordingFolder, _logger).ToList();
-            var recording = mrhmList.Find(x => x.Id == recordingId);
+            var recordingFolders = FileManagerReader.GetRecordingFolders(_pathToBaseRecordingFolder, _logger).ToList();
+            var recording = recordingFolders.Find(x => x.Id == recordingId);
             if (recording != null && string.Equals(recording.Id, recordingId, StringComparison.OrdinalIgnoreCase))
             {
-               var recieptDir = System.IO.Path.Combine(_pathToBaseRecordingFolder, recordingId);
+               var recordingDir = System.IO.Path.Combine(_pathToBaseRecordingFolder, recordingId);
                // The reader works on the recording's own subfolder under the base folder, using
                // the configured chunk size.
-               var fmReader = FileManagerReader.CreateInstance(_gridConnection, recordingId, recieptDir, _messageChunkSize, _logger);
+               var fmReader = FileManagerReader.CreateInstance(_gridConnection, recordingId, recordingDir, _messageChunkSize, _logger);
 
                if (_simProcessorMessageDispenser != null)
                   _simProcessorMessageDispenser.Close();

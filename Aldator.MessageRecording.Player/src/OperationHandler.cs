@@ -252,9 +252,7 @@ internal class OperationHandler : IDisposable
         this._logger.LogInformation("Get the list of message recordings.");
         List<MessageRecordingHostMetadata> folderPaths = FileManagerReader.GetRecordingFolders(this._pathToBaseRecordingFolder, this._logger).ToList();
 
-        string retVal = CamelCaseJsonSerialization.Serialize(folderPaths);
-
-        return retVal;
+        return CamelCaseJsonSerialization.Serialize(folderPaths);
     }
 
     /// <summary>
@@ -267,17 +265,17 @@ internal class OperationHandler : IDisposable
 
         MessageRecordingPresence msgRecStatus = MessageRecordingPresence.New;
         IMessagePersistenceProvider messagePersistenceProvider = null;
-        string pathToCurrentRecordingFolder = string.Empty;
+        string pathToRecordingMetadataFile = string.Empty;
         string errMsg = string.Empty;
 
         if (!string.IsNullOrEmpty(this._pathToCurrentRecordingFolder))
         {
-            pathToCurrentRecordingFolder = Path.Combine(this._pathToCurrentRecordingFolder, "rec-metadata-" + this._recordingId + ".json");
+            pathToRecordingMetadataFile = Path.Combine(this._pathToCurrentRecordingFolder, "rec-metadata-" + this._recordingId + ".json");
 
-            if (File.Exists(pathToCurrentRecordingFolder))
+            if (File.Exists(pathToRecordingMetadataFile))
             {
                 this._msgRecLockingObjKey = this._recordingId + "-lock";
-                var recMetadataFromFileStr = File.ReadAllText(pathToCurrentRecordingFolder);
+                var recMetadataFromFileStr = File.ReadAllText(pathToRecordingMetadataFile);
                 MessageRecordingHostMetadata recMetadataFromFile = MessageRecordingHostMetadata.FromJson(recMetadataFromFileStr);
 
                 var partMap = this._gridConnection.GetLocalPartitionMap();
@@ -833,7 +831,7 @@ internal class OperationHandler : IDisposable
 
 
         Stopwatch timer = Stopwatch.StartNew();
-        var numberOfFiles = this._recordingIdList.Count();
+        var numberOfRecordings = this._recordingIdList.Count();
 
         var options = new ParallelOptions()
         {
@@ -860,7 +858,7 @@ internal class OperationHandler : IDisposable
 
         timer.Stop();
         long totalExecutionTime = timer.ElapsedMilliseconds;
-        this._logger.LogInformation("Sub-folders for {count} specified message recordings were deleted from the disk [overall duration: {duration} msec].", numberOfFiles, totalExecutionTime);
+        this._logger.LogInformation("Sub-folders for {count} specified message recordings were deleted from the disk [overall duration: {duration} msec].", numberOfRecordings, totalExecutionTime);
     }
 
     /// <summary>
@@ -887,7 +885,7 @@ internal class OperationHandler : IDisposable
     internal async Task<bool> GetPersistedMessageRecordingAsync(MessagePlayerCommandParameter commandParameter, GridConnection conn, ILogger logger = null)
     {
         this._logger.LogDebug("The 'Get Message Recording From Persistence Storage' command is called.");
-        var persStorageName = ((object)commandParameter.Parameter).ToString();
+        var persStorageName = commandParameter.Parameter.ToString();
         var result = await this.PersistedMessageRecordingCommandHandler(MessagePlayerCommand.GetPersistedMessageRecording, commandParameter.RecordingId, persStorageName, conn, logger);
         this._logger.LogDebug("The 'Get Message Recording From Persistence Storage' command is completed.");
 
@@ -903,7 +901,7 @@ internal class OperationHandler : IDisposable
     internal async Task<bool> GetAllPersistedMessageRecordingsAsync(MessagePlayerCommandParameter commandParameter, GridConnection conn, ILogger logger = null)
     {
         this._logger.LogDebug("The 'Get All Message Recordings From Persistence Storage' command is called.");
-        var persStorageName = ((object)commandParameter.Parameter).ToString();
+        var persStorageName = commandParameter.Parameter.ToString();
         var result = await this.PersistedMessageRecordingCommandHandler(MessagePlayerCommand.GetAllPersistedMessageRecordings, string.Empty, persStorageName, conn, logger);
         this._logger.LogDebug("The 'Get All Message Recordings From Persistence Storage' command is completed.");
 
@@ -919,7 +917,7 @@ internal class OperationHandler : IDisposable
     internal async Task<bool> DeletePersistedMessageRecordingAsync(MessagePlayerCommandParameter commandParameter, GridConnection conn, ILogger logger = null)
     {
         this._logger.LogDebug("The 'Delete Message Recording From Persistence Storage' command is called.");
-        var persStorageName = ((object)commandParameter.Parameter).ToString();
+        var persStorageName = commandParameter.Parameter.ToString();
         var result = await this.PersistedMessageRecordingCommandHandler(MessagePlayerCommand.DeletePersistedMessageRecording, commandParameter.RecordingId, persStorageName, conn, logger);
         this._logger.LogDebug("The 'Delete Message Recording From Persistence Storage' command is completed.");
 
@@ -935,7 +933,7 @@ internal class OperationHandler : IDisposable
     internal async Task<bool> DeleteAllPersistedMessageRecordingsAsync(MessagePlayerCommandParameter commandParameter, GridConnection conn, ILogger logger = null)
     {
         this._logger.LogDebug("The 'Delete All Message Recordings From Persistence Storage' command is called.");
-        var persStorageName = ((object)commandParameter.Parameter).ToString();
+        var persStorageName = commandParameter.Parameter.ToString();
         var result = await this.PersistedMessageRecordingCommandHandler(MessagePlayerCommand.DeleteAllPersistedMessageRecordings, string.Empty, persStorageName, conn, logger);
         this._logger.LogDebug("The 'Delete All Message Recordings From Persistence Storage' command is completed.");
 
@@ -1231,17 +1229,17 @@ internal class OperationHandler : IDisposable
 
                     await localLockCache.UpdateAndReleaseExclusiveAsync(this._msgRecLockingObjKey, msgRecControlObject, response.LockToken);
 
-                    var dbgMsgStatus = msgRecControlObject.StatusMessage;
+                    var lockStatusMessage = msgRecControlObject.StatusMessage;
 
                     // should we proceed msg persisting operation, by first checking a status of the lock?
-                    if (string.Equals(dbgMsgStatus, lockingObjectStatus_Completed, StringComparison.OrdinalIgnoreCase))
+                    if (string.Equals(lockStatusMessage, lockingObjectStatus_Completed, StringComparison.OrdinalIgnoreCase))
                     {
                         this._logger.LogDebug($"\t\t\tBreaking out of waiting loop");
                         continueToWait = false;
                     }
                     else
                     {
-                        this._logger.LogDebug($"\t\t\tReadExclusiveAsync return status {response.Result}, but the status was: {dbgMsgStatus}");
+                        this._logger.LogDebug($"\t\t\tReadExclusiveAsync return status {response.Result}, but the status was: {lockStatusMessage}");
                     }
                 }
                 else
@@ -1364,11 +1362,11 @@ internal class OperationHandler : IDisposable
                         // localIp is per host, therefore, if object with this key exist in the dictionary - update its attributes, otherwise - add a new object
                         if (msgRecControlObject.HostLevelProgress.ContainsKey(this._localIp))
                         {
-                            var tmpObj = msgRecControlObject.HostLevelProgress[this._localIp];
-                            tmpObj.HostProgressPercent = hostProgressPercent;
-                            tmpObj.LastReported = DateTimeOffset.UtcNow;
-                            tmpObj.Message = "Update";
-                            msgRecControlObject.HostLevelProgress[this._localIp] = tmpObj;
+                            var hostProgress = msgRecControlObject.HostLevelProgress[this._localIp];
+                            hostProgress.HostProgressPercent = hostProgressPercent;
+                            hostProgress.LastReported = DateTimeOffset.UtcNow;
+                            hostProgress.Message = "Update";
+                            msgRecControlObject.HostLevelProgress[this._localIp] = hostProgress;
                         }
                         else
                         {
@@ -1417,9 +1415,9 @@ internal class OperationHandler : IDisposable
                                 break;
                         }
 
-                        var response2 = this._cache.UpdateAndReleaseExclusive(key, msgRecControlObject, readResponse.LockToken);
-                        if (response2.Result != ServerResult.Updated)
-                            throw new Exception($"Unexpected response from AldaTor service while updating Message Recording object: {response2.Result}.");
+                        var updateResponse = this._cache.UpdateAndReleaseExclusive(key, msgRecControlObject, readResponse.LockToken);
+                        if (updateResponse.Result != ServerResult.Updated)
+                            throw new Exception($"Unexpected response from AldaTor service while updating Message Recording object: {updateResponse.Result}.");
                     }
                     else
                     {

@@ -66,7 +66,6 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
 
         public async Task<byte[]> EvaluateAsync(byte[] paramBytes)
         {
-            byte[]? finalResult = null;
             string strMsg = string.Empty;
             bool success;
 
@@ -103,65 +102,65 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
                         // Each command gets its own handler, initialized from the same parameter.
                         // Parameter is converted with ToString, so a null Parameter throws and is
                         // reported as a failure.
-                        var operationHandler1 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
-                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), operationHandler1);
-                        operationHandler1.Initialize(msgPlayerParameter, _conn);
+                        var persistHandler = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
+                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), persistHandler);
+                        persistHandler.Initialize(msgPlayerParameter, _conn);
 
-                        await operationHandler1.PersistMessagesAsync(msgPlayerParameter.Parameter.ToString());
+                        await persistHandler.PersistMessagesAsync(msgPlayerParameter.Parameter.ToString());
 
                         break;
 
                     case MessagePlayerCommand.StageMessages:
 
-                        var operationHandler2 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
-                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), operationHandler2);
-                        operationHandler2.Initialize(msgPlayerParameter, _conn);
+                        var stageHandler = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
+                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), stageHandler);
+                        stageHandler.Initialize(msgPlayerParameter, _conn);
 
-                        await operationHandler2.StageMessagesAsync(msgPlayerParameter.Parameter.ToString());
+                        await stageHandler.StageMessagesAsync(msgPlayerParameter.Parameter.ToString());
 
                         break;
 
                     case MessagePlayerCommand.GetRecordingContent:
 
-                        var operationHandler3 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
-                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), operationHandler3);
-                        operationHandler3.Initialize(msgPlayerParameter, _conn);
+                        var recordingContentHandler = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
+                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), recordingContentHandler);
+                        recordingContentHandler.Initialize(msgPlayerParameter, _conn);
 
                         // The deletion calls are synchronous, unlike the awaited staging and
                         // persisting calls above.
-                        operationHandler3.DeleteMessageRecordingArtifacts();
+                        recordingContentHandler.DeleteMessageRecordingArtifacts();
 
                         break;
 
                     case MessagePlayerCommand.DeleteMultipleRecordings:
 
-                        var operationHandler4 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
-                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), operationHandler4);
-                        operationHandler4.Initialize(msgPlayerParameter, _conn);
+                        var deleteRecordingsHandler = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
+                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), deleteRecordingsHandler);
+                        deleteRecordingsHandler.Initialize(msgPlayerParameter, _conn);
 
-                        operationHandler4.DeleteSpecifiedMessageRecordingArtifacts();
+                        deleteRecordingsHandler.DeleteSpecifiedMessageRecordingArtifacts();
 
                         break;
 
                     case MessagePlayerCommand.StageMultipleRecordings:
 
-                        var operationHandler5 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
-                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), operationHandler5);
-                        operationHandler5.Initialize(msgPlayerParameter, _conn);
+                        var stageRecordingsHandler = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
+                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), stageRecordingsHandler);
+                        stageRecordingsHandler.Initialize(msgPlayerParameter, _conn);
 
                         // Unlike the single-recording stage and persist cases, this call is not
                         // awaited here.
-                        operationHandler5.StageMessagesForAllRecordingsAsync(msgPlayerParameter.CommandId, msgPlayerParameter.Parameter.ToString());
+                        stageRecordingsHandler.StageMessagesForAllRecordingsAsync(msgPlayerParameter.CommandId, msgPlayerParameter.Parameter.ToString());
 
                         break;
 
                     case MessagePlayerCommand.PersistMultipleRecordings:
 
-                        var operationHandler6 = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
-                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), operationHandler6);
-                        operationHandler6.Initialize(msgPlayerParameter, _conn);
+                        var persistRecordingsHandler = new OperationHandler(_logger, _serviceConfiguration, _msgRecCache);
+                        _operationAnchor.TryAdd(Guid.NewGuid().ToString(), persistRecordingsHandler);
+                        persistRecordingsHandler.Initialize(msgPlayerParameter, _conn);
 
-                        operationHandler6.PersistMessagesForAllRecordingsAsync(msgPlayerParameter.CommandId, msgPlayerParameter.Parameter.ToString());
+                        persistRecordingsHandler.PersistMessagesForAllRecordingsAsync(msgPlayerParameter.CommandId, msgPlayerParameter.Parameter.ToString());
 
                         break;
                 }
@@ -185,9 +184,7 @@ namespace Aldator.MessageRecording.Player.InvokeOnceHandlers
 
             // Wrapping the single result in a list gives every host's answer the shape Merge
             // expects. For example, hosts answering [A] and [B] merge to [A, B].
-            finalResult = SerializeResult(resultList);
-
-            return finalResult;
+            return SerializeResult(resultList);
         }
 
         public override byte[] Merge(byte[] result1Bytes, byte[] result2Bytes)

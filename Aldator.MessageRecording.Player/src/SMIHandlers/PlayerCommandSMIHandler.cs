@@ -128,12 +128,12 @@ namespace Aldator.MessageRecording.Player.SMIHandlers
 
             // The local IP address and UTC timestamp let the caller tell which host produced each
             // answer and when.
-            var iohr = new SMIOperationResult(returnValue, strMsg, Toolbox.GetLocalIPAddress(), DateTimeOffset.UtcNow);
+            var operationResult = new SMIOperationResult(returnValue, strMsg, Toolbox.GetLocalIPAddress(), DateTimeOffset.UtcNow);
 
-            var ms2 = new MemoryStream();
-            CamelCaseJsonSerialization.Serialize(iohr, ms2);
+            var resultStream = new MemoryStream();
+            CamelCaseJsonSerialization.Serialize(operationResult, resultStream);
 
-            return ms2.ToArray();
+            return resultStream.ToArray();
         }
     }
 }
