@@ -78,19 +78,19 @@ INSERT INTO ""AldatorModuleSchemaInfo"" (""SchemaVersion"")
     public override Task<TSydavanObject> LoadAsync(string instanceId)
     {
         var sql = @"SELECT SydavanObject FROM AldatorModuleInstances WHERE ModuleName = @ModuleName AND InstanceId = @InstanceId;";
-        byte[] objArr = null;
+        byte[] objectBytes = null;
         using (SQLiteConnection dbConnection = new SQLiteConnection(this._providerDef.ConnectionString))
         {
             dbConnection.Open();
-            objArr = dbConnection.QuerySingleOrDefault<byte[]>(sql, new { ModuleName = base.ModuleName, InstanceId = instanceId });
+            objectBytes = dbConnection.QuerySingleOrDefault<byte[]>(sql, new { ModuleName = base.ModuleName, InstanceId = instanceId });
         }
-        if (objArr == null)
+        if (objectBytes == null)
         {
             _logger.LogDebug("No persisted object found for {ModuleName}\\{InstanceId}", base.ModuleName, instanceId);
             return Task.FromResult<TSydavanObject>(default(TSydavanObject));
         }
 
-        using (var stream = new MemoryStream(objArr))
+        using (var stream = new MemoryStream(objectBytes))
         {
             try
             {
@@ -119,7 +119,7 @@ INSERT INTO ""AldatorModuleSchemaInfo"" (""SchemaVersion"")
                 _logger.LogError(ex, "Failed to serialize object for {ModuleName}\\{InstanceId} while persisting.", base.ModuleName, instanceId);
                 throw new AldatorModuleException($"Failed to serialize object for {base.ModuleName}\\{instanceId} while persisting", ex);
             }
-            byte[] array = memoryStream.ToArray();
+            byte[] objectBytes = memoryStream.ToArray();
             string sql = @"
 INSERT INTO AldatorModuleInstances (ModuleName, InstanceId, SydavanObject)
 VALUES (@ModuleName, @InstanceId, @SydavanObject)
@@ -128,7 +128,7 @@ VALUES (@ModuleName, @InstanceId, @SydavanObject)
             using (SQLiteConnection dbConnection = new SQLiteConnection(this._providerDef.ConnectionString))
             {
                 dbConnection.Open();
-                affected = dbConnection.Execute(sql, new { ModuleName = base.ModuleName, InstanceId = instanceId, SydavanObject = array });
+                affected = dbConnection.Execute(sql, new { ModuleName = base.ModuleName, InstanceId = instanceId, SydavanObject = objectBytes });
             }
             if (affected > 0)
             {
