@@ -1,6 +1,6 @@
 /*
  * The message recording connector's worker program: a generic host that joins the invocation grid
- * the grid started it for (see 038's ServiceManager.StartMessageRecordingConnector) and runs Startup.
+ * the grid started it for (see Aldator.MessageRecording.Client's ServiceManager.StartMessageRecordingConnector) and runs Startup.
  */
 using Aldator.Client;
 using Aldator.InvocationGrid.Hosting;

@@ -1,5 +1,5 @@
 /*
- * The rules-engine worker: the grid starts it for a rule model's invocation grid (009's deployment).
+ * The rules-engine worker: the grid starts it for a rule model's invocation grid (Aldator.Modules.DigitalTwin.RulesEngine.Client's deployment).
  * It connects to the grid named by AldatorConnString and runs the invocation-grid service, whose
  * startup registers the model with the module package.
  */

@@ -11,9 +11,9 @@ using Microsoft.Extensions.Logging;
 namespace Aldator.Modules.DigitalTwin.RulesEngine.IgHost;
 
 /// <summary>
-/// Reads the model name from the startup parameters 009 deploys the worker with, points the rules engine at
-/// the model's definition in the grid and registers the model's twins with 029's rule-based processor; a model
-/// whose definition has simulation rules is registered as a simulation module, so that 029's simulation processor
+/// Reads the model name from the startup parameters Aldator.Modules.DigitalTwin.RulesEngine.Client deploys the worker with, points the rules engine at
+/// the model's definition in the grid and registers the model's twins with Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime's rule-based processor; a model
+/// whose definition has simulation rules is registered as a simulation module, so that Aldator.Modules.DigitalTwin.RulesEngine.ModelRuntime's simulation processor
 /// runs them at each step of a simulation.
 /// </summary>
 internal class Startup(ModulePackage modulePackage) : IInvocationGridStartup

@@ -184,7 +184,7 @@ namespace Aldator.MessageRecording.Client
                 this.Status = msgRecState.Status;
                 switch (this.Status)
                 {
-                    // A running recording: Enabled as 038 starts and enables it, Recording as the web service names it.
+                    // A running recording: Enabled as Aldator.MessageRecording.Client starts and enables it, Recording as the web service names it.
                     case MessageRecordingStatus.Started:
                     case MessageRecordingStatus.Enabled:
                     case MessageRecordingStatus.Recording:

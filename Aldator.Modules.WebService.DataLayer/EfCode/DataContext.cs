@@ -5,7 +5,7 @@ namespace Aldator.Modules.WebService.DataLayer.EfCode
 {
     /// <summary>
     /// The web service's database: accounts, organizations, deployments and what each deployment holds.
-    /// The model matches the snapshots of the SqlServerMigrations (031) and SqliteMigrations (044) assemblies.
+    /// The model matches the snapshots of the SqlServerMigrations and SqliteMigrations assemblies.
     /// </summary>
     public class DataContext : DbContext
     {

@@ -27,8 +27,8 @@ namespace Aldator.Modules.WebService.ServiceLayer.ContinuousMachineLearning
 
     /// <summary>
     /// The retraining settings of each model's algorithms, kept in the deployment's grid by the
-    /// machine learning library (015). Settings asking for immediate retraining have the
-    /// retraining client (008) start the retraining worker (023) in the grid.
+    /// machine learning library (Aldator.Modules.MachineLearning). Settings asking for immediate retraining have the
+    /// retraining client (Aldator.Modules.MLRetraining.Client) start the retraining worker (Aldator.Modules.MLRetraining.IgHost) in the grid.
     /// </summary>
     public class ContinuousMachineLearningSettingsService : IContinuousMachineLearningSettingsService
     {
@@ -74,8 +74,8 @@ namespace Aldator.Modules.WebService.ServiceLayer.ContinuousMachineLearning
 
     /// <summary>
     /// The data the twins gathered for retraining an algorithm, and the trained algorithm itself,
-    /// read and written through the machine learning library (015) in the deployment's grid. A
-    /// replaced algorithm is reloaded by the model's worker through the retraining client (008).
+    /// read and written through the machine learning library (Aldator.Modules.MachineLearning) in the deployment's grid. A
+    /// replaced algorithm is reloaded by the model's worker through the retraining client (Aldator.Modules.MLRetraining.Client).
     /// </summary>
     public class ContinuousMachineLearningDataService : IContinuousMachineLearningDataService
     {

@@ -37,7 +37,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.DataExporter
     }
 
     /// <summary>
-    /// Data exporters are kept in the database; starting one has the data exporter client (035)
+    /// Data exporters are kept in the database; starting one has the data exporter client (Aldator.Modules.DataExporter)
     /// start its worker in the deployment's grid under the exporter's name, and stopping it stops
     /// that worker. A running exporter receives the data of the deployment's widgets
     /// (of its own widget, when it names one) in its export namespace.

@@ -48,7 +48,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Recording
     }
 
     /// <summary>
-    /// Starts a recording in a deployment's grid through the message recording client (038): the
+    /// Starts a recording in a deployment's grid through the message recording client (Aldator.MessageRecording.Client): the
     /// recording connector's worker records the modules' incoming messages for the given time.
     /// </summary>
     public class MessageRecordingConnectorService : IMessageRecordingConnectorService
@@ -77,7 +77,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Recording
     /// <summary>
     /// The deployment's recordings: kept in the database, started and stopped through the recording
     /// connector, persisted to and staged back from a persistence provider by the message recording
-    /// player (034), whose progress the grid's control object of the recording reports.
+    /// player (Aldator.MessageRecording.Player), whose progress the grid's control object of the recording reports.
     /// </summary>
     public class MessageRecordingService : IMessageRecordingService
     {
@@ -271,8 +271,8 @@ namespace Aldator.Modules.WebService.ServiceLayer.Recording
         }
 
         /// <summary>
-        /// Makes sure the player runs in the grid (038 starts it when it does not) and sends it the
-        /// command once through 038, which throws with what the hosts report when one failed.
+        /// Makes sure the player runs in the grid (Aldator.MessageRecording.Client starts it when it does not) and sends it the
+        /// command once through Aldator.MessageRecording.Client, which throws with what the hosts report when one failed.
         /// </summary>
         internal static async Task RunPlayerCommandAsync(GridConnection conn, MessagePlayerCommand command, string recordingIds, string parameter)
         {
@@ -315,7 +315,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Recording
 
     /// <summary>
     /// The recordings kept by a persistence provider, listed and deleted by the message recording
-    /// player (034) through its persisted-recordings object, which publishes what it found in the
+    /// player (Aldator.MessageRecording.Player) through its persisted-recordings object, which publishes what it found in the
     /// grid for the service to read.
     /// </summary>
     public class PersistedMessageRecordingService : IPersistedMessageRecordingService
@@ -369,7 +369,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Recording
                 .SetSerialization(CamelCaseJsonSerialization.Serialize, CamelCaseJsonSerialization.Deserialize<MessageRecordingMetadata>)
                 .Build();
 
-        /// <summary>Makes sure the player runs and calls its persisted-recordings object (038 sends the call); throws with the player's message when it failed.</summary>
+        /// <summary>Makes sure the player runs and calls its persisted-recordings object (Aldator.MessageRecording.Client sends the call); throws with the player's message when it failed.</summary>
         private static async Task InvokeAsync(GridConnection conn, MessagePlayerCommand command, string recordingId, string persistenceProviderName)
         {
             try

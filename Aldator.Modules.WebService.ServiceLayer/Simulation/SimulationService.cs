@@ -45,7 +45,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
     /// </summary>
     public class SimulationService : ISimulationService
     {
-        /// <summary>The message recording player's invocation grid (034, started by 038); when it runs, it plays back in the steps.</summary>
+        /// <summary>The message recording player's invocation grid (Aldator.MessageRecording.Player, started by Aldator.MessageRecording.Client); when it runs, it plays back in the steps.</summary>
         private const string PlayerIgName = "__MessageRecordingPlayer_IG";
         /// <summary>The last run of each deployment, running or not.</summary>
         private static readonly ConcurrentDictionary<string, SimulationRun> Runs = new();
@@ -105,7 +105,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Simulation
                     run.Resume();
                     break;
                 case SimulationCommand.Stop:
-                    // A run that an earlier 004 process saved Running or Paused still holds the deployment's workers: they are sent the stop.
+                    // A run that an earlier Aldator.Modules.WebService.Api process saved Running or Paused still holds the deployment's workers: they are sent the stop.
                     if (run == null && await GetSimulationParameters(userId, deploymentKey) is { Status: not SimulationStatus.Stopped } saved)
                         run = new SimulationRun(grid, IgNames(deployment.DeploymentId, grid), saved, _logger);
                     if (run == null || run.Status == SimulationStatus.Stopped) throw new InvalidOperationException("No simulation is running.");

@@ -216,7 +216,7 @@ namespace Aldator.Modules.WebService.ServiceLayer.Twin
                 config.MachineLearningAlgorithms = algorithms;
                 await ModuleConfigs.GetCache(grid).AddOrUpdateAsync(module.Name, config);
                 await DeploymentManager.StartRulesEngineModel(grid, module.Name, hasSimulationRules, _logger);
-                // Settings asking for immediate retraining start the retraining worker (023), as a settings PUT does.
+                // Settings asking for immediate retraining start the retraining worker (Aldator.Modules.MLRetraining.IgHost), as a settings PUT does.
                 foreach (string name in algorithms)
                     if ((await retrainingSettings.ReadAsync(MachineLearningTrainedAlgorithmInfo.GetStoreKey(module.Name, name))).Value?.AutoRetrainingLevel == RetrainingLevel.Immediate)
                         MLRetrainingManager.StartAutomaticRetraining(grid, _logger);

@@ -13,7 +13,7 @@ using Microsoft.Extensions.Logging.Abstractions;
 namespace Aldator.DigitalTwin.Client.Tests;
 
 /// <summary>
-/// The grid with the Thermostat rule model deployed (009) and, in place of the twin hosting worker
+/// The grid with the Thermostat rule model deployed (Aldator.Modules.DigitalTwin.RulesEngine.Client) and, in place of the twin hosting worker
 /// that normally runs the model, handlers on the model's cache: "create" and "delete" invokes and
 /// posted messages, run through the rules engine's own serialization and message processor.
 /// </summary>

@@ -33,7 +33,7 @@ public class ValveProcessor : MessageProcessor<Valve>
 }
 
 /// <summary>
-/// 038's client starts a recording through the recording connector's worker (its startup run in this process, as the
+/// Aldator.MessageRecording.Client starts a recording through the recording connector's worker (its startup run in this process, as the
 /// grid runs it), a twin worker records the messages it gets meanwhile, and the recording stops.
 /// </summary>
 public sealed class RecorderTests : IDisposable
@@ -54,7 +54,7 @@ public sealed class RecorderTests : IDisposable
         Directory.Delete(_baseFolder, true);
     }
 
-    /// <summary>Runs the twin worker of model Valves and the recording connector's worker with the startup parameter 038 deploys it with.</summary>
+    /// <summary>Runs the twin worker of model Valves and the recording connector's worker with the startup parameter Aldator.MessageRecording.Client deploys it with.</summary>
     async Task StartWorkersAsync(TimeSpan duration)
     {
         uint valvesIgId = Constants.CreateModuleIGName("Valves").ToInvocationGridId();

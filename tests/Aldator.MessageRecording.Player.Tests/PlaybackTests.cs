@@ -42,7 +42,7 @@ public class PlaybackTests
         await ServiceManager.StartMessageRecordingPlayerAndProcessCommand("rec1", MessagePlayerCommand.StartMessagePlayback, "", grid.Connection);
         await worker;
 
-        // 004's controller runs the simulation over the recording's two seconds in steps of one second; each step plays the
+        // Aldator.Modules.WebService.Api's controller runs the simulation over the recording's two seconds in steps of one second; each step plays the
         // messages due up to one interval ahead, read in chunks of two.
         var run = new SimulationRun(grid.Connection, [PlayerGrid.IgName], new SimulationShortParameters
         {

@@ -21,8 +21,8 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.IgHost.Tests;
 public class RulesEngineWorkerTests
 {
     /// <summary>
-    /// Deploys the Thermostat model with 009 and starts its worker as the grid does: the startup with the parameters 009 deployed.
-    /// With a store, the model's settings name a SQLite provider on that file that loads through and writes behind every second, as 004 sets them.
+    /// Deploys the Thermostat model with Aldator.Modules.DigitalTwin.RulesEngine.Client and starts its worker as the grid does: the startup with the parameters Aldator.Modules.DigitalTwin.RulesEngine.Client deployed.
+    /// With a store, the model's settings name a SQLite provider on that file that loads through and writes behind every second, as Aldator.Modules.WebService.Api sets them.
     /// </summary>
     private static async Task<GridConnection> DeployThermostatAsync(StateServer.Server server, string? store = null)
     {
@@ -45,7 +45,7 @@ public class RulesEngineWorkerTests
         }
         await DeploymentManager.StartRulesEngineModel(conn, "Thermostat", false, NullLogger.Instance);
 
-        // The grid starts this worker from its preinstalled folder, with the startup parameters 009 deployed.
+        // The grid starts this worker from its preinstalled folder, with the startup parameters Aldator.Modules.DigitalTwin.RulesEngine.Client deployed.
         string igName = Constants.CreateModuleIGName("Thermostat");
         StateServer.InvocationGridRecord ig;
         lock (server.Grid.Sync) ig = server.Grid.InvocationGrids[igName.ToInvocationGridId()];

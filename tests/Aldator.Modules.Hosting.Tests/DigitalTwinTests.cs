@@ -168,7 +168,7 @@ public class DigitalTwinTests
             await sender.SendDTVerbAsync("Leavers", "l1", "create", JsonSerializer.SerializeToUtf8Bytes(new Walker()), 0);
             Assert.Equal(ServerResult.Retrieved, (await leavers.ReadAsync("l1")).Result);
 
-            // 004's controller runs the simulation from 1000 to 7000 in steps of 1000 ms as fast as the worker reports, each
+            // Aldator.Modules.WebService.Api's controller runs the simulation from 1000 to 7000 in steps of 1000 ms as fast as the worker reports, each
             // step at the soonest time an instance is due: 1000 (walks, next due at 2000), 2000 (walks, asks for 1500 ms),
             // 3500 (walks and sleeps), then one interval on while none is due: 4500, 5500, 6500; the stop commits.
             var run = new SimulationRun(grid.Connection, [igName], new SimulationShortParameters

@@ -153,14 +153,14 @@ public sealed class TwinEndToEndTests : IDisposable
         foreach (var id in new[] { "c1", "c2" })
             Assert.Equal(steps, (await web.GetFromJsonAsync<JsonElement>($"{twins}/Counter/instances/{id}")).GetProperty("Ticks").GetDouble());
 
-        // A run that reaches its end time is saved as stopped, as a restarted 004 reads it.
+        // A run that reaches its end time is saved as stopped, as a restarted Aldator.Modules.WebService.Api reads it.
         parameters = parameters with { EndTime = start.AddSeconds(2), TargetSpeedup = 0 };
         await CommandAsync("Start");
         int Saved() { using var scope = _webService.Services.CreateScope(); return scope.ServiceProvider.GetRequiredService<DataContext>().Simulations.Single().Status; }
         for (int i = 0; i < 100 && Saved() != (int)SimulationStatus.Stopped; i++) await Task.Delay(100);
         Assert.Equal((int)SimulationStatus.Stopped, Saved());
 
-        // 004 stops during a run (the run it holds is let go once its round under way has ended) and starts again: one Stop frees the worker.
+        // Aldator.Modules.WebService.Api stops during a run (the run it holds is let go once its round under way has ended) and starts again: one Stop frees the worker.
         parameters = parameters with { EndTime = start.AddHours(1), TargetSpeedup = 1 };
         await CommandAsync("Start");
         var runs = (ConcurrentDictionary<string, SimulationRun>)typeof(SimulationService).GetField("Runs", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;

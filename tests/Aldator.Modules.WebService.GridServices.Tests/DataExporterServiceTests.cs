@@ -37,7 +37,7 @@ public class DataExporterServiceTests : IDisposable
         var ig = InvocationGridManager.RetrieveInvocationGridObject(_d.Grid, "__aldator_export_SalesBoard".ToInvocationGridId());
         Assert.Equal(DataExporterStatus.Running, _exporters.GetDataExporter(TestDeployment.User, _d.Key, "Sales Board").Status);
 
-        // As the exporter's worker (037) does, take each row from the export namespace's store events.
+        // As the exporter's worker (Aldator.Modules.PowerBIExporter.IgHost) does, take each row from the export namespace's store events.
         var exportCache = new CacheBuilder<string, JsonElement>("__aldator_export_data_SalesBoard", _d.Grid)
             .SetSerialization(CamelCaseJsonSerialization.Serialize, CamelCaseJsonSerialization.Deserialize<JsonElement>).Build();
         var rows = new System.Collections.Concurrent.ConcurrentQueue<(string, ExporterWorkItem)>();

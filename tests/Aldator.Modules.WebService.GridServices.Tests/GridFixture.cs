@@ -43,11 +43,11 @@ public sealed class GridFixture : IDisposable
 
     public DataContext NewContext() => new(new DbContextOptionsBuilder<DataContext>().UseSqlite(_db).Options);
 
-    /// <summary>Does what the rules-engine worker does when the grid starts it for a model's invocation grid, once 009 has deployed it.</summary>
+    /// <summary>Does what the rules-engine worker does when the grid starts it for a model's invocation grid, once Aldator.Modules.DigitalTwin.RulesEngine.Client has deployed it.</summary>
     public Task RunRulesEngineWorkerWhenDeployedAsync(string modelName) => Task.Run(async () =>
     {
         var igId = Constants.CreateModuleIGName(modelName).ToInvocationGridId();
-        Aldator.Client.GridDeployment.InvocationGrid? ig = null;   // 009 has deployed the IG: the grid would now start the worker
+        Aldator.Client.GridDeployment.InvocationGrid? ig = null;   // Aldator.Modules.DigitalTwin.RulesEngine.Client has deployed the IG: the grid would now start the worker
         for (int i = 0; i < 400 && ig == null; i++)
         {
             try { ig = InvocationGridManager.RetrieveInvocationGridObject(Grid, igId); }

@@ -38,7 +38,7 @@ public class TwinServiceTests
         var csv = new ResourceFile { Filename = "t.csv", ResourceFileType = ResourceFileType.InstanceCsv,
             FileContents = Encoding.UTF8.GetBytes("Id,Temperature,Hot\nt1,21,false\nt2,22,false\n") };
 
-        // The model predicts with an algorithm uploaded beside it: its metadata and trained algorithm, with retraining settings, as 004 keeps them.
+        // The model predicts with an algorithm uploaded beside it: its metadata and trained algorithm, with retraining settings, as Aldator.Modules.WebService.Api keeps them.
         var model = JsonNode.Parse(ThermostatModel.Json)!;
         model["InstancePropertyDefinitions"]!.AsArray().Add(new JsonObject { ["Name"] = "Hot", ["Type"] = "Boolean" });
         model["MessageRules"]!.AsArray().Add(new JsonObject { ["Name"] = "Predict", ["Text"] = "DO Hot = GET_ANOMALY_PREDICTION(\"Readings\")" });
@@ -66,7 +66,7 @@ public class TwinServiceTests
         var instances = new ModuleInstanceServiceFactory(ctx).GetService("Thermostat");
         Assert.Equal(new[] { "t1", "t2" }, await instances.GetKeysAsync(GridFixture.User, f.Key));
 
-        // A message, as the messaging web service (007) posts it, changes the twin.
+        // A message, as the messaging web service (Aldator.Modules.WebService.Messaging.Api) posts it, changes the twin.
         await new MessageSender(f.Grid).SendToDigitalTwinModelAsync("Thermostat", "t1", null,
             [Encoding.UTF8.GetBytes("{\"Properties\":{\"Temp\":{\"Type\":\"Number\",\"Value\":\"31.5\"}}}")], 0);
         var t1 = (Newtonsoft.Json.Linq.JToken)(await instances.GetAsync(GridFixture.User, f.Key, "t1")).Module!;
@@ -119,7 +119,7 @@ public class TwinServiceTests
         await twins.AddNewTwinModel(GridFixture.User, f.Key, new TwinDetails { ModelName = "Thermostat", Status = ModuleStatus.Added },
             new ResourceFile { Filename = "Thermostat.zip", FileContents = zip.ToArray(), ResourceFileType = ResourceFileType.Twin }, null, null, "", "", 0, 0);
 
-        // Reading or updating the algorithm's settings has 004 copy the grid's algorithm into the database; the model still redeploys with it.
+        // Reading or updating the algorithm's settings has Aldator.Modules.WebService.Api copy the grid's algorithm into the database; the model still redeploys with it.
         var settings = new ContinuousMachineLearningSettingsService(ctx, NullLogger<ContinuousMachineLearningSettingsService>.Instance);
         await new DbSynchronizationManager(ctx, settings, NullLogger.Instance).SyncMlAlgorithmEntriesFromStoreToDb(GridFixture.User, f.Key);
         // Settings PUT since for each of its algorithms stay in force, and immediate retraining starts again, after a redeploy (as after a grid restart and resync).

@@ -21,7 +21,7 @@ using Xunit;
 namespace Aldator.Modules.WebService.Messaging.Tests;
 
 /// <summary>
-/// The messaging API (007) on ASP.NET Core's test host, over a web-service database made by the SQLite migrations
+/// The messaging API (Aldator.Modules.WebService.Messaging.Api) on ASP.NET Core's test host, over a web-service database made by the SQLite migrations
 /// with one API key, and the grid stand-in in process, which starts the rules-engine worker from the preinstalled-IG folder
 /// (.ci/run links it there); the posting test plays the module's side.
 /// </summary>

@@ -15,7 +15,7 @@ using Xunit;
 namespace Aldator.Modules.WebService.Tests;
 
 /// <summary>
-/// The web service (004) on ASP.NET Core's test host with SQLite databases in a temporary folder, a signing
+/// The web service (Aldator.Modules.WebService.Api) on ASP.NET Core's test host with SQLite databases in a temporary folder, a signing
 /// certificate made for the run, and the grid stand-in. Requests arrive as on the AC console's port.
 /// </summary>
 public sealed class WebServiceFixture : IDisposable

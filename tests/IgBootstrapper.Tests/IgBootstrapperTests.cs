@@ -11,7 +11,7 @@ using Xunit;
 namespace IgBootstrapper.Tests;
 
 /// <summary>
-/// The IG bootstrapper (016) run as the grid runs it, "dotnet IgBootstrapper.dll igId serverPort", against
+/// The IG bootstrapper run as the grid runs it, "dotnet IgBootstrapper.dll igId serverPort", against
 /// the grid stand-in, for each deployment type and its error paths.
 /// </summary>
 public sealed class IgBootstrapperTests : IDisposable
@@ -19,7 +19,7 @@ public sealed class IgBootstrapperTests : IDisposable
     static readonly string Bootstrapper = Path.Combine(AppContext.BaseDirectory, "IgBootstrapper.dll");
     static readonly string CommonData = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
 
-    // No bootstrapper path: deploys are only stored, and each test runs 016 itself.
+    // No bootstrapper path: deploys are only stored, and each test runs IgBootstrapper itself.
     readonly Server _server = Server.Start(0, bootstrapperPath: "");
     readonly string _temp = Directory.CreateTempSubdirectory("igboot").FullName;
     readonly List<string> _cleanup = new();

@@ -1,6 +1,6 @@
 namespace Sydavan.Powershell.Management.Tests;
 
-/// <summary>020's own object model (what the console uses beside the cmdlets), run in pwsh against the stand-in.</summary>
+/// <summary>Sydavan.ClientMgt's own object model (what the console uses beside the cmdlets), run in pwsh against the stand-in.</summary>
 public sealed class ClientMgtTests : IDisposable
 {
     readonly PwshSession _s = new();
