@@ -86,14 +86,14 @@ namespace Aldator.Browser
 				}
 					
 				string friendlyName = "";
-				int firstDot = _deserializationType.LastIndexOf( '.' );
-				if ( firstDot == -1 )
+				int lastDot = _deserializationType.LastIndexOf( '.' );
+				if ( lastDot == -1 )
 				{
 					friendlyName = _deserializationType;
 				}
 				else
 				{
-					friendlyName = _deserializationType.Substring( firstDot + 1 );
+					friendlyName = _deserializationType.Substring( lastDot + 1 );
 				}
 				friendlyName = friendlyName + "." + this.DeserializationMethod;
 				return friendlyName;
@@ -124,7 +124,7 @@ namespace Aldator.Browser
 				throw new ApplicationException(String.Format("Unable to find custom deserialization type {0} in {1}", DeserializationType, FullName));
 			}
 	
-			object objSerializer = null;
+			object deserializer = null;
 			var methodInfo = deserializationType.GetMethod( DeserializationMethod,
 				BindingFlags.Instance | BindingFlags.Static |
 				BindingFlags.Public | BindingFlags.NonPublic |
@@ -140,14 +140,14 @@ namespace Aldator.Browser
 			{
 				try
 				{
-					objSerializer = Activator.CreateInstance( deserializationType );
+					deserializer = Activator.CreateInstance( deserializationType );
 				}
 				catch (MissingMethodException e)
 				{
 					throw new ApplicationException("Unable to create an instance of the custom deserialization class. Ensure that the deserializer has a constructor that takes zero arguments, or make the deserialization method static.", e);
 				}
 			}
-			return methodInfo.Invoke( objSerializer, new object[] { stream } ); ;
+			return methodInfo.Invoke( deserializer, new object[] { stream } );
 		}
 		#endregion
 	}

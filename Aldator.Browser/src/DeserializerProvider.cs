@@ -131,8 +131,7 @@ namespace Aldator.Browser
 			{
 				using ( var reader = new JsonTextReader( sr ) )
 				{
-					var obj = serializer.Deserialize<ExpandoObject>( reader );
-					return obj;
+					return serializer.Deserialize<ExpandoObject>( reader );
 				}
 			}
 		}

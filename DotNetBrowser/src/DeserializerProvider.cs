@@ -96,9 +96,7 @@ namespace DotNetBrowser
                 }
             }
 
-            object deserializedObject = deserializerMethodInfo.Invoke(deserializerObj, new object[] { stream });
-
-            return deserializedObject;
+            return deserializerMethodInfo.Invoke(deserializerObj, new object[] { stream });
         }
     }
 

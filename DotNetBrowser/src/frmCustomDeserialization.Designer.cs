@@ -226,30 +226,30 @@ namespace DotNetBrowser
         {
             ddlMethod.Items.Clear();
 
-            Type pers = null;
+            Type deserializationType = null;
 
             try
             {
-                pers = customProvider.Assembly.GetType(customProvider.DeserializationType);
+                deserializationType = customProvider.Assembly.GetType(customProvider.DeserializationType);
             }
             catch (Exception ex)
             {
                 MessageBox.Show(string.Format("Unable to list methods for {0}: {1}", customProvider.DeserializationType, ex.Message));
                 return;
             }
-            foreach (MemberInfo mi in pers.GetMembers())
+            foreach (MemberInfo member in deserializationType.GetMembers())
             {
-                MethodInfo mii = mi as MethodInfo;
-                if (mii != null)
+                MethodInfo method = member as MethodInfo;
+                if (method != null)
                 {
-                    ParameterInfo[] pi = mii.GetParameters();
-                    if (pi.Length == 1)
+                    ParameterInfo[] parameters = method.GetParameters();
+                    if (parameters.Length == 1)
                     {
-                        if (pi[0].ParameterType != typeof(Stream))
+                        if (parameters[0].ParameterType != typeof(Stream))
                             continue;
-                        if (mii.ReturnType == typeof(void))
+                        if (method.ReturnType == typeof(void))
                             continue;
-                        ddlMethod.Items.Add(mii.Name);
+                        ddlMethod.Items.Add(method.Name);
                     }
                 }
             }

@@ -46,9 +46,9 @@ namespace ElraNia
         {
             var queue = this[primary];
             var settings = queue.Settings;
-            var toarr = to.Split(',').Select(t => t.Trim()).ToArray();
-            var to_arr = settings.MultiAsMultiMail ? toarr.Select(t => new[] { t }).ToArray() : new[] { toarr };
-            foreach (string[] t in to_arr)
+            var recipients = to.Split(',').Select(t => t.Trim()).ToArray();
+            var recipientGroups = settings.MultiAsMultiMail ? recipients.Select(t => new[] { t }).ToArray() : new[] { recipients };
+            foreach (string[] t in recipientGroups)
             {
                 var message = new Message() { Id = id, To = t, Subject = subject, Body = body, Retried = false };
                 queue.Enqueue(message);

@@ -231,7 +231,7 @@ namespace Aldator.Browser.UserControls
                 if (iItemCount <= 0)
                     return null;
 
-                string[] ar = new string[iItemCount];
+                string[] itemNames = new string[iItemCount];
                 int[] ayItemDataSize = new int[iItemCount];
 
                 // SQL 2005, emits the null item position here ...
@@ -239,9 +239,9 @@ namespace Aldator.Browser.UserControls
                 for (int i = 0; i < iItemCount; i++)
                 {
                     if (i == iNullItemIndex)
-                        ar[i] = null; // for null item name
+                        itemNames[i] = null; // for null item name
                     else
-                        ar[i] = r.ReadString();
+                        itemNames[i] = r.ReadString();
                 }
 
                 // Get size of each item
@@ -258,7 +258,7 @@ namespace Aldator.Browser.UserControls
                 // Map item sizes to hash keyed by session item names
                 Dictionary<string, long> itemNameSizeHash = new Dictionary<string, long>(iItemCount);
                 for (int i = 0; i < iItemCount; i++)
-                    itemNameSizeHash[ar[i]] = ayItemDataSize[i];
+                    itemNameSizeHash[itemNames[i]] = ayItemDataSize[i];
 
                 return itemNameSizeHash;
             }
@@ -335,16 +335,16 @@ namespace Aldator.Browser.UserControls
                 if (iItemCount <= 0)
                     return null;
 
-                string[] ar = new string[iItemCount];
+                string[] itemNames = new string[iItemCount];
                 int[] ayItemDataSize = new int[iItemCount];
 
                 int iNullItemIndex = r.ReadInt32();
                 for (int i = 0; i < iItemCount; i++)
                 {
                     if (i == iNullItemIndex)
-                        ar[i] = null; // for null item name
+                        itemNames[i] = null; // for null item name
                     else
-                        ar[i] = r.ReadString();
+                        itemNames[i] = r.ReadString();
                 }
 
                 // Get size of each item
@@ -361,7 +361,7 @@ namespace Aldator.Browser.UserControls
                 // Map item sizes to hash keyed by session item names
                 Dictionary<string, long> itemNameSizeHash = new Dictionary<string, long>(iItemCount);
                 for (int i = 0; i < iItemCount; i++)
-                    itemNameSizeHash[ar[i]] = ayItemDataSize[i];
+                    itemNameSizeHash[itemNames[i]] = ayItemDataSize[i];
 
                 return itemNameSizeHash;
             }

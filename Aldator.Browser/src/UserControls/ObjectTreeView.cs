@@ -52,14 +52,14 @@ namespace Aldator.Browser.UserControls
                     return;
                 }
 
-                var col0 = CreateRowRecord(objectName, -1, GetDisplayValue(selectedObject),
+                var rowRecord = CreateRowRecord(objectName, -1, GetDisplayValue(selectedObject),
                     selectedObject.GetType().ToString());
-                var tn = treeList.AppendNode(col0, null);
-                tn.ImageIndex = 0;
-                tn.SelectImageIndex = 0;
-                tn.Tag = selectedObject;
-                ShowChildMembers(tn, true, sessionItemSizes);
-                tn.Expanded = true;
+                var rootNode = treeList.AppendNode(rowRecord, null);
+                rootNode.ImageIndex = (int)ViewerImageListIndex.Class;
+                rootNode.SelectImageIndex = (int)ViewerImageListIndex.Class;
+                rootNode.Tag = selectedObject;
+                ShowChildMembers(rootNode, true, sessionItemSizes);
+                rootNode.Expanded = true;
             }
             finally
             {
@@ -79,72 +79,72 @@ namespace Aldator.Browser.UserControls
             if (parentNode.Tag is System.Dynamic.ExpandoObject)
                 foreach (var member in (System.Dynamic.ExpandoObject)parentNode.Tag)
                 {
-                    var col0 = CreateRowRecord(member.Key, -1, GetDisplayValue(member.Value),
+                    var rowRecord = CreateRowRecord(member.Key, -1, GetDisplayValue(member.Value),
                         ReferenceEquals(member.Value, null) ? "" : member.Value.GetType().ToString());
-                    var tn = treeList.AppendNode(col0, parentNode);
-                    tn.ImageIndex = (int)ViewerImageListIndex.Property;
-                    tn.SelectImageIndex = (int)ViewerImageListIndex.Property;
-                    tn.Tag = member.Value;
+                    var childNode = treeList.AppendNode(rowRecord, parentNode);
+                    childNode.ImageIndex = (int)ViewerImageListIndex.Property;
+                    childNode.SelectImageIndex = (int)ViewerImageListIndex.Property;
+                    childNode.Tag = member.Value;
                     if (recurse && !ReferenceEquals(member.Value, null))
-                        ShowChildMembers(tn, false, null);
+                        ShowChildMembers(childNode, false, null);
                 }
             else if (parentNode.Tag is IDictionary)
                 foreach (DictionaryEntry item in (IDictionary)parentNode.Tag)
                 {
-                    var col0 = CreateRowRecord("[" + GetDisplayValue(item.Key) + "]", -1,
+                    var rowRecord = CreateRowRecord("[" + GetDisplayValue(item.Key) + "]", -1,
                         GetDisplayValue(item.Value),
                         ReferenceEquals(item.Value, null) ? "" : item.Value.GetType().ToString());
-                    var tn = treeList.AppendNode(col0, parentNode);
-                    tn.ImageIndex = (int)ViewerImageListIndex.Field;
-                    tn.SelectImageIndex = (int)ViewerImageListIndex.Field;
-                    tn.Tag = item.Value;
-                    if (recurse && tn.Tag != null)
-                        ShowChildMembers(tn, false, null);
+                    var childNode = treeList.AppendNode(rowRecord, parentNode);
+                    childNode.ImageIndex = (int)ViewerImageListIndex.Field;
+                    childNode.SelectImageIndex = (int)ViewerImageListIndex.Field;
+                    childNode.Tag = item.Value;
+                    if (recurse && childNode.Tag != null)
+                        ShowChildMembers(childNode, false, null);
                 }
             else if (parentNode.Tag is System.Web.SessionState.SessionStateItemCollection)
             {
-                var col = ((System.Web.SessionState.SessionStateItemCollection)parentNode.Tag);
+                var sessionCollection = ((System.Web.SessionState.SessionStateItemCollection)parentNode.Tag);
                 int i = 0;
-                foreach (string key in col)
+                foreach (string key in sessionCollection)
                 {
                     long size = -1;
                     if (sessionItemSizes != null && sessionItemSizes.TryGetValue(key, out var sizeValue))
                         size = sizeValue;
 
-                    var col0 = CreateRowRecord("[" + GetDisplayValue(key) + "]", size,
-                        GetDisplayValue(col[key]),
-                        ReferenceEquals(col[key], null) ? "System.Object" : col[key].GetType().ToString());
-                    var tn = treeList.AppendNode(col0, parentNode);
-                    tn.ImageIndex = (int)ViewerImageListIndex.Field;
-                    tn.SelectImageIndex = (int)ViewerImageListIndex.Field;
-                    tn.Tag = col[key];
-                    if (recurse && tn.Tag != null)
-                        ShowChildMembers(tn, false, null);
+                    var rowRecord = CreateRowRecord("[" + GetDisplayValue(key) + "]", size,
+                        GetDisplayValue(sessionCollection[key]),
+                        ReferenceEquals(sessionCollection[key], null) ? "System.Object" : sessionCollection[key].GetType().ToString());
+                    var childNode = treeList.AppendNode(rowRecord, parentNode);
+                    childNode.ImageIndex = (int)ViewerImageListIndex.Field;
+                    childNode.SelectImageIndex = (int)ViewerImageListIndex.Field;
+                    childNode.Tag = sessionCollection[key];
+                    if (recurse && childNode.Tag != null)
+                        ShowChildMembers(childNode, false, null);
                     i++;
                 }
             }
             else if (parentNode.Tag is IEnumerable)
             {
-                var col = (IEnumerable)parentNode.Tag;
+                var list = (IEnumerable)parentNode.Tag;
                 int i = 0;
-                foreach (var member in col)
+                foreach (var member in list)
                 {
-                    var col0 = CreateRowRecord("[" + i.ToString() + "]", -1, GetDisplayValue(member),
+                    var rowRecord = CreateRowRecord("[" + i.ToString() + "]", -1, GetDisplayValue(member),
                         ReferenceEquals(member, null) ? "" : member.GetType().ToString());
-                    var tn = treeList.AppendNode(col0, parentNode);
-                    tn.ImageIndex = (int)ViewerImageListIndex.Field;
-                    tn.SelectImageIndex = (int)ViewerImageListIndex.Field;
-                    tn.Tag = member;
-                    if (recurse && tn.Tag != null)
-                        ShowChildMembers(tn, false, null);
+                    var childNode = treeList.AppendNode(rowRecord, parentNode);
+                    childNode.ImageIndex = (int)ViewerImageListIndex.Field;
+                    childNode.SelectImageIndex = (int)ViewerImageListIndex.Field;
+                    childNode.Tag = member;
+                    if (recurse && childNode.Tag != null)
+                        ShowChildMembers(childNode, false, null);
                     i++;
                 }
             }
             else
             {
-                var mi = parentType.GetMembers(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance |
+                var members = parentType.GetMembers(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance |
                                                BindingFlags.Static | BindingFlags.FlattenHierarchy);
-                foreach (var member in mi)
+                foreach (var member in members)
                 {
                     object value = null;
                     string type = null;
@@ -169,30 +169,30 @@ namespace Aldator.Browser.UserControls
                     else if (member.MemberType == MemberTypes.Property)
                     {
                         imgIndex = ViewerImageListIndex.Property;
-                        var fi = (PropertyInfo)member;
-                        if (fi.GetIndexParameters().Length > 0)
+                        var pi = (PropertyInfo)member;
+                        if (pi.GetIndexParameters().Length > 0)
                             continue;
                         try
                         {
-                            value = fi.GetValue(parentNode.Tag, null);
+                            value = pi.GetValue(parentNode.Tag, null);
                         }
                         catch
                         {
                             value = "Unable to display value";
                         }
 
-                        type = fi.PropertyType.ToString();
+                        type = pi.PropertyType.ToString();
                     }
                     else
                         continue;
 
-                    var col0 = CreateRowRecord(member.Name, -1, GetDisplayValue(value), type);
-                    var tn = treeList.AppendNode(col0, parentNode);
-                    tn.ImageIndex = (int)imgIndex;
-                    tn.SelectImageIndex = (int)imgIndex;
-                    tn.Tag = value;
-                    if (recurse && tn.Tag != null)
-                        ShowChildMembers(tn, false, null);
+                    var rowRecord = CreateRowRecord(member.Name, -1, GetDisplayValue(value), type);
+                    var childNode = treeList.AppendNode(rowRecord, parentNode);
+                    childNode.ImageIndex = (int)imgIndex;
+                    childNode.SelectImageIndex = (int)imgIndex;
+                    childNode.Tag = value;
+                    if (recurse && childNode.Tag != null)
+                        ShowChildMembers(childNode, false, null);
                 }
             }
         }
@@ -216,14 +216,14 @@ namespace Aldator.Browser.UserControls
 
                 if (obj is ICollection)
                 {
-                    var col = (ICollection)obj;
-                    return string.Format("Count = {0}", col.Count);
+                    var collection = (ICollection)obj;
+                    return string.Format("Count = {0}", collection.Count);
                 }
 
                 if (obj is System.Dynamic.ExpandoObject)
                 {
-                    var col = (ICollection<KeyValuePair<string, object>>)obj;
-                    return col.Count == 1 ? string.Format("{0} Property", col.Count) : string.Format("{0} Properties", col.Count);
+                    var properties = (ICollection<KeyValuePair<string, object>>)obj;
+                    return properties.Count == 1 ? string.Format("{0} Property", properties.Count) : string.Format("{0} Properties", properties.Count);
                 }
 
                 // This is a hack to handle when the .ToString() could thorw an exception

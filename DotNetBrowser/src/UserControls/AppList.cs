@@ -42,8 +42,7 @@ namespace DotNetBrowser.UserControls
         }
         private void namespaceWorker_DoWork(object sender, DoWorkEventArgs e){
             var store = new Store();
-            var apps = store.GetNamespaceInfo();
-            e.Result = apps;
+            e.Result = store.GetNamespaceInfo();
         }
         private void namespaceWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e){
             if(e.Error != null){
@@ -137,18 +136,18 @@ namespace DotNetBrowser.UserControls
                 if(!frmMain.ApplicationDeserializers.TryGetValue(app.AppId, out deserializer)){
                     deserializer = frmMain.GlobalDeserializer;
                 }
-                var f2 = new frmCustomDeserialization(deserializer,
+                var dialog = new frmCustomDeserialization(deserializer,
                         "Select a .NET method for the Object Browser to use when deserializing objects in the '" + app.AppName + "' namespace.");
-                if(f2.ShowDialog() == DialogResult.OK) {
-                    if(!ReferenceEquals(f2.SelectedProvider, frmMain.GlobalDeserializer)){
+                if(dialog.ShowDialog() == DialogResult.OK) {
+                    if(!ReferenceEquals(dialog.SelectedProvider, frmMain.GlobalDeserializer)){
                         // only store if it's different from global
-                        frmMain.ApplicationDeserializers[app.AppId] = f2.SelectedProvider;
+                        frmMain.ApplicationDeserializers[app.AppId] = dialog.SelectedProvider;
                     } else {
                         frmMain.ApplicationDeserializers.Remove(app.AppId);
                     }
                     OnDeserializerChanged(new EventArgs());
                 }
-                f2.Dispose();
+                dialog.Dispose();
             }
         }
         private void DefaultDeserializerMenuItemClicked(object sender, EventArgs e){

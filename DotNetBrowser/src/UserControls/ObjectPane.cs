@@ -233,10 +233,10 @@ Use the Object Browser's 'Loaded Assemblies' pane to load any missing assemblies
 
                 // Skip the first 4 bytes since they contain a timestamp.
                 reader.ReadInt32();
-                bool boolVal1 = reader.ReadBoolean();
-                bool boolVal2 = reader.ReadBoolean();
+                bool hasItems = reader.ReadBoolean();
+                bool hasStaticObjects = reader.ReadBoolean();
 
-                if (boolVal1)
+                if (hasItems)
                 {
                     items = SessionStateItemCollection.Deserialize(reader);
                 }
@@ -244,7 +244,7 @@ Use the Object Browser's 'Loaded Assemblies' pane to load any missing assemblies
                 {
                     items = new SessionStateItemCollection();
                 }
-                if (boolVal2)
+                if (hasStaticObjects)
                 {
                     HttpStaticObjectsCollection.Deserialize(reader);
                 }

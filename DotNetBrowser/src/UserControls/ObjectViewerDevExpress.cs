@@ -373,8 +373,8 @@ namespace DotNetBrowser.UserControls
         {
             if (this.treeList.Selection.Count > 0)
             {
-                TreeListNode rowID = this.treeList.Selection[0];
-                Clipboard.SetDataObject(string.Format("{0}\t{1}\t{2}\t{3}", rowID[0], rowID[1], rowID[2], rowID[3]), true);
+                TreeListNode node = this.treeList.Selection[0];
+                Clipboard.SetDataObject(string.Format("{0}\t{1}\t{2}\t{3}", node[0], node[1], node[2], node[3]), true);
             }
         }
 

@@ -273,9 +273,9 @@ namespace DotNetBrowser.UserControls
                 throw new System.ArgumentException(DotNetBrowser.Properties.Resources.ERR_INVALID_HEX_KEY);
             }
 
-            int quadrupleByteCount = hexString.Length;
-            byte[] keyBytes = new byte[quadrupleByteCount / 2];
-            for (int i = 0; i < quadrupleByteCount; i += 2)
+            int hexDigitCount = hexString.Length;
+            byte[] keyBytes = new byte[hexDigitCount / 2];
+            for (int i = 0; i < hexDigitCount; i += 2)
             {
                 keyBytes[i / 2] = Convert.ToByte(hexString.Substring(i, 2), 16);
             }

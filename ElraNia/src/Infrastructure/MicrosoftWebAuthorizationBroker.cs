@@ -46,8 +46,6 @@ public class MicrosoftWebAuthorizationBroker
 
         codeReceiver ??= new LocalServerCodeReceiver();
         var app = new AuthorizationCodeInstalledApp(new MicrosoftAuthorizationCodeFlow(initializer), codeReceiver);
-        var credential = await app.AuthorizeAsync(user, taskCancellationToken).ConfigureAwait(false);
-            
-        return credential;
+        return await app.AuthorizeAsync(user, taskCancellationToken).ConfigureAwait(false);
     }
 }

@@ -28,19 +28,19 @@ public class SerilogProtocolLogger : IProtocolLogger {
 
     public void LogClient(byte[] buffer, int offset, int count) 
     {
-        var serverResponse = Encoding.UTF8.GetString(buffer, offset, count).Trim();
-        if (serverResponse.StartsWith("AUTH ", StringComparison.OrdinalIgnoreCase))
+        var command = Encoding.UTF8.GetString(buffer, offset, count).Trim();
+        if (command.StartsWith("AUTH ", StringComparison.OrdinalIgnoreCase))
         {
             _inAuthentication = true;
-            var parts = serverResponse.Split(' ');
+            var parts = command.Split(' ');
             if (parts.Length > 2)
-                serverResponse = parts[0] + " " + parts[1] + " ********";
+                command = parts[0] + " " + parts[1] + " ********";
         }
         else if (_inAuthentication)
         {
-            serverResponse = "********";
+            command = "********";
         }
-        Log.Debug("[Message {messageId}] C: {serverResponse}", _messageId, serverResponse);
+        Log.Debug("[Message {messageId}] C: {command}", _messageId, command);
     }
 
     public void LogServer(byte[] buffer, int offset, int count) 

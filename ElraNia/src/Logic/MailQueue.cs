@@ -125,8 +125,7 @@ namespace ElraNia.Logic
         {
             try
             {
-                var message = await queue.DequeueAsync(token);
-                return message;
+                return await queue.DequeueAsync(token);
             }
             catch (Exception ex)
             {
@@ -152,9 +151,9 @@ namespace ElraNia.Logic
             if (_oauthCredential.Token.IsExpired(_oauthCredential.Flow.Clock))
             {
                 Log.Debug("OAuth Token expired. Refreshing");
-                var r = await _oauthCredential.RefreshTokenAsync(token);
-                Log.Debug("OAuth token refreshed {refreshed}", r);
-                if (!r)
+                var refreshed = await _oauthCredential.RefreshTokenAsync(token);
+                Log.Debug("OAuth token refreshed {refreshed}", refreshed);
+                if (!refreshed)
                 {
                     // the task completed but we couldn't refresh
                     _oauthTask = null;
