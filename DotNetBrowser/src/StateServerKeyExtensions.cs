@@ -28,8 +28,8 @@ namespace DotNetBrowser
 				}
 			} else if(ssk.IsTypedKey) {
                 var bKey = ssk.ToByteArray();
-                KeyType ksType = (KeyType)bKey[4];
-                switch(ksType) {
+                KeyType keyType = (KeyType)bKey[4];
+                switch(keyType) {
                     case KeyType.None:
                         break;
                     case KeyType.Int8:

@@ -128,7 +128,7 @@ namespace DotNetBrowser.UserControls
             _bytes = result.ReadResult.Bytes;
 
             // Try to format these bytes with a binary formatter:
-            Be.Windows.Forms.DynamicByteProvider bytes;
+            Be.Windows.Forms.DynamicByteProvider byteProvider;
             try
             {
                 MemoryStream ms = new MemoryStream(_bytes);
@@ -206,8 +206,8 @@ Use the Object Browser's 'Loaded Assemblies' pane to load any missing assemblies
                     sydavanInfoViewer1.valObjType.Text = ".NET";
                 }
             }
-            bytes = new Be.Windows.Forms.DynamicByteProvider(_bytes);
-            _byteViewerCtl.ByteProvider = bytes;
+            byteProvider = new Be.Windows.Forms.DynamicByteProvider(_bytes);
+            _byteViewerCtl.ByteProvider = byteProvider;
             toolSave.Enabled = true;
             cboContentsView.Enabled = true;
 
