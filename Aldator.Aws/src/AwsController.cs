@@ -192,7 +192,7 @@ namespace Aldator.Aws
                 }
             }
 
-            var sc = new StoreConfiguration(parameters)
+            return new StoreConfiguration(parameters)
             {
                 StackId = stackId,
                 TemplateVersion = templateVersion,
@@ -200,7 +200,6 @@ namespace Aldator.Aws
                 SKU = sku,
                 SydavanVersion = sydavanVersion
             };
-            return sc;
         }
 
         public async Task<StoreConfiguration> GetStoreConfigurationWithResourcesAsync(string storeName, IProgress<string> progress = null, CancellationToken cancellationToken = default(CancellationToken))
@@ -258,7 +257,7 @@ namespace Aldator.Aws
             foreach(var instance in instances)
             {
                 var tag = instance.Tags.FirstOrDefault(t => t.Key == StoreNameTag);
-                if (tag != null && tag.Value.ToString() == storeName)
+                if (tag != null && tag.Value == storeName)
                 {
                     var idTag = instance.Tags.FirstOrDefault(t => t.Key == StackIdTag);
                     if (idTag != null)
@@ -503,8 +502,7 @@ namespace Aldator.Aws
                 }
             };
             var response = await ec2Client.DescribeInstancesAsync(request, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
-            var instances = response.Reservations.SelectMany((Reservation reservation) => reservation.Instances);
-            return instances;
+            return response.Reservations.SelectMany((Reservation reservation) => reservation.Instances);
         }
 
         public async Task WaitForStoreStatus(string storeName, StackStatus status, CancellationToken cancellationToken = default(CancellationToken))
