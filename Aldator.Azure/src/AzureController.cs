@@ -384,28 +384,28 @@ namespace Aldator.Azure
             try
             {
                 // Provision a new resource group
-                if (deploymentParams.ResourceGroup.Value == Constants.DefaultResourceGroup.Item2)
+                if (deploymentParams.ResourceGroup.Value == Constants.DefaultResourceGroup.resourceGroupName)
                 {
                     asyncOp.Post(this.onProgressReportDelegate,
-                                    new AzureProgressChangedEventArgs("Creating a new Azure resource group '" + Constants.DefaultResourceGroup.Item2 + "'...", 0, asyncOp.UserSuppliedState));
+                                    new AzureProgressChangedEventArgs("Creating a new Azure resource group '" + Constants.DefaultResourceGroup.resourceGroupName + "'...", 0, asyncOp.UserSuppliedState));
 
-                    if (!CreateResourceGroupIfNotExists(Constants.DefaultResourceGroup.Item2, deploymentParams.Location.Value, out resultString))
+                    if (!CreateResourceGroupIfNotExists(Constants.DefaultResourceGroup.resourceGroupName, deploymentParams.Location.Value, out resultString))
                     {
                         throw new Exception(string.Format("Unable to create a new resource group '{0}' in the '{1}' Azure region. {2}",
-                            Constants.DefaultResourceGroup.Item2, deploymentParams.Location, resultString));
+                            Constants.DefaultResourceGroup.resourceGroupName, deploymentParams.Location, resultString));
                     }
                 }
 
                 // Provision a new network security group
-                if (deploymentParams.NetworkSecurityGroupName.Value == Constants.DefaultNetworkSecurityGroup.Item2)
+                if (deploymentParams.NetworkSecurityGroupName.Value == Constants.DefaultNetworkSecurityGroup.networkSecurityGroupName)
                 {
                     asyncOp.Post(this.onProgressReportDelegate,
                                     new AzureProgressChangedEventArgs("Creating a new network security group '" + deploymentParams.NetworkSecurityGroupName.Value + "'...", 0, asyncOp.UserSuppliedState));
 
                     if (!CreateNetworkSecurityGroupIfNotExists(deploymentParams.ResourceGroup.Value,
-                                                                        Constants.DefaultNetworkSecurityGroup.Item2, out resultString))
+                                                                        Constants.DefaultNetworkSecurityGroup.networkSecurityGroupName, out resultString))
                     {
-                        throw new Exception("Unable to create a new network security group '" + Constants.DefaultResourceGroup.Item2 +
+                        throw new Exception("Unable to create a new network security group '" + Constants.DefaultResourceGroup.resourceGroupName +
                             "' in the '" + deploymentParams.ResourceGroup.Value + "' Azure resource group. " + resultString);
                     }
                 }
@@ -480,7 +480,7 @@ namespace Aldator.Azure
                         deploymentParams.NetworkSecurityGroupName.Value + ". " + resultString);
                 }
 
-                var is4000And4001open = new NetworkSecurityGroupRule()
+                var firstRule = new NetworkSecurityGroupRule()
                 {
                     Name = firstRuleName,
                     Priority = desiredPriority,
@@ -497,7 +497,7 @@ namespace Aldator.Azure
 
                 if (!AddNewRuleToExistingSecurityGroup(deploymentParams.ResourceGroup.Value,
                                                        deploymentParams.NetworkSecurityGroupName.Value,
-                                                       is4000And4001open,
+                                                       firstRule,
                                                        out resultString))
                 {
                     throw new Exception("Unable to add a new '" + firstRuleName + "' rule to the network security group " +
@@ -520,7 +520,7 @@ namespace Aldator.Azure
                         deploymentParams.NetworkSecurityGroupName.Value + ". " + resultString);
                 }
 
-                var portsOnClustOpen = new NetworkSecurityGroupRule()
+                var secondRule = new NetworkSecurityGroupRule()
                 {
                     Name = secondRuleName,
                     Priority = desiredPriority,
@@ -537,7 +537,7 @@ namespace Aldator.Azure
 
                 if (!AddNewRuleToExistingSecurityGroup(deploymentParams.ResourceGroup.Value,
                                                        deploymentParams.NetworkSecurityGroupName.Value,
-                                                       portsOnClustOpen,
+                                                       secondRule,
                                                        out resultString))
                 {
                     throw new Exception("Unable to add a new " + secondRuleName + " rule to the network security group " +
@@ -560,7 +560,7 @@ namespace Aldator.Azure
                         deploymentParams.NetworkSecurityGroupName.Value + ". " + resultString);
                 }
 
-                var noClientOrdOpenRule = new NetworkSecurityGroupRule()
+                var thirdRule = new NetworkSecurityGroupRule()
                 {
                     Name = thirdRuleName,
                     Priority = desiredPriority,
@@ -572,15 +572,15 @@ namespace Aldator.Azure
 
                 if (!deploymentParams.UsePrivateGateway.Value)
                 {
-                    noClientOrdOpenRule.DestinationPortRanges = new List<string> { deploymentParams.SydavanPorts.Value ?? "", "4000", "4001" };
+                    thirdRule.DestinationPortRanges = new List<string> { deploymentParams.SydavanPorts.Value ?? "", "4000", "4001" };
                 }
                 else
                 {
-                    noClientOrdOpenRule.DestinationPortRanges = new List<string> { "4000", "4001" };
+                    thirdRule.DestinationPortRanges = new List<string> { "4000", "4001" };
                 }
 
-                noClientOrdOpenRule.Protocol = "Tcp";
-                noClientOrdOpenRule.Description = deploymentParams.UsePrivateGateway.Value ? "Enables access to the REST Cli & Mgt API services from public clients (" +
+                thirdRule.Protocol = "Tcp";
+                thirdRule.Description = deploymentParams.UsePrivateGateway.Value ? "Enables access to the REST Cli & Mgt API services from public clients (" +
                 deploymentParams.DeploymentName.Value + ")." : "Enables access to SYDAVAN TCP ports and the REST Cli & Mgt API services from public clients (" +
                 deploymentParams.DeploymentName.Value + ").";
 
@@ -588,18 +588,18 @@ namespace Aldator.Azure
                 {
                     if (deploymentParams.ClientIPs.Count == 0)
                     {
-                        noClientOrdOpenRule.SourceAddressPrefix = "*";
+                        thirdRule.SourceAddressPrefix = "*";
                     }
                     else
                     {
-                        noClientOrdOpenRule.SourceAddressPrefixes = new List<string>();
-                        deploymentParams.ClientIPs.ForEach(delegate (String ip) { noClientOrdOpenRule.SourceAddressPrefixes.Add(ip); });
+                        thirdRule.SourceAddressPrefixes = new List<string>();
+                        deploymentParams.ClientIPs.ForEach(delegate (String ip) { thirdRule.SourceAddressPrefixes.Add(ip); });
                     }
                 }
 
                 if (!AddNewRuleToExistingSecurityGroup(deploymentParams.ResourceGroup.Value,
                                                        deploymentParams.NetworkSecurityGroupName.Value,
-                                                       noClientOrdOpenRule,
+                                                       thirdRule,
                                                        out resultString))
                 {
                     throw new Exception("Unable to add a new " + thirdRuleName + " rule to the network security group " +
@@ -772,31 +772,31 @@ namespace Aldator.Azure
                     aggregatedMessage += resultString;
 
                     // Remove resources related deployment
-                    string deploymentName = storeName + "-" + uniqueDeploymentId + "-identity";
+                    string identityDeploymentName = storeName + "-" + uniqueDeploymentId + "-identity";
                     asyncOp.Post(this.onProgressReportDelegate,
-                            new AzureProgressChangedEventArgs("Removing resource-related deployment '" + deploymentName + "'.", 0, asyncOp.UserSuppliedState));
+                            new AzureProgressChangedEventArgs("Removing resource-related deployment '" + identityDeploymentName + "'.", 0, asyncOp.UserSuppliedState));
 
-                    resultString = await DeleteExistingDeploymentAsync(resourceGroupName, deploymentName);
+                    resultString = await DeleteExistingDeploymentAsync(resourceGroupName, identityDeploymentName);
 
                     aggregatedMessage += resultString;
 
                     // Remove resources related VMSS RBAC acct
-                    string deploymentName2 = storeName + "-" + uniqueDeploymentId + "-rbac-vmss";
+                    string rbacDeploymentName = storeName + "-" + uniqueDeploymentId + "-rbac-vmss";
 
                     asyncOp.Post(this.onProgressReportDelegate,
-                            new AzureProgressChangedEventArgs("Removing resource-related deployment '" + deploymentName2 + "'.", 0, asyncOp.UserSuppliedState));
+                            new AzureProgressChangedEventArgs("Removing resource-related deployment '" + rbacDeploymentName + "'.", 0, asyncOp.UserSuppliedState));
 
-                    resultString = await DeleteExistingDeploymentAsync(resourceGroupName, deploymentName2);
+                    resultString = await DeleteExistingDeploymentAsync(resourceGroupName, rbacDeploymentName);
 
                     aggregatedMessage += resultString;
 
                     // Removing scaleset deployment
-                    string deploymentName3 = storeName + "-" + uniqueDeploymentId + "-scaleset";
+                    string scaleSetDeploymentName = storeName + "-" + uniqueDeploymentId + "-scaleset";
 
                     asyncOp.Post(this.onProgressReportDelegate,
-                            new AzureProgressChangedEventArgs("Removing resource-related deployment '" + deploymentName3 + "'.", 0, asyncOp.UserSuppliedState));
+                            new AzureProgressChangedEventArgs("Removing resource-related deployment '" + scaleSetDeploymentName + "'.", 0, asyncOp.UserSuppliedState));
 
-                    resultString = await DeleteExistingDeploymentAsync(resourceGroupName, deploymentName3);
+                    resultString = await DeleteExistingDeploymentAsync(resourceGroupName, scaleSetDeploymentName);
 
                     aggregatedMessage += resultString;
 

@@ -29,8 +29,7 @@ public class AzureVMInstance : IComparable, IComparable<AzureVMInstance>, IEquat
 
     public int CompareTo(object obj)
     {
-        var o = obj as AzureVMInstance;
-        return CompareTo(o);
+        return CompareTo(obj as AzureVMInstance);
     }
 
 
@@ -59,16 +58,16 @@ public class AzureVMInstance : IComparable, IComparable<AzureVMInstance>, IEquat
 
     public static string UniqueInstanceIdToShortInstanceId(string uniqueInstanceId)
     {
-        var str = string.Empty;
+        var shortInstanceId = string.Empty;
         if (!string.IsNullOrEmpty(uniqueInstanceId))
         {
-            var strArray = uniqueInstanceId.Split('_');
-            if (strArray.Length > 1)
+            var idParts = uniqueInstanceId.Split('_');
+            if (idParts.Length > 1)
             {
-                str = strArray[1];
+                shortInstanceId = idParts[1];
             }
         }
-        return str;
+        return shortInstanceId;
     }
 
     public string Location { get; set; }
