@@ -122,9 +122,7 @@ namespace Aldator.GoogleCloud
                 }
             }
 
-            var guid = Guid.NewGuid();
-            var configId = "cnf" + guid.ToString().ToLower();
-            config.ConfigId = configId;
+            config.ConfigId = "cnf" + Guid.NewGuid().ToString().ToLower();
             return config;
         }
 

@@ -77,10 +77,10 @@ namespace Aldator.GoogleCloud
                     List<Instance> instances = new List<Instance>();
                     foreach (var instance in instanceListPagedEnumerable)
                     {
-                        var sn = instance.Metadata.Items.FirstOrDefault(i => i.Key == StoreNameTag);
-                        if (sn != null)
+                        var storeNameItem = instance.Metadata.Items.FirstOrDefault(i => i.Key == StoreNameTag);
+                        if (storeNameItem != null)
                         {
-                            if (sn.Value == storeName)
+                            if (storeNameItem.Value == storeName)
                             {
                                 instances.Add(instance);
                             }
@@ -111,10 +111,10 @@ namespace Aldator.GoogleCloud
         {
             GoogleInstanceDTO googleInstanceDTO = new GoogleInstanceDTO();
 
-            Items sn = instance.Metadata.Items.FirstOrDefault(i => i.Key == StoreNameTag);
-            if (sn != null)
+            Items storeNameItem = instance.Metadata.Items.FirstOrDefault(i => i.Key == StoreNameTag);
+            if (storeNameItem != null)
             {
-                googleInstanceDTO.StoreName = sn.Value;
+                googleInstanceDTO.StoreName = storeNameItem.Value;
             }
 
             googleInstanceDTO.Name = instance.Name;
@@ -151,7 +151,7 @@ namespace Aldator.GoogleCloud
             return googleInstanceDTO;
         }
 
-        private string RetriveConfigId(string storeName)
+        private string RetrieveConfigId(string storeName)
         {
             var instances = GetInstances(storeName);
             if (instances?.Count > 0)
@@ -179,7 +179,7 @@ namespace Aldator.GoogleCloud
                 InstanceGroupManager manager = await _instanceGroupManagersClient.GetAsync(getManagerRequest);
                 if (manager.TargetSize != newSize)
                 {
-                    string configId = RetriveConfigId(storeName);
+                    string configId = RetrieveConfigId(storeName);
 
                     progress?.Report("Updating store configuration.This may take several minutes...");
 
@@ -348,9 +348,7 @@ namespace Aldator.GoogleCloud
                 tasks.Add(RebootInstanceAsync(id, cancellationToken: cancellationToken));
             }
 
-            Task[] ta = tasks.ToArray();
-
-            Task.WaitAll(ta, cancellationToken);
+            Task.WaitAll(tasks.ToArray(), cancellationToken);
 
             int result = tasks.Where(t => t.IsCompleted).Select(t => t.Result).Sum();
 
@@ -493,8 +491,8 @@ namespace Aldator.GoogleCloud
                     waiting = false;
                     foreach (var instance in instances)
                     {
-                        Items s = instance.Metadata.Items.FirstOrDefault(i => i.Key == InstallTag);
-                        if (s == null)
+                        Items installStatus = instance.Metadata.Items.FirstOrDefault(i => i.Key == InstallTag);
+                        if (installStatus == null)
                         {
                             waiting = true;
                         }
