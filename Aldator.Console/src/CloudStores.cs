@@ -74,22 +74,22 @@ namespace Aldator.Console
             var conn = e.Argument as AzureConnection;
             var storesList = new List<string>();
 
-            AzureController rlc = new AzureController();
+            AzureController azureController = new AzureController();
             string errMsg;
-            rlc.Initialize(conn, out errMsg);
+            azureController.Initialize(conn, out errMsg);
 
             string errmsg = string.Empty;
             var ctrl = (RemoteClientDetail.DetailTabControl != null)
                 ? RemoteClientDetail.DetailTabControl
                 : RemoteListDetail.DetailTabControl;
-            rlc.AuthenticateAsync(true, ctrl).GetAwaiter().GetResult();
+            azureController.AuthenticateAsync(true, ctrl).GetAwaiter().GetResult();
 
-            if (!rlc.Initialize(conn, out errmsg))
+            if (!azureController.Initialize(conn, out errmsg))
                 throw new System.Exception("Failed to initialize SYDAVAN Azure controller. Error details: " + errmsg);
 
-            if (rlc.RetrieveSYDAVANStoresDetails(ref errmsg))
+            if (azureController.RetrieveSYDAVANStoresDetails(ref errmsg))
             {
-                foreach (AldaTorStoreInfo s in rlc.RunningSYDAVANStores)
+                foreach (AldaTorStoreInfo s in azureController.RunningSYDAVANStores)
                     storesList.Add(s.StoreName);
                 e.Result = storesList;
             }

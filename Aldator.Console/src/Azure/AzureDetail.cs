@@ -204,14 +204,14 @@ namespace Aldator.Console.Azure
         {
             try
             {
-                string strErrorMesssages = string.Empty;
-                if (_azureController.RetrieveSYDAVANStoresDetails(ref strErrorMesssages))
+                string strErrorMessages = string.Empty;
+                if (_azureController.RetrieveSYDAVANStoresDetails(ref strErrorMessages))
                 {
                     e.Result = _azureController.RunningSYDAVANStores;
                 }
                 else
                 {
-                    e.Result = strErrorMesssages;
+                    e.Result = strErrorMessages;
                 }
             }
             catch (Exception ex)

@@ -387,8 +387,8 @@ namespace Aldator.Console.UserControls
                     MessageBoxIcon.Warning);
                 Application.Exit();
                 Thread.CurrentThread.Abort();
-            } catch (CantCompleteCommandException ex0) {
-                XtraMessageBox.Show(ex0.Message, Resources.PRODUCT_NAME, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            } catch (CantCompleteCommandException ex) {
+                XtraMessageBox.Show(ex.Message, Resources.PRODUCT_NAME, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             } catch (CantWriteException) {
                 XtraMessageBox.Show(Resources.ERR_CANT_WRITE_REMOTE_INFO, Resources.PRODUCT_NAME, 
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -455,10 +455,10 @@ namespace Aldator.Console.UserControls
                     }
                 }
                 XtraMessageBox.Show(msg, Resources.PRODUCT_NAME, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-            } catch (Exception ex10) {
+            } catch (Exception ex) {
                 // Any exception not handled above is shown in full in a dialog, and then the
                 // application exits.
-                InternalErrorDialog dlg = new InternalErrorDialog(ex10.ToString());
+                InternalErrorDialog dlg = new InternalErrorDialog(ex.ToString());
                 dlg.ShowDialog();
                 Application.Exit();
             } finally {
