@@ -1681,7 +1681,7 @@ namespace Aldator.Console
                     RemoveGroupConfigNode();
                 }
             }
-            else if(_groupConfigNode != null && ((IComparable)localHost).CompareTo(_groupConfigNode.LocalHost) != 0)
+            else if(_groupConfigNode != null && localHost.CompareTo(_groupConfigNode.LocalHost) != 0)
             {
                 // Local configuration data change causing local host reconfiguration
                 if (treeNav.InvokeRequired)

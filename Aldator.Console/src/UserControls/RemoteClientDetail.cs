@@ -997,7 +997,7 @@ namespace Aldator.Console.UserControls
                 }
                 else if (cbProvider.SelectedIndex == 1) // Azure
                 {
-                    if ((Aldator.Azure.AzureConnection)azureConnectionPicker.SelectedConnection == null)
+                    if (azureConnectionPicker.SelectedConnection == null)
                     {
                         XtraMessageBox.Show(ParentForm,
                             "Please select a connection to the cloud provider.",
@@ -1016,7 +1016,7 @@ namespace Aldator.Console.UserControls
                 }
                 else if (cbProvider.SelectedIndex == 2) // Google
                 {
-                    if ((Aldator.GoogleCloud.GoogleConnection)googleConnectionPicker.SelectedConnection == null)
+                    if (googleConnectionPicker.SelectedConnection == null)
                     {
                         XtraMessageBox.Show(ParentForm,
                             "Please select a connection to the cloud provider.",
@@ -1180,14 +1180,14 @@ namespace Aldator.Console.UserControls
             }
             else if (cbProvider.SelectedIndex == 1) // Azure
             {
-                if ((Aldator.Azure.AzureConnection)azureConnectionPicker.SelectedConnection == null) return;
+                if (azureConnectionPicker.SelectedConnection == null) return;
 
                 _storeRetrievalWorker.DoWork += new DoWorkEventHandler(CloudStores.RetrieveAzureStores);
                 input = azureConnectionPicker.SelectedConnection;
             }
             else if (cbProvider.SelectedIndex == 2) // Google
             {
-                if ((GoogleConnection)googleConnectionPicker.SelectedConnection == null) return;
+                if (googleConnectionPicker.SelectedConnection == null) return;
 
                 _storeRetrievalWorker.DoWork += new DoWorkEventHandler(CloudStores.RetrieveGoogleStores);
                 input = googleConnectionPicker.SelectedConnection;
