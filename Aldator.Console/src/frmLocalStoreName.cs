@@ -24,7 +24,7 @@ namespace Aldator.Console
             Controls.Add(btnCancel);
             AcceptButton = btnOK;
             CancelButton = btnCancel;
-            txtStoreName.Properties.MaxLength = (int)Sydavan.ClientMgt.PInvoke.mgt_info_Literals.MGTI_DEF_MAX_REM_NAMELEN;
+            txtStoreName.Properties.MaxLength = Sydavan.ClientMgt.PInvoke.mgt_info_Literals.MGTI_DEF_MAX_REM_NAMELEN;
             txtStoreName.TextChanged += (s, e) => btnOK.Enabled = StoreName.Length > 0;
             txtStoreName.Text = storeName ?? string.Empty;
             btnOK.Enabled = StoreName.Length > 0;
