@@ -159,7 +159,7 @@ namespace Aldator.Console.UserControls
         /// row is shown.
         /// </summary>
         private void remStoreColl_RemoteStoreAdded(IRemoteStore remoteStore) {
-            // reset the DatsSource to refresh the view.
+            // reset the DataSource to refresh the view.
             lvRemStores.DataSource = null;
             lvRemStores.DataSource = _remStoreColl;
             
@@ -182,7 +182,7 @@ namespace Aldator.Console.UserControls
             remoteStore.RemoteStoreStatisticsChanged -= new RemoteStoreChangedEventHandler(remoteStore_RemoteStoreStatisticsChanged);
             remoteStore.RemoteStoreStatusChanged -= new RemoteStoreChangedEventHandler(remoteStore_RemoteStoreStatusChanged);
             
-            // reset the DatsSource to refresh the view.
+            // reset the DataSource to refresh the view.
             lvRemStores.DataSource = null;
             lvRemStores.DataSource = _remStoreColl;
             // Only an empty collection disables the all-store buttons; removing one of several

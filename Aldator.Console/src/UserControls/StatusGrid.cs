@@ -198,8 +198,7 @@ namespace Aldator.Console.UserControls
         private float CalculateScalingFactor(float currentDpi)
         {
             // If the application is scaled, correct for it
-            float scalingFactor = currentDpi / 96.0f;
-            return scalingFactor;
+            return currentDpi / 96.0f;
         }
 
         private void panelDrawingArea_MouseClick(object sender, MouseEventArgs e)
