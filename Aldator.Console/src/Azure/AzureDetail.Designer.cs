@@ -57,7 +57,7 @@ namespace Aldator.Console.Azure
             this.colSecurityGroup = new DevExpress.XtraGrid.Columns.GridColumn();
             this.colPublicDNS = new DevExpress.XtraGrid.Columns.GridColumn();
             this.Root = new DevExpress.XtraLayout.LayoutControlGroup();
-            this.layoutAwsConnPicker = new DevExpress.XtraLayout.LayoutControlItem();
+            this.layoutAzureConnPicker = new DevExpress.XtraLayout.LayoutControlItem();
             this.emptySpaceItem1 = new DevExpress.XtraLayout.EmptySpaceItem();
             this.emptySpaceItem2 = new DevExpress.XtraLayout.EmptySpaceItem();
             this.layoutControlItem5 = new DevExpress.XtraLayout.LayoutControlItem();
@@ -88,7 +88,7 @@ namespace Aldator.Console.Azure
             ((System.ComponentModel.ISupportInitialize)(this.lvInstances)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.gridView11)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.Root)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.layoutAwsConnPicker)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.layoutAzureConnPicker)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.emptySpaceItem1)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.emptySpaceItem2)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.layoutControlItem5)).BeginInit();
@@ -442,7 +442,7 @@ namespace Aldator.Console.Azure
             this.Root.EnableIndentsWithoutBorders = DevExpress.Utils.DefaultBoolean.True;
             this.Root.GroupBordersVisible = false;
             this.Root.Items.AddRange(new DevExpress.XtraLayout.BaseLayoutItem[] {
-            this.layoutAwsConnPicker,
+            this.layoutAzureConnPicker,
             this.emptySpaceItem1,
             this.emptySpaceItem2,
             this.layoutControlItem5,
@@ -452,19 +452,19 @@ namespace Aldator.Console.Azure
             this.Root.Size = new System.Drawing.Size(617, 693);
             this.Root.TextVisible = false;
             // 
-            // layoutAwsConnPicker
+            // layoutAzureConnPicker
             // 
-            this.layoutAwsConnPicker.Control = this.azureConnectionPicker;
-            this.layoutAwsConnPicker.ControlAlignment = System.Drawing.ContentAlignment.TopLeft;
-            this.layoutAwsConnPicker.CustomizationFormText = "Azure Connection:";
-            this.layoutAwsConnPicker.Location = new System.Drawing.Point(0, 0);
-            this.layoutAwsConnPicker.MaxSize = new System.Drawing.Size(400, 30);
-            this.layoutAwsConnPicker.MinSize = new System.Drawing.Size(400, 30);
-            this.layoutAwsConnPicker.Name = "layoutAzureConnPicker";
-            this.layoutAwsConnPicker.Size = new System.Drawing.Size(400, 30);
-            this.layoutAwsConnPicker.SizeConstraintsType = DevExpress.XtraLayout.SizeConstraintsType.Custom;
-            this.layoutAwsConnPicker.Text = "Azure Connection:";
-            this.layoutAwsConnPicker.TextSize = new System.Drawing.Size(89, 13);
+            this.layoutAzureConnPicker.Control = this.azureConnectionPicker;
+            this.layoutAzureConnPicker.ControlAlignment = System.Drawing.ContentAlignment.TopLeft;
+            this.layoutAzureConnPicker.CustomizationFormText = "Azure Connection:";
+            this.layoutAzureConnPicker.Location = new System.Drawing.Point(0, 0);
+            this.layoutAzureConnPicker.MaxSize = new System.Drawing.Size(400, 30);
+            this.layoutAzureConnPicker.MinSize = new System.Drawing.Size(400, 30);
+            this.layoutAzureConnPicker.Name = "layoutAzureConnPicker";
+            this.layoutAzureConnPicker.Size = new System.Drawing.Size(400, 30);
+            this.layoutAzureConnPicker.SizeConstraintsType = DevExpress.XtraLayout.SizeConstraintsType.Custom;
+            this.layoutAzureConnPicker.Text = "Azure Connection:";
+            this.layoutAzureConnPicker.TextSize = new System.Drawing.Size(89, 13);
             // 
             // emptySpaceItem1
             // 
@@ -719,7 +719,7 @@ namespace Aldator.Console.Azure
             ((System.ComponentModel.ISupportInitialize)(this.lvInstances)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.gridView11)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.Root)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.layoutAwsConnPicker)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.layoutAzureConnPicker)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.emptySpaceItem1)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.emptySpaceItem2)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.layoutControlItem5)).EndInit();
@@ -750,7 +750,7 @@ namespace Aldator.Console.Azure
         private DevExpress.XtraLayout.LayoutControl layoutControl1;
         private DevExpress.XtraLayout.LayoutControlGroup Root;
         private Azure.AzureConnectionPicker azureConnectionPicker;
-        private DevExpress.XtraLayout.LayoutControlItem layoutAwsConnPicker;
+        private DevExpress.XtraLayout.LayoutControlItem layoutAzureConnPicker;
         private DevExpress.XtraLayout.EmptySpaceItem emptySpaceItem1;
         private DevExpress.XtraLayout.EmptySpaceItem emptySpaceItem2;
         private DevExpress.XtraGrid.GridControl lvInstances;
