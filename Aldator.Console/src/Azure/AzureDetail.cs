@@ -20,7 +20,7 @@ namespace Aldator.Console.Azure
         private AzureDirectory _azureDirectoryInfo;
         private AzureController _azureController;
         private Guid _azureOperationToken = Guid.Empty;
-        private BackgroundWorker _refeshBackgroundWorker;
+        private BackgroundWorker _refreshBackgroundWorker;
         public static Control AzureDetailControl;
 
         private Config _config;
@@ -84,7 +84,7 @@ namespace Aldator.Console.Azure
             _azureController.Initialize(_currentConnection, out _);
 
             // Retrieve the Azure environment information and the running stores.
-            async Task fn()
+            async Task retrieveEnvironmentInfo()
             {
                 try
                 {
@@ -126,7 +126,7 @@ namespace Aldator.Console.Azure
             {
                 // Run the SDK calls on the background thread so on UI thread to be unblocked
                 _statusForm = new frmStatus(Resources.PRODUCT_NAME, "Retrieving Microsoft Azure environment information...", 
-                    false, "Are you sure you want to cancel?", fn);
+                    false, "Are you sure you want to cancel?", retrieveEnvironmentInfo);
                 _statusForm.ShowDialog();
 
                 if (_azureDirectoryInfo == null)
@@ -141,10 +141,10 @@ namespace Aldator.Console.Azure
                     PopulateInstanceView(_azureController.RunningSYDAVANStores);
                 }
 
-                _refeshBackgroundWorker = new BackgroundWorker();
-                _refeshBackgroundWorker.DoWork += new DoWorkEventHandler(RefreshInstances);
-                _refeshBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(RefreshInstancesCompleted);
-                _refeshBackgroundWorker.RunWorkerAsync();
+                _refreshBackgroundWorker = new BackgroundWorker();
+                _refreshBackgroundWorker.DoWork += new DoWorkEventHandler(RefreshInstances);
+                _refreshBackgroundWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(RefreshInstancesCompleted);
+                _refreshBackgroundWorker.RunWorkerAsync();
             }
             catch (InvalidOperationException invalidConfig)
             {
@@ -525,7 +525,7 @@ namespace Aldator.Console.Azure
             pnlLaunchAndScale.Enabled = false;
 
             // Let the user know that we are retrieving the latest info from Azure.
-            async Task fn()
+            async Task refreshEnvironmentInfo()
             {
                 try
                 {
@@ -551,7 +551,7 @@ namespace Aldator.Console.Azure
             }
 
             // Run the SDK calls on the background thread so UI thread does not block.
-            _statusForm = new frmStatus(Resources.PRODUCT_NAME, "Refreshing the list of running AldaTor instances...", false, "Are you sure you want to cancel?", fn);
+            _statusForm = new frmStatus(Resources.PRODUCT_NAME, "Refreshing the list of running AldaTor instances...", false, "Are you sure you want to cancel?", refreshEnvironmentInfo);
             _statusForm.ShowDialog();
 
             pnlLaunchAndScale.Enabled = true;
@@ -641,7 +641,7 @@ namespace Aldator.Console.Azure
                 return;
             }
 
-            async Task fn()
+            async Task upgradeStore()
             {
                 try
                 {
@@ -680,7 +680,7 @@ namespace Aldator.Console.Azure
             }
 
             _statusForm = new frmStatus("AldaTor Upgrade Status", "Starting upgrade worker...", false,
-                "Are you sure that you want to cancel the upgrade operation?", fn);
+                "Are you sure that you want to cancel the upgrade operation?", upgradeStore);
             _statusForm.CancelClicked += _statusForm_CancelClicked;
             _statusForm.ShowDialog();
 
@@ -697,7 +697,7 @@ namespace Aldator.Console.Azure
                 return;
             }
 
-            async Task fn()
+            async Task cancelUpgrade()
             {
                 try
                 {
@@ -727,7 +727,7 @@ namespace Aldator.Console.Azure
             }
 
             _statusForm = new frmStatus("AldaTor Cancellation Upgrade Status", "Trying to cancel the rolling upgrade (if present)...", false,
-                "Are you sure that you want to abort the rolling upgrade cancellation request?", fn);
+                "Are you sure that you want to abort the rolling upgrade cancellation request?", cancelUpgrade);
             _statusForm.CancelClicked += _statusForm_CancelClicked;
             _statusForm.ShowDialog();
             pnlLaunchAndScale.Enabled = true;
@@ -759,7 +759,7 @@ namespace Aldator.Console.Azure
                 return;
             }
 
-            async Task fn()
+            async Task resizeStore()
             {
                 try
                 {
@@ -833,7 +833,7 @@ namespace Aldator.Console.Azure
             _statusForm = new frmStatus("Azure Update Status",
                 "It may take several minutes to update the '" + cbExistingStoreNames.Text + "' store.",
                 false, "The store resize/update operation will still be running on the background. Please look at the status column above to determine when the operation is completed.",
-                fn);
+                resizeStore);
             _statusForm.CancelClicked += _statusForm_CancelClicked;
             _statusForm.ShowDialog();
         }
@@ -905,9 +905,9 @@ namespace Aldator.Console.Azure
         {
             refreshTimer.Stop();
 
-            if (_refeshBackgroundWorker != null && !_refeshBackgroundWorker.IsBusy)
+            if (_refreshBackgroundWorker != null && !_refreshBackgroundWorker.IsBusy)
             {
-                _refeshBackgroundWorker.RunWorkerAsync();
+                _refreshBackgroundWorker.RunWorkerAsync();
             }
         }
 
@@ -938,7 +938,7 @@ namespace Aldator.Console.Azure
             _azureOperationToken = Guid.NewGuid();
             var asyncOp = AsyncOperationManager.CreateOperation(_azureOperationToken);
 
-            async Task fn()
+            async Task deleteStore()
             {
                 try
                 {
@@ -972,7 +972,7 @@ namespace Aldator.Console.Azure
 
             _statusForm = new frmStatus("Azure Store Deletion Status", "Starting the delete worker...", false,
                   "Are you sure that you want to cancel the delete operation?",
-                  fn);
+                  deleteStore);
 
             _statusForm.CancelClicked += _statusForm_CancelClicked;
             _statusForm.ShowDialog();
