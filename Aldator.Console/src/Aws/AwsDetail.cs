@@ -222,7 +222,7 @@ namespace Aldator.Console.Aws
 
         private void HandleBadConnection(Exception ex)
         {
-            _connectionEstablished = false; ;
+            _connectionEstablished = false;
             XtraMessageBox.Show(ParentForm, ("Unable to retrieve EC2 information from Amazon.\r\n\r\n" + ex.Message), ("Credentials error"));
         }
 
@@ -256,7 +256,7 @@ namespace Aldator.Console.Aws
             // Update the instance count text box
             if (!cbExistingStoreNames.IsPopupOpen && cbExistingStoreNames.Text != "<No stores found>")
             {
-                int runningNodeCount = instances.Cast<Instance>()
+                int runningNodeCount = instances
                     .Where(instance => instance.State.Name == InstanceStateName.Running)
                     .Where(instance =>
                     {
@@ -315,9 +315,7 @@ namespace Aldator.Console.Aws
         {
             if (cbExistingStoreNames.IsPopupOpen) return;
 
-            var gridItems = _gridItems.Cast<EC2InstanceGridItem>();
-
-            IEnumerable<string> storeNames = gridItems.Where(gridItem => gridItem.Status == "running")
+            IEnumerable<string> storeNames = _gridItems.Where(gridItem => gridItem.Status == "running")
                 .Select(gridItem => gridItem.StoreName)
                 .Distinct();
 
@@ -377,7 +375,7 @@ namespace Aldator.Console.Aws
 
             // Look through each EC2 instance and find the single one that contains this tag
             EC2InstanceGridItem gridItem = null;
-            var filteredGridItems = _gridItems.Cast<EC2InstanceGridItem>().Where(lvItem => lvItem.Status == "running" && lvItem.StoreName == cbExistingStoreNames.Text);
+            var filteredGridItems = _gridItems.Where(lvItem => lvItem.Status == "running" && lvItem.StoreName == cbExistingStoreNames.Text);
 
             gridItem = filteredGridItems.FirstOrDefault();
 

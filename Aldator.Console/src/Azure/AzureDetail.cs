@@ -425,7 +425,7 @@ namespace Aldator.Console.Azure
             AzureInstanceGridItem firstRunningInstance = null;
 
             var hasRunningInstance =
-            from lvItem in _gridItems.Cast<AzureInstanceGridItem>()
+            from lvItem in _gridItems
             where lvItem.Status == "Running" && lvItem.StoreName == cbExistingStoreNames.Text
             select lvItem;
 

@@ -181,7 +181,7 @@ namespace Aldator.Console.GoogleCloud {
 			}
 
 			//Get all existing store names to populate the dropdown.
-			IEnumerable<string> existingStores = _gridItems.Cast<GoogleInstanceGridItem>().Where(gridItem => gridItem.Status.ToLower() == "running").Select(gridItem => gridItem.StoreName).Distinct();
+			IEnumerable<string> existingStores = _gridItems.Where(gridItem => gridItem.Status.ToLower() == "running").Select(gridItem => gridItem.StoreName).Distinct();
 
 			//Preserve the user's selected dropdown item.
 			string selectedStoreName = null;
@@ -226,7 +226,7 @@ namespace Aldator.Console.GoogleCloud {
 			}
 
 			GoogleInstanceGridItem retrievedInstance = null;
-			IEnumerable<GoogleInstanceGridItem> storeInstances = _gridItems.Cast<GoogleInstanceGridItem>().Where(lvItem => lvItem.Status.ToLower() == "running" && lvItem.StoreName == cbExistingStoreNames.Text);
+			IEnumerable<GoogleInstanceGridItem> storeInstances = _gridItems.Where(lvItem => lvItem.Status.ToLower() == "running" && lvItem.StoreName == cbExistingStoreNames.Text);
 			retrievedInstance = storeInstances.FirstOrDefault();
 
 			//Use the matching store's number of instances as the default spinbox value.
