@@ -159,7 +159,7 @@ namespace Aldator.Console.UserControls
         /// row is shown.
         /// </summary>
         private void remStoreColl_RemoteStoreAdded(IRemoteStore remoteStore) {
-            // reset the DatsSource to refresh the view.
+            // reset the DataSource to refresh the view.
             lvRemStores.DataSource = null;
             lvRemStores.DataSource = _remStoreColl;
             
@@ -182,7 +182,7 @@ namespace Aldator.Console.UserControls
             remoteStore.RemoteStoreStatisticsChanged -= new RemoteStoreChangedEventHandler(remoteStore_RemoteStoreStatisticsChanged);
             remoteStore.RemoteStoreStatusChanged -= new RemoteStoreChangedEventHandler(remoteStore_RemoteStoreStatusChanged);
             
-            // reset the DatsSource to refresh the view.
+            // reset the DataSource to refresh the view.
             lvRemStores.DataSource = null;
             lvRemStores.DataSource = _remStoreColl;
             // Only an empty collection disables the all-store buttons; removing one of several
@@ -387,8 +387,8 @@ namespace Aldator.Console.UserControls
                     MessageBoxIcon.Warning);
                 Application.Exit();
                 Thread.CurrentThread.Abort();
-            } catch (CantCompleteCommandException ex0) {
-                XtraMessageBox.Show(ex0.Message, Resources.PRODUCT_NAME, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            } catch (CantCompleteCommandException ex) {
+                XtraMessageBox.Show(ex.Message, Resources.PRODUCT_NAME, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             } catch (CantWriteException) {
                 XtraMessageBox.Show(Resources.ERR_CANT_WRITE_REMOTE_INFO, Resources.PRODUCT_NAME, 
                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -455,10 +455,10 @@ namespace Aldator.Console.UserControls
                     }
                 }
                 XtraMessageBox.Show(msg, Resources.PRODUCT_NAME, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-            } catch (Exception ex10) {
+            } catch (Exception ex) {
                 // Any exception not handled above is shown in full in a dialog, and then the
                 // application exits.
-                InternalErrorDialog dlg = new InternalErrorDialog(ex10.ToString());
+                InternalErrorDialog dlg = new InternalErrorDialog(ex.ToString());
                 dlg.ShowDialog();
                 Application.Exit();
             } finally {
