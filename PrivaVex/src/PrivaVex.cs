@@ -26,10 +26,10 @@ namespace PrivaVex
             // any other name gets null, so resolution carries on elsewhere.
             AppDomain.CurrentDomain.AssemblyResolve += (sender, eventArgs) =>
             {
-                var assebmlyName = new AssemblyName(eventArgs.Name).Name;
-                if (AssembliesToLoad.Any(a => assebmlyName.StartsWith(a)))
+                var assemblyName = new AssemblyName(eventArgs.Name).Name;
+                if (AssembliesToLoad.Any(a => assemblyName.StartsWith(a)))
                 {
-                    var dllName = $"{assebmlyName}.dll";
+                    var dllName = $"{assemblyName}.dll";
                     return Assembly.LoadFrom(
                         Path.Combine(
                             Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)

@@ -42,8 +42,7 @@ namespace PrivaVex.BusinessLogic.Enumerators
             var asyncRegionsEnum = regions.GetAsyncEnumerator(cts.Token);
             try
             {
-                var result = (await asyncRegionsEnum.ToListAsync()).Where(r => r.Status.Equals("UP")).Select(r => new RegionInfo { Name = r.Name, Description = r.Description }).Cast<object>().ToArray();
-                return result;
+                return (await asyncRegionsEnum.ToListAsync()).Where(r => r.Status.Equals("UP")).Select(r => new RegionInfo { Name = r.Name, Description = r.Description }).Cast<object>().ToArray();
             }
             finally
             {

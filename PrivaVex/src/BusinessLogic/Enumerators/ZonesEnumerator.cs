@@ -25,16 +25,15 @@ namespace PrivaVex.BusinessLogic.Enumerators
                 CredentialsPath = ConnectionProperties.KeyFilePath
             }.BuildAsync(cts.Token);
 
-            PagedAsyncEnumerable<ZoneList, Zone> regions =
+            PagedAsyncEnumerable<ZoneList, Zone> zones =
                 client.ListAsync(new ListZonesRequest()
                 {
                     Project = ConnectionProperties.ProjectId,
                 });
-            var asyncZonesEnum = regions.GetAsyncEnumerator(cts.Token);
+            var asyncZonesEnum = zones.GetAsyncEnumerator(cts.Token);
             try
             {
-                var result = (await asyncZonesEnum.ToListAsync()).Where(r => r.Status.Equals("UP")).Select(r => new ZoneInfo { Name = r.Name, Description = r.Description, Region = GetLastPathPart(r.Region) }).Cast<object>().ToArray();
-                return result;
+                return (await asyncZonesEnum.ToListAsync()).Where(r => r.Status.Equals("UP")).Select(r => new ZoneInfo { Name = r.Name, Description = r.Description, Region = GetLastPathPart(r.Region) }).Cast<object>().ToArray();
             }
             finally
             {
