@@ -66,7 +66,7 @@ namespace Aldator.Console.Tests
                     catch (WebException) when (i < 150) { Thread.Sleep(200); }
                 }
 
-                // The AWS controller (017) and its CloudFormation stand-in find the service through AWS_ENDPOINT_URL.
+                // The AWS controller (Aldator.Aws) and its CloudFormation stand-in find the service through AWS_ENDPOINT_URL.
                 Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL", "https://" + HostAndPort);
                 Request("PUT", "/templates", "");
                 Request("PUT", "/templates/store.yaml", File.ReadAllText(Path.Combine(ConsoleFixture.Root, "stubs", "AwsStoreTemplate", "store.yaml")));

@@ -23,7 +23,7 @@ namespace Aldator.Console.Tests
 {
     /// <summary>
     /// The ARM stand-in (stubs/AzureArm) on a free loopback port, its certificate trusted by this process, and a
-    /// what's-my-IP answer (the caller's address) on another; 012's settings point at both.
+    /// what's-my-IP answer (the caller's address) on another; Aldator.Azure's settings point at both.
     /// </summary>
     public sealed class AzureArmStandIn : IDisposable
     {

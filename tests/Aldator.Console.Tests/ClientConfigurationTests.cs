@@ -22,7 +22,7 @@ using Xunit;
 namespace Aldator.Console.Tests
 {
     /// <summary>
-    /// The Client Configuration node, tried from behind the check. This machine is a store host: 020 finds no
+    /// The Client Configuration node, tried from behind the check. This machine is a store host: Sydavan.ClientMgt finds no
     /// remote client configuration here, so frmMain adds no node, and the management service refuses what needs
     /// the GeoServer licence. The tests hand the node what frmMain hands it on a remote client (the client's
     /// remote-store configuration with its gateways, and its store-access entries), kept in test code.
@@ -173,7 +173,7 @@ namespace Aldator.Console.Tests
         [Fact]
         public void WhatAnEntrySendsToTheManagementServiceIsRefusedHere()
         {
-            // On this store host 020 finds no client configuration (not found; no licence is asked), so no node.
+            // On this store host Sydavan.ClientMgt finds no client configuration (not found; no licence is asked), so no node.
             var root = ConsoleFixture.Field<SydavanRoot>(_c.Form, "_root");
             Assert.Null(root.RemoteClientConfig);
             Assert.Null(root.StoreAccessConfigurations);
@@ -191,7 +191,7 @@ namespace Aldator.Console.Tests
                 _c.Ui(() => { list.SelectedItem = entry; });
 
                 // Select as Active and Apply write the client's store access through the native library; the
-                // stand-in refuses, and 020 reports that return code as an unexpected one.
+                // stand-in refuses, and Sydavan.ClientMgt reports that return code as an unexpected one.
                 string selected = DoAndAnswer(detail, "btnSelectStoreAccess_Click");
                 Assert.StartsWith("Unexpected return code from the management library", selected);
                 Assert.EndsWith("-12", selected);
@@ -308,7 +308,7 @@ namespace Aldator.Console.Tests
             o.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetParameters().Length == 0
                 ? new object[0] : new object[] { null, EventArgs.Empty };
 
-        /// <summary>A remote client's configuration of the store it reaches, as 020 reads and writes it.</summary>
+        /// <summary>A remote client's configuration of the store it reaches, as Sydavan.ClientMgt reads and writes it.</summary>
         public class ClientConfig : IRemoteStore
         {
             public event RemoteStoreChangedEventHandler RemoteStoreStatusChanged;

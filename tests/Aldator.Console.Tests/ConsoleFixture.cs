@@ -14,7 +14,7 @@ namespace Aldator.Console.Tests
 {
     /// <summary>
     /// The grid stand-in on a free loopback port, and the console's main window running on its own UI thread
-    /// against it (through 020 and the native management stand-in), with settings in a fresh folder.
+    /// against it (through Sydavan.ClientMgt and the native management stand-in), with settings in a fresh folder.
     /// </summary>
     public sealed class ConsoleFixture : IDisposable
     {

@@ -20,7 +20,7 @@ using Xunit;
 
 namespace Aldator.Console.Tests
 {
-    /// <summary>The Google APIs stand-in (stubs/GoogleApis) on a free loopback port, with 018's settings pointed at it.</summary>
+    /// <summary>The Google APIs stand-in (stubs/GoogleApis) on a free loopback port, with Aldator.GoogleCloud's settings pointed at it.</summary>
     public sealed class GoogleApisStandIn : IDisposable
     {
         readonly Process _process;

@@ -12,7 +12,7 @@ using Xunit;
 namespace DotNetBrowser.Tests
 {
     /// <summary>
-    /// The browser's jobs against the StateServer stand-in, on objects stored as 001's example stores
+    /// The browser's jobs against the StateServer stand-in, on objects stored as Sydavan's example stores
     /// them. The licence check keeps the main window from opening, so the jobs drive the window's own
     /// lists and panes directly.
     /// </summary>
@@ -23,7 +23,7 @@ namespace DotNetBrowser.Tests
             GridServer.EnsureStarted();
         }
 
-        /// <summary>Stores the objects in a new application, through the 001 caching library; returns the application's name.</summary>
+        /// <summary>Stores the objects in a new application, through the Sydavan caching library; returns the application's name.</summary>
         private static string Store(params KeyValuePair<object, object>[] objects)
         {
             string appName = "shop-" + Guid.NewGuid().ToString("N").Substring(0, 8);
