@@ -100,7 +100,7 @@ public class TwinServiceTests
     }
 
     [Fact]
-    public async Task A_model_whose_algorithm_came_in_its_zip_is_redeployed_once_004_has_copied_the_algorithm()
+    public async Task A_model_whose_algorithm_came_in_its_zip_is_redeployed_once_the_web_service_has_copied_the_algorithm()
     {
         using var f = new GridFixture();
         using var ctx = f.NewContext();
