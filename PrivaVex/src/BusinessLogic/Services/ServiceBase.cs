@@ -9,7 +9,7 @@ namespace PrivaVex.BusinessLogic.Services
     where TFactory: IClientFactory<T>, new()
   {
     ///<summary>gRpc channel</summary>
-    private volatile Channel ch = null;
+    private volatile Channel channel = null;
     ///<summary>Call settings</summary>
     private volatile CallSettings callSettings = null;
     ///<summary>GCP client object</summary>
