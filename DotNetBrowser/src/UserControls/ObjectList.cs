@@ -532,8 +532,7 @@ namespace DotNetBrowser.UserControls
                     // First try to get a display string for the key. This may fail for 2 reasons:
                     // 1. The key is not a string key
                     // 2. Attempting to get the string throws an exception (known to happen for improperly encoded UTF-8 strings).
-                    string objectIdString = null;
-                    objectIdString = key.ToDisplayString();
+                    string objectIdString = key.ToDisplayString();
 
                     // If it turns out the key is invalid utf-8 and attempting to get the string causes an exception, the
                     // result will be an empty string. In that case, for string keys, mark it as missing so it will get removed after

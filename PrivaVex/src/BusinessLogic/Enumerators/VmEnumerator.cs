@@ -75,10 +75,9 @@ namespace PrivaVex.BusinessLogic.Enumerators
             return machineType;
         }
 
-        private string GetLastPathPart(string fullType)
+        private string GetLastPathPart(string resourceUrl)
         {
-            var pathParts = fullType.Split('/');
-            return pathParts.Last();
+            return resourceUrl.Split('/').Last();
         }
     }
 }

@@ -44,9 +44,9 @@ namespace PrivaVex.BusinessLogic.Enumerators
             }
         }
 
-        private string GetLastPathPart(string fullType)
+        private string GetLastPathPart(string resourceUrl)
         {
-            return fullType.Split('/').Last();
+            return resourceUrl.Split('/').Last();
         }
     }
 }
