@@ -606,9 +606,9 @@ namespace Aldator.Console.Aws
                     XtraMessageBox.Show(this, ("The upgrade operation was canceled. If any resources were launched prior to the cancellation then you may choose to terminate them manually."), ("Resize cancelled"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     return;
                 }
-                catch (Exception o)
+                catch (Exception ex)
                 {
-                    XtraMessageBox.Show(this, ("An error was encountered during the upgrade operation.\r\n\r\n" + o.Message), ("Launch error"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    XtraMessageBox.Show(this, ("An error was encountered during the upgrade operation.\r\n\r\n" + ex.Message), ("Launch error"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
                 finally
                 {
@@ -673,9 +673,9 @@ namespace Aldator.Console.Aws
                     XtraMessageBox.Show(this, ("The resize operation was canceled. If any resources were launched prior to the cancellation then you may choose to terminate them manually."), ("Resize cancelled"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
-                catch (Exception o) 
+                catch (Exception ex) 
                 {
-                    XtraMessageBox.Show(this, ("An error was encountered during the resize operation.\r\n\r\n" + o.Message), ("Launch error"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    XtraMessageBox.Show(this, ("An error was encountered during the resize operation.\r\n\r\n" + ex.Message), ("Launch error"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
                 finally
                 {
@@ -755,9 +755,9 @@ namespace Aldator.Console.Aws
                     XtraMessageBox.Show(this, ("Waiting on terminate operation was canceled. Amazon Web Services will continue deleting store resources in the background."), "Terminate cancelled", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
-                catch (Exception o) 
+                catch (Exception ex) 
                 {
-                    XtraMessageBox.Show(this, ("An error was encountered during the termination operation.\r\n\r\n" + o.Message), ("Launch error"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    XtraMessageBox.Show(this, ("An error was encountered during the termination operation.\r\n\r\n" + ex.Message), ("Launch error"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
                 finally
                 {

@@ -66,29 +66,29 @@ namespace Aldator.Console.Azure
                 XtraMessageBox.Show(this, "Enter a store name, a resource group and an admin password.", Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return;
             }
-            var p = new SYDAVANDeploymentParameters { ClientIPs = new List<string>() };
-            p.ResourceGroup.Value = group;
-            p.Location.Value = cbLocation.Text;
-            p.DeploymentName.Value = store;
-            p.DeploymentUniqueId.Value = store + "-" + DateTime.UtcNow.ToString("yyyyMMddHHmmss");
-            p.NetworkSecurityGroupName.Value = Constants.DefaultNetworkSecurityGroup.networkSecurityGroupName;
-            p.VirtualNetworkName.Value = Constants.DefaultVirtualNetwork.virtualNetworkName;
-            p.VirtualNetworkAddress.Value = Constants.DefaultVirtualNetworkAddressSpace;
-            p.ClientAppSubnet.Name = Constants.ClientAppSubnetName;
-            p.ClientAppSubnet.Value = "10.10.1.0/24";
-            p.DeploymentSubnet.Name = p.DeploymentSubnetName.Value = "DeploymentSubnet-" + store;
-            p.DeploymentSubnet.Value = "10.10.2.0/24";
-            p.VMSize.Value = cbVmSize.Text;
-            p.NumberOfSYDAVANInstances.Value = (int)spinInstanceCount.Value;
-            p.AdminUserName.Value = Constants.DefaultAdminUserName;
-            p.AdminPassword.Value = txtAdminPassword.Text;
-            p.ArtifactsPublicUrl.Value = Constants.ArtifactsPublicUrl;
-            p.SydavanPorts.ManagementPort = 720;
-            p.SydavanPorts.ServerPort = 721;
-            p.SydavanPorts.InterconnectPort = 722;
-            p.SydavanPorts.SecureManagementPort = 723;
-            p.SydavanPorts.SecureServerPort = 724;
-            if (_directory?.MyWanIp != null) p.ClientIPs.Add(_directory.MyWanIp.ToString());
+            var deploymentParams = new SYDAVANDeploymentParameters { ClientIPs = new List<string>() };
+            deploymentParams.ResourceGroup.Value = group;
+            deploymentParams.Location.Value = cbLocation.Text;
+            deploymentParams.DeploymentName.Value = store;
+            deploymentParams.DeploymentUniqueId.Value = store + "-" + DateTime.UtcNow.ToString("yyyyMMddHHmmss");
+            deploymentParams.NetworkSecurityGroupName.Value = Constants.DefaultNetworkSecurityGroup.networkSecurityGroupName;
+            deploymentParams.VirtualNetworkName.Value = Constants.DefaultVirtualNetwork.virtualNetworkName;
+            deploymentParams.VirtualNetworkAddress.Value = Constants.DefaultVirtualNetworkAddressSpace;
+            deploymentParams.ClientAppSubnet.Name = Constants.ClientAppSubnetName;
+            deploymentParams.ClientAppSubnet.Value = "10.10.1.0/24";
+            deploymentParams.DeploymentSubnet.Name = deploymentParams.DeploymentSubnetName.Value = "DeploymentSubnet-" + store;
+            deploymentParams.DeploymentSubnet.Value = "10.10.2.0/24";
+            deploymentParams.VMSize.Value = cbVmSize.Text;
+            deploymentParams.NumberOfSYDAVANInstances.Value = (int)spinInstanceCount.Value;
+            deploymentParams.AdminUserName.Value = Constants.DefaultAdminUserName;
+            deploymentParams.AdminPassword.Value = txtAdminPassword.Text;
+            deploymentParams.ArtifactsPublicUrl.Value = Constants.ArtifactsPublicUrl;
+            deploymentParams.SydavanPorts.ManagementPort = Constants.DefaultManagementPort;
+            deploymentParams.SydavanPorts.ServerPort = Constants.DefaultServerPort;
+            deploymentParams.SydavanPorts.InterconnectPort = Constants.DefaultInterconnectPort;
+            deploymentParams.SydavanPorts.SecureManagementPort = Constants.DefaultSecureManagementPort;
+            deploymentParams.SydavanPorts.SecureServerPort = Constants.DefaultSecureServerPort;
+            if (_directory?.MyWanIp != null) deploymentParams.ClientIPs.Add(_directory.MyWanIp.ToString());
             var state = new object();
             var launched = new TaskCompletionSource<AzureCompletedEventArgs>();
             EventHandler<AzureCompletedEventArgs> completed = (s, a) => { if (a.UserState == state) launched.TrySetResult(a); };
@@ -97,7 +97,7 @@ namespace Aldator.Console.Azure
             {
                 using (new WaitCursorManager(this))
                 {
-                    await _controller.LaunchNewGroupAsync(p, state);
+                    await _controller.LaunchNewGroupAsync(deploymentParams, state);
                     var result = await launched.Task;
                     if (result.Error != null) throw result.Error;
                 }

@@ -251,8 +251,8 @@ namespace Aldator.Console.GoogleCloud
             _googleEnvironment = googleEnvironment;
             _googleConnection = connection;
 
-            string sydavan_version = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            _deploymentConfiguration = GoogleDeploymentConfiguration.GetConfigurationFromS3(sydavan_version, ConfigurationType.AldatorGroup);
+            string consoleVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            _deploymentConfiguration = GoogleDeploymentConfiguration.GetConfigurationFromS3(consoleVersion, ConfigurationType.AldatorGroup);
 
             _deploymentConfiguration.Properties.Add(new GoogleDeploymentProperty() { StringValue = _serviceAccountCreds.ClientEmail, Name = "service_account", Type = PropertyType.String });
             _deploymentConfiguration.Properties.Add(new GoogleDeploymentProperty() { StringValue = _serviceAccountCreds.ProjectId, Name = "project", Type = PropertyType.String });
@@ -307,9 +307,9 @@ namespace Aldator.Console.GoogleCloud
 
         private void btnRemoveAdditionalIp_Click(object sender, EventArgs e)
         {
-            List<object> sel = new List<object>(lbAdditionalIps.SelectedItems);
+            List<object> selectedItems = new List<object>(lbAdditionalIps.SelectedItems);
 
-            foreach (object item in sel)
+            foreach (object item in selectedItems)
             {
                 lbAdditionalIps.Items.Remove(item);
             }

@@ -807,11 +807,11 @@ namespace Aldator.Console.UserControls
                 cbProvider.SelectedIndex = 0;
                 layoutAwsConnPicker.Visibility = LayoutVisibility.Always;
                 layoutAzureConnPicker.Visibility = LayoutVisibility.Never;
-                AwsConnection ac = new AwsConnection();
-                ac.AccessKey = storeConfig.AdapterArguments[0];
-                ac.SecretKey = storeConfig.AdapterArguments[1];
-                ac.Endpoint = new AwsEndpoint(storeConfig.AdapterArguments[2]);
-                awsConnectionPicker.SelectedConnection = ac;
+                AwsConnection awsConnection = new AwsConnection();
+                awsConnection.AccessKey = storeConfig.AdapterArguments[0];
+                awsConnection.SecretKey = storeConfig.AdapterArguments[1];
+                awsConnection.Endpoint = new AwsEndpoint(storeConfig.AdapterArguments[2]);
+                awsConnectionPicker.SelectedConnection = awsConnection;
             }
             else if (storeConfig.WindowsAdapter.Contains("azure"))
             {

@@ -47,9 +47,9 @@ namespace Aldator.Console.UserControls
 
             // sort the list of hosts by IP address
             gridView1.ClearSorting();
-            GridColumn c = gridView1.Columns["Address"];
-            c.SortMode = ColumnSortMode.Custom;
-            c.SortOrder = ColumnSortOrder.Ascending;
+            GridColumn addressColumn = gridView1.Columns["Address"];
+            addressColumn.SortMode = ColumnSortMode.Custom;
+            addressColumn.SortOrder = ColumnSortOrder.Ascending;
             gridView1.CustomColumnSort += GridView1_CustomColumnSort;
             gridView1.CustomDrawColumnHeader += GridView1_CustomDrawColumnHeader;
 
