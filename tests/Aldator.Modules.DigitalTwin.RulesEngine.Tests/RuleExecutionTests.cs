@@ -61,6 +61,16 @@ public class RuleExecutionTests
     }
 
     [Fact]
+    public async Task ChainedDivisionIsComputedFromTheLeft()
+    {
+        var (twin, processor) = CreateTwin("t1", ThermostatModel.Json.Replace("DO Temperature = Incoming.Temp", "DO Temperature = Incoming.Temp / 2 / 5"));
+
+        await processor.ProcessMessageAsync(new TestProcessingContext(), twin, Message("100"));
+
+        Assert.Equal(10, double.Parse(twin.InstanceProperties["Temperature"].Value));
+    }
+
+    [Fact]
     public async Task SpikeInAPropertyIsReportedAsAnAnomalyAlert()
     {
         var (twin, processor) = CreateTwin("t1");

@@ -314,7 +314,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Parser
         {
             List<ParsingBlock> result = parsingBlocks;
 
-            for (int i = result.Count - 1; i >= 0; i--)
+            for (int i = 0; i < result.Count; i++)
             {
                 ParsingBlock block = result[i];
                 if (block.DslToken != null)
@@ -331,6 +331,7 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.ModelParser.Parser
                             {
                                 Expression = leftAndRight,
                             });
+                            i--;
                         }
                         else
                         {
