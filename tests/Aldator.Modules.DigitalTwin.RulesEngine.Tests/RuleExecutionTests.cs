@@ -71,6 +71,15 @@ public class RuleExecutionTests
     }
 
     [Fact]
+    public void PropertyWithAValueDiffersFromOneWithAnEmptyValue()
+    {
+        var empty = new ModelPropertyObject { Type = ModelPropertyType.Number, Value = "" };
+        Assert.False(ModelPropertyObject.CreateNewPropertyObject(ModelPropertyType.Number, 5).Equals(empty));
+        empty.Type = ModelPropertyType.Boolean;
+        Assert.False(ModelPropertyObject.CreateNewPropertyObject(ModelPropertyType.Boolean, true).Equals(empty));
+    }
+
+    [Fact]
     public async Task SpikeInAPropertyIsReportedAsAnAnomalyAlert()
     {
         var (twin, processor) = CreateTwin("t1");

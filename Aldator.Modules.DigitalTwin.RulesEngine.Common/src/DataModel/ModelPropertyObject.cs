@@ -149,16 +149,14 @@ namespace Aldator.Modules.DigitalTwin.RulesEngine.Common.DataModel
 
                 case ModelPropertyType.Number:
                     double thisDouble = double.Parse(this.Value);
-                    double otherDouble = double.Parse(other.Value);
-                    return thisDouble == otherDouble;
+                    return double.TryParse(other.Value, out double otherDouble) && thisDouble == otherDouble;
 
                 case ModelPropertyType.String:
                     return string.Compare(this.Value, other.Value) == 0;
 
                 case ModelPropertyType.Boolean:
                     bool thisBool = bool.Parse(this.Value);
-                    bool otherBool = bool.Parse(other.Value);
-                    return thisBool == otherBool;
+                    return bool.TryParse(other.Value, out bool otherBool) && thisBool == otherBool;
 
                 case ModelPropertyType.DateTimeString:
                     DateTimeOffset thisDateTimeOffset = DateTimeOffset.Parse(this.Value);
