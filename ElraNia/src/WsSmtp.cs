@@ -50,7 +50,7 @@ namespace ElraNia
             var recipientGroups = settings.MultiAsMultiMail ? recipients.Select(t => new[] { t }).ToArray() : new[] { recipients };
             foreach (string[] t in recipientGroups)
             {
-                var message = new Message() { Id = id, To = t, Subject = subject, Body = body, Retried = false };
+                var message = new Message() { Id = id, To = t, Subject = subject, Body = body, Retried = false, XPriority = priority };
                 queue.Enqueue(message);
             }
         }

@@ -47,6 +47,18 @@ namespace ElraNia.Tests
         }
 
         [Fact]
+        public void PriorityGivenWithTheMailOverridesTheQueuesPriority()
+        {
+            var server = new SmtpListener();
+            using (var smtp = NewSmtp(server.Port, server.Port))
+            {
+                smtp.AddMail("ops@example.test", "Low", "body", primary: true, priority: 5);
+                Assert.True(server.Mails.TryTake(out var mail, 20000));
+                Assert.Contains("X-Priority: 5", mail);
+            }
+        }
+
+        [Fact]
         public void FailedMailMovesOnceToTheOtherQueue()
         {
             var server = new SmtpListener();

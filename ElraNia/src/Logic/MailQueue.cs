@@ -37,7 +37,8 @@ namespace ElraNia.Logic
         {
             Log.Debug("Adding message to queue. Status is {queueStatus}, Id = {queueTaskId}", _workerTask.Status, _workerTask.Id);
             message.From = _settings.MailFrom;
-            message.XPriority = _settings.XPriority;
+            if (message.XPriority < 0)
+                message.XPriority = _settings.XPriority;
             message.XMailer = _settings.XMailer;
             message.XSender = _settings.XSender;
             message.XHeader = _settings.XHeader;

@@ -18,7 +18,7 @@ namespace ElraNia.Logic
 
         public string Body { get; set; }
 
-        public int XPriority { get; set; }
+        public int XPriority { get; set; } = -1;
 
         public string XMailer { get; set; }
 
