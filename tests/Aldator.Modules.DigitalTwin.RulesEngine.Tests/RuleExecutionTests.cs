@@ -61,6 +61,25 @@ public class RuleExecutionTests
     }
 
     [Fact]
+    public async Task ChainedDivisionIsComputedFromTheLeft()
+    {
+        var (twin, processor) = CreateTwin("t1", ThermostatModel.Json.Replace("DO Temperature = Incoming.Temp", "DO Temperature = Incoming.Temp / 2 / 5"));
+
+        await processor.ProcessMessageAsync(new TestProcessingContext(), twin, Message("100"));
+
+        Assert.Equal(10, double.Parse(twin.InstanceProperties["Temperature"].Value));
+    }
+
+    [Fact]
+    public void PropertyWithAValueDiffersFromOneWithAnEmptyValue()
+    {
+        var empty = new ModelPropertyObject { Type = ModelPropertyType.Number, Value = "" };
+        Assert.False(ModelPropertyObject.CreateNewPropertyObject(ModelPropertyType.Number, 5).Equals(empty));
+        empty.Type = ModelPropertyType.Boolean;
+        Assert.False(ModelPropertyObject.CreateNewPropertyObject(ModelPropertyType.Boolean, true).Equals(empty));
+    }
+
+    [Fact]
     public async Task SpikeInAPropertyIsReportedAsAnAnomalyAlert()
     {
         var (twin, processor) = CreateTwin("t1");
