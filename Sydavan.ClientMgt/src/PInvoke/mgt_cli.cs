@@ -565,7 +565,7 @@ namespace Sydavan.ClientMgt.PInvoke
             return __Internal.Climgt_get_appname_data_ext(plist is null ? global::System.IntPtr.Zero : plist.__Instance, num_names);
         }
         
-        public static int Climgt_get_read_data_hdl(uint hdl, [MarshalAs(UnmanagedType.LPStr)] string pdata, uint len)
+        public static int Climgt_get_read_data_hdl(uint hdl, sbyte* pdata, uint len)
         {
             return __Internal.Climgt_get_read_data_hdl(hdl, pdata, len);
         }
@@ -758,10 +758,11 @@ namespace Sydavan.ClientMgt.PInvoke
             return __Internal.Climgt_remove_key(key.__Instance);
         }
         
-        public static int Climgt_get_igs(SYDAVAN_KEY_LIST ppkeylist, sbyte** pnamelist)
+        public static int Climgt_get_igs(ref SYDAVAN_KEY_LIST ppkeylist, sbyte** pnamelist)
         {
             var __ppkeylist0 = ppkeylist is null ? global::System.IntPtr.Zero : ppkeylist.__Instance;
             var __ret = __Internal.Climgt_get_igs((IntPtr) (&__ppkeylist0), pnamelist);
+            ppkeylist = SYDAVAN_KEY_LIST.__GetOrCreateInstance(__ppkeylist0, false);
             return __ret;
         }
         
@@ -1131,7 +1132,7 @@ namespace Sydavan.ClientMgt.PInvoke
             
             [SuppressUnmanagedCodeSecurity]
             [DllImport("sydavan_mgtcli", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, EntryPoint="Climgt_get_read_data_hdl")]
-            internal static extern int Climgt_get_read_data_hdl(uint hdl, [MarshalAs(UnmanagedType.LPStr)] string pdata, uint len);
+            internal static extern int Climgt_get_read_data_hdl(uint hdl, sbyte* pdata, uint len);
             
             [SuppressUnmanagedCodeSecurity]
             [DllImport("sydavan_mgtcli", CallingConvention = global::System.Runtime.InteropServices.CallingConvention.Cdecl, EntryPoint="Climgt_get_read_data")]
