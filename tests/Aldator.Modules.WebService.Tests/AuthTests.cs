@@ -59,6 +59,9 @@ public class AuthTests
         Assert.StartsWith(redirect + "#code=", location);
         Assert.EndsWith("&state=st1", location);
         var code = location.Substring((redirect + "#code=").Length).Split('&')[0];
+        var foreign = await client.GetAsync("/auth/authorize?client_id=ACService&redirect_uri=" + Uri.EscapeDataString("https://elsewhere.example/") +
+            "&response_type=code&scope=openid&state=st3&code_challenge=" + challenge + "&code_challenge_method=S256&nonce=n3");
+        Assert.Equal(HttpStatusCode.BadRequest, foreign.StatusCode);   // signed in, but the target is not the client's: no code
 
         Dictionary<string, string> Exchange(string codeVerifier) => new() {
             ["grant_type"] = "authorization_code", ["client_id"] = "ACService", ["code"] = code,

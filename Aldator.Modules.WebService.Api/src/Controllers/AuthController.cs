@@ -186,6 +186,11 @@ namespace Aldator.Modules.WebService.Api.Controllers
                 return BadRequest("Invalid clientId");
             }
 
+            if (!Utilities.IsValidPostLogoutRedirect(registeredClient.RedirectUris, redirectUri))
+            {
+                return BadRequest(new { error = "invalid_request", error_description = "redirect_uri is not registered for this client." });
+            }
+
             var requestedResponseTypes = responseType?.Split(' ', StringSplitOptions.RemoveEmptyEntries) ?? Array.Empty<string>();
             var sendingCodeForExchange = requestedResponseTypes.Contains("code", StringComparer.Ordinal);
             var normalizedCodeChallengeMethod = (codeChallengeMethod ?? "plain").ToUpperInvariant();
