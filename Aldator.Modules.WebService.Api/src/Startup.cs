@@ -2,6 +2,7 @@ using System.Data;
 using System.Globalization;
 using System.Net;
 using System.Net.Http;
+using System.Net.Security;
 using System.Security.Authentication;
 using System.Security.Claims;
 using System.Security.Cryptography;
@@ -384,9 +385,9 @@ namespace Aldator.Modules.WebService.Api
                             return new[] { Program.AldatorJwkFromSigningCert };
                         }
                 };
-                // for self-signed certs on ISv2
+                // the authority's certificate must be one that the machine trusts (a self-signed one too)
                 jwtOptions.BackchannelHttpHandler = new HttpClientHandler {
-                    ServerCertificateCustomValidationCallback = HttpClientHandler.DangerousAcceptAnyServerCertificateValidator
+                    ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) => errors == SslPolicyErrors.None
                 };
                 SLHelper.SupportDestination = "your administrator";
             } else if (identityProvider == IdentityServiceProviderType.OIDC) {

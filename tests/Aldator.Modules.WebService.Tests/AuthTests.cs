@@ -1,11 +1,14 @@
 using System.Net;
+using System.Net.Security;
 using System.Net.Http.Json;
 using System.Security.Cryptography;
 using System.Text;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
 using Aldator.Modules.WebService.ServiceLayer.Auth;
+using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
 using Microsoft.AspNetCore.WebUtilities;
 using Xunit;
 
@@ -104,6 +107,14 @@ public class AuthTests
         var formAgain = await client.GetAsync("/auth/authorize?client_id=ACService&redirect_uri=" + Uri.EscapeDataString(redirect) +
             "&response_type=code&scope=openid&state=st2&code_challenge=" + challenge + "&code_challenge_method=S256&nonce=n2");
         Assert.Equal(HttpStatusCode.OK, formAgain.StatusCode);   // the session cookie is gone: the form again, no code
+    }
+
+    [Fact]
+    public void The_authority_metadata_is_fetched_over_a_trusted_certificate_only()
+    {
+        var options = _ws.Factory.Services.GetRequiredService<IOptionsMonitor<JwtBearerOptions>>().Get("Bearer");
+        var check = ((HttpClientHandler)options.BackchannelHttpHandler!).ServerCertificateCustomValidationCallback!;
+        Assert.False(check(new HttpRequestMessage(), _ws.SigningCertificate, null, SslPolicyErrors.RemoteCertificateChainErrors));
     }
 
     [Fact]
