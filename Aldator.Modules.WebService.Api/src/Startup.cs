@@ -67,6 +67,7 @@ using Aldator.Modules.WebService.ServiceLayer.Recording;
 using Aldator.Modules.WebService.ServiceLayer.IGLiveTracking;
 using Swashbuckle.AspNetCore.Annotations;
 using Swashbuckle.AspNetCore.Filters;
+using Swashbuckle.AspNetCore.SwaggerUI;
 using Aldator.Modules.WebService.ServiceLayer.SharedData;
 using Aldator.Modules.WebService.ServiceLayer.ContinuousMachineLearning;
 using Aldator.Modules.WebService.ServiceLayer.Widget;
@@ -517,6 +518,7 @@ namespace Aldator.Modules.WebService.Api
             var serverAddressesFeature = app.ServerFeatures.Get<IServerAddressesFeature>();
 
             string loginLink = String.Empty;
+            SwaggerUIOptions swaggerUIOptions = null;
             
             if ( hostIsLocalhost ) {
                 if (Directory.Exists(acRoot)) {
@@ -587,12 +589,14 @@ namespace Aldator.Modules.WebService.Api
                            Uri.EscapeDataString(policy),
                            Uri.EscapeDataString(clientId),
                            Uri.EscapeDataString($"{tenant}/{readScope}"));
+                       swaggerUIOptions.HeadContent = $"<a href={loginLink}>Login to B2C</a>";
                     }
                 });
             });
 
             // Enable middleware to serve swagger-ui (HTML, JS, CSS, etc.), specifying the Swagger JSON endpoint.
            app.UseSwaggerUI(c => {
+               swaggerUIOptions = c;
                if (DeploymentType == DeploymentType.SaaS) {
                   c.HeadContent = $"<a href={loginLink}>Login to B2C</a>";
                }

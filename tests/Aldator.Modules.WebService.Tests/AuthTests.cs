@@ -7,6 +7,9 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
 using Aldator.Modules.WebService.ServiceLayer.Auth;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 using Microsoft.AspNetCore.WebUtilities;
@@ -115,6 +118,16 @@ public class AuthTests
         var options = _ws.Factory.Services.GetRequiredService<IOptionsMonitor<JwtBearerOptions>>().Get("Bearer");
         var check = ((HttpClientHandler)options.BackchannelHttpHandler!).ServerCertificateCustomValidationCallback!;
         Assert.False(check(new HttpRequestMessage(), _ws.SigningCertificate, null, SslPolicyErrors.RemoteCertificateChainErrors));
+    }
+
+    [Fact]
+    public async Task The_SaaS_Swagger_page_links_to_the_sign_in()
+    {
+        using var saas = _ws.Factory.WithWebHostBuilder(builder => builder.ConfigureAppConfiguration((_, config) => config.AddInMemoryCollection(
+            new Dictionary<string, string?> { ["DeploymentType"] = "SaaS", ["Security:Authentication:Policy"] = "B2C_1_signin" })));
+        var client = saas.CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("https://localhost") });
+        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/swagger/v1/swagger.json")).StatusCode);
+        Assert.Contains("&redirect_uri=https://localhost&", await client.GetStringAsync("/swagger/index.html"));
     }
 
     [Fact]
