@@ -2,6 +2,7 @@ using System.Data;
 using System.Globalization;
 using System.Net;
 using System.Net.Http;
+using System.Net.Security;
 using System.Security.Authentication;
 using System.Security.Claims;
 using System.Security.Cryptography;
@@ -66,6 +67,7 @@ using Aldator.Modules.WebService.ServiceLayer.Recording;
 using Aldator.Modules.WebService.ServiceLayer.IGLiveTracking;
 using Swashbuckle.AspNetCore.Annotations;
 using Swashbuckle.AspNetCore.Filters;
+using Swashbuckle.AspNetCore.SwaggerUI;
 using Aldator.Modules.WebService.ServiceLayer.SharedData;
 using Aldator.Modules.WebService.ServiceLayer.ContinuousMachineLearning;
 using Aldator.Modules.WebService.ServiceLayer.Widget;
@@ -384,9 +386,9 @@ namespace Aldator.Modules.WebService.Api
                             return new[] { Program.AldatorJwkFromSigningCert };
                         }
                 };
-                // for self-signed certs on ISv2
+                // the authority's certificate must be one that the machine trusts (a self-signed one too)
                 jwtOptions.BackchannelHttpHandler = new HttpClientHandler {
-                    ServerCertificateCustomValidationCallback = HttpClientHandler.DangerousAcceptAnyServerCertificateValidator
+                    ServerCertificateCustomValidationCallback = (message, certificate, chain, errors) => errors == SslPolicyErrors.None
                 };
                 SLHelper.SupportDestination = "your administrator";
             } else if (identityProvider == IdentityServiceProviderType.OIDC) {
@@ -516,6 +518,7 @@ namespace Aldator.Modules.WebService.Api
             var serverAddressesFeature = app.ServerFeatures.Get<IServerAddressesFeature>();
 
             string loginLink = String.Empty;
+            SwaggerUIOptions swaggerUIOptions = null;
             
             if ( hostIsLocalhost ) {
                 if (Directory.Exists(acRoot)) {
@@ -586,12 +589,14 @@ namespace Aldator.Modules.WebService.Api
                            Uri.EscapeDataString(policy),
                            Uri.EscapeDataString(clientId),
                            Uri.EscapeDataString($"{tenant}/{readScope}"));
+                       swaggerUIOptions.HeadContent = $"<a href={loginLink}>Login to B2C</a>";
                     }
                 });
             });
 
             // Enable middleware to serve swagger-ui (HTML, JS, CSS, etc.), specifying the Swagger JSON endpoint.
            app.UseSwaggerUI(c => {
+               swaggerUIOptions = c;
                if (DeploymentType == DeploymentType.SaaS) {
                   c.HeadContent = $"<a href={loginLink}>Login to B2C</a>";
                }

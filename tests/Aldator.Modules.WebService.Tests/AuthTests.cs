@@ -1,11 +1,17 @@
 using System.Net;
+using System.Net.Security;
 using System.Net.Http.Json;
 using System.Security.Cryptography;
 using System.Text;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
 using Aldator.Modules.WebService.ServiceLayer.Auth;
+using Microsoft.AspNetCore.Authentication.JwtBearer;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
 using Microsoft.AspNetCore.WebUtilities;
 using Xunit;
 
@@ -59,6 +65,9 @@ public class AuthTests
         Assert.StartsWith(redirect + "#code=", location);
         Assert.EndsWith("&state=st1", location);
         var code = location.Substring((redirect + "#code=").Length).Split('&')[0];
+        var foreign = await client.GetAsync("/auth/authorize?client_id=ACService&redirect_uri=" + Uri.EscapeDataString("https://elsewhere.example/") +
+            "&response_type=code&scope=openid&state=st3&code_challenge=" + challenge + "&code_challenge_method=S256&nonce=n3");
+        Assert.Equal(HttpStatusCode.BadRequest, foreign.StatusCode);   // signed in, but the target is not the client's: no code
 
         Dictionary<string, string> Exchange(string codeVerifier) => new() {
             ["grant_type"] = "authorization_code", ["client_id"] = "ACService", ["code"] = code,
@@ -101,6 +110,24 @@ public class AuthTests
         var formAgain = await client.GetAsync("/auth/authorize?client_id=ACService&redirect_uri=" + Uri.EscapeDataString(redirect) +
             "&response_type=code&scope=openid&state=st2&code_challenge=" + challenge + "&code_challenge_method=S256&nonce=n2");
         Assert.Equal(HttpStatusCode.OK, formAgain.StatusCode);   // the session cookie is gone: the form again, no code
+    }
+
+    [Fact]
+    public void The_authority_metadata_is_fetched_over_a_trusted_certificate_only()
+    {
+        var options = _ws.Factory.Services.GetRequiredService<IOptionsMonitor<JwtBearerOptions>>().Get("Bearer");
+        var check = ((HttpClientHandler)options.BackchannelHttpHandler!).ServerCertificateCustomValidationCallback!;
+        Assert.False(check(new HttpRequestMessage(), _ws.SigningCertificate, null, SslPolicyErrors.RemoteCertificateChainErrors));
+    }
+
+    [Fact]
+    public async Task The_SaaS_Swagger_page_links_to_the_sign_in()
+    {
+        using var saas = _ws.Factory.WithWebHostBuilder(builder => builder.ConfigureAppConfiguration((_, config) => config.AddInMemoryCollection(
+            new Dictionary<string, string?> { ["DeploymentType"] = "SaaS", ["Security:Authentication:Policy"] = "B2C_1_signin" })));
+        var client = saas.CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = new Uri("https://localhost") });
+        Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/swagger/v1/swagger.json")).StatusCode);
+        Assert.Contains("&redirect_uri=https://localhost&", await client.GetStringAsync("/swagger/index.html"));
     }
 
     [Fact]
