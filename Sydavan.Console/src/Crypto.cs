@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -46,13 +47,15 @@ namespace Sydavan.Console
             try {
                 byte[] dataToProcess = Encoding.Unicode.GetBytes(plaintext);
                 using (var tDES = new TripleDESCryptoServiceProvider())
-                using (var mD5Cryp = new MD5CryptoServiceProvider()) {
-                    tDES.Key = mD5Cryp.ComputeHash(Encoding.Unicode.GetBytes(key));
-                    tDES.IV = _IV;
+                using (var keyBytes = new Rfc2898DeriveBytes(key, _saltLength, _iterations, HashAlgorithmName.SHA256)) {
+                    tDES.Key = keyBytes.GetBytes(24);
                     using (var trans = tDES.CreateEncryptor()) {
-                        return Convert.ToBase64String(trans.TransformFinalBlock(dataToProcess,
-                                                                                0,
-                                                                                dataToProcess.Length));
+                        // The salt and the fresh IV go before the ciphertext, for DecodeAndDecrypt.
+                        return Convert.ToBase64String(keyBytes.Salt.Concat(tDES.IV)
+                                                                   .Concat(trans.TransformFinalBlock(dataToProcess,
+                                                                                                     0,
+                                                                                                     dataToProcess.Length))
+                                                                   .ToArray());
                     }
                 }
             }
@@ -67,15 +70,15 @@ namespace Sydavan.Console
             if (string.IsNullOrEmpty(encryptedInput))
                 return null;
             try {
+                byte[] encryptedData = Convert.FromBase64String(encryptedInput);
                 using (var tDES = new TripleDESCryptoServiceProvider())
-                using (var mD5Cryp = new MD5CryptoServiceProvider()) {
-                    tDES.Key = mD5Cryp.ComputeHash(Encoding.Unicode.GetBytes(key));
-                    tDES.IV = _IV;
-                    byte[] encryptedData = Convert.FromBase64String(encryptedInput);
+                using (var keyBytes = new Rfc2898DeriveBytes(key, encryptedData.Take(_saltLength).ToArray(), _iterations, HashAlgorithmName.SHA256)) {
+                    tDES.Key = keyBytes.GetBytes(24);
+                    tDES.IV = encryptedData.Skip(_saltLength).Take(8).ToArray();
                     using (var trans = tDES.CreateDecryptor()) {
                         return Encoding.Unicode.GetString(trans.TransformFinalBlock(encryptedData,
-                                                                                    0,
-                                                                                    encryptedData.Length));
+                                                                                    _saltLength + 8,
+                                                                                    encryptedData.Length - _saltLength - 8));
                     }
                 }
             }
@@ -86,6 +89,7 @@ namespace Sydavan.Console
         }
 
         private static byte[] _additionalEntropy = {0, 0, 0, 0, 0};
-        private static byte[] _IV = {0, 0, 0, 0, 0, 0, 0, 0};
+        private const int _saltLength = 16;
+        private const int _iterations = 100000;
     }
 }

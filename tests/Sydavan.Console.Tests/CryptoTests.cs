@@ -15,6 +15,16 @@ namespace Sydavan.Console.Tests
         }
 
         [Fact]
+        public void KeyedEncryptionOfTheSameTextDiffersEachTimeAndRoundTrips()
+        {
+            var first = Crypto.EncryptAndEncode("secret-key/with+chars", "passphrase");
+            var second = Crypto.EncryptAndEncode("secret-key/with+chars", "passphrase");
+            Assert.NotEqual(first, second);
+            Assert.Equal("secret-key/with+chars", Crypto.DecodeAndDecrypt(first, "passphrase"));
+            Assert.Equal("secret-key/with+chars", Crypto.DecodeAndDecrypt(second, "passphrase"));
+        }
+
+        [Fact]
         public void EmptyAndGarbledInputsGiveNull()
         {
             Assert.Null(Crypto.EncryptAndEncode(""));
