@@ -104,8 +104,8 @@ namespace Aldator.MessageRecording.Player
             _cancellationTokenSource.Token), _cancellationTokenSource.Token);
          var readingTask = Task.Run(() => this.MessageReader(bc, fileName, simStepTimeBoundary, _cancellationTokenSource.Token), _cancellationTokenSource.Token);
 
-         // If the reader threw, for example on failed deserialization, the exception surfaces here
-         // once both tasks have finished.
+         // If the reader or the processor threw, for example on failed deserialization or a failed
+         // save, the exception surfaces here once both tasks have finished.
          await Task.WhenAll(procTask, readingTask).ConfigureAwait(false);
 
          // Example: with no leftover chunk and no chunk from the reader, the processor finds an
@@ -252,8 +252,8 @@ namespace Aldator.MessageRecording.Player
                      finally
                      {
                         // Released in finally so a failed save does not block later saves for this
-                        // partition. The exception itself reaches the general handler below and
-                        // ends the loop.
+                        // partition. The exception itself reaches the general handler below, which
+                        // ends the loop and fails the call.
                         partSlimSem.Release();
                         if (_logger.IsEnabled(LogLevel.Trace) && sw != null)
                         {
@@ -281,8 +281,8 @@ namespace Aldator.MessageRecording.Player
             }
             catch (OperationCanceledException)
             {
-               // Each handler logs and leaves the loop, returning the next time and status
-               // gathered so far.
+               // These two handlers log and leave the loop, returning the next time and status
+               // gathered so far; any other error fails the call.
                _logger.LogError("(OperationCanceledException) The take operation was canceled.");
                break;
             }
@@ -297,7 +297,7 @@ namespace Aldator.MessageRecording.Player
                ex.WriteTo(messageBuilder);
                _logger.LogError("(Exception) Unexpected error occurred during the message processing phase: {ex}", messageBuilder.ToString());
                bc.CompleteAdding();
-               break;
+               throw;
             }
 
          }
