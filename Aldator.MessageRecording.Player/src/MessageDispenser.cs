@@ -2,12 +2,13 @@
  * Replays or saves one partition's recorded messages for each simulation step. It runs a file
  * reader and a message processor at the same time, linked by a blocking collection that holds one
  * chunk. ProcessMessagesAsync first puts in the chunk left over from the previous step for that
- * partition, then starts MessageReader and MessageProcessor, and returns the processor's next due
- * time and status. MessageReader adds chunks until it reaches a final status, an empty chunk or no
- * chunk, and always completes adding so the processor's loop ends. MessageProcessor takes the
- * messages up to the step boundary from each chunk and keeps a partly played chunk per partition
- * for the next call. It then either saves those messages under a per-partition semaphore or
- * replays them through the playback context.
+ * partition, then starts MessageProcessor and, unless that leftover still reaches past the step
+ * boundary, MessageReader, and returns the processor's next due time and status. MessageReader
+ * adds chunks until it reaches a final status, an empty chunk or no chunk, and always completes
+ * adding so the processor's loop ends. MessageProcessor takes the messages up to the step boundary
+ * from each chunk and keeps a partly played chunk per partition for the next call. It then either
+ * saves those messages under a per-partition semaphore or replays them through the playback
+ * context.
  */
 using Microsoft.Extensions.Logging;
 using Aldator.Connectors.Common;
@@ -98,11 +99,16 @@ namespace Aldator.MessageRecording.Player
          using var bc = new BlockingCollection<MessageChunk>(boundedCapacity: 1);
          if (unfinishedChunkFromPrevStep != null)
             bc.Add(unfinishedChunkFromPrevStep, _cancellationTokenSource.Token);
+         // A leftover that still holds a message past the boundary is all this step can play: the
+         // next chunk stays in the file, so it cannot take the leftover's place.
+         bool leftoverReachesPastBoundary = unfinishedChunkFromPrevStep != null && unfinishedChunkFromPrevStep.Messages
+            .Skip(unfinishedChunkFromPrevStep.LastAccessedMsgIndex).Any(m => m.Timestamp > simStepTimeBoundary);
          
          // The processor keeps consuming until the reader calls CompleteAdding.
          var procTask = Task.Run(() => MessageProcessor(simulationController, bc, simulationTime, simStepTimeBoundary, context, 
             _cancellationTokenSource.Token), _cancellationTokenSource.Token);
-         var readingTask = Task.Run(() => this.MessageReader(bc, fileName, simStepTimeBoundary, _cancellationTokenSource.Token), _cancellationTokenSource.Token);
+         var readingTask = leftoverReachesPastBoundary ? Task.Run(bc.CompleteAdding) :
+            Task.Run(() => this.MessageReader(bc, fileName, simStepTimeBoundary, _cancellationTokenSource.Token), _cancellationTokenSource.Token);
 
          // If the reader or the processor threw, for example on failed deserialization or a failed
          // save, the exception surfaces here once both tasks have finished.
