@@ -562,7 +562,8 @@ internal class OperationHandler : IDisposable
 
                 if (recMetadataObj != null)
                 {
-                    MessageRecordingStateControl msgRecControlObject = ServiceManager.GetMsgRecControlObject(this._gridConnection, this._recordingId, lockObject: false);
+                    MessageRecordingStateControl msgRecControlObject = ServiceManager.GetMsgRecControlObject(this._gridConnection, this._recordingId, lockObject: false)
+                        ?? new MessageRecordingStateControl() { Id = recMetadataObj.Id, Operation = MessagePlayerCommand.StageMessages };
                     if (msgRecControlObject.Id == recMetadataObj.Id)
                     {
                         msgRecControlObject.Status = MessageRecordingStatus.Unstaged;
