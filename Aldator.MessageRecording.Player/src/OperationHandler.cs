@@ -673,6 +673,7 @@ internal class OperationHandler : IDisposable
 
                         if (!isPersFound)
                         {
+                            cleanRun = false;
                             var errMsg = $"Requested recording Id '{recId}' was not found in the database associated with the persistence provider '{persistenceProviderName}'.";
                             this._logger.LogError(errMsg);
                             ServiceManager.AddHostLevelErrorToMsgRecControlObject(this._gridConnection, MessagePlayerCommand.StageMultipleRecordings, errMsg, OperationHandler._generalErrorMessage, recId);
@@ -733,6 +734,7 @@ internal class OperationHandler : IDisposable
                             }
 
                             await ServiceManager.AddOrUpdateMsgRecControlObject(this._gridConnection, stateObject, recId);
+                            cleanRun = recMetadataObj != null;
 
                             var partMap = this._gridConnection.GetLocalPartitionMap();
 
