@@ -964,6 +964,7 @@ internal class OperationHandler : IDisposable
         catch (Exception exc)
         {
             errMsg = exc.Message;
+            ret = false;
         }
 
         if (string.IsNullOrEmpty(errMsg) && messagePersistenceProvider != null)
