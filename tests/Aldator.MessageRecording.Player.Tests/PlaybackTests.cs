@@ -56,4 +56,19 @@ public class PlaybackTests
             .SetSerialization(DefaultModuleSerialization.Serialize, DefaultModuleSerialization.Deserialize<PlayedPump>).Build();
         Assert.Equal(new[] { "m0", "m1", "m2", "m3", "m4" }, (await pumps.ReadAsync("p1")).Value.Heard.Order());
     }
+
+    [Fact]
+    public async Task AChunkLeftForALaterStepKeepsItsPlaceWhileItIsNotDue()
+    {
+        using var grid = new PlayerGrid();
+        grid.WriteRecording(0, 5000, 6000, 7000);
+        using var dispenser = grid.Dispenser(MessagePlayerCommand.StartMessagePlayback);
+        async Task<DateTimeOffset> StepAsync(int boundarySeconds) =>
+            (await dispenser.ProcessMessagesAsync(null!, 3, "msg-0003.json", 0, grid.Start.AddSeconds(boundarySeconds), null!)).NextRequeueSimTime;
+
+        // The first chunk's second message, due at 5 s, waits in each step before it; the chunk after it stays in the file.
+        Assert.Equal(grid.Start.AddSeconds(5), await StepAsync(1));
+        Assert.Equal(grid.Start.AddSeconds(5), await StepAsync(2));
+        Assert.Equal(grid.Start.AddSeconds(6), await StepAsync(5));
+    }
 }

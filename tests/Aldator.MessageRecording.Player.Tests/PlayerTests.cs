@@ -44,18 +44,40 @@ public sealed class PlayerGrid : IDisposable
         }).Build();
     }
 
-    /// <summary>Writes recording "rec1": partition 3 holds five messages to twin "p1" of model Pumps, 400 ms apart.</summary>
-    public void WriteRecording()
+    /// <summary>Writes recording "rec1": partition 3 holds messages to twin "p1" of model Pumps, by default five 400 ms apart.</summary>
+    public void WriteRecording(params int[] millis)
     {
         var folder = Directory.CreateDirectory(Path.Combine(BaseFolder, "rec1")).FullName;
         var meta = new MessageRecordingHostMetadata { Id = "rec1", Name = "first", StartTime = Start, StopTime = Start.AddSeconds(2), Status = MessageRecordingStatus.Stopped };
         File.WriteAllText(Path.Combine(folder, "rec-metadata-rec1.json"), MessageRecordingHostMetadata.ToJson(meta));
-        var entries = Enumerable.Range(0, 5).Select(i => new MessageRecordingEntry
+        var entries = (millis.Length > 0 ? millis : [0, 400, 800, 1200, 1600]).Select((ms, i) => new MessageRecordingEntry
         {
-            Id = "p1", Model = "Pumps", Message = "m" + i, Timestamp = Start.AddMilliseconds(400 * i), Partition = 3
+            Id = "p1", Model = "Pumps", Message = "m" + i, Timestamp = Start.AddMilliseconds(ms), Partition = 3
         });
         File.WriteAllText(Path.Combine(folder, "msg-0003.json"), JsonConvert.SerializeObject(entries));
     }
+
+    /// <summary>A dispenser over recording "rec1" that reads two messages a chunk.</summary>
+    public MessageDispenser Dispenser(MessagePlayerCommand command) =>
+        new(FileManagerReader.CreateInstance(Connection, "rec1", Path.Combine(BaseFolder, "rec1"), 2, NullLogger.Instance), Connection, command, NullLogger.Instance);
+
+    /// <summary>Registers the SQLite provider "recdb" in the grid; with stored, its database holds recording "rec1", with no messages.</summary>
+    public async Task<IMessagePersistenceProvider> StoreAsync(bool stored)
+    {
+        var definition = new SqlitePersistenceProviderDefinition { ConnectionString = $"Data Source={Path.Combine(BaseFolder, "recordings.db")}", CreateTableIfMissing = true };
+        ProviderDirectory.GetCache(Connection).AddOrUpdate(Constants.PersistenceProviderDirectoryKey,
+            [new ProviderDirectoryItem { Name = "recdb", Type = "SQLite" }]);
+        ProviderDefinitions.GetCache(Connection, ProviderType.Persistence).AddOrUpdate("recdb", CamelCaseJsonSerialization.Serialize(definition));
+        IMessagePersistenceProvider store = new MessageSqlitePersistenceProvider(definition, NullLogger.Instance, false);
+        if (stored)
+        {
+            await store.CreateTablesIfMissingAsync();
+            await store.SaveMessageRecordingMetadataAsync(new MessageRecordingMetadata { Id = "rec1", Name = "first", StartTime = Start, StopTime = Start.AddSeconds(2) });
+        }
+        return store;
+    }
+
+    public MessageRecordingStatus? Status(string recordingId) => ServiceManager.GetMsgRecControlObject(Connection, recordingId)?.Status;
 
     /// <summary>Builds the worker's services and runs its startup, with the startup parameter the player is deployed with.</summary>
     public void StartPlayer(Action<ModulePackage>? moreModules = null, byte[]? startupParam = null)
@@ -134,18 +156,13 @@ public class PersistenceTests
     {
         using var grid = new PlayerGrid();
         grid.WriteRecording();
-        string dbFile = Path.Combine(grid.BaseFolder, "recordings.db");
-        var definition = new SqlitePersistenceProviderDefinition { ConnectionString = $"Data Source={dbFile}", CreateTableIfMissing = true };
-        ProviderDirectory.GetCache(grid.Connection).AddOrUpdate(Constants.PersistenceProviderDirectoryKey,
-            [new ProviderDirectoryItem { Name = "recdb", Type = "SQLite" }]);
-        ProviderDefinitions.GetCache(grid.Connection, ProviderType.Persistence).AddOrUpdate("recdb", CamelCaseJsonSerialization.Serialize(definition));
+        IMessagePersistenceProvider store = await grid.StoreAsync(stored: false);
         var worker = grid.JoinWhenDeployedAsync();
 
         // The recording client starts the player with its first command and sends the command to it.
         await ServiceManager.StartMessageRecordingPlayerAndProcessCommand("rec1", MessagePlayerCommand.PersistMessages, "recdb", grid.Connection);
         await worker;
 
-        IMessagePersistenceProvider store = new MessageSqlitePersistenceProvider(definition, NullLogger.Instance, false);
         async Task<List<MessageRecordingEntry>> EntriesAsync() =>
             (await store.GetMessageRecordingEntriesAsync("rec1", grid.Start.AddDays(-1), grid.Start.AddDays(1))).ToList();
         Assert.True(await PlayerGrid.EventuallyAsync(async () => (await EntriesAsync()).Count == 5));
@@ -156,5 +173,39 @@ public class PersistenceTests
         var listed = new CacheBuilder<string, MessageRecordingMetadata>("__aldator_persisted_msg_recordings", grid.Connection)
             .SetSerialization(CamelCaseJsonSerialization.Serialize, CamelCaseJsonSerialization.Deserialize<MessageRecordingMetadata>).Build();
         Assert.Equal("first", (await listed.ReadAsync("rec1")).Value.Name);
+        // A provider that is not in the grid's directory fails the listing.
+        await Assert.ThrowsAnyAsync<Exception>(() =>
+            ServiceManager.StartMessageRecordingPlayerAndProcessCommand("", MessagePlayerCommand.GetAllPersistedMessageRecordings, "nodb", grid.Connection));
+    }
+
+    [Fact]
+    public async Task AFailedSaveOfAChunkFailsThePersisting()
+    {
+        using var grid = new PlayerGrid();
+        grid.WriteRecording(0, 400);
+        using var dispenser = grid.Dispenser(MessagePlayerCommand.PersistMessages);
+        // The database lacks the recordings' tables, so the save of the one chunk fails.
+        dispenser.MessagePersistenceProvider = await grid.StoreAsync(stored: false);
+        Assert.ThrowsAny<Exception>(() => dispenser.ProcessMessages(null!, 3, "msg-0003.json", 0, DateTimeOffset.Now, null!));
+    }
+
+    [Fact]
+    public async Task AStoredRecordingIsStagedWithOrWithoutAStateInTheGrid()
+    {
+        using var grid = new PlayerGrid();
+        await grid.StoreAsync(stored: true);
+        var worker = grid.JoinWhenDeployedAsync();
+
+        // Nothing in this grid recorded rec1, so it has no state object yet.
+        await ServiceManager.StartMessageRecordingPlayerAndProcessCommand("rec1", MessagePlayerCommand.StageMessages, "recdb", grid.Connection);
+        await worker;
+        Assert.True(await PlayerGrid.EventuallyAsync(() => Task.FromResult(grid.Status("rec1") == MessageRecordingStatus.Staged)));
+
+        // rec2 is known to the grid but not in the database: it is staged as failed, and rec1 after it again as staged.
+        await ServiceManager.AddOrUpdateMsgRecControlObject(grid.Connection, new MessageRecordingStateControl { Id = "rec2", Status = MessageRecordingStatus.Stopped }, "rec2");
+        await ServiceManager.AddOrUpdateMsgRecControlObject(grid.Connection, new MessageRecordingStateControl { Id = "rec1", Status = MessageRecordingStatus.Stopped }, "rec1");
+        await ServiceManager.StartMessageRecordingPlayerAndProcessCommand("rec2,rec1", MessagePlayerCommand.StageMultipleRecordings, "recdb", grid.Connection);
+        Assert.True(await PlayerGrid.EventuallyAsync(() => Task.FromResult(grid.Status("rec1") == MessageRecordingStatus.Staged)));
+        Assert.Equal(MessageRecordingStatus.Error, grid.Status("rec2"));
     }
 }
