@@ -562,7 +562,8 @@ internal class OperationHandler : IDisposable
 
                 if (recMetadataObj != null)
                 {
-                    MessageRecordingStateControl msgRecControlObject = ServiceManager.GetMsgRecControlObject(this._gridConnection, this._recordingId, lockObject: false);
+                    MessageRecordingStateControl msgRecControlObject = ServiceManager.GetMsgRecControlObject(this._gridConnection, this._recordingId, lockObject: false)
+                        ?? new MessageRecordingStateControl() { Id = recMetadataObj.Id, Operation = MessagePlayerCommand.StageMessages };
                     if (msgRecControlObject.Id == recMetadataObj.Id)
                     {
                         msgRecControlObject.Status = MessageRecordingStatus.Unstaged;
@@ -672,6 +673,7 @@ internal class OperationHandler : IDisposable
 
                         if (!isPersFound)
                         {
+                            cleanRun = false;
                             var errMsg = $"Requested recording Id '{recId}' was not found in the database associated with the persistence provider '{persistenceProviderName}'.";
                             this._logger.LogError(errMsg);
                             ServiceManager.AddHostLevelErrorToMsgRecControlObject(this._gridConnection, MessagePlayerCommand.StageMultipleRecordings, errMsg, OperationHandler._generalErrorMessage, recId);
@@ -732,6 +734,7 @@ internal class OperationHandler : IDisposable
                             }
 
                             await ServiceManager.AddOrUpdateMsgRecControlObject(this._gridConnection, stateObject, recId);
+                            cleanRun = recMetadataObj != null;
 
                             var partMap = this._gridConnection.GetLocalPartitionMap();
 
@@ -961,6 +964,7 @@ internal class OperationHandler : IDisposable
         catch (Exception exc)
         {
             errMsg = exc.Message;
+            ret = false;
         }
 
         if (string.IsNullOrEmpty(errMsg) && messagePersistenceProvider != null)
