@@ -209,8 +209,10 @@ namespace Aldator.MessageRecording.Client
                             break;
                         }
                         
+                    // Unstaged: a stored recording that the player stages to disk.
                     case MessageRecordingStatus.Stopped:
                     case MessageRecordingStatus.StartedUnbounded:
+                    case MessageRecordingStatus.Unstaged:
                         {
                             var recStartTime = DateTimeOffset.FromUnixTimeSeconds(msgRecState.StartTime);
                             if (recStartTime.Year < 1900)
