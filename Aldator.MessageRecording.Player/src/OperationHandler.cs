@@ -623,13 +623,12 @@ internal class OperationHandler : IDisposable
                      {
                          cleanRun = false;
                          errMsg = "Unexpected error during the staging operation: " + iexc.Message;
+                         this._logger.LogError(errMsg);
+                         ServiceManager.AddHostLevelErrorToMsgRecControlObject(this._gridConnection, MessagePlayerCommand.StageMessages, errMsg, OperationHandler._generalErrorMessage, this._recordingId);
                      }
                      finally
                      {
-                         if (cleanRun)
-                         {
-                             this.UpdateProgress(this._recordingId, MessagePlayerCommand.StageMessages, (cleanRun ? MessageRecordingStatus.Staged : MessageRecordingStatus.Error), 100);
-                         }
+                         this.UpdateProgress(this._recordingId, MessagePlayerCommand.StageMessages, (cleanRun ? MessageRecordingStatus.Staged : MessageRecordingStatus.Error), 100);
                          this._fileManagerWriter.Clear();
                      }
                  });

@@ -193,13 +193,27 @@ public class PersistenceTests
     public async Task AStoredRecordingIsStagedWithOrWithoutAStateInTheGrid()
     {
         using var grid = new PlayerGrid();
-        await grid.StoreAsync(stored: true);
+        var store = await grid.StoreAsync(stored: true);
+        await store.SaveMessageRecordingEntriesAsync("rec1", await store.GetMessageRecordingPrimaryKeyAsync("rec1"), "3",
+            [new() { Id = "p1", Model = "Pumps", Message = "m0", Timestamp = grid.Start, Partition = 3 },
+             new() { Id = "p1", Model = "Pumps", Message = "m1", Timestamp = grid.Start.AddSeconds(1), Partition = 3 }]);
         var worker = grid.JoinWhenDeployedAsync();
 
-        // Nothing in this grid recorded rec1, so it has no state object yet.
+        // Nothing in this grid recorded rec1, so it has no state object yet. A file in the place of its folder fails the staging.
+        var file = Path.Combine(grid.BaseFolder, "rec1");
+        File.WriteAllText(file, "");
         await ServiceManager.StartMessageRecordingPlayerAndProcessCommand("rec1", MessagePlayerCommand.StageMessages, "recdb", grid.Connection);
         await worker;
+        Assert.True(await PlayerGrid.EventuallyAsync(() => Task.FromResult(grid.Status("rec1") == MessageRecordingStatus.Error)));
+
+        // Without it, the recording is staged where playback reads it.
+        File.Delete(file);
+        await ServiceManager.StartMessageRecordingPlayerAndProcessCommand("rec1", MessagePlayerCommand.StageMessages, "recdb", grid.Connection);
         Assert.True(await PlayerGrid.EventuallyAsync(() => Task.FromResult(grid.Status("rec1") == MessageRecordingStatus.Staged)));
+        file = Path.Combine(grid.BaseFolder, "rec1", "msg-0003.json");
+        Assert.True(await PlayerGrid.EventuallyAsync(() => Task.FromResult(File.ReadAllText(file).EndsWith(']'))));
+        Assert.Equal("first", FileManagerReader.GetRecordingFolders(grid.BaseFolder, NullLogger.Instance).Single().Name);
+        Assert.Equal(new[] { "m0", "m1" }, JsonConvert.DeserializeObject<List<MessageRecordingEntry>>(File.ReadAllText(file))!.Select(e => e.Message));
 
         // rec2 is known to the grid but not in the database: it is staged as failed, and rec1 after it again as staged.
         await ServiceManager.AddOrUpdateMsgRecControlObject(grid.Connection, new MessageRecordingStateControl { Id = "rec2", Status = MessageRecordingStatus.Stopped }, "rec2");
