@@ -568,6 +568,8 @@ ORDER BY e.Timestamp;";
         private async Task<SQLiteConnection> OpenConnectionAsync(CancellationToken cancellationToken = default)
         {
             var connection = new SQLiteConnection(_providerDef.ConnectionString);
+            // A read or write waits out another connection's write for the command timeout, in place of failing as the database is locked.
+            connection.BusyTimeout = _sqlCommandTimeoutInSeconds * 1000;
             await connection.OpenAsync(cancellationToken).ConfigureAwait(false);
 
             const string pragmaReferentialIntegrity = @"PRAGMA foreign_keys = ON;";
