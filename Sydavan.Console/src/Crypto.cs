@@ -48,7 +48,7 @@ namespace Sydavan.Console
                 byte[] dataToProcess = Encoding.Unicode.GetBytes(plaintext);
                 using (var tDES = new TripleDESCryptoServiceProvider())
                 using (var keyBytes = new Rfc2898DeriveBytes(key, _saltLength, _iterations, HashAlgorithmName.SHA256)) {
-                    tDES.Key = keyBytes.GetBytes(24);
+                    tDES.Key = keyBytes.GetBytes(_keyLength);
                     using (var trans = tDES.CreateEncryptor()) {
                         // The salt and the fresh IV go before the ciphertext, for DecodeAndDecrypt.
                         return Convert.ToBase64String(keyBytes.Salt.Concat(tDES.IV)
@@ -73,12 +73,12 @@ namespace Sydavan.Console
                 byte[] encryptedData = Convert.FromBase64String(encryptedInput);
                 using (var tDES = new TripleDESCryptoServiceProvider())
                 using (var keyBytes = new Rfc2898DeriveBytes(key, encryptedData.Take(_saltLength).ToArray(), _iterations, HashAlgorithmName.SHA256)) {
-                    tDES.Key = keyBytes.GetBytes(24);
-                    tDES.IV = encryptedData.Skip(_saltLength).Take(8).ToArray();
+                    tDES.Key = keyBytes.GetBytes(_keyLength);
+                    tDES.IV = encryptedData.Skip(_saltLength).Take(_ivLength).ToArray();
                     using (var trans = tDES.CreateDecryptor()) {
                         return Encoding.Unicode.GetString(trans.TransformFinalBlock(encryptedData,
-                                                                                    _saltLength + 8,
-                                                                                    encryptedData.Length - _saltLength - 8));
+                                                                                    _saltLength + _ivLength,
+                                                                                    encryptedData.Length - _saltLength - _ivLength));
                     }
                 }
             }
@@ -90,6 +90,8 @@ namespace Sydavan.Console
 
         private static byte[] _additionalEntropy = {0, 0, 0, 0, 0};
         private const int _saltLength = 16;
+        private const int _keyLength = 24;
+        private const int _ivLength = 8;
         private const int _iterations = 100000;
     }
 }
