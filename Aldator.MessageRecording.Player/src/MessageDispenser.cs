@@ -215,9 +215,9 @@ namespace Aldator.MessageRecording.Player
                      finalNextSimTime = nextTimeForRequeue;
                      _logger.LogDebug("....queueing chunk for partition {0} for the next step.", chunk.PartitionNumber);
                   }
-                  else if (status == MessageProcessorStatus.Success)
+                  else if (status == MessageProcessorStatus.Success || status == MessageProcessorStatus.BlockingCollectionIsCompleted)
                   {
-                     // remove that chunk
+                     // remove that chunk: it is fully played
                      _messageChunksFromPreviousSimulationStep.TryRemove(chunk.PartitionNumber, out MessageChunk _);
                   }
                   else

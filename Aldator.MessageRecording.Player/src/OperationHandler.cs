@@ -138,7 +138,7 @@ internal class OperationHandler : IDisposable
 
             try
             {
-                int.TryParse(this._config["NumberOfMessagesInReadingChunk"], out this._messageChunkSize);
+                if (int.TryParse(this._config["NumberOfMessagesInReadingChunk"], out int messageChunkSize)) this._messageChunkSize = messageChunkSize;
             }
             catch { }
 
@@ -152,7 +152,7 @@ internal class OperationHandler : IDisposable
             // once the threshold is reached, the object will be cleaned up by the Aldator service
             try
             {
-                int.TryParse(this._config["IGLiveTrackerObjectTimeoutSecs"], out this._igLiveTrackerObjectTimeoutSecs);
+                if (int.TryParse(this._config["IGLiveTrackerObjectTimeoutSecs"], out int igLiveTrackerObjectTimeoutSecs)) this._igLiveTrackerObjectTimeoutSecs = igLiveTrackerObjectTimeoutSecs;
             }
             catch { }
 
@@ -517,8 +517,11 @@ internal class OperationHandler : IDisposable
             else
             {
                 this._logger.LogError(errMsg);
-                ServiceManager.AddHostLevelErrorToMsgRecControlObject(this._gridConnection, MessagePlayerCommand.PersistMultipleRecordings, errMsg, OperationHandler._generalErrorMessage, this._recordingId);
-                AddOrUpdateHostProgressAndStatusForMsgRecControlObject(MessageRecordingStatus.Error, /*progressPercent*/ 100, this._recordingId);
+                foreach (var recId in this._recordingIdList)
+                {
+                    ServiceManager.AddHostLevelErrorToMsgRecControlObject(this._gridConnection, MessagePlayerCommand.PersistMultipleRecordings, errMsg, OperationHandler._generalErrorMessage, recId);
+                    AddOrUpdateHostProgressAndStatusForMsgRecControlObject(MessageRecordingStatus.Error, /*progressPercent*/ 100, recId);
+                }
 
                 throw new OperationCanceledException(errMsg);
             }
@@ -658,7 +661,17 @@ internal class OperationHandler : IDisposable
 
         _ = Task.Run(async () =>
         {
-            IMessagePersistenceProvider messagePersistenceProvider = await this.GetIMessagePersistenceProviderAsync(persistenceProviderName);
+            IMessagePersistenceProvider messagePersistenceProvider = null;
+            string providerErrMsg = "Failed to initialize the persistence provider '" + persistenceProviderName + "' for message persistence.";
+            try
+            {
+                messagePersistenceProvider = await this.GetIMessagePersistenceProviderAsync(persistenceProviderName);
+            }
+            catch (Exception exc)
+            {
+                providerErrMsg = exc.Message;
+            }
+
             if (messagePersistenceProvider != null)
             {
                 foreach (var recId in this._recordingIdList)
@@ -792,7 +805,14 @@ internal class OperationHandler : IDisposable
             }
             else
             {
-                throw new OperationCanceledException("Failed to initialize the persistence provider '" + persistenceProviderName + "' for message persistence.");
+                this._logger.LogError(providerErrMsg);
+                foreach (var recId in this._recordingIdList)
+                {
+                    ServiceManager.AddHostLevelErrorToMsgRecControlObject(this._gridConnection, MessagePlayerCommand.StageMultipleRecordings, providerErrMsg, OperationHandler._generalErrorMessage, recId);
+                    this.UpdateProgress(recId, MessagePlayerCommand.StageMessages, MessageRecordingStatus.Error, 100);
+                }
+
+                throw new OperationCanceledException(providerErrMsg);
             }
         });
 
@@ -1195,21 +1215,26 @@ internal class OperationHandler : IDisposable
             var response = await localLockCache.ReadExclusiveOrAddAsync(this._msgRecLockingObjKey, valueCreator: () => { return new MessageRecordingStateControl() { Id = this._msgRecLockingObjKey, Name = "Locking object", Operation = MessagePlayerCommand.PersistMessages, Status = MessageRecordingStatus.InProgress, StatusMessage = lockingObjectStatus_InProgress }; });
             this._logger.LogDebug($"\t\t\tReadExclusiveOrAddAsync return status {response.Result}");
 
-            // add a message recording metadata in Live tracker and file metadata entries to the server-based database
-            msgRecStatus = await this.AddOrUpdateMessageRecordingMetadataRecordImpl(msgPersistenceProvider, recMetadataFromFile, persistenceProviderName, recId);
-
-            // release the exclusive lock and clear wait flag
-            var msgRecControlObject = response.Value;
-            msgRecControlObject.StatusMessage = lockingObjectStatus_Completed;
-
-            // does message recording object exist in the cache? owning host must acquire the exclusive lock
-            if (response.Result == ServerResult.Retrieved)
-            {                
-                await localLockCache.UpdateAndReleaseExclusiveAsync(key: this._msgRecLockingObjKey, value: msgRecControlObject, lockToken: response.LockToken);
+            try
+            {
+                // add a message recording metadata in Live tracker and file metadata entries to the server-based database
+                msgRecStatus = await this.AddOrUpdateMessageRecordingMetadataRecordImpl(msgPersistenceProvider, recMetadataFromFile, persistenceProviderName, recId);
             }
-            else if (response.Result == ServerResult.Added)
-            {                
-                await localLockCache.UpdateAsync(key: this._msgRecLockingObjKey, value: msgRecControlObject);
+            finally
+            {
+                // release the exclusive lock and clear wait flag, also when the metadata failed to save, so the other hosts stop waiting
+                var msgRecControlObject = response.Value;
+                msgRecControlObject.StatusMessage = lockingObjectStatus_Completed;
+
+                // does message recording object exist in the cache? owning host must acquire the exclusive lock
+                if (response.Result == ServerResult.Retrieved)
+                {                
+                    await localLockCache.UpdateAndReleaseExclusiveAsync(key: this._msgRecLockingObjKey, value: msgRecControlObject, lockToken: response.LockToken);
+                }
+                else if (response.Result == ServerResult.Added)
+                {                
+                    await localLockCache.UpdateAsync(key: this._msgRecLockingObjKey, value: msgRecControlObject);
+                }
             }
         }
         else

@@ -62,9 +62,9 @@ public sealed class PlayerGrid : IDisposable
         new(FileManagerReader.CreateInstance(Connection, "rec1", Path.Combine(BaseFolder, "rec1"), 2, NullLogger.Instance), Connection, command, NullLogger.Instance);
 
     /// <summary>Registers the SQLite provider "recdb" in the grid; with stored, its database holds recording "rec1", with no messages.</summary>
-    public async Task<IMessagePersistenceProvider> StoreAsync(bool stored)
+    public async Task<IMessagePersistenceProvider> StoreAsync(bool stored, bool createTables = true)
     {
-        var definition = new SqlitePersistenceProviderDefinition { ConnectionString = $"Data Source={Path.Combine(BaseFolder, "recordings.db")}", CreateTableIfMissing = true };
+        var definition = new SqlitePersistenceProviderDefinition { ConnectionString = $"Data Source={Path.Combine(BaseFolder, "recordings.db")}", CreateTableIfMissing = createTables };
         ProviderDirectory.GetCache(Connection).AddOrUpdate(Constants.PersistenceProviderDirectoryKey,
             [new ProviderDirectoryItem { Name = "recdb", Type = "SQLite" }]);
         ProviderDefinitions.GetCache(Connection, ProviderType.Persistence).AddOrUpdate("recdb", CamelCaseJsonSerialization.Serialize(definition));
@@ -176,6 +176,25 @@ public class PersistenceTests
         // A provider that is not in the grid's directory fails the listing.
         await Assert.ThrowsAnyAsync<Exception>(() =>
             ServiceManager.StartMessageRecordingPlayerAndProcessCommand("", MessagePlayerCommand.GetAllPersistedMessageRecordings, "nodb", grid.Connection));
+        // It fails the persisting of each recording too.
+        await ServiceManager.AddOrUpdateMsgRecControlObject(grid.Connection, new MessageRecordingStateControl { Id = "rec1", Status = MessageRecordingStatus.Stopped }, "rec1");
+        await ServiceManager.StartMessageRecordingPlayerAndProcessCommand("rec1", MessagePlayerCommand.PersistMultipleRecordings, "nodb", grid.Connection);
+        Assert.True(await PlayerGrid.EventuallyAsync(() => Task.FromResult(grid.Status("rec1") == MessageRecordingStatus.Error)));
+    }
+
+    [Fact]
+    public async Task AFailedSaveOfTheRecordingsMetadataStillLetsTheOtherHostsGoOn()
+    {
+        using var grid = new PlayerGrid();
+        grid.WriteRecording();
+        // The provider makes no tables, so the partition-0 host fails to save the recording's metadata.
+        await grid.StoreAsync(stored: false, createTables: false);
+        var worker = grid.JoinWhenDeployedAsync();
+        await Assert.ThrowsAnyAsync<Exception>(() =>
+            ServiceManager.StartMessageRecordingPlayerAndProcessCommand("rec1", MessagePlayerCommand.PersistMessages, "recdb", grid.Connection));
+        await worker;
+        // The hosts of the other partitions wait until the recording's lock object reads completed.
+        Assert.Equal("completed", ServiceManager.GetMsgRecControlObject(grid.Connection, "rec1-lock")?.StatusMessage);
     }
 
     [Fact]
@@ -221,5 +240,9 @@ public class PersistenceTests
         await ServiceManager.StartMessageRecordingPlayerAndProcessCommand("rec2,rec1", MessagePlayerCommand.StageMultipleRecordings, "recdb", grid.Connection);
         Assert.True(await PlayerGrid.EventuallyAsync(() => Task.FromResult(grid.Status("rec1") == MessageRecordingStatus.Staged)));
         Assert.Equal(MessageRecordingStatus.Error, grid.Status("rec2"));
+
+        // A provider that is not in the grid's directory fails the staging of each recording.
+        await ServiceManager.StartMessageRecordingPlayerAndProcessCommand("rec1", MessagePlayerCommand.StageMultipleRecordings, "nodb", grid.Connection);
+        Assert.True(await PlayerGrid.EventuallyAsync(() => Task.FromResult(grid.Status("rec1") == MessageRecordingStatus.Error)));
     }
 }
