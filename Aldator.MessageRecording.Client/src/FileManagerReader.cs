@@ -164,7 +164,7 @@ namespace Aldator.MessageRecording.Client
                             numberReadMessages++;
                             messages.Add(entry);
 
-                            if (entry.Timestamp >= upperBoundary && status != MessageProcessorStatus.SuccessWithTimestampMsgOverrun)
+                            if (entry.Timestamp > upperBoundary && status != MessageProcessorStatus.SuccessWithTimestampMsgOverrun)
                                 status = MessageProcessorStatus.SuccessWithTimestampMsgOverrun;
 
                         }
@@ -243,7 +243,7 @@ namespace Aldator.MessageRecording.Client
                             numberReadMessages++;
                             result.messages.Add(entry);
 
-                            if (entry.Timestamp >= upperBoundary && result.status != MessageProcessorStatus.SuccessWithTimestampMsgOverrun)
+                            if (entry.Timestamp > upperBoundary && result.status != MessageProcessorStatus.SuccessWithTimestampMsgOverrun)
                                 result.status = MessageProcessorStatus.SuccessWithTimestampMsgOverrun;
 
                         }

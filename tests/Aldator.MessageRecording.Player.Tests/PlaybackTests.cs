@@ -71,4 +71,16 @@ public class PlaybackTests
         Assert.Equal(grid.Start.AddSeconds(5), await StepAsync(2));
         Assert.Equal(grid.Start.AddSeconds(6), await StepAsync(5));
     }
+
+    [Fact]
+    public async Task AChunkEndingAtTheStepBoundaryIsFollowedByTheNextOne()
+    {
+        using var grid = new PlayerGrid();
+        grid.WriteRecording(0, 1000, 2000);
+        using var dispenser = grid.Dispenser(MessagePlayerCommand.StartMessagePlayback);
+
+        // The first chunk's last message is due at the boundary itself, so the chunk is played whole and the next one is read.
+        var step = await dispenser.ProcessMessagesAsync(null!, 3, "msg-0003.json", 0, grid.Start.AddSeconds(1), null!);
+        Assert.Equal(grid.Start.AddSeconds(2), step.NextRequeueSimTime);
+    }
 }
